@@ -1,0 +1,72 @@
+using System;
+using System.Windows.Forms;
+using System.Security.AccessControl;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
+using Microsoft.Exchange.WebServices.Data;
+using DevComponents.DotNetBar;
+using DevComponents.DotNetBar.SuperGrid;
+
+using EvroLor.Common;
+
+namespace EvroLor.Controls
+{
+    public partial class FormMsExchangeUserSelection : Office2007Form
+    {
+        #region FormMsExchangeUserSelection(): Constructor des Formulars
+
+        public FormMsExchangeUserSelection()
+        {
+            InitializeComponent();
+
+            // This callback is process-wide, so it governs every HTTPS certificate check in the
+            // application, not only this dialog's, and each new instance assigns it again.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(EvroLor.Common.Cryptor.CertificateValidationCallBack);
+            // This default connection is replaced entirely once a caller assigns ExService.
+            _service = new ExchangeService(ExchangeVersion.Exchange2007_SP1);
+            // Authenticates as the logged-on Windows user; no explicit credentials are needed.
+            _service.UseDefaultCredentials = true;
+        }
+
+        #endregion
+
+        #region btnOK_Click(sender, e): Ereignisbehandlung der OK-Schaltfläche
+
+        private void btnOK_Click(object sender, EventArgs e)
+        {
+        }
+
+        #endregion
+
+        #region btnClose_Click(sender, e): Schließt das Benutzerauswahl-Formular ohne eine Auswahl anzunehmen
+
+        private void btnClose_Click(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+
+        #endregion
+
+        #region ExService: Übergibt dem Benutzerauswahlformular eine bereits geöffnete Exchangeverbindung
+
+        /// <summary>
+        /// The setter accepts null without checking and discards the connection built in the
+        /// constructor, including its credentials.
+        /// </summary>
+        public ExchangeService ExService
+        {
+            set
+            {
+                _service = value;
+            }
+            get
+            {
+                return _service;
+            }
+        }
+
+        #endregion
+
+    }
+}
