@@ -67,8 +67,8 @@ namespace Evrolor.WPF.Controls
         public ThreeChoicesControl()
         {
             InitializeComponent();
-            // SelectedColor and NoSelectedColor must resolve as Color resources, otherwise
-            // FindResource throws here during construction.
+            // SelectedColor and NoSelectedColor come from ControlColors.xaml, merged into this
+            // control's resources.
             selectedColor = (Color)FindResource("SelectedColor");
             noSelectedColor = (Color)FindResource("NoSelectedColor");
         }
