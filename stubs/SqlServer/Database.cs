@@ -141,8 +141,6 @@ namespace SqlServerStandIn
         /// <summary>The T-SQL type of a column as created ("nvarchar(max)", "bigint", ...), or null.</summary>
         public string ColumnType(string table, string column)
         {
-            if (table == null || column == null)
-                return null;
             if (typesVersion != schemaVersion)
             {
                 typesVersion = schemaVersion;
@@ -154,7 +152,14 @@ namespace SqlServerStandIn
                     cols[(string)r[1]] = (string)r[2];
                 }
             }
-            return types.TryGetValue(table, out var c) && c.TryGetValue(column, out var t) ? t : null;
+            return table != null && column != null && types.TryGetValue(table, out var c) && c.TryGetValue(column, out var t) ? t : null;
+        }
+
+        /// <summary>Whether some table has a character column of that name (for + between strings).</summary>
+        public bool IsTextColumn(string column)
+        {
+            ColumnType("", "");
+            return types.Values.Any(cols => cols.TryGetValue(column, out var t) && (TypeSpec.Parse(t)?.IsText ?? false));
         }
 
         /// <summary>Columns of a table: name, T-SQL type, nullable, default text, in their order.</summary>

@@ -57,14 +57,16 @@ namespace SqlServerStandIn
         /// <summary>The last part of a (dotted) object name at t[i]; i moves past it.</summary>
         public static string ObjectName(List<Tok> t, ref int i)
         {
-            string name = null;
-            while (i < t.Count && (t[i].IsName || t[i].K == TK.Dot))
+            if (i >= t.Count || !t[i].IsName)
+                throw SqlError.Syntax(i < t.Count ? t[i].T : "end of statement");
+            string name = t[i++].T;
+            while (i < t.Count && t[i].K == TK.Dot)
             {
-                if (t[i].IsName)
-                    name = t[i].T;
                 i++;
+                if (i < t.Count && t[i].IsName)
+                    name = t[i++].T;
             }
-            return name ?? throw SqlError.Syntax(i < t.Count ? t[i].T : "end of statement");
+            return name;
         }
 
         private static List<string> ColumnList(List<Tok> t, int k)

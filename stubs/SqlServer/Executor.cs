@@ -204,7 +204,7 @@ namespace SqlServerStandIn
             throw SqlError.Syntax(t[0].T);
         }
 
-        private Translator NewTranslator(Scope scope) => new Translator(n => scope.Vars.TryGetValue(n, out var v) ? v.Spec : null, Db.Name);
+        private Translator NewTranslator(Scope scope) => new Translator(n => scope.Vars.TryGetValue(n, out var v) ? v.Spec : null, Db.IsTextColumn);
 
         private SqliteCommand Prepare(string sql, Translator tr, Scope scope)
         {
@@ -362,17 +362,19 @@ namespace SqlServerStandIn
             var items = new List<Item>();
             foreach (var part in Ddl.Split(t, k, stop))
             {
-                var e = part.Where((x, i) => !(x.IsAny("INSERTED", "DELETED") && i + 1 < part.Count && part[i + 1].K == TK.Dot)).ToList();
-                if (e.Count > 1 && e[0].K == TK.Dot) e.RemoveAt(0);
-                e = e.Where((x, i) => !(x.K == TK.Dot && i == 0)).ToList();
-                var item = new Item { Expr = e };
+                var e = part.ToList();
+                if (e.Count > 2 && e[0].IsAny("INSERTED", "DELETED") && e[1].K == TK.Dot)
+                    e.RemoveRange(0, 2);
                 int n = e.Count;
+                if (n == 1 && e[0].T == "*" || n == 3 && e[1].K == TK.Dot && e[2].T == "*")
+                    return null;
+                var item = new Item { Expr = e };
                 if (n >= 3 && e[n - 2].Is("AS"))
                 {
                     item.Alias = e[n - 1].T;
                     item.Expr = e.GetRange(0, n - 2);
                 }
-                else if (n >= 2 && e[n - 1].IsName && e[n - 2].K != TK.Dot && e[n - 2].K != TK.Op && !e[n - 2].Is("CASE"))
+                else if (n >= 2 && e[n - 1].IsName && !e[n - 1].IsAny("END", "NULL") && e[n - 2].K != TK.Dot && e[n - 2].K != TK.Op)
                 {
                     item.Alias = e[n - 1].T;
                     item.Expr = e.GetRange(0, n - 1);
@@ -382,10 +384,8 @@ namespace SqlServerStandIn
                     item.Alias = e[0].T;
                     item.Expr = e.GetRange(2, n - 2);
                 }
-                else if (n == 1 && e[0].IsName || n == 3 && e[1].K == TK.Dot || n == 1 && e[0].T == "*")
+                else if (n == 1 && e[0].IsName || n == 3 && e[1].K == TK.Dot)
                     item.Alias = e[n - 1].T;
-                if (item.Expr.Any(x => x.T == "*" && x.K == TK.Op) && !(item.Expr.Count > 1 && item.Expr[item.Expr.Count - 2].K == TK.Open))
-                    return null;
                 items.Add(item);
             }
             return items;
@@ -619,6 +619,7 @@ namespace SqlServerStandIn
                 args.Add(a);
             }
             s.Depth++;
+            bool noCount = s.NoCount;
             int rc;
             try
             {
@@ -627,6 +628,7 @@ namespace SqlServerStandIn
             finally
             {
                 s.Depth--;
+                s.NoCount = noCount;
             }
             if (returnTo != null)
                 returnTo.Value = rc;

@@ -120,13 +120,7 @@ namespace SqlServerStandIn
 
         private ProcDef Procedure(int k)
         {
-            var name = new List<string>();
-            while (k < t.Count && (t[k].IsName || t[k].K == TK.Dot))
-            {
-                if (t[k].IsName)
-                    name.Add(t[k].T);
-                k++;
-            }
+            string name = Ddl.ObjectName(t, ref k);
             int depth = 0, paramStart = k;
             while (k < t.Count && !(depth == 0 && t[k].Is("AS")))
             {
@@ -134,10 +128,10 @@ namespace SqlServerStandIn
                 else if (t[k].K == TK.Close) depth--;
                 k++;
             }
-            if (k >= t.Count || name.Count == 0)
+            if (k >= t.Count)
                 throw SqlError.Syntax("PROCEDURE");
             string pars = paramStart < k ? src.Substring(t[paramStart].Pos, t[k].Pos - t[paramStart].Pos) : "";
-            var def = new ProcDef { Name = name.Last(), Params = pars, Body = src.Substring(t[k].End) };
+            var def = new ProcDef { Name = name, Params = pars, Body = src.Substring(t[k].End) };
             i = t.Count;
             return def;
         }

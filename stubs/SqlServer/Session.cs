@@ -217,7 +217,9 @@ namespace SqlServerStandIn
                 }
                 Log("rpc " + name + ": " + string.Join(", ", args.Select(a => a.Name + "=" + a.Value)));
                 Depth = 1;
+                bool noCount = NoCount;
                 int rc = exec.Call(name.Split('.').Last().Trim('[', ']'), args);
+                NoCount = noCount;
                 W.ReturnStatus(rc);
                 foreach (var o in outputs)
                 {

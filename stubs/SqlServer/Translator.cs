@@ -23,17 +23,17 @@ namespace SqlServerStandIn
         };
 
         private readonly Func<string, TypeSpec> varType;
-        private readonly string dbName;
+        private readonly Func<string, bool> isTextColumn;
 
         /// <summary>Variables the SQL refers to, as @NAME (upper case); @__ROWCOUNT and @__TRANCOUNT stand for @@ROWCOUNT and @@TRANCOUNT.</summary>
         public readonly HashSet<string> Vars = new HashSet<string>();
         /// <summary>System views the SQL reads (names of the temp tables that stand for them).</summary>
         public readonly HashSet<string> SystemViews = new HashSet<string>();
 
-        public Translator(Func<string, TypeSpec> varType, string dbName)
+        public Translator(Func<string, TypeSpec> varType, Func<string, bool> isTextColumn)
         {
             this.varType = varType;
-            this.dbName = dbName;
+            this.isTextColumn = isTextColumn;
         }
 
         public static string VarName(string v) => "@" + v.TrimStart('@').ToUpperInvariant();
@@ -233,6 +233,7 @@ namespace SqlServerStandIn
         {
             if (i < 0 || i >= t.Count) return false;
             if (t[i].K == TK.Str) return true;
+            if (t[i].IsName) return isTextColumn(t[i].T);
             return t[i].K == TK.Var && !t[i].T.StartsWith("@@") && (varType(VarName(t[i].T))?.IsText ?? false);
         }
 
@@ -281,7 +282,7 @@ namespace SqlServerStandIn
             }
             if (SysViews.TryGetValue(names[0] + "." + names[1], out var view)) { SystemViews.Add(view); return view; }
             if (names[0].Equals("dbo", StringComparison.OrdinalIgnoreCase)) return Quote(names[1], '"');
-            return Quote(names[0], '"') + "." + (parts[1].K == TK.Word && parts[1].T == "*" ? "*" : Quote(names[1], '"'));
+            return Quote(names[0], '"') + "." + Quote(names[1], '"');
         }
 
         private string Single(List<Tok> t, ref int i)
