@@ -290,6 +290,8 @@ namespace SqlServerStandIn
             Tok k = t[i];
             if (k.K == TK.Ident)
                 return Quote(k.T, '"');
+            if (k.Is("USER") && (i + 1 < t.Count && t[i + 1].K == TK.Dot || i > 0 && t[i - 1].IsAny("FROM", "JOIN", "INTO", "UPDATE")))
+                throw new SqlError(156, "Incorrect syntax near the keyword 'User'.", 15);
             bool call = i + 1 < t.Count && t[i + 1].K == TK.Open;
             switch (k.Upper)
             {
