@@ -38,7 +38,7 @@ namespace SqlServerStandIn
 
     internal static class Lexer
     {
-        private static readonly Regex GoLine = new Regex(@"^[ \t]*GO[ \t]*(?:--.*)?$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+        private static readonly Regex GoLine = new Regex(@"^[ \t]*GO[ \t]*(?:--[^\r\n]*)?\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
 
         /// <summary>Splits a script at its GO lines.</summary>
         public static string[] SplitGo(string text) => GoLine.Split(text);
