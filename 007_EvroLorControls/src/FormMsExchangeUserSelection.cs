@@ -6,7 +6,6 @@ using System.Security.Cryptography.X509Certificates;
 
 using Microsoft.Exchange.WebServices.Data;
 using DevComponents.DotNetBar;
-using DevComponents.DotNetBar.SuperGrid;
 
 using EvroLor.Common;
 

@@ -22,16 +22,36 @@ namespace DevComponents.DotNetBar
         public eDotNetBarStyle Style { get; set; }
     }
 
-    /// <summary>A Label; its image stands at the left.</summary>
+    /// <summary>A Label whose image stands left of the text.</summary>
     public class LabelX : Label
     {
+        private Image image;
+
         public LabelX()
         {
-            ImageAlign = ContentAlignment.MiddleLeft;
-            TextAlign = ContentAlignment.MiddleRight;
+            TextAlign = ContentAlignment.MiddleLeft;
         }
 
         public ElementStyle BackgroundStyle { get; } = new ElementStyle();
+
+        /// <summary>Drawn at the left edge; the text moves right by its width.</summary>
+        public new Image Image
+        {
+            get { return image; }
+            set
+            {
+                image = value;
+                Padding = new Padding(value == null ? 0 : value.Width + 2, Padding.Top, Padding.Right, Padding.Bottom);
+                Invalidate();
+            }
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (image != null)
+                e.Graphics.DrawImage(image, 0, (Height - image.Height) / 2, image.Width, image.Height);
+        }
     }
 }
 
