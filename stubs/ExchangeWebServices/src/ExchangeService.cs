@@ -62,6 +62,18 @@ namespace Microsoft.Exchange.WebServices.Data
         public string Id { get; }
     }
 
+    public class Rule
+    {
+        public string DisplayName { get; set; }
+    }
+
+    public class RuleCollection : System.Collections.ObjectModel.ReadOnlyCollection<Rule>
+    {
+        internal RuleCollection(IList<Rule> rules) : base(rules)
+        {
+        }
+    }
+
     public class ExchangeService
     {
         public ExchangeService()
@@ -125,7 +137,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public FindFoldersResults FindFolders(FolderId parentFolderId, FolderView view)
         {
-            var found = MailboxStore.Use(this, false, data =>
+            return MailboxStore.Use(this, false, data =>
             {
                 var parent = data.ResolveFolder(parentFolderId, CurrentMailbox);
                 var result = new List<Folder>();
@@ -135,9 +147,18 @@ namespace Microsoft.Exchange.WebServices.Data
                         break;
                     result.Add(Folder.FromStore(this, child));
                 }
-                return result;
+                return new FindFoldersResults(result, parent.Children.Count);
             });
-            return new FindFoldersResults(found);
+        }
+
+        /// <summary>The inbox rules of the service's own mailbox; the store keeps none, so the list is empty.</summary>
+        public RuleCollection GetInboxRules()
+        {
+            return MailboxStore.Use(this, false, data =>
+            {
+                data.Mailbox(CurrentMailbox);
+                return new RuleCollection(new List<Rule>());
+            });
         }
 
         public OofSettings GetUserOofSettings(string smtpAddress)

@@ -52,10 +52,14 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         private readonly List<Folder> folders;
 
-        internal FindFoldersResults(List<Folder> folders)
+        internal FindFoldersResults(List<Folder> folders, int totalCount)
         {
             this.folders = folders;
+            TotalCount = totalCount;
         }
+
+        /// <summary>How many folders matched, including those beyond the view's page size.</summary>
+        public int TotalCount { get; }
 
         public IEnumerator<Folder> GetEnumerator()
         {
