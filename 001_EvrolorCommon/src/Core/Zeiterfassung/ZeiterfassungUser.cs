@@ -1,0 +1,25 @@
+using System;
+using Evrolor.Zeiterfassung.Data;
+using EvroLor.Utils;
+
+namespace Evrolor.Common.Core.Zeiterfassung
+{
+    /// <summary>
+    /// The time-tracking copy of an absence-management user, with the contact and employment
+    /// data an employee is built from.
+    /// </summary>
+    public class ZeiterfassungUser : User
+    {
+        public string LoginName { get; set; }
+
+        public string Email { get; set; }
+
+        public string PersonnelNumber { get; set; }
+
+        public Gender Gender { get; set; }
+
+        public DateTime? EntryDate { get; set; }
+
+        public bool IsHidden { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace EvroLor.AbsenceManagement
+{
+    public class CustomFieldList : List<CustomField>
+    {
+    }
+}

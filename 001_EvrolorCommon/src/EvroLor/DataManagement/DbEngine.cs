@@ -1,0 +1,10 @@
+namespace EvroLor.DataManagement
+{
+    /// <summary>
+    /// The database system a data manager talks to.
+    /// </summary>
+    public enum DbEngine
+    {
+        MSSQLServer
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace EvroLor.UserManagement
+{
+    public class AuthorisationList : List<Authorisation>
+    {
+    }
+}

@@ -1,0 +1,19 @@
+namespace EvroLor.Utils
+{
+    /// <summary>
+    /// A message to show the user about an entry, possibly a question the user may choose not
+    /// to be asked again.
+    /// </summary>
+    public class ActionMessageEX
+    {
+        public AType ActionType { get; set; }
+
+        public string ShortText { get; set; }
+
+        public string LongText { get; set; }
+
+        public AbsenceUser AssociatedUser { get; set; }
+
+        public ActionMessageTyp dontAskTyp { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace EvroLor.Utils
+{
+    /// <summary>
+    /// A booking read from a fingerprint terminal.
+    /// </summary>
+    public class DataOffBuchung
+    {
+        public string MachineId { get; set; }
+
+        public string UserId { get; set; }
+
+        public DateTimeOffset TimeStamp { get; set; }
+
+        public BuchungTyp buchungTyp { get; set; }
+
+        public string Comment { get; set; }
+    }
+}

@@ -1,0 +1,362 @@
+namespace EvroLor.Utils
+{
+    /// <summary>
+    /// Result of checking a new calendar entry against the rules of its type.
+    /// </summary>
+    public enum EntryCreationWarningLevel
+    {
+        OK = 0,
+        BOOKING_CAN_CONTINUE,
+        FORBIDDEN
+    }
+
+    /// <summary>
+    /// How a message to the user is to be shown.
+    /// </summary>
+    public enum AType
+    {
+        INFORMATION = 0,
+        QUESTION
+    }
+
+    /// <summary>
+    /// The kind of question the user may answer with "don't ask again".
+    /// </summary>
+    public enum ActionMessageTyp
+    {
+        entryExceedsLimit = 0
+    }
+
+    public enum CalendarTyp
+    {
+        Personal = 0,
+        Public,
+        FromTeamleaders
+    }
+
+    public enum DateListType
+    {
+        Region = 0,
+        Ferien,
+        UserDefined
+    }
+
+    public enum DateListEntryType
+    {
+        FIXED_DATE = 0
+    }
+
+    /// <summary>
+    /// Status of a deputy on a calendar entry, as stored (status1 .. status5).
+    /// </summary>
+    public enum DeputyStatus
+    {
+        NONE = 0,
+        REQUEST = 1,
+        APPROVE = 2,
+        CANCELREQUEST = 3
+    }
+
+    /// <summary>
+    /// Whether an entry type asks for a deputy, as stored (deputyActivation).
+    /// </summary>
+    public enum DeputyTypesOfActivation
+    {
+        UNDEFINED = 0,
+        OPTIONALLY = 1,
+        MANDATORY = 2
+    }
+
+    // Pattern of a series of calendar entries.
+    public enum SerienMusterEnum
+    {
+        DAY = 0,
+        WEEK,
+        MONTH
+    }
+
+    public enum EveryDayEnum
+    {
+        EVERYDAY = 0,
+        EVERYXWORKDAY
+    }
+
+    public enum EndDateTypCalculateEnum
+    {
+        EndDate = 0,
+        CountRepeats
+    }
+
+    public enum OnMonthlyByEnum
+    {
+        byDay = 0,
+        byWeekDay
+    }
+
+    /// <summary>
+    /// Time of day of an event in the time-tracking calendar.
+    /// </summary>
+    public enum EventTimeTypes
+    {
+        WholeDay = 0,
+        MorningHalfDay,
+        AfternoonHalfDay,
+        Uberstunden
+    }
+
+    /// <summary>
+    /// Who gets an out-of-office reply from outside the organisation. The Exchange (EWS) code
+    /// and the Graph code name the same four settings differently.
+    /// </summary>
+    public enum ExternalMsgOptions
+    {
+        ExceptExternal = 0,
+        Nichts = ExceptExternal,
+        OnlyContacts = 1,
+        NurAlarm = OnlyContacts,
+        External = 2,
+        NachrichtsText = External,
+        Never = 3,
+        NullArschloch = Never
+    }
+
+    /// <summary>
+    /// Mode of a person on a fingerprint terminal, as stored (mode).
+    /// </summary>
+    public enum FingerReaderMode
+    {
+    }
+
+    /// <summary>
+    /// Core-time status of a user, stored as its number in TimeTableCore.status; 5 is the
+    /// value the presence check of ArbeitstagDB looks for.
+    /// </summary>
+    public enum KernArbeitsZeitStatus
+    {
+    }
+
+    public enum Gender
+    {
+        NONE = 0,
+        NULL = NONE,
+        MALE = 1,
+        FEMALE = 2
+    }
+
+    /// <summary>
+    /// Period a scheduled report covers relative to its run (the current or the last year,
+    /// month, week or day); Fixe keeps the stored period. As stored: a job that runs daily,
+    /// weekly or monthly defaults to 1, a yearly one to 5.
+    /// </summary>
+    public enum BerichtRelativeView
+    {
+        Fixe = 0,
+        DiesesJahr = 1,
+        DiesenMonat = 2,
+        DieseWoche = 3,
+        Heute = 4,
+        LetztesJahr = 5,
+        VorigenMonat = 6,
+        LetzteWoche = 7,
+        Gestern = 8
+    }
+
+    public enum BerichtzeitraumTyp
+    {
+        Zeitraum_Vom_Bis = 0
+    }
+
+    public enum AnforderungContextTyp
+    {
+        UM_UserOrOuthDate = 0
+    }
+
+    public enum BerichtToSentTyp
+    {
+    }
+
+    public enum ShowUsersFilter
+    {
+        AllUsersWOInactiveUsers = 0
+    }
+
+    /// <summary>
+    /// Kind of a booking of a fingerprint terminal.
+    /// </summary>
+    public enum BuchungTyp
+    {
+        Login = 0,
+        Logout,
+        Ankunft,
+        Gehen
+    }
+
+    public enum NettoZeitKorrekturTyp
+    {
+        Login = 0,
+        Logout
+    }
+
+    public enum PropertyFrequencyType
+    {
+        Day = 0,
+        Week,
+        Month,
+        Year
+    }
+
+    public enum LogKategorie
+    {
+        Info = 0,
+        Error = 1
+    }
+
+    /// <summary>
+    /// Kind of the object a log entry belongs to, as stored (kontextTypID).
+    /// </summary>
+    public enum LogKontextTyp : long
+    {
+    }
+
+    public enum MitarbeiterSortEnum
+    {
+        Name = 0,
+        Nachname,
+        Firstname,
+        Surname,
+        PersonalNumber,
+        PRS,
+        MitarbeiterLevel,
+        Hierarchy,
+        BY_NO
+    }
+
+    public enum ModulList
+    {
+        Kalender = 0,
+        AWStar08,
+        InfoBoard,
+        NetzZeit,
+        Qualifikation,
+        ExportPersonal,
+        ImportExcel,
+        ImportKdData,
+        AutomaticReporting,
+        DomainMigration,
+        Reminder
+    }
+
+    public enum ProduktList
+    {
+        UM4 = 0,
+        ZEITERFASSUNG = 1,
+        Zeiterfassung = ZEITERFASSUNG,
+        ZEITERFASSUNG_SYNCSERVICE = 2
+    }
+
+    public enum NodeTypeSkill
+    {
+        Category = 0,
+        Skill
+    }
+
+    /// <summary>
+    /// Style of a report cell, written as its number into the report data.
+    /// </summary>
+    public enum ReportCellStyle
+    {
+        OK = 0,
+        TEXT,
+        ACHTUNG,
+        ERSTER_HEADER
+    }
+
+    public enum UnitLevelType
+    {
+        None = 0,
+        Leader = 1
+    }
+
+    public enum PausenabzugArt
+    {
+        Standard = 0,
+        Jugendliche
+    }
+
+    public enum SyncTypEnum
+    {
+        Program = 0,
+        Einstellungen,
+        UserHasUnit
+    }
+
+    public enum SyncSubTyp
+    {
+        SYNC_UPDATE = 0
+    }
+
+    public enum TreeViewControlTypEnum
+    {
+        undefined = 0,
+        NONE,
+        ALL,
+        USERS_ONLY
+    }
+
+    public enum TimeTableActionTypes
+    {
+        UrlaubsAntrag = 0,
+        UrlaubsStorno,
+        EndpointKorrektur
+    }
+
+    /// <summary>
+    /// Finding of the check of a time stamp before a month is closed.
+    /// </summary>
+    public enum TimeTableIssue
+    {
+        None = 0,
+        NoPendantKommt,
+        NoPendantGeht,
+        ProjectMismatchKommt,
+        KundeMismatchKommt,
+        MstKommtGehtNichtAkziptiert
+    }
+
+    public enum UeberstundenkontoTyp
+    {
+        Standardkonto = 0
+    }
+
+    public enum UberstundenEintragArt
+    {
+        Auszahlen = 0
+    }
+
+    /// <summary>
+    /// How a user logged in: with name and password, or with the Windows account.
+    /// </summary>
+    public enum LoginMethod
+    {
+        STANDARD_LOGIN = 0,
+        ADVANCED_LOGIN
+    }
+
+    /// <summary>
+    /// Who gets a scheduled report.
+    /// </summary>
+    public enum ToSentTyp
+    {
+        AllUsers = 0,
+        MitarbeiterAus = 1
+    }
+
+    /// <summary>
+    /// Which team leader gets the entries of a user in the Exchange sync.
+    /// </summary>
+    public enum TeamLeaderOptions
+    {
+        firstTeamLeader = 0,
+        sameUnit = 1
+    }
+}

@@ -1,0 +1,55 @@
+namespace EvroLor.Utils
+{
+    /// <summary>
+    /// The part of the suite a log entry comes from.
+    /// </summary>
+    public enum LogAppModul
+    {
+        Undefined = 0,
+        None,
+        _UNKNOWN,
+        Default,
+        ERROR,
+        OTHER,
+        App,
+        Main,
+        MainWindow,
+        GUI,
+        GUIZeitmanagement,
+        Global,
+        System,
+        SystemModule,
+        Common,
+        CommonDB,
+        CommonDatabase,
+        BL,
+        CoreBusinessLogic,
+        SERVERFACADE,
+        SERVICE,
+        Service,
+        SyncService,
+        SyncServiceCmd,
+        Synconizer,
+        TabCalendarSynchsettings,
+        clrClient,
+        QuavaTor,
+        QuavaTorWpf,
+        LOG_APP_WPF,
+        WPFControl,
+        PlugIn,
+        InfoBoard,
+        Administration,
+        Employee,
+        UM,
+        UMLib,
+        UMWeb,
+        UserAbsenceManagement,
+        AbwesenheitWeb,
+        EvroLorWeb,
+        ZeDevices,
+        ZeitErfassungSync,
+        ZeitErfassungV2,
+        ZeiterfassungClient,
+        ZeiterfassungWeb
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace EvroLor.Utils.Property
+{
+    /// <summary>
+    /// A user-defined property of the users (e.g. a certificate with an expiry date) and, when
+    /// loaded for a user, that user's value. The value is held typed by DataType and stored as
+    /// text (StringValue). An expiry date can be watched by a mailing job (syncJobID).
+    /// </summary>
+    public class Property
+    {
+        public int propertyId { get; set; }
+
+        public string Name { get; set; }
+
+        public PropertyDataType DataType { get; set; }
+
+        public bool IsVisible { get; set; }
+
+        /// <summary>
+        /// The values a List property offers.
+        /// </summary>
+        public List<PropertyPredefinedValue> ListPredefinedValue { get; set; } = new List<PropertyPredefinedValue>();
+
+        public bool BoolValue { get; set; }
+
+        public decimal NumValue { get; set; }
+
+        public string TextValue { get; set; }
+
+        /// <summary>
+        /// The chosen value of a List property (PropertyValueId).
+        /// </summary>
+        public int ListValueId { get; set; }
+
+        public bool ValueIsChanged { get; set; }
+
+        public DateTimeOffset? ExpiryDate { get; set; }
+
+        /// <summary>
+        /// Mailing before the expiry date: whether it is on, the e-mail template, who gets the mail
+        /// and how often it repeats (NumFrequency units of PropertyFrequencyType FrequencyType).
+        /// </summary>
+        public bool HasMailingActive { get; set; }
+
+        public int MailTemplateID { get; set; }
+
+        public int Recipient { get; set; }
+
+        public int FrequencyType { get; set; }
+
+        public int NumFrequency { get; set; }
+
+        /// <summary>
+        /// The mailing job of the user's value and its next date.
+        /// </summary>
+        public int? syncJobID { get; set; }
+
+        public DateTimeOffset? NextTermin { get; set; }
+
+        /// <summary>
+        /// The value as it is stored, in the form it is read back in (bool and decimal text of the
+        /// current culture, the text itself, the ID of the chosen list value).
+        /// </summary>
+        public string StringValue
+        {
+            get
+            {
+                switch (DataType)
+                {
+                    case PropertyDataType.Boolean:
+                        return BoolValue.ToString();
+                    case PropertyDataType.Number:
+                        return NumValue.ToString(CultureInfo.CurrentCulture);
+                    case PropertyDataType.List:
+                        return ListValueId.ToString(CultureInfo.CurrentCulture);
+                    default:
+                        return TextValue;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace EvroLor.Utils
+{
+    /// <summary>
+    /// The group (context KtxId) whose members stand in for a user.
+    /// </summary>
+    public class StellvertreterGruppe
+    {
+        public ulong KtxId { get; private set; }
+
+        public ulong UserID { get; set; }
+
+        public StellvertreterGruppe(ulong ktxId)
+        {
+            KtxId = ktxId;
+        }
+    }
+}

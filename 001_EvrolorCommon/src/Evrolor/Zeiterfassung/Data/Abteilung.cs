@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace Evrolor.Zeiterfassung.Data
+{
+    /// <summary>
+    /// A department with its employees and sub-departments.
+    /// </summary>
+    public class Abteilung
+    {
+        public int ID { get; set; }
+
+        public string Bezeichnung { get; set; }
+
+        public ulong ParentId { get; set; }
+
+        public List<Mitarbeiter> Mitarbeiter { get; set; } = new List<Mitarbeiter>();
+
+        public List<Abteilung> Abteilungen { get; set; } = new List<Abteilung>();
+
+        public Abteilung()
+        {
+        }
+
+        public Abteilung(OrganisationalUnit unit)
+        {
+            ID = unit.ID;
+            Bezeichnung = unit.Name;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using EvroLor.AbsenceManagement;
+
+namespace Evrolor.Common
+{
+    /// <summary>
+    /// A user-defined field of a calendar entry type together with its value in one entry.
+    /// </summary>
+    public class FeldBenutzerdefiniert : CustomField
+    {
+        public string Value { get; set; }
+
+        public FeldBenutzerdefiniert(CustomField feld, string value)
+        {
+            ID = feld.ID;
+            Name = feld.Name;
+            Position = feld.Position;
+            Value = value;
+        }
+    }
+}
