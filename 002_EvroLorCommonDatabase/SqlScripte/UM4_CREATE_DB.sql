@@ -334,6 +334,23 @@ CREATE TABLE [dbo].[SyncJobs_has_Object] (
 )
 GO
 
+CREATE TABLE [dbo].[AppLog] (
+    [logId] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [logTime] datetimeoffset NOT NULL,
+    [errorTyp] int NOT NULL,
+    [appModul] int NOT NULL,
+    [syncServiceId] bigint NOT NULL,
+    [kontextTyp] int NOT NULL,
+    [jobId] int NOT NULL,
+    [message] nvarchar(max) NULL,
+    [details] nvarchar(max) NULL,
+    [skipCheck] bit NOT NULL,
+    [userId] bigint NOT NULL,
+    [userName] nvarchar(255) NULL,
+    [hostName] nvarchar(255) NULL
+)
+GO
+
 CREATE PROCEDURE [dbo].[GetGlobalParameter]
     @name nvarchar(200)
 AS

@@ -21,7 +21,7 @@ namespace EvroLor.Controls
 
             // This callback is process-wide, so it governs every HTTPS certificate check in the
             // application, not only this dialog's, and each new instance assigns it again.
-            System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(EvroLor.Common.Cryptor.CertificateValidationCallBack);
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(EvroLor.Utils.Cryptor.CertificateValidationCallBack);
             // This default connection is replaced entirely once a caller assigns ExService.
             _service = new ExchangeService(ExchangeVersion.Exchange2007_SP1);
             // Authenticates as the logged-on Windows user; no explicit credentials are needed.

@@ -27,6 +27,16 @@ namespace EvroLor.Utils
             }
         }
 
+        /// <summary>
+        /// Certificate check for the HTTPS connections to Exchange: a server certificate is taken
+        /// only when the framework found no fault in it.
+        /// </summary>
+        public static bool CertificateValidationCallBack(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate,
+            System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        {
+            return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
+        }
+
         public string Encrypt(string plainText)
         {
             if (string.IsNullOrEmpty(plainText))
