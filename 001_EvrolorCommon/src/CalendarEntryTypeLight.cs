@@ -15,9 +15,21 @@ namespace Evrolor.Common
 
         public string ShortName { get; set; }
 
-        public Color ForeColor { get; set; }
+        // Kept as ARGB, so that the type (and lists of it) load where WPF is missing (Mono).
+        private int foreColorArgb;
+        private int backColorArgb;
 
-        public Color BackColor { get; set; }
+        public Color ForeColor
+        {
+            get { return AusArgb(foreColorArgb); }
+            set { foreColorArgb = value.A << 24 | value.R << 16 | value.G << 8 | value.B; }
+        }
+
+        public Color BackColor
+        {
+            get { return AusArgb(backColorArgb); }
+            set { backColorArgb = value.A << 24 | value.R << 16 | value.G << 8 | value.B; }
+        }
 
         public CalendarEntryClass ClassLabel { get; set; }
 
@@ -49,8 +61,8 @@ namespace Evrolor.Common
             AbsName = typ.AbsName;
             ShortName = typ.AbsName != null && typ.AbsName.Length > 2 ? typ.AbsName.Substring(0, 2) : typ.AbsName;
             ClassLabel = typ.ClassLabel;
-            ForeColor = AusArgb(typ.ForeColor);
-            BackColor = AusArgb(typ.BackColor);
+            foreColorArgb = typ.ForeColor;
+            backColorArgb = typ.BackColor;
             prioritaet = typ.prioritaet;
             Visible = typ.VisibleInApp;
             IsAbsence = typ.IsAbsence;

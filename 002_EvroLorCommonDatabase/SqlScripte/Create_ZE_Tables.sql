@@ -166,9 +166,30 @@ CREATE TABLE [dbo].[WorkDaysShadowNew] (
 )
 GO
 
+-- saldo: the working-time balance in hours as last computed (berechnetAm); needRecalculation
+-- marks it out of date.
 CREATE TABLE [dbo].[TimeShadowUeberstunden] (
     [userID] bigint NOT NULL PRIMARY KEY,
-    [needRecalculation] bit NOT NULL DEFAULT (0)
+    [needRecalculation] bit NOT NULL DEFAULT (0),
+    [saldo] float NULL,
+    [berechnetAm] datetimeoffset NULL
+)
+GO
+
+-- Balance of an overtime account (kontoTyp 0: standard account) of an employee for a month
+-- (monat: its first day), in hours, with the date the month was closed.
+CREATE TABLE [dbo].[TimeUeberstunden] (
+    [id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userID] bigint NOT NULL,
+    [monat] datetime NOT NULL,
+    [kontoTyp] int NOT NULL DEFAULT (0),
+    [kontostand] float NOT NULL,
+    [kommentar] nvarchar(max) NULL,
+    [abschlussdatum] datetime NULL,
+    [erstelltUserID] bigint NULL,
+    [erstelltAm] datetimeoffset NULL,
+    [geaendertUserID] bigint NULL,
+    [geaendertAm] datetimeoffset NULL
 )
 GO
 
@@ -241,10 +262,17 @@ CREATE TABLE [dbo].[TimeTable] (
 )
 GO
 
+-- actionType: 0 leave request, 1 leave cancellation, 2 the booking itself (timestampNewValue: its
+-- time), 3 correction request; actionState: 0 requested, 1 approved, 2 rejected, 3 deduction made.
 CREATE TABLE [dbo].[TimeTableActions] (
+    [id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [timestampID] bigint NOT NULL,
     [actionType] int NOT NULL,
-    [timestampNewValue] datetimeoffset NULL
+    [actionState] int NOT NULL DEFAULT (0),
+    [timestampNewValue] datetimeoffset NULL,
+    [comment] nvarchar(max) NULL,
+    [erstelltUserID] bigint NULL,
+    [erstelltAm] datetimeoffset NULL
 )
 GO
 
@@ -272,6 +300,78 @@ CREATE TABLE [dbo].[Time_Projekt_User] (
     [projektId] int NOT NULL,
     [userId] bigint NOT NULL,
     [deleted] bit NOT NULL DEFAULT (0),
+    [erstelltUserID] bigint NULL,
+    [erstelltAm] datetimeoffset NULL,
+    [geaendertUserID] bigint NULL,
+    [geaendertAm] datetimeoffset NULL
+)
+GO
+
+-- Assignments of employees and activity types to customers and of types to projects; removed
+-- ones keep their row with deleted = 1.
+CREATE TABLE [dbo].[Time_Kunde_User] (
+    [kundeId] bigint NOT NULL,
+    [userId] bigint NOT NULL,
+    [deleted] bit NOT NULL DEFAULT (0),
+    [erstelltUserID] bigint NULL,
+    [erstelltAm] datetimeoffset NULL,
+    [geaendertUserID] bigint NULL,
+    [geaendertAm] datetimeoffset NULL
+)
+GO
+
+CREATE TABLE [dbo].[Time_Kunde_Type] (
+    [kundeId] bigint NOT NULL,
+    [typeId] int NOT NULL,
+    [deleted] bit NOT NULL DEFAULT (0),
+    [erstelltUserID] bigint NULL,
+    [erstelltAm] datetimeoffset NULL,
+    [geaendertUserID] bigint NULL,
+    [geaendertAm] datetimeoffset NULL
+)
+GO
+
+CREATE TABLE [dbo].[Time_Projekt_Type] (
+    [projektId] int NOT NULL,
+    [typeId] int NOT NULL,
+    [deleted] bit NOT NULL DEFAULT (0),
+    [erstelltUserID] bigint NULL,
+    [erstelltAm] datetimeoffset NULL,
+    [geaendertUserID] bigint NULL,
+    [geaendertAm] datetimeoffset NULL
+)
+GO
+
+-- Release of an employee's month (monat: its first day) before it is closed.
+CREATE TABLE [dbo].[TimeMonatsfreigabe] (
+    [userID] bigint NOT NULL,
+    [monat] datetime NOT NULL,
+    [kommentar] nvarchar(max) NULL,
+    [erstelltUserID] bigint NULL,
+    [erstelltAm] datetimeoffset NULL
+)
+GO
+
+-- Surcharges saved with a month closing: per day, combination (ZuschlagComb), period (0 time
+-- worked under it, 1 the surcharge as time), tax-free flag and the time in ticks.
+CREATE TABLE [dbo].[TimeZuschlagMonat] (
+    [userID] bigint NOT NULL,
+    [monat] datetime NOT NULL,
+    [tag] datetime NOT NULL,
+    [comb] int NOT NULL,
+    [period] int NOT NULL,
+    [isTaxFree] bit NOT NULL DEFAULT (0),
+    [wert] bigint NOT NULL
+)
+GO
+
+-- Surcharge rates: percentage of a combination (ZuschlagComb) from a date on.
+CREATE TABLE [dbo].[TimeZuschlag] (
+    [id] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [comb] int NOT NULL,
+    [prozent] int NOT NULL,
+    [isTaxFree] bit NOT NULL DEFAULT (0),
+    [gueltigVon] datetime NOT NULL,
     [erstelltUserID] bigint NULL,
     [erstelltAm] datetimeoffset NULL,
     [geaendertUserID] bigint NULL,
@@ -314,6 +414,17 @@ CREATE TABLE [dbo].[User_Has_FingerData] (
     [FPposition] int NOT NULL,
     [FPvalue] varbinary(max) NULL,
     [isDeleted] bit NOT NULL DEFAULT (0)
+)
+GO
+
+-- Pending recalculations (CalculationManager): of which kind (CalculationTyp), for which user,
+-- from which day on (NULL: all of it); status 0 = open.
+CREATE TABLE [dbo].[CacheUpdate] (
+    [workId] bigint IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [userId] bigint NOT NULL,
+    [typ] int NOT NULL,
+    [start] datetime NULL,
+    [status] int NOT NULL DEFAULT (0)
 )
 GO
 

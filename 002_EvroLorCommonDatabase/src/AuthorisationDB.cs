@@ -1,6 +1,5 @@
 using Evrolor.CommonDatabase;
 using EvroLor.UserManagement;
-using EvroLor.Utils.DB;
 
 namespace EvroLor.CommonDatabase
 {

@@ -2,7 +2,6 @@ using EvroLor.AbsenceManagement;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Helper;
 using Evrolor.CommonDatabase;
 using Evrolor.Zeiterfassung.Data.Exceptions;
 using System;

@@ -91,7 +91,7 @@ namespace EvroLor.CommonDatabase
 
                 if (ktxTyp.IsMitarbeiter())
                 {
-                    ktxTabelle = "User";
+                    ktxTabelle = "[User]";
                     ktxKeyField = "userID";
                 }                
                 else if (ktxTyp.IsZeitprofil())
@@ -124,7 +124,7 @@ namespace EvroLor.CommonDatabase
                         // Each row is re-read through its own lookup. Ids whose lookup returns
                         // null are dropped silently, so the result can be shorter than the row
                         // count.
-                        Int64 ktxId = (Int64)reader["kontextId"];
+                        Int64 ktxId = (Int64)reader[0];
 
                         if (ktxTyp.IsMitarbeiter())
                         {

@@ -21,6 +21,8 @@ using EvroLor.Common.Exceptions;
 using Evrolor.Common.Core;
 using Datelist = EvroLor.Utils.Datelist;
 using User = EvroLor.UserManagement.User;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
+using DBCache = EvroLor.CommonDatabase.DBCache;
 
 namespace Evrolor.CommonDatabase
 {
@@ -954,7 +956,7 @@ namespace Evrolor.CommonDatabase
                 {
                     while (sqlDataReader.Read())
                     {
-                        Artikel a = ZeitTypDB.ErmittleArtikel((int)sqlDataReader["timeTableTypeID"]);
+                        Artikel a = ZeitTypDB.ErmittleArtikel((int)sqlDataReader["timeTableTypeID"], SingletoneUM.Instance.am.Language);
                         if (a != null)
                         {
                             ret.Add(a);
@@ -1045,7 +1047,7 @@ namespace Evrolor.CommonDatabase
                 {
                     while (sqlDataReader.Read())
                     {
-                        Artikel a = ZeitTypDB.ErmittleArtikel((int)sqlDataReader["typeId"]);
+                        Artikel a = ZeitTypDB.ErmittleArtikel((int)sqlDataReader["typeId"], SingletoneUM.Instance.am.Language);
                         if (a != null)
                         {
                             ret.Add(a);

@@ -4,7 +4,6 @@ using EvroLor.AbsenceManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Helper;
 using EvroLor.Utils.ChangeLog;
 using System;
 using System.Collections.Generic;

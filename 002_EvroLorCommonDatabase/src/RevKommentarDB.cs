@@ -2,7 +2,6 @@ using Evrolor.Zeiterfassung.Data.Exceptions;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Helper;
 using Evrolor.CommonDatabase;
 using System.Data.SqlClient;
 

@@ -181,10 +181,13 @@ namespace EvroLor.CommonDatabase
             {
                 cmd.Connection = connection;
                 cmd.CommandText = SQL_URLAUBSTEILABZUG_UPDATE;
-                cmd.Parameters.Add("@USER_ID", SqlDbType.BigInt).Value = userId;
-                cmd.Parameters.Add("@WEEK_DAY_ID", SqlDbType.TinyInt).Value = (byte)teil.WeekDay;
-                cmd.Parameters.Add("@PROZENTUAL", SqlDbType.Float).Value = teil.AbzugProzent;
+                cmd.Parameters.Add("@USERID", SqlDbType.BigInt).Value = userId;
+                cmd.Parameters.Add("@WEEKDAYID", SqlDbType.TinyInt).Value = (byte)teil.WeekDay;
+                cmd.Parameters.Add("@ABZUG_PROZENTUAL", SqlDbType.Float).Value = teil.AbzugProzent;
                 cmd.Parameters.Add("@IS_WORKING_DAY", SqlDbType.Bit).Value = teil.IsWorkingDay;
+                cmd.Parameters.Add("@GELOESCHT", SqlDbType.Bit).Value = false;
+                cmd.Parameters.Add("@AKTIV", SqlDbType.Bit).Value = true;
+                cmd.Parameters.Add("@HIST_AZ", SqlDbType.Bit).Value = true;
 
                 AddTrackingDataInsert(cmd);
 

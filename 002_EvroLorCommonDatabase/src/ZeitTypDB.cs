@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using SystemException = Evrolor.Zeiterfassung.Data.Exceptions.SystemException;
+using ApplicationException = Evrolor.Zeiterfassung.Data.Exceptions.ApplicationException;
 
 namespace Evrolor.CommonDatabase
 {

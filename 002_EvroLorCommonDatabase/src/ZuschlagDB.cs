@@ -1,11 +1,10 @@
-using Evrolor.Common.Objects.Users;
 
 namespace EvroLor.CommonDatabase
 {
     /// <summary>
-    /// Adds no members; all database access comes from the inherited BaseDB.
+    /// The surcharge rates (TimeZuschlag); the members are in ZuschlagDB.Einstellungen.cs.
     /// </summary>
-    public class ZuschlagDB : Evrolor.CommonDatabase.BaseDB
+    public partial class ZuschlagDB : Evrolor.CommonDatabase.BaseDB
     {
         public ZuschlagDB()
         {

@@ -19,6 +19,7 @@ using Evrolor.Zeiterfassung.Data;
 using QuavaTor.Businnes.Service;
 
 using QuavaTor.Common;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 using QuavaTor.Common.Interface;
 
 namespace QuavaTor.Businnes

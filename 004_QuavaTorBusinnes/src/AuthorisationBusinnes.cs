@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using EvroLor.Common;
 using EvroLor.UserManagement;
-using EvroLor.General;
-using EvroLor.General.Struct;
 
 namespace QuavaTor.Businnes
 {

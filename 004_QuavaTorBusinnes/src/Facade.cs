@@ -10,28 +10,19 @@ using EvroLor.Utils;
 using EvroLor;
 using EvroLor.Utils.Licence;
 using EvroLor.UserManagement;
-using EvroLor.BackgroundTaskAbstraction;
 using EvroLor.CommonDatabase;
 
 using QuavaTor.Businnes.Service;
 using QuavaTor.Common;
 using Evrolor.Common;
-using Evrolor.Common.Core.Paths;
-using QuavaTor.Common.Trace;
-using QuavaTor.Common.Trace.Traceables;
-using Evrolor.Zeiterfassung.Data.Overtime;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
 using EvroLor.Utils.SyncService;
 using Evrolor.Common.PersonalAkte;
 using EvroLor.Utils.ChangeLog;
-using EvroLor.Utils.Licence.SkripteGenerator;
 using Evrolor.Common.Core;
-using Evrolor.Common.Core.Zeiterfassung.Ueberstunden;
-using Evrolor.Common.Core.Zeiterfassung.Monatsabschluss;
 
 using Stimulsoft.Report;
-using Evrolor.Zeiterfassung.Data.Historisch.Urlaub;
 
 namespace QuavaTor.Businnes
 {
@@ -2507,14 +2498,14 @@ namespace QuavaTor.Businnes
         }
 
         /// <summary>
-        /// Ermittelt alle Aufträge für das versenden von Berichten welche im Type SyncServiceJobs.SendMessagesJob haben.
+        /// Ermittelt alle Aufträge für das versenden von Berichten welche im Type SyncServiceJobs.EmailTemplateSenden haben.
         /// </summary>
         /// <param name="listEmailSendene"></param>
         public void EmailSendelListRefreshList(ref ObservableCollection<SyncServiceJob> listEmailSendene)
         {
             // The send-mail list is refreshed with an empty details template, which is the one
             // difference from the two report refreshes above.
-            SyncServiceSettingsService.BerichteRefreshList(SyncServiceJobs.SendMessagesJob, "", ref listEmailSendene);
+            SyncServiceSettingsService.BerichteRefreshList(SyncServiceJobs.EmailTemplateSenden, "", ref listEmailSendene);
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Evrolor.Zeiterfassung.Data.Einstellungen;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.ShadowTable;
 using QuavaTor.Businnes.Service;
 using System;
 using System.Collections.Generic;

@@ -10,6 +10,7 @@ using Evrolor.Zeiterfassung.Data;
 using EvroLor.UserManagement;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Common.Core;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 using Evrolor.Common;
 using System.Collections.ObjectModel;
 using System.Windows.Media;
@@ -17,10 +18,7 @@ using System.IO;
 using Stimulsoft.Report.Dictionary;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;
-using WinApiClient;
 using System.Text;
-using EvroLor.Utils.Exchange;
-using EvroLor.Utils.WinApi;
 
 
 namespace GalriNex
@@ -586,12 +584,12 @@ namespace GalriNex
       string returnString;
       string fileName;
       string Date;
-      if (job.JobTyp == SyncServiceJobs.UMBerichtUnMit)
+      if (job.JobTyp == SyncServiceJobs.UMBericht)
       {
         Date = $"_{DateTime.Now.Year}_{DateTime.Now.Month}_{DateTime.Now.Day}_{DateTime.Now.Hour}_{DateTime.Now.Minute}_{DateTime.Now.Second}";
         fileName = job.Name + Date;
       }
-      else if (job.JobTyp == SyncServiceJobs.ZEBerichtUnMit)
+      else if (job.JobTyp == SyncServiceJobs.ZEBericht)
       {
         // The time part is not zero-padded. For example, 5 March at 9:07 gives "_Maerz_35_97", so
         // different moments can give the same name.

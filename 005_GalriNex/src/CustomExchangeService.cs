@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Evrolor.Common.DB.BL;
-using EvrolorDB;
 using System.Net.NetworkInformation;
 using Stimulsoft.Report;
-using AbsenceManagement;
-using Evrolor.Common.Data.BL;
 using EvroLor.UserManagement;
 using System.Configuration;
 using EvroLor.AbsenceManagement;
@@ -2151,7 +2147,7 @@ namespace GalriNex
                                     if (deputy.ID != 0)
                                     {
                                         attrToFind.AddRange(Facade.Instance.GetUserAttributes(deputy.ID, true));
-                                        attrToFind.AddRange(Facade.Instance.GetUserAttributes(deputy.ID));
+                                        attrToFind.AddRange(Facade.Instance.GetUserAttributes(deputy.ID, false));
                                         attrToFind.AddRange(Facade.Instance.GetUserProperties(deputy.ID));
                                     }
                                 }
@@ -2161,7 +2157,7 @@ namespace GalriNex
                             else
                             {
                                 attrToFind.AddRange(Facade.Instance.GetUserAttributes(user.ID, true));
-                                attrToFind.AddRange(Facade.Instance.GetUserAttributes(user.ID));
+                                attrToFind.AddRange(Facade.Instance.GetUserAttributes(user.ID, false));
                                 attrToFind.AddRange(Facade.Instance.GetUserProperties(user.ID));
                             }
                             foreach (UserAttribute item in attrToFind)

@@ -1,5 +1,4 @@
 using Evrolor.Common;
-using Evrolor.Utils;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;

@@ -1,7 +1,6 @@
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Identity.Client;
 using Microsoft.Graph;
-using Microsoft.Graph.Auth;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +22,6 @@ using System.Net.Mime;
 using System.IO;
 using Azure.Identity;
 using Azure.Core;
-using EvroLor.Utils.Exchange.EWS;
 using System.Data;
 using System.DirectoryServices;
 

@@ -311,7 +311,7 @@ namespace GalriNex
                                                 continue;
                                             }
                                             break;
-                                        case SyncServiceJobs.OutOfOffice:
+                                        case SyncServiceJobs.OutOfOfficeDay:
                                             // ContextTyp 3 requests a single run.
                                             bool nurEins = job.ContextTyp == 3;
                                             ok = EWSClient.OutOfOfficeStart(service, job, nurEins);
@@ -344,7 +344,7 @@ namespace GalriNex
                                             }
                                             break;
 
-                                        case SyncServiceJobs.EMailService:
+                                        case SyncServiceJobs.SendMessages:
                                             smtpClient.SendMessages(service, job);
                                             // Counts as this pass's message send, so the forced
                                             // SMS sync below neither sends again nor restarts the
@@ -363,7 +363,7 @@ namespace GalriNex
                                                 Facade.Instance.DeleteSyncServiceJob(SyncSettingsTyp.SMSErinnern, job.SyncJobId);
 
                                             break;
-                                        case SyncServiceJobs.KernArbeitszeit:
+                                        case SyncServiceJobs.JedeMitabeiterArbeitsZeitBerechnung:
                                             // Suppresses the forced core-time sync for this pass,
                                             // because it has just run.
                                             jobKernArbeitszeit = true;
@@ -508,14 +508,14 @@ namespace GalriNex
                         // A throwaway job that carries only the type, so that SendMessages runs as
                         // if it had been queued.
                         SyncServiceJob newJob = new SyncServiceJob();
-                        newJob.JobTyp = SyncServiceJobs.EMailService;
+                        newJob.JobTyp = SyncServiceJobs.SendMessages;
                         smtpClient.SendMessages(service, newJob);
                     }
                 }
                 catch (Exception ex)
                 {
                     message = service.HostName + ":SendMessages error, Windows Message: " + ex.Message;
-                    AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.Service, service.syncServiceId, (int)SyncServiceJobs.EMailService, message, ex.StackTrace);
+                    AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.Service, service.syncServiceId, (int)SyncServiceJobs.SendMessages, message, ex.StackTrace);
                 }
 
                 timeCircleSMS = DateTime.Now;
@@ -545,13 +545,13 @@ namespace GalriNex
                 try
                 {
                     SyncServiceJob kernJob = new SyncServiceJob();
-                    kernJob.JobTyp = SyncServiceJobs.KernArbeitszeit;
+                    kernJob.JobTyp = SyncServiceJobs.JedeMitabeiterArbeitsZeitBerechnung;
                     KernArbeitsZeitClient.JobStart(smtpClient, service, kernJob);
                 }
                 catch (Exception ex)
                 {
                     message = service.HostName + ":KernarbeitsZeit Synchronization error, Windows Message: " + ex.Message;
-                    AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.Service, service.syncServiceId, (int)SyncServiceJobs.KernArbeitszeit, message, ex.StackTrace);
+                    AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.Service, service.syncServiceId, (int)SyncServiceJobs.JedeMitabeiterArbeitsZeitBerechnung, message, ex.StackTrace);
                 }
                 timeCircleKernArbeitsZeit = DateTime.Now;
             }

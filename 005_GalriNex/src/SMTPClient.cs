@@ -1,7 +1,5 @@
 using EvroLor.Utils;
-using EvroLor.Utils.Calendar;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Helpers;
 using EvroLor.Utils.Property;
 using EvroLor.Utils.SyncService;
 using QuavaTor.Businnes;
@@ -1840,7 +1838,7 @@ namespace GalriNex
                             }
                             if (approvalSetting == 1 || approvalSetting == 2)
                             {
-                                List<AbsenceUser> responsibleUsersForUser = Facade.Instance.GetResponsibleUsersForUser(job.UserId);
+                                var responsibleUsersForUser = Facade.Instance.GetResponsibleUsersForUser(job.UserId);
                                 if (responsibleUsersForUser != null && responsibleUsersForUser.Any())
                                 {
                                     ids.Add(responsibleUsersForUser[0].AbsId);

@@ -11,7 +11,7 @@ namespace Evrolor.Common.Core
 
         public string Caption { get; set; }
 
-        public string InnerObject { get; set; }
+        public object InnerObject { get; set; }
 
         public string Type { get; set; }
 

@@ -5,23 +5,18 @@ using System.Windows.Media;
 using System.Data;
 using System.Drawing;
 using System.Collections.ObjectModel;
-using EvrolorUtils.Database;
 using EvroLor.CommonDatabase;
-using EvroLor.CommonDatabase.Internal;
 using EvroLor.Utils;
-using EvroLor.Utils.Bericht;
-using Zeiterfassung.Database;
 using Evrolor.Zeiterfassung.Logic;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Common;
 using Evrolor.Common.Core;
 using Evrolor.Common.Core.Zeiterfassung.Berichte;
-using Evrolor.Synchro.Webservice.Data;
 using EvroLor.Common;
 using EvroLor.UserManagement;
 using EvroLor.AbsenceManagement;
-using Evrolor.CommomControll.Core;
 using DateTimeUtil = Evrolor.Common.DateTimeUtil;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 
 namespace QuavaTor.Businnes.Service
 {

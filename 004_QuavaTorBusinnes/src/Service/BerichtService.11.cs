@@ -10,6 +10,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Security.Principal;
+using Utils = QuavaTor.Businnes;
 
 namespace QuavaTor.Businnes.Service
 {

@@ -5,20 +5,12 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using EvroLor.AbsenceManagement;
-using EvroLor.CommonDatabase.VMs;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Suite.Core.Utils;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.DataBaseAccess;
 using ClosedXML.Excel;
-using Zeiterfassung.Database.DAO;
-using Zeiterfassung.Database.DataClasses;
-using Zeiterfassung.Database.ORM.DataClasses;
-using Zeiterfassung.Logic.Service;
-using Time = Zeiterfassung.Logic.Utilities.Time;
 
 namespace QuavaTor.Businnes.Service
 {

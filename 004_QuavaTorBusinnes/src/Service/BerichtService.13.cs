@@ -5,20 +5,13 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using Stimulsoft.Report.Editors;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Common.Core;
 using Evrolor.Common;
 using EvroLor.CommonDatabase;
-using EvrolorUtils;
-using ExcelExport;
 using EvroLor.Utils;
-using ZeitfassungBase;
-using ZeitfassungLogic;
-using Zeiterfassung.Database;
 using EvroLor.AbsenceManagement;
 using EvroLor.UserManagement;
-using HolidayObject = EvroLor.CommonDatabase.Holiday;
 
 namespace QuavaTor.Businnes.Service
 {

@@ -1,18 +1,14 @@
 using EvroLor.AbsenceManagement;
-using EvroLor.AbsenceStatistics;
 using EvroLor.CommonDatabase;
-using EvroLor.Kiosk;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 
 using Evrolor.Suite.Core.Services;
-using Evrolor.Zeiterfassung.Business;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Database;
 
 using ClosedXML.Excel;
 
-using Stimulsoft.Base.Localization;
 using Stimulsoft.Report;
 
 using System;

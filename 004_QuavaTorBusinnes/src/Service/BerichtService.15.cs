@@ -2,21 +2,16 @@ using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Zeiterfassung.Data;
 using EvroLor.AbsenceManagement;
-using EvroLor.Common.Bericht;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using QuavaTor.Businnes.BL;
 using QuavaTor.Common;
-using QuavaTor.Common.Dao;
-using QuavaTor.Common.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Reflection;
-using Zeiterfassung.Logic;
 
 namespace QuavaTor.Businnes.Service
 {

@@ -6,22 +6,16 @@ using System.Drawing.Printing;
 using System.Linq;
 
 using QuavaTor.Common;
-using UserManagement.Logic;
-using AbsenceManagement.Logic;
 using Evrolor.Common.Core.Zeiterfassung;
 using Evrolor.Common.Core.Zeiterfassung.Berichte;
 using Evrolor.Zeiterfassung.Data;
-using Zeiterfassung.Logic;
-using EvroLor.Sql;
 using EvroLor.Utils;
 using ClosedXML;
 using ClosedXML.Excel;
 using Stimulsoft.Report;
 using Stimulsoft.Base.Drawing;
 using Stimulsoft.Report.Components;
-using Stimulsoft.Report.Print;
 using Stimulsoft.Report.Components.Table;
-using EvroLorUtils;
 
 namespace QuavaTor.Businnes.Service {
     public partial class BerichtService {
@@ -76,7 +70,7 @@ namespace QuavaTor.Businnes.Service {
 
             StiText companyTitle = new StiText();
             companyTitle.Height = headerZellenHoehe;
-            companyTitle.Text = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.TITLE);
+            companyTitle.Text = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.TITLE);
             companyTitle.TextBrush = new StiSolidBrush(Color.FromArgb(70, 130, 180));
             companyTitle.Font = new Font("Arial", 12);
             companyTitle.Border.Style = StiPenStyle.Solid;
@@ -108,7 +102,7 @@ namespace QuavaTor.Businnes.Service {
             pageNumber.HorAlignment = StiTextHorAlignment.Center;
             pageNumber.VertAlignment = StiVertAlignment.Bottom;
             pageNumber.TextBrush = new StiSolidBrush(Color.LightSteelBlue);
-            pageNumber.Text.Value = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.SEITENZAHL);
+            pageNumber.Text.Value = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.SEITENZAHL);
 
             StiText currentUserText = new StiText();
             currentUserText.Left = 21.08;
@@ -118,7 +112,7 @@ namespace QuavaTor.Businnes.Service {
             currentUserText.HorAlignment = StiTextHorAlignment.Right;
             currentUserText.VertAlignment = StiVertAlignment.Top;
             currentUserText.TextBrush = new StiSolidBrush(Color.Black);
-            currentUserText.Text = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.SYSTEM);
+            currentUserText.Text = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.SYSTEM);
 
             var textLine = new StiHorizontalLinePrimitive();
             textLine.Name = "HorizontalFooterLine";
@@ -135,7 +129,7 @@ namespace QuavaTor.Businnes.Service {
             vonTitle.Name = "VonTitle";
             vonTitle.Left = 0;
             vonTitle.Height = 0.34;
-            vonTitle.Text = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.VON);
+            vonTitle.Text = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.VON);
             vonTitle.TextBrush = new StiSolidBrush(Color.FromArgb(70, 130, 180));
             vonTitle.Font = new Font("Arial", 8.25F, FontStyle.Bold);
             vonTitle.Width = 0.8;
@@ -145,7 +139,7 @@ namespace QuavaTor.Businnes.Service {
             bisTitle.Name = "BisTitle";
             bisTitle.Left = 3.6;
             bisTitle.Height = 0.34;
-            bisTitle.Text = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.BIS);
+            bisTitle.Text = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.BIS);
             bisTitle.TextBrush = new StiSolidBrush(Color.FromArgb(70, 130, 180));
             bisTitle.Font = new Font("Arial", 8.25F, FontStyle.Bold);
             bisTitle.Width = 0.8;
@@ -155,7 +149,7 @@ namespace QuavaTor.Businnes.Service {
             erstellerTitle.Name = "ErstellerTitle";
             erstellerTitle.Left = 15.8;
             erstellerTitle.Height = 0.34;
-            erstellerTitle.Text = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.ERSTELLER);
+            erstellerTitle.Text = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.ERSTELLER);
             erstellerTitle.TextBrush = new StiSolidBrush(Color.FromArgb(70, 130, 180));
             erstellerTitle.Font = new Font("Arial", 8.25F, FontStyle.Bold);
             erstellerTitle.Width = 1.8;
@@ -165,7 +159,7 @@ namespace QuavaTor.Businnes.Service {
             druckdatumTitle.Name = "DruckdatumTitle";
             druckdatumTitle.Left = 22.8;
             druckdatumTitle.Height = 0.34;
-            druckdatumTitle.Text = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.DRUCKDATUM);
+            druckdatumTitle.Text = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.DRUCKDATUM);
             druckdatumTitle.TextBrush = new StiSolidBrush(Color.FromArgb(70, 130, 180));
             druckdatumTitle.Font = new Font("Arial", 8.25F, FontStyle.Bold);
             druckdatumTitle.Width = 1.8;
@@ -254,7 +248,7 @@ namespace QuavaTor.Businnes.Service {
                     headerMonat.Border = new StiBorder(StiBorderSides.Left | StiBorderSides.Right | StiBorderSides.Bottom | StiBorderSides.Top, Color.FromArgb(180, 180, 180), 1, StiPenStyle.Solid);
                     headerMonat.TextBrush = new StiSolidBrush(Color.White);
                     headerMonat.WordWrap = true;
-                    headerMonat.Text.Value = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.MONAT);
+                    headerMonat.Text.Value = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.MONAT);
                     headerMonat.HorAlignment = StiTextHorAlignment.Center;
                     headerMonat.VertAlignment = StiVertAlignment.Center;
                     headerMonat.Height = zellenHoehe;
@@ -309,7 +303,7 @@ namespace QuavaTor.Businnes.Service {
                     monatSummeMonatColumn.TextBrush = new StiSolidBrush(Color.Black);
                     monatSummeMonatColumn.VertAlignment = StiVertAlignment.Center;
                     monatSummeMonatColumn.HorAlignment = StiTextHorAlignment.Right;
-                    monatSummeMonatColumn.Text.Value = I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.GESAMT);
+                    monatSummeMonatColumn.Text.Value = (string)I18N.Value(Evrolor.Zeiterfassung.Data.MonatsberichtConst.GESAMT);
                     monatSummeMonatColumn.Height = detailZeilenHoehe;
 
                 }

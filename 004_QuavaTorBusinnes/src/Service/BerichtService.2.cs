@@ -2,27 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using UserManagement.Datenbank.Entities;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Reports;
 using Evrolor.Zeiterfassung.Logic;
 using EvroLor.Utils;
 using System.Windows;
-using EvrolorUtils;
-using EvrolorUtils.Utils;
-using Evrolor.Zeiterfassung.Data.Helper;
-using Evrolor.Common.Database;
 using System.IO;
 using Stimulsoft.Report;
 using ClosedXML.Excel;
 using System.Drawing;
 using Evrolor.Common;
 using System.Data.SqlClient;
-using EvroLor.Utils.SqlBuilder;
-using Evrolor.CommonDatabase.Services;
-using AbsenceManagement.Module.Services;
-using AbsenceManagement.Module.Datenbank.Adapters;
 using QuavaTor.Common;
 
 namespace QuavaTor.Businnes.Service

@@ -1,40 +1,20 @@
 using Evrolor.Common.Core;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.Serialization;
-using EvroLor.AbsenceManagement.Domain;
-using EvroLor.Common.Database.Utils;
-using EvroLor.CommonDatabase.Database;
 using EvroLor.UserManagement;
-using EvroLor.UserManagement.Data;
 using EvroLor.Utils;
-using EvroLor.Utils.Common;
 using EvroLor.Utils.Data;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Data.Database;
-using QuavaTor.Businnes.Presentation;
 using QuavaTor.Common;
-using QuavaTor.Common.Database;
 using Stimulsoft.Base;
 using Stimulsoft.Report;
-using Stimulsoft.Report.Functions;
-using Stimulsoft.Report.Print;
-using Stimulsoft.Report.StiFunctions;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.IO;
 using System.Windows;
-using Zeiterfassung.WPF;
-using Evrolor.AbsenceManagement.Database;
-using Evrolor.Suite.Core.Services.SurveyManagement;
-using Evrolor.Suite.Core.Services.TourPlanManagement;
-using WDService = Zeiterfassung.Logic.Service.WorkDaysService;
-using Zeiterfassung.Rechnungslogik.Service;
-using Zeiterfassung.WPF.Windows.Reports.Sub;
 using ClosedXML.Excel;
 using System.Drawing;
-using Evrolor.Suite.Core.Data.Navigation.Service;
 
 
 namespace QuavaTor.Businnes.Service

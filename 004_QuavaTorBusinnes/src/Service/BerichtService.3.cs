@@ -2,13 +2,9 @@ using System;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using QuavaTor.Businnes.RollenUtils;
 using EvroLor.UserManagement;
-using EvroLor.Database;
 using EvroLor.Utils;
 using ClosedXML.Excel;
-using ClosedXML.Report;
-using ClosedXML.Report.Options;
 using Evrolor.Zeiterfassung.Logic.Service;
 using Evrolor.Zeiterfassung.Logic;
 using Evrolor.Zeiterfassung.Data;
@@ -18,10 +14,9 @@ using Stimulsoft.Base;
 using Stimulsoft.Report.Export;
 using System.Windows;
 using Evrolor.Common;
-using Evrolor.Zeiterfassung.Common;
-using Evrolor.Zeiterfassung.Logic.Tags;
-using QuavaTor.Common.Service;
 using Evrolor.Suite.Core.Services;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
+using User = Evrolor.Zeiterfassung.Data.User;
 
 namespace QuavaTor.Businnes.Service {
     public partial class BerichtService {

@@ -1,8 +1,6 @@
 using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Zeiterfassung.Data;
-using EvroLor.CommonDatabase.Daos;
-using EvrolorUtils;
 using Microsoft.Win32;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;
@@ -17,8 +15,6 @@ using System.Linq;
 using Stimulsoft.Report.Components;
 using Stimulsoft.Base.Drawing;
 using EvroLor.Utils;
-using QuavaTor.Common.Service;
-using QuavaTor.Database.Daos;
 using Evrolor.Suite.Core;
 using ClosedXML.Excel;
 

@@ -4,10 +4,7 @@ namespace QuavaTor.Businnes.Service
     using System.Data;
     using System.Windows;
     using EvroLor.Utils;
-    using EvroLor.Utils.Extensions;
     using QuavaTor.Common;
-    using QuavaTor.Common.Converter;
-    using QuavaTor.Common.Resources;
     using Evrolor.Common;
     using Evrolor.Zeiterfassung.Data;
     using EvroLor.UserManagement;
@@ -17,7 +14,6 @@ namespace QuavaTor.Businnes.Service
     using System.Collections.ObjectModel;
     using EvroLor.Common;
     using Evrolor.Suite.Core.Services;
-    using QuavaTor.Common.Util;
 
     public partial class BerichtService
     {
@@ -354,9 +350,9 @@ namespace QuavaTor.Businnes.Service
                 var overtimeEntries = Facade.Instance.GetOvertimeEntriesOfUser(user.ID,
                     new DateTime(von.Year, 1, 1),
                     new DateTime(von.Year, 12, 31),
-                    getExactlyThatPeriod: false,
-                    showApplications: false,
-                    showCreated: true);
+                    false,
+                    false,
+                    true);
                 // The previous year's overtime carry plus this year's total, rounded to two
                 // decimals with midpoints away from zero, e.g. 2.345 h becomes 2.35 h. It stays 0
                 // for users without overtime tracking.

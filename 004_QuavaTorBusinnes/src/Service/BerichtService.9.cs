@@ -1,18 +1,12 @@
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
 using Evrolor.Common;
-using Evrolor.Common.APIs.Users_V2;
 using Evrolor.Common.Core;
-using Evrolor.Security.Core;
 using Evrolor.Suite.Core;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Zeiterfassung.Core.Exceptions;
 using Evrolor.Zeiterfassung.Data;
 using QuavaTor.Businnes.Service;
-using EvrolorUtils;
 using Stimulsoft.Report;
-using Stimulsoft.Report.Json;
-using Stimulsoft.Report.Units;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,7 +16,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Media;
 
-using Evrolor.Common.Services.Translation;
 
 namespace QuavaTor.Businnes.Service
 {

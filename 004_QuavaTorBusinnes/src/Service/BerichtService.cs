@@ -8,15 +8,12 @@ using ClosedXML.Excel;
 using Stimulsoft.Base;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;
-using Stimulsoft.Report.Viewer;
-using StimulsoftReporting;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
-using UserManagement.Business;
 
 namespace QuavaTor.Businnes.Service
 {

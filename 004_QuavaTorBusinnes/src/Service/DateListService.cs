@@ -5,9 +5,7 @@ using System.Net;
 using System.IO;
 
 using EvroLor.Utils;
-using QuavaTor.Common.Database;
 using EvroLor.CommonDatabase;
-using EvroLor.Utils.HR;
 using EvroLor.Utils.Data.BL;
 using Evrolor.CommonDatabase;
 using Evrolor.Common;

@@ -197,7 +197,7 @@ namespace QuavaTor.Businnes.Service
                 if (sqlEinstellungen.ContainsKey("UebergeordnetAlgemein"))
                 {
                     bool temp;
-                    if (Boolean.TryParse(sqlEinstellungen.Value("UebergeordnetAlgemein"), out temp))
+                    if (Boolean.TryParse(((string)sqlEinstellungen.Value("UebergeordnetAlgemein")), out temp))
                     {
                         einstellungen.SwitchAlgemeinEinstellungen = temp;
                     }
@@ -209,7 +209,7 @@ namespace QuavaTor.Businnes.Service
                 else if (sqlEinstellungen.ContainsKey("UebergeordnetVerwenden"))
                 {
                     bool temp;
-                    if (Boolean.TryParse(sqlEinstellungen.Value("UebergeordnetVerwenden"), out temp))
+                    if (Boolean.TryParse(((string)sqlEinstellungen.Value("UebergeordnetVerwenden")), out temp))
                     {
                         if (temp)
                         {
@@ -246,7 +246,7 @@ namespace QuavaTor.Businnes.Service
                 if (sqlEinstellungen.ContainsKey("UebergeordnetUberstunden"))
                 {
                     bool temp;
-                    if (Boolean.TryParse(sqlEinstellungen.Value("UebergeordnetUberstunden"), out temp))
+                    if (Boolean.TryParse(((string)sqlEinstellungen.Value("UebergeordnetUberstunden")), out temp))
                     {
                         einstellungen.SwitchUberstundenEinstellungen = temp;
                     }
@@ -258,7 +258,7 @@ namespace QuavaTor.Businnes.Service
                 else if (sqlEinstellungen.ContainsKey("UebergeordnetVerwenden"))
                 {
                     bool temp;
-                    if (Boolean.TryParse(sqlEinstellungen.Value("UebergeordnetVerwenden"), out temp))
+                    if (Boolean.TryParse(((string)sqlEinstellungen.Value("UebergeordnetVerwenden")), out temp))
                     {
                         if (temp)
                         {
@@ -294,7 +294,7 @@ namespace QuavaTor.Businnes.Service
             zeiterfassungAktiv = Boolean.Parse(GetStandardEinstellung(kontextTyp, "ZeiterfassungAktiv"));
             if (sqlEinstellungen.ContainsKey("ZeiterfassungAktiv"))
             {
-                zeiterfassungAktiv = Boolean.Parse(sqlEinstellungen.Value("ZeiterfassungAktiv"));
+                zeiterfassungAktiv = Boolean.Parse(((string)sqlEinstellungen.Value("ZeiterfassungAktiv")));
             }
             einstellungen.ZeiterfassungAktiv = zeiterfassungAktiv;
 
@@ -308,9 +308,9 @@ namespace QuavaTor.Businnes.Service
                 zeiterfassungAktivSeit = DateTimeOffset.ParseExact(GetStandardEinstellung(kontextTyp, "ZeiterfassungAktivSeit"), "u", CultureInfo.InvariantCulture);
             }
             // A stored blank value does not clear the date. The default from above is kept.
-            if (sqlEinstellungen.ContainsKey("ZeiterfassungAktivSeit") && !string.IsNullOrWhiteSpace(sqlEinstellungen.Value("ZeiterfassungAktivSeit")))
+            if (sqlEinstellungen.ContainsKey("ZeiterfassungAktivSeit") && !string.IsNullOrWhiteSpace(((string)sqlEinstellungen.Value("ZeiterfassungAktivSeit"))))
             {
-                zeiterfassungAktivSeit = DateTimeOffset.ParseExact(sqlEinstellungen.Value("ZeiterfassungAktivSeit"),"u", CultureInfo.InvariantCulture);
+                zeiterfassungAktivSeit = DateTimeOffset.ParseExact(((string)sqlEinstellungen.Value("ZeiterfassungAktivSeit")),"u", CultureInfo.InvariantCulture);
                 // Only the stored value goes through OffsetKCorrection. The offset of the parsed
                 // value is kept unchanged and only the clock part is replaced.
                 zeiterfassungAktivSeit = new DateTimeOffset(DateTimeUtil.OffsetKCorrection(zeiterfassungAktivSeit.Value), zeiterfassungAktivSeit.Value.Offset);
@@ -337,7 +337,7 @@ namespace QuavaTor.Businnes.Service
             // replaced by the default.
             if (sqlEinstellungen.ContainsKey("UeberstundenKontoMax"))
             {
-                string temp = sqlEinstellungen.Value("UeberstundenKontoMax");
+                string temp = ((string)sqlEinstellungen.Value("UeberstundenKontoMax"));
                 // The length check keeps double.Parse from being called on "", which would throw.
                 // Any other text is parsed with the current culture.
                 if (temp != null && temp.Length > 0)
@@ -360,7 +360,7 @@ namespace QuavaTor.Businnes.Service
             // stored value means no monthly maximum.
             if (sqlEinstellungen.ContainsKey("UeberstundenMax"))
             {
-                string temp = sqlEinstellungen.Value("UeberstundenMax");
+                string temp = ((string)sqlEinstellungen.Value("UeberstundenMax"));
                 if (temp != null && temp.Length > 0)
                 {
                     ummm = double.Parse(temp);
@@ -382,7 +382,7 @@ namespace QuavaTor.Businnes.Service
             udv = double.Parse(GetStandardEinstellung(kontextTyp, "UeberstundenVerfall"));
             if (sqlEinstellungen.ContainsKey("UeberstundenVerfall"))
             {
-                udv = double.Parse(sqlEinstellungen.Value("UeberstundenVerfall"));
+                udv = double.Parse(((string)sqlEinstellungen.Value("UeberstundenVerfall")));
                 einstellungen.UeberstundenVerfall = udv;
             }
 
@@ -391,14 +391,14 @@ namespace QuavaTor.Businnes.Service
             mv = Boolean.Parse(GetStandardEinstellung(kontextTyp, "MinusstundenVerrechnen"));
             if (sqlEinstellungen.ContainsKey("MinusstundenVerrechnen"))
             {
-                mv = Boolean.Parse(sqlEinstellungen.Value("MinusstundenVerrechnen"));
+                mv = Boolean.Parse(((string)sqlEinstellungen.Value("MinusstundenVerrechnen")));
                 einstellungen.MinusstundenVerrechnen = mv;
             }
 
             ua = Boolean.Parse(GetStandardEinstellung(kontextTyp, "UeberstundenAuszahlen"));
             if (sqlEinstellungen.ContainsKey("UeberstundenAuszahlen"))
             {
-                ua = Boolean.Parse(sqlEinstellungen.Value("UeberstundenAuszahlen"));
+                ua = Boolean.Parse(((string)sqlEinstellungen.Value("UeberstundenAuszahlen")));
                 einstellungen.UeberstundenAuszahlen = ua;
             }
 
@@ -406,7 +406,7 @@ namespace QuavaTor.Businnes.Service
             rz = int.Parse(GetStandardEinstellung(kontextTyp, "Ruestzeit"));
             if (sqlEinstellungen.ContainsKey("Ruestzeit"))
             {
-                rz = int.Parse(sqlEinstellungen.Value("Ruestzeit"));
+                rz = int.Parse(((string)sqlEinstellungen.Value("Ruestzeit")));
                 einstellungen.Ruestzeit = rz;
             }
 
@@ -415,41 +415,41 @@ namespace QuavaTor.Businnes.Service
             k1s = (GetStandardEinstellung(kontextTyp, "Kernarbeitszeit1Start")).ToNullableDouble();
             if (sqlEinstellungen.ContainsKey("Kernarbeitszeit1Start"))
             {
-                k1s = sqlEinstellungen.Value("Kernarbeitszeit1Start").ToNullableDouble();
+                k1s = ((string)sqlEinstellungen.Value("Kernarbeitszeit1Start")).ToNullableDouble();
             }
             einstellungen.Kernarbeitszeit1Von = k1s;
 
             k1e = (GetStandardEinstellung(kontextTyp, "Kernarbeitszeit1Ende")).ToNullableDouble();
             if (sqlEinstellungen.ContainsKey("Kernarbeitszeit1Ende"))
             {
-                k1e = sqlEinstellungen.Value("Kernarbeitszeit1Ende").ToNullableDouble();
+                k1e = ((string)sqlEinstellungen.Value("Kernarbeitszeit1Ende")).ToNullableDouble();
             }
             einstellungen.Kernarbeitszeit1Bis = k1e;
 
             k2s = (GetStandardEinstellung(kontextTyp, "Kernarbeitszeit2Start")).ToNullableDouble();
             if (sqlEinstellungen.ContainsKey("Kernarbeitszeit2Start"))
             {
-                k2s = sqlEinstellungen.Value("Kernarbeitszeit2Start").ToNullableDouble();
+                k2s = ((string)sqlEinstellungen.Value("Kernarbeitszeit2Start")).ToNullableDouble();
             }
             einstellungen.Kernarbeitszeit2Von = k2s;
 
             k2e = (GetStandardEinstellung(kontextTyp, "Kernarbeitszeit2Ende")).ToNullableDouble();
             if (sqlEinstellungen.ContainsKey("Kernarbeitszeit2Ende"))
             {
-                k2e = sqlEinstellungen.Value("Kernarbeitszeit2Ende").ToNullableDouble();
+                k2e = ((string)sqlEinstellungen.Value("Kernarbeitszeit2Ende")).ToNullableDouble();
             }
             einstellungen.Kernarbeitszeit2Bis = k2e;
 
             showBtnNewTimeTableEntry = Boolean.Parse(GetStandardEinstellung(kontextTyp, "ShowBtnNewTimeTableEntry"));
             if (sqlEinstellungen.ContainsKey("ShowBtnNewTimeTableEntry"))
             {
-                showBtnNewTimeTableEntry = Boolean.Parse(sqlEinstellungen.Value("ShowBtnNewTimeTableEntry"));
+                showBtnNewTimeTableEntry = Boolean.Parse(((string)sqlEinstellungen.Value("ShowBtnNewTimeTableEntry")));
             }
             einstellungen.ShowBtnNewTimeTableEntry = showBtnNewTimeTableEntry;
             predefinedAbsence = Boolean.Parse(GetStandardEinstellung(kontextTyp, "PredefinedAbsence"));
             if (sqlEinstellungen.ContainsKey("PredefinedAbsence"))
             {
-                predefinedAbsence = Boolean.Parse(sqlEinstellungen.Value("PredefinedAbsence"));
+                predefinedAbsence = Boolean.Parse(((string)sqlEinstellungen.Value("PredefinedAbsence")));
             }
             einstellungen.PredefinedAbsence = predefinedAbsence;
 
@@ -471,7 +471,7 @@ namespace QuavaTor.Businnes.Service
             if (sqlEinstellungen.ContainsKey("PauseSettingsParent"))
             {
                 // Unparseable stored text yields null instead of the type default from above.
-                if (bool.TryParse(sqlEinstellungen.Value("PauseSettingsParent"), out bool pauseSettingsParentDbValue))
+                if (bool.TryParse(((string)sqlEinstellungen.Value("PauseSettingsParent")), out bool pauseSettingsParentDbValue))
                 {
                     einstellungen.PauseSettingsParent = pauseSettingsParentDbValue;
                 }
@@ -540,70 +540,70 @@ namespace QuavaTor.Businnes.Service
                 bool aktTag = Boolean.Parse(GetStandardEinstellung(kontextTyp, "AktTagImSaldoBeruecksichtigen"));
                 if (sqlEinstellungen.ContainsKey("AktTagImSaldoBeruecksichtigen"))
                 {
-                    aktTag = Boolean.Parse(sqlEinstellungen.Value("AktTagImSaldoBeruecksichtigen"));
+                    aktTag = Boolean.Parse(((string)sqlEinstellungen.Value("AktTagImSaldoBeruecksichtigen")));
                 }
                 (einstellungen as GlobaleEinstellungen).AktTagImSaldoBeruecksichtigen = aktTag;
 
                 bool gleichTage = Boolean.Parse(GetStandardEinstellung(kontextTyp, "GleichTageImSaldoBeruecksichtigen"));
                 if (sqlEinstellungen.ContainsKey("GleichTageImSaldoBeruecksichtigen"))
                 {
-                    gleichTage = Boolean.Parse(sqlEinstellungen.Value("GleichTageImSaldoBeruecksichtigen"));
+                    gleichTage = Boolean.Parse(((string)sqlEinstellungen.Value("GleichTageImSaldoBeruecksichtigen")));
                 }
                 (einstellungen as GlobaleEinstellungen).GleichTageImSaldoBeruecksichtigen = gleichTage;
 
                 double? maxLohnGfB = (GetStandardEinstellung(kontextTyp, "MaximallohnGeringfBesch")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("MaximallohnGeringfBesch"))
                 {
-                    maxLohnGfB = sqlEinstellungen.Value("MaximallohnGeringfBesch").ToNullableDouble();
+                    maxLohnGfB = ((string)sqlEinstellungen.Value("MaximallohnGeringfBesch")).ToNullableDouble();
                 }
                 (einstellungen as GlobaleEinstellungen).MaximallohnGeringfBeschaeftigung = maxLohnGfB;
 
                 double? mindestlohn = (GetStandardEinstellung(kontextTyp, "Mindestlohn")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("Mindestlohn"))
                 {
-                    mindestlohn = sqlEinstellungen.Value("Mindestlohn").ToNullableDouble();
+                    mindestlohn = ((string)sqlEinstellungen.Value("Mindestlohn")).ToNullableDouble();
                 }
                 (einstellungen as GlobaleEinstellungen).Mindestlohn = mindestlohn;
 
                 int? automatischerPausenabzug = (GetStandardEinstellung(kontextTyp, "BerechnungsverfAutomPausenabzug")).ToNullableInt();
                 if (sqlEinstellungen.ContainsKey("BerechnungsverfAutomPausenabzug"))
                 {
-                    automatischerPausenabzug = sqlEinstellungen.Value("BerechnungsverfAutomPausenabzug").ToNullableInt();
+                    automatischerPausenabzug = ((string)sqlEinstellungen.Value("BerechnungsverfAutomPausenabzug")).ToNullableInt();
                 }
                 (einstellungen as GlobaleEinstellungen).BerechnungsverfAutomPausenabzug = automatischerPausenabzug;
 
                 bool zuschlagAktiv = Boolean.Parse(GetStandardEinstellung(kontextTyp, "ZuschlagAktiv"));
                 if (sqlEinstellungen.ContainsKey("ZuschlagAktiv"))
                 {
-                    zuschlagAktiv = Boolean.Parse(sqlEinstellungen.Value("ZuschlagAktiv"));
+                    zuschlagAktiv = Boolean.Parse(((string)sqlEinstellungen.Value("ZuschlagAktiv")));
                 }
                 (einstellungen as GlobaleEinstellungen).ZuschlagIsAktiv = zuschlagAktiv;
 
                 bool zuschlagAutoUmwandlung = Boolean.Parse(GetStandardEinstellung(kontextTyp, "ZuschlagAutoUmwandlung"));
                 if (sqlEinstellungen.ContainsKey("ZuschlagAutoUmwandlung"))
                 {
-                    zuschlagAutoUmwandlung = Boolean.Parse(sqlEinstellungen.Value("ZuschlagAutoUmwandlung"));
+                    zuschlagAutoUmwandlung = Boolean.Parse(((string)sqlEinstellungen.Value("ZuschlagAutoUmwandlung")));
                 }
                 (einstellungen as GlobaleEinstellungen).ZuschlagAutoUmwandlung = zuschlagAutoUmwandlung;
 
                 bool zuschlagMitRuestzeitGlobal = Boolean.Parse(GetStandardEinstellung(kontextTyp, "ZuschlagMitRuestzeit"));
                 if (sqlEinstellungen.ContainsKey("ZuschlagMitRuestzeit"))
                 {
-                    zuschlagMitRuestzeitGlobal = Boolean.Parse(sqlEinstellungen.Value("ZuschlagMitRuestzeit"));
+                    zuschlagMitRuestzeitGlobal = Boolean.Parse(((string)sqlEinstellungen.Value("ZuschlagMitRuestzeit")));
                 }
                 (einstellungen as GlobaleEinstellungen).ZuschlagMitRuestzeit = zuschlagMitRuestzeitGlobal;
 
                 bool zuschlagMitVormonatssaldoGlobal = Boolean.Parse(GetStandardEinstellung(kontextTyp, "ZuschlagMitVormonatssaldo"));
                 if (sqlEinstellungen.ContainsKey("ZuschlagMitVormonatssaldo"))
                 {
-                    zuschlagMitVormonatssaldoGlobal = Boolean.Parse(sqlEinstellungen.Value("ZuschlagMitVormonatssaldo"));
+                    zuschlagMitVormonatssaldoGlobal = Boolean.Parse(((string)sqlEinstellungen.Value("ZuschlagMitVormonatssaldo")));
                 }
                 (einstellungen as GlobaleEinstellungen).ZuschlagMitVormonatssaldo = zuschlagMitVormonatssaldoGlobal;
 
                 bool doubleHolidaySurchargeOnWeekend = Boolean.Parse(GetStandardEinstellung(kontextTyp, "DoubleHolidaySurchargeOnWeekend"));
                 if (sqlEinstellungen.ContainsKey("DoubleHolidaySurchargeOnWeekend"))
                 {
-                    doubleHolidaySurchargeOnWeekend = Boolean.Parse(sqlEinstellungen.Value("DoubleHolidaySurchargeOnWeekend"));
+                    doubleHolidaySurchargeOnWeekend = Boolean.Parse(((string)sqlEinstellungen.Value("DoubleHolidaySurchargeOnWeekend")));
                 }
                 (einstellungen as GlobaleEinstellungen).DoubleHolidaySurchargeOnWeekend = doubleHolidaySurchargeOnWeekend;
 
@@ -612,7 +612,7 @@ namespace QuavaTor.Businnes.Service
                 {
                     if (sqlEinstellungen.ContainsKey("NettozeitAktiviert"))
                     {
-                        (einstellungen as GlobaleEinstellungen).IstNettoZeitGlobalAktiviert = Boolean.Parse(sqlEinstellungen.Value("NettozeitAktiviert"));
+                        (einstellungen as GlobaleEinstellungen).IstNettoZeitGlobalAktiviert = Boolean.Parse(((string)sqlEinstellungen.Value("NettozeitAktiviert")));
                     }
                     else
                     {
@@ -628,7 +628,7 @@ namespace QuavaTor.Businnes.Service
                 // initial value.
                 if (sqlEinstellungen.ContainsKey("MaxArbeitsZeit"))
                 {
-                    double? maxarbeitszeit = sqlEinstellungen.Value("MaxArbeitsZeit").ToNullableDouble();
+                    double? maxarbeitszeit = ((string)sqlEinstellungen.Value("MaxArbeitsZeit")).ToNullableDouble();
                     (einstellungen as GlobaleEinstellungen).MaxArtbeitZeit = maxarbeitszeit;
                 }
             }
@@ -639,14 +639,14 @@ namespace QuavaTor.Businnes.Service
                 double? nzVon_mo = (GetStandardEinstellung(kontextTyp, "NettozeitVon_MO")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitVon_MO"))
                 {
-                    nzVon_mo = sqlEinstellungen.Value("NettozeitVon_MO").ToNullableDouble();
+                    nzVon_mo = ((string)sqlEinstellungen.Value("NettozeitVon_MO")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitVon_MO = nzVon_mo;
 
                 double? nzBis_mo = (GetStandardEinstellung(kontextTyp, "NettozeitBis_MO")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitBis_MO"))
                 {
-                    nzBis_mo = sqlEinstellungen.Value("NettozeitBis_MO").ToNullableDouble();
+                    nzBis_mo = ((string)sqlEinstellungen.Value("NettozeitBis_MO")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitBis_MO = nzBis_mo;
 
@@ -655,85 +655,85 @@ namespace QuavaTor.Businnes.Service
                 nzVon_mo = (GetStandardEinstellung(kontextTyp, "NettozeitVon_DI")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitVon_DI"))
                 {
-                    nzVon_mo = sqlEinstellungen.Value("NettozeitVon_DI").ToNullableDouble();
+                    nzVon_mo = ((string)sqlEinstellungen.Value("NettozeitVon_DI")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitVon_DI = nzVon_mo;
                 nzBis_mo = (GetStandardEinstellung(kontextTyp, "NettozeitBis_DI")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitBis_DI"))
                 {
-                    nzBis_mo = sqlEinstellungen.Value("NettozeitBis_DI").ToNullableDouble();
+                    nzBis_mo = ((string)sqlEinstellungen.Value("NettozeitBis_DI")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitBis_DI = nzBis_mo;
 
                 nzVon_mo = (GetStandardEinstellung(kontextTyp, "NettozeitVon_MI")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitVon_MI"))
                 {
-                    nzVon_mo = sqlEinstellungen.Value("NettozeitVon_MI").ToNullableDouble();
+                    nzVon_mo = ((string)sqlEinstellungen.Value("NettozeitVon_MI")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitVon_MI = nzVon_mo;
                 nzBis_mo = (GetStandardEinstellung(kontextTyp, "NettozeitBis_MI")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitBis_MI"))
                 {
-                    nzBis_mo = sqlEinstellungen.Value("NettozeitBis_MI").ToNullableDouble();
+                    nzBis_mo = ((string)sqlEinstellungen.Value("NettozeitBis_MI")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitBis_MI = nzBis_mo;
 
                 nzVon_mo = (GetStandardEinstellung(kontextTyp, "NettozeitVon_DO")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitVon_DO"))
                 {
-                    nzVon_mo = sqlEinstellungen.Value("NettozeitVon_DO").ToNullableDouble();
+                    nzVon_mo = ((string)sqlEinstellungen.Value("NettozeitVon_DO")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitVon_DO = nzVon_mo;
                 nzBis_mo = (GetStandardEinstellung(kontextTyp, "NettozeitBis_DO")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitBis_DO"))
                 {
-                    nzBis_mo = sqlEinstellungen.Value("NettozeitBis_DO").ToNullableDouble();
+                    nzBis_mo = ((string)sqlEinstellungen.Value("NettozeitBis_DO")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitBis_DO = nzBis_mo;
 
                 nzVon_mo = (GetStandardEinstellung(kontextTyp, "NettozeitVon_FR")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitVon_FR"))
                 {
-                    nzVon_mo = sqlEinstellungen.Value("NettozeitVon_FR").ToNullableDouble();
+                    nzVon_mo = ((string)sqlEinstellungen.Value("NettozeitVon_FR")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitVon_FR = nzVon_mo;
                 nzBis_mo = (GetStandardEinstellung(kontextTyp, "NettozeitBis_FR")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitBis_FR"))
                 {
-                    nzBis_mo = sqlEinstellungen.Value("NettozeitBis_FR").ToNullableDouble();
+                    nzBis_mo = ((string)sqlEinstellungen.Value("NettozeitBis_FR")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitBis_FR = nzBis_mo;
 
                 nzVon_mo = (GetStandardEinstellung(kontextTyp, "NettozeitVon_SA")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitVon_SA"))
                 {
-                    nzVon_mo = sqlEinstellungen.Value("NettozeitVon_SA").ToNullableDouble();
+                    nzVon_mo = ((string)sqlEinstellungen.Value("NettozeitVon_SA")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitVon_SA = nzVon_mo;
                 nzBis_mo = (GetStandardEinstellung(kontextTyp, "NettozeitBis_SA")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitBis_SA"))
                 {
-                    nzBis_mo = sqlEinstellungen.Value("NettozeitBis_SA").ToNullableDouble();
+                    nzBis_mo = ((string)sqlEinstellungen.Value("NettozeitBis_SA")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitBis_SA = nzBis_mo;
 
                 nzVon_mo = (GetStandardEinstellung(kontextTyp, "NettozeitVon_SO")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitVon_SO"))
                 {
-                    nzVon_mo = sqlEinstellungen.Value("NettozeitVon_SO").ToNullableDouble();
+                    nzVon_mo = ((string)sqlEinstellungen.Value("NettozeitVon_SO")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitVon_SO = nzVon_mo;
                 nzBis_mo = (GetStandardEinstellung(kontextTyp, "NettozeitBis_SO")).ToNullableDouble();
                 if (sqlEinstellungen.ContainsKey("NettozeitBis_SO"))
                 {
-                    nzBis_mo = sqlEinstellungen.Value("NettozeitBis_SO").ToNullableDouble();
+                    nzBis_mo = ((string)sqlEinstellungen.Value("NettozeitBis_SO")).ToNullableDouble();
                 }
                 (einstellungen as AbteilungEinstellungen).NettoZeitBis_SO = nzBis_mo;
 
                 // Value returns null for a missing key, and only then is the built-in text used. A
                 // stored empty string is kept as is. The %…% placeholders are left for later
                 // replacement.
-                var az = sqlEinstellungen.Value("AnfangsZeitText");
+                var az = ((string)sqlEinstellungen.Value("AnfangsZeitText"));
                 if (az is null)
                 {
                     az = "Ankunftszeit %StartZeit% Uhr auf frühest festgelegten Arbeitsbeginn %StartNettoZeit% Uhr korrigiert";
@@ -741,7 +741,7 @@ namespace QuavaTor.Businnes.Service
                 (einstellungen as AbteilungEinstellungen).AnfangsZeitText = az;
                 // Same rule as the start text above: null takes the built-in text, while an empty
                 // stored value stays empty.
-                var ez = sqlEinstellungen.Value("EndeZeitText");
+                var ez = ((string)sqlEinstellungen.Value("EndeZeitText"));
                 if (ez is null)
                 {
                     ez = "Gehzeit %EndZeit% Uhr auf spätestens festgelegtes Arbeitsende %EndNettoZeit% Uhr korrigiert";
@@ -753,7 +753,7 @@ namespace QuavaTor.Businnes.Service
                 int? automatischerPausenabzug = (GetStandardEinstellung(kontextTyp, "BerechnungsverfAutomPausenabzug")).ToNullableInt();
                 if (sqlEinstellungen.ContainsKey("BerechnungsverfAutomPausenabzug"))
                 {
-                    automatischerPausenabzug = sqlEinstellungen.Value("BerechnungsverfAutomPausenabzug").ToNullableInt();
+                    automatischerPausenabzug = ((string)sqlEinstellungen.Value("BerechnungsverfAutomPausenabzug")).ToNullableInt();
                 }
                 (einstellungen as AbteilungEinstellungen).BerechnungsverfAutomPausenabzug = automatischerPausenabzug;
             }
@@ -762,28 +762,28 @@ namespace QuavaTor.Businnes.Service
                 bool jugendlicher = Boolean.Parse(GetStandardEinstellung(kontextTyp, "Jugendlicher"));
                 if (sqlEinstellungen.ContainsKey("Jugendlicher"))
                 {
-                    jugendlicher = Boolean.Parse(sqlEinstellungen.Value("Jugendlicher"));
+                    jugendlicher = Boolean.Parse(((string)sqlEinstellungen.Value("Jugendlicher")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).Jugendlicher = jugendlicher;
 
                 bool mutter = Boolean.Parse(GetStandardEinstellung(kontextTyp, "Mutter"));
                 if (sqlEinstellungen.ContainsKey("Mutter"))
                 {
-                    mutter = Boolean.Parse(sqlEinstellungen.Value("Mutter"));
+                    mutter = Boolean.Parse(((string)sqlEinstellungen.Value("Mutter")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).Mutter = mutter;
 
                 bool svpflicht = Boolean.Parse(GetStandardEinstellung(kontextTyp, "Sozialversicherungspflicht"));
                 if (sqlEinstellungen.ContainsKey("Sozialversicherungspflicht"))
                 {
-                    svpflicht = Boolean.Parse(sqlEinstellungen.Value("Sozialversicherungspflicht"));
+                    svpflicht = Boolean.Parse(((string)sqlEinstellungen.Value("Sozialversicherungspflicht")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).Sozialversicherungspflicht = svpflicht;
 
                 bool mindestlohnpflicht = Boolean.Parse(GetStandardEinstellung(kontextTyp, "Mindestlohnpflicht"));
                 if (sqlEinstellungen.ContainsKey("Mindestlohnpflicht"))
                 {
-                    mindestlohnpflicht = Boolean.Parse(sqlEinstellungen.Value("Mindestlohnpflicht"));
+                    mindestlohnpflicht = Boolean.Parse(((string)sqlEinstellungen.Value("Mindestlohnpflicht")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).Mindestlohnpflicht = mindestlohnpflicht;
 
@@ -792,49 +792,49 @@ namespace QuavaTor.Businnes.Service
                 DateTimeOffset letzteNachtpruefung = DateTimeOffset.Parse(GetStandardEinstellung(kontextTyp, "LetzteNachtpruefung"));
                 if (sqlEinstellungen.ContainsKey("LetzteNachtpruefung"))
                 {
-                    letzteNachtpruefung = DateTimeOffset.Parse(sqlEinstellungen.Value("LetzteNachtpruefung"));
+                    letzteNachtpruefung = DateTimeOffset.Parse(((string)sqlEinstellungen.Value("LetzteNachtpruefung")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).LetzteLangfristigePruefung = letzteNachtpruefung;
 
                 bool kleinstarbeitnehmer = Boolean.Parse(GetStandardEinstellung(kontextTyp, "Kleinstarbeitnehmer"));
                 if (sqlEinstellungen.ContainsKey("Kleinstarbeitnehmer"))
                 {
-                    kleinstarbeitnehmer = Boolean.Parse(sqlEinstellungen.Value("Kleinstarbeitnehmer"));
+                    kleinstarbeitnehmer = Boolean.Parse(((string)sqlEinstellungen.Value("Kleinstarbeitnehmer")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).Kleinstarbeitnehmer = kleinstarbeitnehmer;
 
                 bool keineZeitBuchungen = Boolean.Parse(GetStandardEinstellung(kontextTyp, "KeineZeitBuchungen"));
                 if (sqlEinstellungen.ContainsKey("KeineZeitBuchungen"))
                 {
-                    keineZeitBuchungen = Boolean.Parse(sqlEinstellungen.Value("KeineZeitBuchungen"));
+                    keineZeitBuchungen = Boolean.Parse(((string)sqlEinstellungen.Value("KeineZeitBuchungen")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).KeineZeitBuchungen = keineZeitBuchungen;
 
                 bool kernArbeitszeitMailSenden = Boolean.Parse(GetStandardEinstellung(kontextTyp, "KernArbeitsZeitMailSenden"));
                 if (sqlEinstellungen.ContainsKey("KernArbeitsZeitMailSenden"))
                 {
-                    kernArbeitszeitMailSenden = Boolean.Parse(sqlEinstellungen.Value("KernArbeitsZeitMailSenden"));
+                    kernArbeitszeitMailSenden = Boolean.Parse(((string)sqlEinstellungen.Value("KernArbeitsZeitMailSenden")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).KernArbeitszeit_MailSenden = kernArbeitszeitMailSenden;
 
                 bool nettoZeitAktiv = Boolean.Parse(GetStandardEinstellung(kontextTyp, "NettozeitAktiv"));
                 if (sqlEinstellungen.ContainsKey("NettozeitAktiv"))
                 {
-                    nettoZeitAktiv = Boolean.Parse(sqlEinstellungen.Value("NettozeitAktiv"));
+                    nettoZeitAktiv = Boolean.Parse(((string)sqlEinstellungen.Value("NettozeitAktiv")));
                 }
                 (einstellungen as MitarbeiterEinstellungen).NettoZeitAktiv = nettoZeitAktiv;
 
                 int? automatischerPausenabzug = (GetStandardEinstellung(kontextTyp, "BerechnungsverfAutomPausenabzug")).ToNullableInt();
                 if (sqlEinstellungen.ContainsKey("BerechnungsverfAutomPausenabzug"))
                 {
-                    automatischerPausenabzug = sqlEinstellungen.Value("BerechnungsverfAutomPausenabzug").ToNullableInt();
+                    automatischerPausenabzug = ((string)sqlEinstellungen.Value("BerechnungsverfAutomPausenabzug")).ToNullableInt();
                 }
                 (einstellungen as MitarbeiterEinstellungen).BerechnungsverfAutomPausenabzug = automatischerPausenabzug;
 
                 // Stays null when the key is absent or its text is not a valid bool. There is no
                 // hard-coded default.
                 bool? zuschlagAktivMA = null;
-                if (sqlEinstellungen.ContainsKey("ZuschlagAktivMA") && Boolean.TryParse(sqlEinstellungen.Value("ZuschlagAktivMA"), out bool zuschlagAktivMADbValue))
+                if (sqlEinstellungen.ContainsKey("ZuschlagAktivMA") && Boolean.TryParse(((string)sqlEinstellungen.Value("ZuschlagAktivMA")), out bool zuschlagAktivMADbValue))
                 {
                     zuschlagAktivMA = zuschlagAktivMADbValue;
                 }

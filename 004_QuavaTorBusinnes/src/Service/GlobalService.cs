@@ -1,7 +1,6 @@
 using Evrolor.Common.Core;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Data.Exceptions;
-using Evrolor.Zeiterfassung.Data.Globale;
 using Evrolor.Common;
 
 using System;

@@ -41,7 +41,7 @@ namespace QuavaTor.Businnes.Service
         {
             bool berechtigung = true; //Ist ok
 
-            Dictionary<ulong, int> gruppeKontex = EvroLor.CommonDatabase.GruppeKontextDB.ErmittleGruppenMitKontextTyp();
+            List<KeyValuePair<ulong, int>> gruppeKontex = EvroLor.CommonDatabase.GruppeKontextDB.ErmittleGruppenMitKontextTyp();
             foreach (KeyValuePair<ulong, int> paar in gruppeKontex)
             {
                 if (gruppeId == paar.Key && paar.Value != 2) //< UM4 Zeitmodul = Mitarbeiter

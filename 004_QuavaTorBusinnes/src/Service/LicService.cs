@@ -1,7 +1,5 @@
 using System.IO;
 using System.Xml.Serialization;
-using Evrolor.Suite.Core.Data;
-using Evrolor.Suite.Core.Data.Einstellungen;
 using Evrolor.Suite.Core.Services;
 
 namespace QuavaTor.Businnes.Service {

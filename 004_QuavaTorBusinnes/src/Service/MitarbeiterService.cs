@@ -20,6 +20,7 @@ using EvroLor.CommonDatabase;
 using Evrolor.Common;
 using ApplicationException = Evrolor.Zeiterfassung.Data.Exceptions.ApplicationException;
 using SystemException = Evrolor.Zeiterfassung.Data.Exceptions.SystemException;
+using Property = EvroLor.Utils.Property;
 
 namespace QuavaTor.Businnes.Service
 {
@@ -821,7 +822,7 @@ namespace QuavaTor.Businnes.Service
                     // lookup is not repeated.
                     GlobalCache.Instance.FeiertageDerBenutzer.Add(userId, calDateList = (from d in GetHolidays()
                                                                                         where d.UserList.Exists(u => u.ID == userId)
-                                                                                        from s in d.GetAllDates(d)
+                                                                                        from s in d.GetAllDates()
                                                                                         select s).ToList());
                     erg.AddRange((from hd in calDateList
                                   where hd.GetHolidayValue(datum.Year) == datum.Date
@@ -1781,6 +1782,53 @@ namespace QuavaTor.Businnes.Service
         }
 
         /// <summary>
+        /// The day for the monthly report with the month's sums advanced by it: time above and
+        /// below the target, overtime paid out and taken (hours of the approved entries starting
+        /// that day), breaks due (automatic deduction) and taken (hours), booked time, booked
+        /// breaks and the target. A day while time tracking is off, before its start or after
+        /// bis adds nothing.
+        /// </summary>
+        public static AuswertungMonatsberichtTagDto ErmittleTagesdaten(Mitarbeiter mitarbeiter, AbsenceUser um4ma, DateTime tag, ref TimeSpan plusZeit, ref TimeSpan minusZeit, ref double ueAusbezahlt, ref double pausenSoll, ref double ueGenommen, ref double pausenIst, ref TimeSpan arbeitszeitGebucht, ref TimeSpan pauseGebucht, ref TimeSpan sollArbeitszeit, TimeSpan ruestzeit, List<CalendarDate> um4maFeiertage, bool zeAktiv, DateTimeOffset zeAktivierung, DateTime bis)
+        {
+            TimeSpan woche = TimeSpan.Zero, sollWoche = TimeSpan.Zero, sollMonat = TimeSpan.Zero, monat = TimeSpan.Zero, pausen = TimeSpan.Zero;
+            double feiertage = 0, autoPause = 0;
+            List<ZeiterfassungZeitstempel> stempel = null;
+            AuswertungMonatsberichtTagDto tagDaten = ErmittleTagesdaten(mitarbeiter, um4ma, tag, ref woche, ref sollWoche, ref feiertage, ref autoPause, ref sollMonat, ref monat, ref pausen, ref stempel, ruestzeit, um4maFeiertage, GetMitarbeiterEinstellungen(mitarbeiter.ID), bis);
+            if (!zeAktiv || tag.Date < zeAktivierung.Date || tag > bis)
+            {
+                return tagDaten;
+            }
+            arbeitszeitGebucht += tagDaten.Tagesarbeitszeit;
+            pauseGebucht += tagDaten.ReinePausenzeit;
+            sollArbeitszeit += tagDaten.SollTagesarbeitszeit;
+            if (tagDaten.DiffTagesarbeitszeit > TimeSpan.Zero)
+            {
+                plusZeit += tagDaten.DiffTagesarbeitszeit;
+            }
+            else
+            {
+                minusZeit -= tagDaten.DiffTagesarbeitszeit;
+            }
+            pausenSoll += autoPause;
+            pausenIst += tagDaten.ReinePausenzeit.TotalHours;
+            foreach (CalendarEntry entry in CalendarEntryService.GetCalendarEntriesOfUser(mitarbeiter.ID, tag.Date, tag.Date))
+            {
+                if (entry.IsCompleted && entry.Type != null && entry.EntryStart.Date == tag.Date)
+                {
+                    if (entry.Type.IstAusZahlung)
+                    {
+                        ueAusbezahlt += entry.OverTimeMinutes / 60.0;
+                    }
+                    else if (entry.Type.CalClass == CalendarEntryList.OvertimeTakenClass)
+                    {
+                        ueGenommen += entry.OverTimeMinutes / 60.0;
+                    }
+                }
+            }
+            return tagDaten;
+        }
+
+        /// <summary>
         /// A day is a work day when its target time is above zero.
         /// </summary>
         public static bool IsWorkDay(UInt64 userId, DateTime tag)
@@ -2676,7 +2724,7 @@ namespace QuavaTor.Businnes.Service
         {
             return (from d in MitarbeiterService.GetHolidays()
                     where d.UserList.Exists(u => u.ID == userId)
-                    from s in d.GetAllDates(d)
+                    from s in d.GetAllDates()
                     select s).ToList();
         }
 

@@ -1,14 +1,10 @@
 using Evrolor.Common.Core.Zeiterfassung;
-using Evrolor.Common.Core.Zeiterfassung.Ueberstunden;
 using Evrolor.CommonDatabase;
-using Evrolor.CommonDatabase.PdfData.Monatsbericht;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
-using Evrolor.Zeiterfassung.Jobs;
 using Evrolor.Zeiterfassung.Logic;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using QuavaTor.Businnes.Source;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Evrolor.Common;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.Overtime;
 using EvroLor.CommonDatabase;
 using Evrolor.CommonDatabase;
 using EvroLor.Utils;
@@ -9,7 +8,7 @@ using System.Collections.Generic;
 
 namespace QuavaTor.Businnes.Service
 {
-    public class MonatsberichtService
+    public partial class MonatsberichtService
     {
         /// <summary>
         /// Builds one DTO per day of the month plus month totals and the carry-over into one map.

@@ -4,8 +4,6 @@ using System.Linq;
 using EvroLor.CommonDatabase;
 using EvroLor.Utils.Property;
 using Evrolor.Common;
-using EvrolorUtils.Common;
-using Zeiterfassung.Database;
 
 namespace QuavaTor.Businnes.Service
 {

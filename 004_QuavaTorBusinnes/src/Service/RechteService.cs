@@ -3,7 +3,6 @@ using System.Windows;
 
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
-using EvroLor.Utils.Exceptions;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common.Core;
 using Evrolor.Zeiterfassung.Logic;
@@ -17,7 +16,7 @@ namespace QuavaTor.Businnes.Service
     /// </summary>
     public class RechteService
     {
-        public static bool HatRecht(UM4Right recht, ulong? userid)
+        public static bool HatRecht(UM4Right recht, ulong? userid = null)
         {
             bool retVal = false;
 
@@ -31,7 +30,7 @@ namespace QuavaTor.Businnes.Service
             return retVal;
         }
 
-        public static bool HatRecht(string recht, ulong? userid)
+        public static bool HatRecht(string recht, ulong? userid = null)
         {
             bool retVal = false;
 

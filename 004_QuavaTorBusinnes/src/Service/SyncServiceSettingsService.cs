@@ -3,23 +3,19 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
-using AbsenceManagement;
 using EvroLor.CommonDatabase;
 using EvroLor.UserManagement;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 using EvroLor.Utils;
 using EvroLor.Utils.API.FP9200;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.I18n;
 using EvroLor.Utils.Property;
 using EvroLor.Utils.SyncService;
-using EvroLor.WinUtils;
 using Evrolor.Common;
 using Evrolor.Common.Core;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Logic;
-using Zeiterfassung;
-using Zeiterfassung.Database;
 
 namespace QuavaTor.Businnes.Service
 {
@@ -401,7 +397,7 @@ namespace QuavaTor.Businnes.Service
 
                 // Count is the number of jobs of the related job type, formatted into the
                 // localized details template.
-                startTask.Count = SyncServiceSettingsDB.GetCountJobOfTyp(SyncServiceJobs.UMReport);
+                startTask.Count = SyncServiceSettingsDB.GetCountJobOfTyp(SyncServiceJobs.UMBericht);
                 startTask.Details = String.Format(SuiteI18N.Res("SyncServiceTabUMTabReporUMBerichteDetailsTemplate"),
                     startTask.Count);
 
@@ -428,7 +424,7 @@ namespace QuavaTor.Businnes.Service
                     listSyncTasks.Add(startTask);
                 }
 
-                startTask.Count = SyncServiceSettingsDB.GetCountJobOfTyp(SyncServiceJobs.ZEReport);
+                startTask.Count = SyncServiceSettingsDB.GetCountJobOfTyp(SyncServiceJobs.ZEBericht);
                 startTask.Details = String.Format(SuiteI18N.Res("SyncServiceTabUMTabReporZEBerichteDetailsTemplate"),
                     startTask.Count);
 
@@ -823,7 +819,7 @@ namespace QuavaTor.Businnes.Service
             var syncJob = new SyncServiceJob();
             syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
             syncJob.Name = "Sofort Reminder ";
-            syncJob.JobTyp = SyncServiceJobs.Reminder;
+            syncJob.JobTyp = SyncServiceJobs.SMSErinnern;
             syncJob.IntervalDaten = new IntervalObject();
             syncJob.IntervalDaten.Interval = Interval.Sofort;
             syncJob.ContextTyp = (int)BerichtzeitraumTyp.Zeitraum_Vom_Bis;
@@ -1008,7 +1004,7 @@ namespace QuavaTor.Businnes.Service
             var syncJob = new SyncServiceJob();
             syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
             syncJob.Name = "EWSJob";
-            syncJob.JobTyp = SyncServiceJobs.EWS;
+            syncJob.JobTyp = SyncServiceJobs.EWSSyncronization;
             syncJob.IntervalDaten = new IntervalObject();
             syncJob.IntervalDaten.Interval = Interval.Sofort;
             syncJob.NextTermin = syncJob.IntervalDaten.GetNexttermin();
@@ -1025,7 +1021,7 @@ namespace QuavaTor.Businnes.Service
         {
             try
             {
-                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.EWS);
+                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.EWSSyncronization);
                 int syncJobId = 0;
                 if (existSyncJobList.Count > 1)
                 {
@@ -1053,7 +1049,7 @@ namespace QuavaTor.Businnes.Service
                 syncJob.SyncJobId = syncJobId;
                 syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
                 syncJob.Name = "EWSJob";
-                syncJob.JobTyp = SyncServiceJobs.EWS;
+                syncJob.JobTyp = SyncServiceJobs.EWSSyncronization;
                 syncJob.IntervalDaten = new IntervalObject();
                 syncJob.IntervalDaten.Interval = Interval.Sofort;
                 syncJob.NextTermin = syncJob.IntervalDaten.GetNexttermin();
@@ -1077,7 +1073,7 @@ namespace QuavaTor.Businnes.Service
         {
             try
             {
-                var existSyncJobList = Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.Maintenans);
+                var existSyncJobList = Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.Maintenance);
                 int syncJobId = 0;
                 if (existSyncJobList.Count > 1)
                 {
@@ -1107,7 +1103,7 @@ namespace QuavaTor.Businnes.Service
                 syncJob.SyncJobId = syncJobId;
                 syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
                 syncJob.Name = "Maintance";
-                syncJob.JobTyp = SyncServiceJobs.Maintenans;
+                syncJob.JobTyp = SyncServiceJobs.Maintenance;
                 syncJob.IntervalDaten = new IntervalObject();
                 syncJob.IntervalDaten.Interval = Interval.Täglich;
                 syncJob.IntervalDaten.SettingTaglichUm = 3;
@@ -1132,7 +1128,7 @@ namespace QuavaTor.Businnes.Service
         {
             try
             {
-                var existSyncJobList = Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.Reminder);
+                var existSyncJobList = Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.SMSErinnern);
                 int syncJobId = 0;
                 if (existSyncJobList.Count > 1)
                 {
@@ -1160,7 +1156,7 @@ namespace QuavaTor.Businnes.Service
                 syncJob.SyncJobId = syncJobId;
                 syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
                 syncJob.Name = "Reminder";
-                syncJob.JobTyp = SyncServiceJobs.Reminder;
+                syncJob.JobTyp = SyncServiceJobs.SMSErinnern;
                 syncJob.IntervalDaten = new IntervalObject();
                 syncJob.IntervalDaten.Interval = Interval.Täglich;
                 syncJob.IntervalDaten.SettingTaglichUm = 3;
@@ -1185,7 +1181,7 @@ namespace QuavaTor.Businnes.Service
         {
             try
             {
-                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.FingerJob);
+                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.FingerPeriod);
                 // FingerJob is shared by three jobs: SendUsers, DeleteRecords and Reboot. Each Add
                 // method filters by its own ContextTyp before deduplicating, so the jobs never
                 // replace one another.
@@ -1217,7 +1213,7 @@ namespace QuavaTor.Businnes.Service
                 syncJob.SyncJobId = syncJobId;
                 syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
                 syncJob.Name = "FingerJob";
-                syncJob.JobTyp = SyncServiceJobs.FingerJob;
+                syncJob.JobTyp = SyncServiceJobs.FingerPeriod;
                 syncJob.IntervalDaten = new IntervalObject();
                 syncJob.IntervalDaten.Interval = Interval.Sofort;
                 syncJob.ContextTyp = FingerSyncJobKontextTyp.SendUsers;
@@ -1241,7 +1237,7 @@ namespace QuavaTor.Businnes.Service
         {
             try
             {
-                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.FingerJob);
+                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.FingerPeriod);
                 existSyncJobList = existSyncJobList.FindAll(j => j.ContextTyp == FingerSyncJobKontextTyp.DeleteRecords);
                 int syncJobId = 0;
                 if (existSyncJobList.Count > 1)
@@ -1270,7 +1266,7 @@ namespace QuavaTor.Businnes.Service
                 syncJob.SyncJobId = syncJobId;
                 syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
                 syncJob.Name = "FingerDeleteRecordJob";
-                syncJob.JobTyp = SyncServiceJobs.FingerJob;
+                syncJob.JobTyp = SyncServiceJobs.FingerPeriod;
                 syncJob.IntervalDaten = new IntervalObject();
                 syncJob.IntervalDaten.Interval = Interval.Täglich;
                 syncJob.IntervalDaten.SettingTaglichUm = 3;
@@ -1296,7 +1292,7 @@ namespace QuavaTor.Businnes.Service
         {
             try
             {
-                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.FingerJob);
+                var existSyncJobList = GetJobOfTyp_All(SyncServiceJobs.FingerPeriod);
                 existSyncJobList = existSyncJobList.FindAll(j => j.ContextTyp == FingerSyncJobKontextTyp.Reboot);
                 int syncJobId = 0;
                 if (existSyncJobList.Count > 1)
@@ -1325,7 +1321,7 @@ namespace QuavaTor.Businnes.Service
                 syncJob.SyncJobId = syncJobId;
                 syncJob.UserId = MitarbeiterService.GetLoggedUser().ID;
                 syncJob.Name = "FingerRebootJob";
-                syncJob.JobTyp = SyncServiceJobs.FingerJob;
+                syncJob.JobTyp = SyncServiceJobs.FingerPeriod;
                 syncJob.IntervalDaten = new IntervalObject();
                 syncJob.IntervalDaten.Interval = Interval.Täglich;
                 // Reboot is scheduled at hour 4, one hour after the delete run.

@@ -2,7 +2,6 @@ using System.Windows;
 
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
-using QuavaTor.Common.Database;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
 

@@ -1,6 +1,5 @@
 using EvroLor.Utils;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.Overtime;
 using System;
 using EvroLor.CommonDatabase;
 

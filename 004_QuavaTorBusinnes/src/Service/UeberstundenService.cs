@@ -1,18 +1,13 @@
-using EvroLor.Messages;
 using EvroLor.Utils;
 using Evrolor.Common.Core;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.Absence;
 using System;
 using System.Collections.Generic;
 using Evrolor.Zeiterfassung.Logic;
-using UserManagement;
 using EvroLor.Utils.Data.BL;
-using EvroLor.ViewModel;
-using Evrolor.Zeiterfassung.Data.Overtime;
 using System.Linq;
 using EvroLor.UserManagement;
-using static EvroLor.Messages.CustomMessages;
+using User = Evrolor.Zeiterfassung.Data.User;
 
 
 namespace QuavaTor.Businnes.Service
@@ -26,6 +21,44 @@ namespace QuavaTor.Businnes.Service
         public static decimal GetKontostandUeberstundenStandardkonto(long mitarbeiterId, DateTime monat)
         {
             return Evrolor.Zeiterfassung.Logic.Service.UeberstundenService.GetKontostandUeberstundenStandardkonto(mitarbeiterId, monat);
+        }
+
+        /// <summary>
+        /// The balance of the working-time account at the end of the month: taken from the cache
+        /// when the month was computed before, else the standard account's balance. The caller
+        /// adds it to the cache.
+        /// </summary>
+        public static TimeSpan GetArbeitszeitSaldoFuerMonat(long mitarbeiterId, DateTime monat, ref Dictionary<DateTime, TimeSpan> saldenDerMonateCache)
+        {
+            TimeSpan saldo;
+            if (saldenDerMonateCache.TryGetValue(monat, out saldo))
+            {
+                return saldo;
+            }
+            return TimeSpan.FromHours((double)GetKontostandUeberstundenStandardkonto(mitarbeiterId, monat));
+        }
+
+        /// <summary>
+        /// Hours of overtime paid out in the month (approved payout entries).
+        /// </summary>
+        public static double GetUeberstundenAusgezahltGleitzeit(ulong mitarbeiterId, DateTime monat)
+        {
+            return GetUeberstundenImMonat(mitarbeiterId, monat, t => t.IstAusZahlung);
+        }
+
+        /// <summary>
+        /// Hours of overtime taken as time off in the month (approved overtime-taken entries).
+        /// </summary>
+        public static double GetUeberstundenGenommenGleitzeit(ulong mitarbeiterId, DateTime monat)
+        {
+            return GetUeberstundenImMonat(mitarbeiterId, monat, t => t.CalClass == EvroLor.Utils.CalendarEntryList.OvertimeTakenClass);
+        }
+
+        private static double GetUeberstundenImMonat(ulong mitarbeiterId, DateTime monat, Func<CalendarEntryType, bool> art)
+        {
+            var von = new DateTime(monat.Year, monat.Month, 1);
+            var entries = CalendarEntryService.GetCalendarEntriesOfUser(mitarbeiterId, von, von.AddMonths(1).AddTicks(-1), true, true, false);
+            return entries.Where(e => e.IsCompleted && e.Type != null && art(e.Type)).Sum(e => e.OverTimeMinutes) / 60.0;
         }
 
         public static bool HatUeberstundenkontoStandDesMitarbeitersZumMonat(long mitarbeiterId, DateTime monat)

@@ -5,6 +5,7 @@ using EvroLor.Common.Core;
 using EvroLor.CommonDatabase;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
+using DBCache = EvroLor.CommonDatabase.DBCache;
 using QuavaTor.Common;
 using System;
 using System.Collections.ObjectModel;

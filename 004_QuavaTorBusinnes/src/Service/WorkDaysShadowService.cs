@@ -7,6 +7,7 @@ using Evrolor.Common;
 using Evrolor.Common.Core;
 using EvroLor.CommonDatabase;
 using EvroLor.UserManagement;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 
 namespace QuavaTor.Businnes.Service
 {

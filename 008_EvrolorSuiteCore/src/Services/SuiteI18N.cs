@@ -26,7 +26,7 @@ namespace Evrolor.Suite.Core.Services
         /// UI language when lang is null. A language without a file uses the default language's
         /// file; with no text for the key the key itself comes back.
         /// </summary>
-        public static string Res(string key, string lang = null)
+        public static string Res(this string key, string lang = null)
         {
             CultureInfo culture = lang == null ? CultureInfo.CurrentUICulture : new CultureInfo(lang);
             Dictionary<string, string> language = Texts(culture.LCID) ?? Texts(new CultureInfo(DefaultLanguage).LCID);

@@ -37,8 +37,8 @@ namespace QuavaTor.Tests
             };
             Assert.Equal(90, list.TotalOvertimeMinutes);
             Assert.Equal(1.5m, list.TotalOvertimeInHours);
-            Assert.Equal(2.5, list.OvertimeMadeInHours);
-            Assert.Equal(1.0, list.OvertimeTakenInHours);
+            Assert.Equal(2.5m, list.OvertimeMadeInHours);
+            Assert.Equal(1.0m, list.OvertimeTakenInHours);
         }
 
         [Fact]

@@ -14,8 +14,6 @@ namespace Evrolor.Common.Core.Zeiterfassung
 
         public string Email { get; set; }
 
-        public string PersonnelNumber { get; set; }
-
         public Gender Gender { get; set; }
 
         public DateTime? EntryDate { get; set; }

@@ -9,6 +9,17 @@ namespace EvroLor.AbsenceManagement
     /// </summary>
     public class VacationYearStatistics
     {
+        /// <summary>
+        /// Whose account and which year (the row of VacationLimit), and the bounds of the year.
+        /// </summary>
+        public EvroLor.UserManagement.User User { get; set; }
+
+        public int YearNumber { get; set; }
+
+        public DateTime YearStartDate { get; set; }
+
+        public DateTime YearEndDate { get; set; }
+
         public DateTime CalculationDate { get; set; }
 
         /// <summary>
@@ -21,7 +32,17 @@ namespace EvroLor.AbsenceManagement
         /// </summary>
         public decimal CarriedLeave { get; set; }
 
+        /// <summary>
+        /// True when the carried leave was set by hand and is not recalculated.
+        /// </summary>
+        public bool CarriedLeaveIsModified { get; set; }
+
         public decimal SpecialLeave { get; set; }
+
+        /// <summary>
+        /// Additional leave on top of the special leave.
+        /// </summary>
+        public decimal Zusatzurlaub { get; set; }
 
         /// <summary>
         /// The whole entitlement of the year.
@@ -58,6 +79,11 @@ namespace EvroLor.AbsenceManagement
         public decimal LeaveSubstractionsRequestedUptoDueDate { get; set; }
 
         public decimal LeaveRemaining { get; set; }
+
+        /// <summary>
+        /// Sum of the leave modifications of the year (entries of class LEAVEMOD_PRESENCE).
+        /// </summary>
+        public decimal LeaveModifiersTotal { get; set; }
 
         /// <summary>
         /// Leave remaining on CalculationDate.

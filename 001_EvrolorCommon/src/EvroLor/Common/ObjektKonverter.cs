@@ -61,7 +61,7 @@ namespace EvroLor.Common
             user.OrgUnitLevel = mitarbeiter.OrgUnitLevel;
             user.PersonalNumber = mitarbeiter.PersonnelNumber;
             user.Email = mitarbeiter.Email;
-            user.EntryDate = mitarbeiter.EntryDate;
+            user.EntryDate = mitarbeiter.EntryDate ?? DateTime.MinValue;
             user.RetirementDate = mitarbeiter.RetirementDate ?? DateTime.MinValue;
             user.Visible = !mitarbeiter.IsDeleted;
             user.AppVisible = !mitarbeiter.IsHidden;

@@ -16,7 +16,14 @@ namespace EvroLor.UserManagement
 
         public string Email { get; set; }
 
-        public DateTime? EntryDate { get; set; }
+        public DateTime EntryDate { get; set; }
+
+        public DateTime RetirementDate { get; set; }
+
+        public bool EmailIstLeer
+        {
+            get { return string.IsNullOrWhiteSpace(Email); }
+        }
 
         /// <summary>
         /// The unit the user belongs to, with its level there, its kind of membership and its

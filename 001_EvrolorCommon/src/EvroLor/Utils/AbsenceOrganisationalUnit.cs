@@ -20,9 +20,19 @@ namespace EvroLor.Utils
         public int MinPresentPersons { get; set; }
 
         /// <summary>
-        /// The level the logged-in user has in this unit (1 leader, 2 assistant).
+        /// The level the logged-in user has in this unit (2 leader, 1 assistant, 0 member).
         /// </summary>
         public int OrgUnitLevelOfLoggedUser { get; set; }
+
+        /// <summary>
+        /// The work days of the unit (its own, else those of the unit above it).
+        /// </summary>
+        public WorkDayList WorkDays { get; set; } = new WorkDayList();
+
+        /// <summary>
+        /// The rights the unit gives its members.
+        /// </summary>
+        public AuthorisationList Authorisations { get; set; } = new AuthorisationList();
 
         /// <summary>
         /// The unit as the time tracking knows it (id and name).

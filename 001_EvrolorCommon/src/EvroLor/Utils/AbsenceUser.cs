@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using EvroLor.UserManagement;
 
@@ -22,8 +23,6 @@ namespace EvroLor.Utils
 
         public DateTime Birthday { get; set; }
 
-        public DateTime RetirementDate { get; set; }
-
         public bool IsActive { get; set; }
 
         /// <summary>
@@ -38,6 +37,11 @@ namespace EvroLor.Utils
 
         public bool HasPassword { get; set; }
 
+        /// <summary>
+        /// True once the user has logged in (or a service acting for it has been let in).
+        /// </summary>
+        public bool Authenticated { get; set; }
+
         public bool SubstitutionRequired { get; set; }
 
         public int ObligatorySubstitutionNumber { get; set; }
@@ -49,6 +53,11 @@ namespace EvroLor.Utils
         public AbsenceUser DefaultDeputy3 { get; set; }
         public AbsenceUser DefaultDeputy4 { get; set; }
         public AbsenceUser DefaultDeputy5 { get; set; }
+
+        /// <summary>
+        /// Users that must not be absent at the same time as this one.
+        /// </summary>
+        public List<AbsenceUser> ExclusionUsers { get; set; } = new List<AbsenceUser>();
 
         public UserAttributeList Attributes { get; set; } = new UserAttributeList();
 
@@ -92,11 +101,6 @@ namespace EvroLor.Utils
         public string UserFullName2
         {
             get { return string.IsNullOrEmpty(FirstName) ? SurName : SurName + ", " + FirstName; }
-        }
-
-        public bool EmailIstLeer
-        {
-            get { return string.IsNullOrWhiteSpace(Email); }
         }
 
         /// <summary>

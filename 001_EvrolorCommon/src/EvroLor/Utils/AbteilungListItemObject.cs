@@ -36,7 +36,7 @@ namespace EvroLor.Utils
         public TimeSpan Verfall_KontoMaxTS { get; set; }
         public TimeSpan UeberstundenStandardTS { get; set; }
 
-        public decimal ResturlaubDec { get; set; }
+        public decimal? ResturlaubDec { get; set; }
         public string Resturlaub { get; set; }
     }
 }

@@ -18,14 +18,14 @@ namespace EvroLor.Utils
             return this.Where(e => e.Type != null && e.Type.CalClass == calClass).Sum(e => e.OverTimeMinutes);
         }
 
-        public double OvertimeMadeInHours
+        public decimal OvertimeMadeInHours
         {
-            get { return SumMinutes(OvertimeMadeClass) / 60.0; }
+            get { return SumMinutes(OvertimeMadeClass) / 60m; }
         }
 
-        public double OvertimeTakenInHours
+        public decimal OvertimeTakenInHours
         {
-            get { return SumMinutes(OvertimeTakenClass) / 60.0; }
+            get { return SumMinutes(OvertimeTakenClass) / 60m; }
         }
 
         /// <summary>

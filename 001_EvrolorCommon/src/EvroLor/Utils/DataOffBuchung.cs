@@ -7,9 +7,9 @@ namespace EvroLor.Utils
     /// </summary>
     public class DataOffBuchung
     {
-        public string MachineId { get; set; }
+        public int MachineId { get; set; }
 
-        public string UserId { get; set; }
+        public ulong UserId { get; set; }
 
         public DateTimeOffset TimeStamp { get; set; }
 

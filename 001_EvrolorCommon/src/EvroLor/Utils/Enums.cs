@@ -129,10 +129,15 @@ namespace EvroLor.Utils
 
     /// <summary>
     /// Core-time status of a user, stored as its number in TimeTableCore.status; 5 is the
-    /// value the presence check of ArbeitstagDB looks for.
+    /// value the presence check of ArbeitstagDB looks for. The sync service writes a row when
+    /// the status changes: no core time now, or present, on a break or not clocked in during it.
     /// </summary>
     public enum KernArbeitsZeitStatus
     {
+        KeineKernzeit = 0,
+        Abwesend = 1,
+        Pause = 2,
+        Anwesend = 5
     }
 
     public enum Gender
@@ -287,7 +292,8 @@ namespace EvroLor.Utils
     {
         Program = 0,
         Einstellungen,
-        UserHasUnit
+        UserHasUnit,
+        ZEProjektZuweisung
     }
 
     public enum SyncSubTyp
@@ -303,11 +309,17 @@ namespace EvroLor.Utils
         USERS_ONLY
     }
 
+    /// <summary>
+    /// What an action on a time stamp (a row of TimeTableActions) records. Buchung (2) is the
+    /// booking of the stamp itself with its time; the sync service looks for it to find a
+    /// terminal booking that was already taken over.
+    /// </summary>
     public enum TimeTableActionTypes
     {
         UrlaubsAntrag = 0,
-        UrlaubsStorno,
-        EndpointKorrektur
+        UrlaubsStorno = 1,
+        Buchung = 2,
+        EndpointKorrektur = 3
     }
 
     /// <summary>
@@ -328,9 +340,20 @@ namespace EvroLor.Utils
         Standardkonto = 0
     }
 
+    /// <summary>
+    /// How an entry takes from or adds to the overtime account. The values are the ones the
+    /// payments tab passes on (-1 payout, -5 time off in lieu).
+    /// </summary>
     public enum UberstundenEintragArt
     {
-        Auszahlen = 0
+        Auszahlen = -1,
+        EinmaligeUeberstundengutschrift = -2,
+        Reduzierung = -3,
+        AbfeiernVonGleitzeitkonto = -5,
+        ZuschlagTaxAusbezahlen = -6,
+        ZuschlagFreeAusbezahlen = -7,
+        ZuschlageTaxConvertToZeitsaldo = -8,
+        ZuschlageTaxFreeConvertToZeitsaldo = -9
     }
 
     /// <summary>

@@ -18,5 +18,15 @@ namespace EvroLor.Utils
         public bool ValidityAlways { get; set; }
 
         public DateTime ValidityLimit { get; set; }
+
+        /// <summary>
+        /// When the licence of this module was made; DateTime.MinValue when the licence names none.
+        /// </summary>
+        public DateTime CreateLicensDatelse { get; set; }
+
+        /// <summary>
+        /// The kind of licence as the licence names it (LicenseTypes description, e.g. "Demo").
+        /// </summary>
+        public string LicenseTypeString { get; set; }
     }
 }

@@ -13,6 +13,6 @@ namespace EvroLor.Utils
 
         public int Availability { get; set; }
 
-        public SkillCategory Category { get; set; }
+        public SkillCategory Category { get; set; } = new SkillCategory();
     }
 }

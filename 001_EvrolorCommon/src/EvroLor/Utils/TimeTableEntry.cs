@@ -34,6 +34,13 @@ namespace EvroLor.Utils
 
         public long KundeID { get; set; }
 
-        public TimeTableType Project { get; set; }
+        public TimeTableProject Project { get; set; }
+
+        /// <summary>
+        /// A booking asked for but not yet approved; it does not count as working time.
+        /// </summary>
+        public bool IsPending { get; set; }
+
+        public string Comment { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using EvroLor.UserManagement;
 
 namespace EvroLor.Utils
@@ -17,6 +18,11 @@ namespace EvroLor.Utils
 
         public string Body { get; set; }
 
+        /// <summary>
+        /// When the message was written.
+        /// </summary>
+        public System.DateTime MsgDate { get; set; }
+
         public CalendarEntry CalEntry { get; set; }
 
         /// <summary>
@@ -28,5 +34,10 @@ namespace EvroLor.Utils
         /// Whether the mail offers links to approve or refuse.
         /// </summary>
         public bool ShowActionLinks { get; set; }
+
+        /// <summary>
+        /// When the receiver read it; null while unread.
+        /// </summary>
+        public DateTime? MsgRead { get; set; }
     }
 }

@@ -1,7 +1,8 @@
 namespace EvroLor.Utils
 {
     /// <summary>
-    /// A day of the working week, stored as weekDayID (Monday 1 .. Sunday 7).
+    /// A day of the working week, stored as weekDayID (Monday 1 .. Sunday 7); the code
+    /// names the days in more than one spelling.
     /// </summary>
     public enum WorkWeekDay
     {
@@ -11,6 +12,13 @@ namespace EvroLor.Utils
         Donnerstag = 4,
         Freitag = 5,
         Samstag = 6,
-        Sonntag = 7
+        Sonntag = 7,
+        MONTAG = Montag,
+        DIENSTAG = Dienstag,
+        MITTWOCH = Mittwoch,
+        DONNERSTAG = Donnerstag,
+        FREITAG = Freitag,
+        SAMSTAG = Samstag,
+        SONNTAG = Sonntag
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Evrolor.Zeiterfassung.Data;
 
 namespace EvroLor.Utils
 {
@@ -17,6 +18,29 @@ namespace EvroLor.Utils
         public DateTimeOffset TimeStamp
         {
             get { return Entry.TimeStamp; }
+        }
+
+        /// <summary>
+        /// The kind of time booked (0 working time, 1 break, others activity types).
+        /// </summary>
+        public int TimeTableTypeId
+        {
+            get { return Entry.Type != null ? Entry.Type.ID : 0; }
+        }
+
+        public bool IstStart
+        {
+            get { return Entry.IsStart; }
+        }
+
+        public TimeTableProject Projekt
+        {
+            get { return Entry.Project; }
+        }
+
+        public ulong KundeId
+        {
+            get { return (ulong)Entry.KundeID; }
         }
     }
 }

@@ -15,6 +15,11 @@ namespace EvroLor.Utils.Property
 
         public string Name { get; set; }
 
+        /// <summary>
+        /// The program the property belongs to.
+        /// </summary>
+        public PropertyAppType appType { get; set; }
+
         public PropertyDataType DataType { get; set; }
 
         public bool IsVisible { get; set; }

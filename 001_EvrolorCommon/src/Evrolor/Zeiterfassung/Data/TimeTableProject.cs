@@ -23,5 +23,17 @@ namespace Evrolor.Zeiterfassung.Data
         public int? BackColor { get; set; }
 
         public int? ForeColor { get; set; }
+
+        public bool? SyncExchange { get; set; }
+
+        public bool? SendMail { get; set; }
+
+        /// <summary>
+        /// Project 0 stands for "no project".
+        /// </summary>
+        public bool IsEmptyProject
+        {
+            get { return ID == 0; }
+        }
     }
 }

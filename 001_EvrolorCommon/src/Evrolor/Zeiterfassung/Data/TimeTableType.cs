@@ -22,5 +22,9 @@ namespace Evrolor.Zeiterfassung.Data
         public int? BackColor { get; set; }
 
         public int? ForeColor { get; set; }
+
+        public bool SyncExchange { get; set; }
+
+        public bool SendMail { get; set; }
     }
 }

@@ -19,6 +19,8 @@ namespace Evrolor.Zeiterfassung.Data
 
         public string SurName { get; set; }
 
+        public string PersonnelNumber { get; set; }
+
         public bool IsActive { get; set; }
 
         public bool IsDeleted { get; set; }

@@ -21,6 +21,29 @@ namespace EvroLor.Utils.Data.BL
         }
 
         /// <summary>
+        /// The cached user of that id, or null.
+        /// </summary>
+        public static AbsenceUser GetItem(ulong userId)
+        {
+            lock (users)
+            {
+                AbsenceUser user;
+                return users.TryGetValue(userId, out user) ? user : null;
+            }
+        }
+
+        /// <summary>
+        /// Keeps a user read from the database.
+        /// </summary>
+        public static void SetItem(AbsenceUser user)
+        {
+            lock (users)
+            {
+                users[user.ID] = user;
+            }
+        }
+
+        /// <summary>
         /// Drops one user, so the next read loads it again.
         /// </summary>
         public static void RemoveItem(ulong userId)

@@ -1,0 +1,13 @@
+namespace EvroLor.Utils.Data.DAL
+{
+    /// <summary>
+    /// Fields shared by every class of the data layer.
+    /// </summary>
+    public abstract class GlobalFieldsDB
+    {
+        /// <summary>
+        /// Timeout of an SQL command in seconds (the value the *DB classes write inline as 300).
+        /// </summary>
+        public const int SQL_COMMAND_TIME_OUT = 300;
+    }
+}

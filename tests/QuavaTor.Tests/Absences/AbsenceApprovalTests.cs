@@ -1,0 +1,190 @@
+using System;
+using System.Linq;
+using EvroLor.AbsenceManagement;
+using Evrolor.CommonDatabase;
+using EvroLor.CommonDatabase;
+using EvroLor.Utils;
+using Xunit;
+
+namespace QuavaTor.Tests.Absences
+{
+    [Collection("Database")]
+    public class AbsenceApprovalTests
+    {
+        private const string Leave = "LEAVESUB_ABSENCE";
+
+        private readonly DatabaseFixture db;
+
+        public AbsenceApprovalTests(DatabaseFixture db)
+        {
+            this.db = db;
+        }
+
+        private static VacationYearStatistics Account(ulong userId, int year)
+        {
+            return MitarbeiterDB.GetVacationYearStatisticsForUserWithID(userId, year, AbsenceManagementUtil.EndOfYear(year));
+        }
+
+        [Fact]
+        public void AnAbsenceApprovedByTheLeaderIsReadBackApprovedAndCountsAgainstTheAccount()
+        {
+            Staff staff = Staff.NewDepartment("Lager");
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2030, 30m, true));
+            try
+            {
+                Staff.LoginAs(staff.EmployeeId);
+                // Monday 3 to Friday 7 June 2030: five work days.
+                ulong id = Staff.Book(staff.EmployeeId, Leave, new DateTime(2030, 6, 3), new DateTime(2030, 6, 7), "APPLICATION");
+                Assert.Equal("APPLICATION", CalendarEntryDB.GetCalendarEntryByID(id).ActualStatus);
+                Assert.Equal(30m, Account(staff.EmployeeId, 2030).LeaveRemaining);
+
+                Staff.LoginAs(staff.LeaderId);
+                string message = "";
+                Assert.Equal(id, Staff.Decide(id, "APPROVAL", ref message));
+
+                CalendarEntry read = CalendarEntryDB.GetCalendarEntryByID(id);
+                Assert.True(read.IsCompleted);
+                Assert.Equal(new[] { "CREATE", "APPLICATION", "APPROVAL" }, read.ChangeEntries.Select(c => c.ChangeID).ToArray());
+                Assert.Equal(staff.LeaderId, read.ChangeEntries.Last().ChangerUser.ID);
+                Assert.Equal(5m, read.TotalLengthInWorkDays);
+
+                VacationYearStatistics account = Account(staff.EmployeeId, 2030);
+                Assert.Equal(5m, account.LeaveSubtractionsApprovedEndYear);
+                Assert.Equal(25m, account.LeaveRemaining);
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+        }
+
+        [Fact]
+        public void ARefusedAbsenceIsDeletedAndLeavesTheAccountAlone()
+        {
+            Staff staff = Staff.NewDepartment("Versand");
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2030, 30m, true));
+            try
+            {
+                Staff.LoginAs(staff.EmployeeId);
+                ulong id = Staff.Book(staff.EmployeeId, Leave, new DateTime(2030, 7, 1), new DateTime(2030, 7, 5), "APPLICATION");
+
+                Staff.LoginAs(staff.LeaderId);
+                string message = "";
+                Assert.Equal(id, Staff.Decide(id, "DISAPPROVAL", ref message));
+
+                CalendarEntry read = CalendarEntryDB.GetCalendarEntryByID(id);
+                Assert.Equal("DISAPPROVAL", read.ActualStatus);
+                Assert.True(read.IsDeleted);
+                VacationYearStatistics account = Account(staff.EmployeeId, 2030);
+                Assert.Equal(0m, account.LeaveSubtractionsApprovedEndYear);
+                Assert.Equal(30m, account.LeaveRemaining);
+                // A refused entry is not decided a second time.
+                Assert.False(CalendarEntryDB.CheckCalendarEntryAction(read, "APPROVAL", ref message, false));
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+        }
+
+        [Fact]
+        public void AnEmployeeMayNotApproveTheOwnApplication()
+        {
+            Staff staff = Staff.NewDepartment("Kasse");
+            try
+            {
+                Staff.LoginAs(staff.EmployeeId);
+                ulong id = Staff.Book(staff.EmployeeId, Leave, new DateTime(2030, 8, 5), new DateTime(2030, 8, 6), "APPLICATION");
+                string message = "";
+                Assert.Equal(0UL, Staff.Decide(id, "APPROVAL", ref message));
+                Assert.False(string.IsNullOrEmpty(message));
+                Assert.Equal("APPLICATION", CalendarEntryDB.GetCalendarEntryByID(id).ActualStatus);
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+        }
+
+        [Fact]
+        public void AnApprovedAbsenceIsCancelledByTheLeaderButOnlyRequestedForCancelByTheEmployee()
+        {
+            Staff staff = Staff.NewDepartment("Empfang");
+            try
+            {
+                Staff.LoginAs(staff.EmployeeId);
+                ulong id = Staff.Book(staff.EmployeeId, Leave, new DateTime(2030, 9, 2), new DateTime(2030, 9, 3), "APPLICATION");
+                CalendarEntry applied = CalendarEntryDB.GetCalendarEntryByID(id);
+                Assert.Equal("CANCELATION", CalendarEntryDB.CheckIfCancelOrCancelApplication(applied));
+
+                Staff.LoginAs(staff.LeaderId);
+                string message = "";
+                Staff.Decide(id, "APPROVAL", ref message);
+
+                Staff.LoginAs(staff.EmployeeId);
+                CalendarEntry approved = CalendarEntryDB.GetCalendarEntryByID(id);
+                Assert.Equal("CANCELAPPLICATION", CalendarEntryDB.CheckIfCancelOrCancelApplication(approved));
+                Assert.Equal(0UL, Staff.Decide(id, "CANCELATION", ref message));
+                Assert.Equal(id, Staff.Decide(id, "CANCELAPPLICATION", ref message));
+                Assert.True(CalendarEntryDB.GetCalendarEntryByID(id).IsPending);
+
+                Staff.LoginAs(staff.LeaderId);
+                Assert.Equal(id, Staff.Decide(id, "CANCELAPPROVAL", ref message));
+                Assert.True(CalendarEntryDB.GetCalendarEntryByID(id).IsDeleted);
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+        }
+
+        [Fact]
+        public void NoChangeIsAllowedInALockedYear()
+        {
+            Staff staff = Staff.NewDepartment("Archiv");
+            CalendarEntry entry = new CalendarEntry
+            {
+                User = MitarbeiterDB.GetUser(staff.EmployeeId),
+                UserID = staff.EmployeeId,
+                Type = Staff.TypeOfClass(Leave),
+                EntryStart = new DateTime(2041, 3, 4),
+                EntryEnd = new DateTime(2041, 3, 4)
+            };
+            string message = "";
+            Assert.True(CalendarEntryDB.CheckCalendarEntryAction(entry, "CREATE", ref message, false));
+            Assert.True(MitarbeiterDB.SetYearLock(2041, true));
+            try
+            {
+                Assert.False(CalendarEntryDB.CheckCalendarEntryAction(entry, "CREATE", ref message, false));
+                Assert.Equal("LockedYearErr", message);
+                Assert.Equal(0UL, CalendarEntryDB.SetCalendarEntry(entry, "CREATE", ref message, false));
+            }
+            finally
+            {
+                MitarbeiterDB.SetYearLock(2041, false);
+            }
+        }
+
+        [Fact]
+        public void AHolidayInTheWeekIsNotTakenOffTheAccount()
+        {
+            Staff staff = Staff.NewDepartment("Werkstatt");
+            int country = DateListDB.SetRegionDateList(new Datelist(0, "Land Werkstatt", DateListType.Region));
+            DateListDB.SetRegionHoliday(new CalendarDate { Name = "Feiertag", DateValue = new DateTime(2030, 10, 3), VacationSubtractionValue = 0m }, country);
+            Assert.True(MitarbeiterDB.SetUserHolidayList(staff.EmployeeId, new Datelist(country, "Land Werkstatt", DateListType.Region)));
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2030, 30m, true));
+            try
+            {
+                Staff.LoginAs(staff.LeaderId);
+                // Monday 30 September to Friday 4 October 2030, with the holiday on Thursday.
+                ulong id = Staff.Book(staff.EmployeeId, Leave, new DateTime(2030, 9, 30), new DateTime(2030, 10, 4), "APPROVAL");
+                Assert.Equal(4m, CalendarEntryDB.GetCalendarEntryByID(id).TotalLengthInWorkDays);
+                Assert.Equal(26m, Account(staff.EmployeeId, 2030).LeaveRemaining);
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+using Evrolor.CommonDatabase;
+using EvroLor.CommonDatabase;
+using EvroLor.Utils;
+using Xunit;
+
+namespace QuavaTor.Tests.Absences
+{
+    [Collection("Database")]
+    public class HolidayTests
+    {
+        private readonly DatabaseFixture db;
+
+        public HolidayTests(DatabaseFixture db)
+        {
+            this.db = db;
+        }
+
+        [Fact]
+        public void AHolidayOfTheRegionAndOfItsCountryReachTheEmployeesHolidayList()
+        {
+            Staff staff = Staff.NewDepartment("Filiale");
+            Datelist country = new Datelist(0, "Musterland", DateListType.Region);
+            country.DateListID = DateListDB.SetRegionDateList(country);
+            Datelist region = new Datelist(0, "Musterregion", DateListType.Region) { Parent = country };
+            region.DateListID = DateListDB.SetRegionDateList(region);
+            DateListDB.SetRegionHoliday(new CalendarDate { Name = "Nationalfeiertag", DateValue = new DateTime(2030, 10, 3), CalendarDateType = DateListEntryType.FIXED_DATE }, country.DateListID);
+            DateListDB.SetRegionHoliday(new CalendarDate { Name = "Regionalfeiertag", DateValue = new DateTime(2030, 11, 1), CalendarDateType = DateListEntryType.FIXED_DATE }, region.DateListID);
+
+            Assert.True(MitarbeiterDB.SetUserHolidayList(staff.EmployeeId, region));
+
+            var holidays = MitarbeiterDB.GetHolidaysOfUser(MitarbeiterDB.GetUser(staff.EmployeeId));
+            Assert.Equal(new[] { "Nationalfeiertag", "Regionalfeiertag" }, holidays.Select(h => h.Name).OrderBy(n => n).ToArray());
+            Assert.Equal(region.DateListID, MitarbeiterDB.GetRegionOfUser(MitarbeiterDB.GetUser(staff.EmployeeId)).DateListID);
+            Datelist listed = MitarbeiterDB.GetHolidays().Single(l => l.DateListID == country.DateListID);
+            Assert.Contains(listed.Children.Single().UserList, u => u.ID == staff.EmployeeId);
+            // The leader has no list of his own: no holidays (no global default is set).
+            Assert.Empty(MitarbeiterDB.GetHolidaysOfUser(MitarbeiterDB.GetUser(staff.LeaderId)));
+        }
+
+        [Fact]
+        public void ADeletedCountryTakesItsRegionsAndHolidaysWithIt()
+        {
+            Datelist country = new Datelist(0, "Altland", DateListType.Region);
+            country.DateListID = DateListDB.SetRegionDateList(country);
+            Datelist region = new Datelist(0, "Altregion", DateListType.Region) { Parent = country };
+            region.DateListID = DateListDB.SetRegionDateList(region);
+            ulong holiday = DateListDB.SetRegionHoliday(new CalendarDate { Name = "Alt", DateValue = new DateTime(2030, 5, 5) }, region.DateListID);
+
+            Assert.True(DateListDB.DeleteDateList(country));
+
+            Assert.DoesNotContain(MitarbeiterDB.GetHolidays(), l => l.DateListID == country.DateListID || l.DateListID == region.DateListID);
+            Assert.DoesNotContain(DateListDB.ErmittleAlleCalendarDate(), d => d.ID == holiday);
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using EvroLor.AbsenceManagement;
+using EvroLor.Utils;
+using Evrolor.CommonDatabase;
+using Xunit;
+
+namespace QuavaTor.Tests.Absences
+{
+    [Collection("Database")]
+    public class VacationYearTests
+    {
+        private const string Leave = "LEAVESUB_ABSENCE";
+
+        private readonly DatabaseFixture db;
+
+        public VacationYearTests(DatabaseFixture db)
+        {
+            this.db = db;
+        }
+
+        private static VacationYearStatistics Account(ulong userId, int year, DateTime calcDate)
+        {
+            return MitarbeiterDB.GetVacationYearStatisticsForUserWithID(userId, year, calcDate);
+        }
+
+        [Fact]
+        public void ANewVacationYearGetsTheLeaveLeftAsCarriedLeave()
+        {
+            Staff staff = Staff.NewDepartment("Buchhaltung");
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 0, 28m, true));
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2031, 30m, true));
+            try
+            {
+                Staff.LoginAs(staff.LeaderId);
+                Staff.Book(staff.EmployeeId, Leave, new DateTime(2031, 8, 4), new DateTime(2031, 8, 8), "APPROVAL");
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+
+            bool isCancel = false;
+            MitarbeiterDB.EnsureVacationYearForUser(MitarbeiterDB.GetUser(staff.EmployeeId), 2032, ref isCancel);
+
+            Assert.Equal(new[] { 2031, 2032 }, MitarbeiterDB.GetUsersYearsList(MitarbeiterDB.GetUser(staff.EmployeeId)).ToArray());
+            VacationYearStatistics account = Account(staff.EmployeeId, 2032, AbsenceManagementUtil.EndOfYear(2032));
+            Assert.Equal(28m, account.AnnualLeave);
+            Assert.Equal(25m, account.CarriedLeave);
+            Assert.Equal(53m, account.LeaveEntitlement);
+        }
+
+        [Fact]
+        public void CarriedLeaveNotTakenByItsExpiryDateIsLost()
+        {
+            Staff staff = Staff.NewDepartment("Einkauf2");
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2033, 30m, true));
+            MitarbeiterDB.SetRemainingLeaveOfPrevYear(MitarbeiterDB.GetUser(staff.EmployeeId), 2033, 10m, true);
+            Assert.True(MitarbeiterDB.SetAnnualLeaveExpiration(staff.EmployeeId, 2033, new DateTime(2033, 3, 31)));
+            try
+            {
+                Staff.LoginAs(staff.LeaderId);
+                // Four days before the expiry date use up carried leave.
+                Staff.Book(staff.EmployeeId, Leave, new DateTime(2033, 2, 1), new DateTime(2033, 2, 4), "APPROVAL");
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+
+            VacationYearStatistics before = Account(staff.EmployeeId, 2033, new DateTime(2033, 3, 1));
+            Assert.Equal(36m, before.LeaveRemainingOnDueDate);
+            VacationYearStatistics after = Account(staff.EmployeeId, 2033, AbsenceManagementUtil.EndOfYear(2033));
+            Assert.Equal(6m, after.ExpiredLeave);
+            Assert.Equal(30m, after.LeaveRemaining);
+            Assert.True(MitarbeiterDB.IsManualVacationExpiryDate(staff.EmployeeId, 2033));
+        }
+
+        [Fact]
+        public void CarriedLeaveSetByHandIsNotRecalculated()
+        {
+            Staff staff = Staff.NewDepartment("Revision");
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2034, 20m, true));
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2035, 20m, true));
+            MitarbeiterDB.SetRemainingLeaveOfPrevYear(MitarbeiterDB.GetUser(staff.EmployeeId), 2035, 3m, true);
+
+            MitarbeiterDB.UpdateCarriedLeaveForUser(MitarbeiterDB.GetUser(staff.EmployeeId), 2034);
+            Assert.Equal(3m, Account(staff.EmployeeId, 2035, AbsenceManagementUtil.EndOfYear(2035)).CarriedLeave);
+
+            MitarbeiterDB.RecalculateAllCarriedLeave(2035, true);
+            Assert.Equal(20m, Account(staff.EmployeeId, 2035, AbsenceManagementUtil.EndOfYear(2035)).CarriedLeave);
+            Assert.False(MitarbeiterDB.IstUebertragswertDesVorjahresManuelModifiziert(staff.EmployeeId, 2035));
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Evrolor.Common.Core;
+using Evrolor.CommonDatabase;
+using EvroLor.CommonDatabase;
+using Evrolor.Zeiterfassung.Data;
+using QuavaTor.Tests.UserManagement;
+using Xunit;
+
+namespace QuavaTor.Tests.Schichten
+{
+    [Collection("Database")]
+    public class ZeitprofilSchichtTests
+    {
+        private static readonly DateTime Tag = new DateTime(2018, 1, 1);
+
+        private static Zeitprofil NeuesZeitprofil(string kurz)
+        {
+            Zeitprofil zp = new Zeitprofil
+            {
+                Bezeichnung = "Frühschicht " + kurz,
+                Kurzbezeichnung = kurz,
+                Kommentar = "",
+                Aktiv = true,
+                Arbeitszeit = true,
+                AZMontag = new UhrzeitPaar(Tag.AddHours(6), Tag.AddHours(14)),
+                AZDienstag = new UhrzeitPaar { Von = Tag.AddHours(6) },
+                Pause = new UhrzeitPaar(Tag.AddHours(10), Tag.AddHours(10.5)),
+                Dauer = 480,
+                ZeitprofilPrio = 1
+            };
+            zp.ZeitprofilId = ZeitprofilDB.ZeitprofilErstellenAendern(zp);
+            return zp;
+        }
+
+        [Fact]
+        public void TimeProfileIsCreatedAndReadBack()
+        {
+            Zeitprofil zp = NeuesZeitprofil("F1");
+
+            Zeitprofil gelesen = ZeitprofilDB.ErmittleZeitprofil(zp.ZeitprofilId);
+            Assert.Equal("Frühschicht F1", gelesen.Bezeichnung);
+            Assert.Equal(Tag.AddHours(6), gelesen.AZMontag.Von);
+            Assert.Equal(Tag.AddHours(14), gelesen.AZMontag.Bis);
+            // A day with only one end is not stored.
+            Assert.Null(gelesen.AZDienstag.Von);
+            Assert.Equal(Tag.AddHours(10.5), gelesen.Pause.Bis);
+            Assert.Equal(480, gelesen.Dauer);
+        }
+
+        [Fact]
+        public void DeletedTimeProfileIsFoundByIdOnly()
+        {
+            Zeitprofil zp = NeuesZeitprofil("F2");
+            ZeitprofilDB.ZeitprofilLoeschen(zp.ZeitprofilId);
+
+            Assert.DoesNotContain(ZeitprofilDB.ErmittleAlleZeitprofile(), z => z.ZeitprofilId == zp.ZeitprofilId);
+            Assert.Contains(ZeitprofilDB.ErmittleAlleZeitprofile(true), z => z.ZeitprofilId == zp.ZeitprofilId);
+            Assert.NotNull(ZeitprofilDB.ErmittleZeitprofil(zp.ZeitprofilId));
+            Assert.Null(ZeitprofilDB.ErmittleZeitprofil(987654));
+        }
+
+        private static ulong NeueGruppe(string name, GruppenTyp typ)
+        {
+            return GruppenDB.GruppeErstellenAendern(new Gruppe { Bezeichnung = name, Kommentar = "", Typ = typ });
+        }
+
+        [Fact]
+        public void GroupWithMembersIsCreatedAndRead()
+        {
+            ulong gruppeId = NeueGruppe("Team Nord", GruppenTyp.Zeitarbeitgruppe);
+            Mitarbeiter anna = MitarbeiterDB.GetMitarbeiter(Employees.Create("Nordmann"));
+            ulong ohneGruppe = Employees.Create("Suedmann");
+
+            GruppenDB.MitarbeiterGruppeZuordnen(gruppeId, new ObservableCollection<IKontext> { anna }, DateTimeOffset.Now.Date, null, true, null, null, 0, 0);
+
+            Assert.Equal("Team Nord", GruppenDB.ErmittleGruppe(gruppeId).Bezeichnung);
+            Assert.Equal(new[] { anna.ID }, GruppenDB.ErmittleZugeordneteMitarbeiter(gruppeId).Select(m => m.ID));
+            Assert.Contains(GruppenDB.ErmittleGruppenDesMitarbeiters(anna), g => g.GruppeId == gruppeId);
+
+            var verfuegbar = GruppenDB.ErmittleNichtZugeordneteMitarbeiter(gruppeId).Select(m => m.ID).ToList();
+            Assert.Contains(ohneGruppe, verfuegbar);
+            Assert.DoesNotContain(anna.ID, verfuegbar);
+        }
+
+        [Fact]
+        public void ShiftOfAGroupIsCreatedAndValidOnItsDaysOnly()
+        {
+            ulong gruppeId = NeueGruppe("Schichtgruppe A", GruppenTyp.ZeitprofilGruppe);
+            Zeitprofil zp = ZeitprofilDB.ErmittleZeitprofil(NeuesZeitprofil("S1").ZeitprofilId);
+            DateTimeOffset von = new DateTimeOffset(2024, 3, 4, 0, 0, 0, TimeSpan.Zero);
+
+            // A week of shift, then two days off (VersatzAmEnde 2).
+            ulong schichtId = SchichtDB.SchichtErstellen(gruppeId, zp, von, von.AddDays(30), true, null, null, 2, 1)[0];
+
+            Schicht schicht = SchichtDB.SchichtenErmitteln(gruppeId).Single();
+            Assert.Equal(schichtId, schicht.Id);
+            Assert.Equal(zp.ZeitprofilId, schicht.ZeitprofilId);
+            Assert.Equal("Frühschicht S1", SchichtDB.ErmittleSchicht(schichtId).Bezeichnung);
+            Assert.Single(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 3, 6)));
+            Assert.Empty(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 3, 12)));
+            Assert.Single(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 3, 13)));
+            Assert.Empty(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 4, 20)));
+            Assert.DoesNotContain(SchichtDB.ErmittleNichtZugeordneteZeitprofile(gruppeId), z => z.ZeitprofilId == zp.ZeitprofilId);
+        }
+    }
+}

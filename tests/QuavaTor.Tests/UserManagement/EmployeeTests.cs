@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using Evrolor.CommonDatabase;
+using EvroLor.AbsenceManagement;
+using EvroLor.CommonDatabase;
+using EvroLor.Utils;
+using Xunit;
+
+namespace QuavaTor.Tests.UserManagement
+{
+    [Collection("Database")]
+    public class EmployeeTests
+    {
+        private readonly DatabaseFixture db;
+
+        public EmployeeTests(DatabaseFixture db)
+        {
+            this.db = db;
+        }
+
+        private static AbsenceManager Am
+        {
+            get { return SingletoneUM.Instance.am; }
+        }
+
+        [Fact]
+        public void AnEmployeeIsCreatedReadBackAndDeleted()
+        {
+            ulong id = MitarbeiterDB.AddEmtyUser("Berg", "Anna");
+            Assert.True(MitarbeiterDB.SetDefaultUserOrganisationalUnit(id));
+            AbsenceUser user = MitarbeiterDB.GetUser(id, false, false, false, false, true);
+            user.Email = "anna.berg@example.org";
+            user.EntryDate = new DateTime(2021, 4, 1);
+            user.NTSID = "S-1-5-21-1000-2000-3000-1117";
+            Assert.Equal(id, MitarbeiterDB.SetUser(user, "Start123"));
+
+            AbsenceUser read = MitarbeiterDB.GetUser(id, false, false, false, true, true);
+            Assert.Equal("Berg", read.SurName);
+            Assert.Equal("Anna", read.FirstName);
+            Assert.Equal("anna.berg@example.org", read.Email);
+            Assert.Equal(new DateTime(2021, 4, 1), read.EntryDate);
+            Assert.Equal(0, read.OrgUnit.ID);
+            Assert.True(read.IsActive);
+            Assert.Equal("S-1-5-21-1000-2000-3000-1117", read.NTSID);
+            Assert.Equal("Start123", MitarbeiterDB.GetUserPassword(id));
+            Assert.Contains(Am.GetUserList(1, 0), u => u.ID == id);
+
+            Assert.True(MitarbeiterDB.DeleteUser(id));
+            Assert.False(MitarbeiterDB.GetUser(id).Visible);
+            Assert.DoesNotContain(Am.GetUserList(1, 0), u => u.ID == id);
+            Assert.Contains(MitarbeiterDB.GetDeletedUserList(), u => u.ID == id);
+
+            MitarbeiterDB.RestorDeletedUser(id);
+            Assert.True(MitarbeiterDB.GetUser(id, false, false, false, false, true).Visible);
+        }
+
+        [Fact]
+        public void SavingWithoutPasswordKeepsTheStoredOneAndAnUnknownUserIsNotSaved()
+        {
+            ulong id = Employees.Create("Keller", "alt");
+            AbsenceUser user = MitarbeiterDB.GetUser(id, false, false, false, false, true);
+            user.FirstName = "Jonas";
+
+            Assert.Equal(id, MitarbeiterDB.SetUser(user, null));
+            Assert.Equal("Jonas", MitarbeiterDB.GetUser(id).FirstName);
+            Assert.Equal("alt", MitarbeiterDB.GetUserPassword(id));
+
+            Assert.Equal(0UL, MitarbeiterDB.SetUser(new AbsenceUser { ID = 987654321, SurName = "Niemand" }, "x"));
+            Assert.Throws<EvroLor.Common.Exceptions.UnknownUserException>(() => MitarbeiterDB.GetUser(987654321));
+        }
+
+        [Fact]
+        public void HiddenUsersAreListedOnlyWhenAskedFor()
+        {
+            ulong id = Employees.Create("Versteckt", null, null, false);
+
+            Assert.DoesNotContain(Am.GetUserList(1, 0), u => u.ID == id);
+            Assert.Contains(Am.GetUserList(0, 0), u => u.ID == id);
+            Assert.Contains(AbteilungDB.GetUserListLight(new EvroLor.UserManagement.OrganisationalUnit { ID = -1 }, 2, false), u => u.ID == id);
+            Assert.DoesNotContain(Am.GetUsersForLicenseStatistics(), u => u.ID == id);
+        }
+
+        [Fact]
+        public void WorkDaysOfAUserReplaceTheFormerOnes()
+        {
+            ulong id = Employees.Create("Teilzeit");
+            AbsenceUser user = MitarbeiterDB.GetUser(id);
+            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Montag, 480), new WorkDay(WorkWeekDay.Dienstag, 480) };
+            Assert.True(Am.SetUserWorkDays(user));
+            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Mittwoch, 240) };
+            Assert.True(Am.SetUserWorkDays(user));
+
+            WorkDayList days = Am.GetUserWorkDays(user);
+            Assert.Equal(new[] { WorkWeekDay.Mittwoch }, days.Select(d => d.WeekDay).ToArray());
+            Assert.Equal(240, days[0].WorkTime);
+            Assert.False(Am.IstHistorischeArbeitszeitAktiv(id));
+        }
+    }
+}
