@@ -7,6 +7,7 @@ using Xunit;
 
 namespace QuavaTor.Tests
 {
+    [Collection("Database")]
     public class AppLogManagerTests
     {
         [Fact]
