@@ -26,10 +26,17 @@ namespace QuavaTor.Businnes
         /// Subscribers get the label text as the sender and null event args; an empty string means
         /// the run has finished.
         /// </summary>
-        public event RoutedEventHandler InfoEnsureVacationYearChanged;
+        public event RoutedEventHandler InfoEnsureVacationYearChanged
+        {
+            // Kept in a Delegate field, so that the class loads where WPF is missing (the sync
+            // service under Mono); only subscribing and raising need the WPF type.
+            add { infoEnsureVacationYearChanged = Delegate.Combine(infoEnsureVacationYearChanged, value); }
+            remove { infoEnsureVacationYearChanged = Delegate.Remove(infoEnsureVacationYearChanged, value); }
+        }
+        private Delegate infoEnsureVacationYearChanged;
         private void RaiseEventInfoLabelChanged(string infoLabel)
         {
-            var handler = InfoEnsureVacationYearChanged;
+            var handler = (RoutedEventHandler)infoEnsureVacationYearChanged;
             if (handler != null) handler(infoLabel, null);
         }
         /// <summary>

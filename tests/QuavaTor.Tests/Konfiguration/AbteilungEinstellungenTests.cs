@@ -4,7 +4,9 @@ using Evrolor.CommonDatabase;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
 using EvroLor.CommonDatabase;
+using EvroLor.Utils;
 using EvroLor.Utils.ChangeLog;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.Konfiguration
@@ -30,33 +32,43 @@ namespace QuavaTor.Tests.Konfiguration
             };
         }
 
-        private static int AenderungenVon(string einstellung)
+        private static int AenderungenVon(int abteilungId, string einstellung)
         {
-            return ProtokollDB.GetChangeLogs(ChangeLogTyp.DepartmentConfig, ChangeLogSubTyp.AlleTypen, ChangeLogProperty.AlleEigenschaften)
-                .Count(l => l.ContextId == 0 && l.Parameters == einstellung);
+            return Facade.Instance.GetChangeLogs(ChangeLogTyp.DepartmentConfig, ChangeLogSubTyp.AlleTypen, ChangeLogProperty.AlleEigenschaften)
+                .Count(l => l.ContextId == (ulong)abteilungId && l.Parameters == einstellung);
         }
 
         [Fact]
         public void DepartmentSettingsAreSavedAndEachChangeIsLogged()
         {
-            Abteilung abteilung = new Abteilung { ID = 0 };
-            int vorher = AenderungenVon("UeberstundenMax");
+            // A new department, saved as the department dialog does.
+            int abteilungId = Facade.Instance.SetOrganisationalUnit(new AbsenceOrganisationalUnit
+            {
+                ID = -1,
+                Name = "Versand",
+                Parent = Facade.Instance.GetAbteilung(0),
+                ForeColor = System.Drawing.Color.Black,
+                BackColor = System.Drawing.Color.White
+            });
+            Assert.Equal("Versand", Facade.Instance.GetAbteilung(abteilungId).Name);
+            Abteilung abteilung = new Abteilung { ID = abteilungId, Bezeichnung = "Versand" };
 
-            Assert.True(EinstellungenDB.AbteilungEinstellungenSpeichern(Einstellungen(10.456), abteilung));
+            Assert.True(Facade.Instance.AbteilungEinstellungenSpeichern(Einstellungen(10.456), abteilung));
 
-            var gespeichert = EinstellungenDB.GetEinstellungenFuerKontext(0, KontextTyp.Abteilung, DateTimeOffset.Now);
-            Assert.Equal(10.46.ToString(), gespeichert.Value("UeberstundenMax"));
-            Assert.Equal("08:00", gespeichert.Value("AnfangsZeitText"));
-            Assert.Equal(vorher + 1, AenderungenVon("UeberstundenMax"));
+            AbteilungEinstellungen gespeichert = Facade.Instance.ErmittleAbteilungsEinstellungen((ulong)abteilungId);
+            Assert.Equal(10.46, gespeichert.UeberstundenMonatMax);
+            Assert.Equal("08:00", gespeichert.AnfangsZeitText);
+            Assert.Equal(5, gespeichert.Ruestzeit);
+            Assert.Equal(1, AenderungenVon(abteilungId, "UeberstundenMax"));
 
             // Saving the same values again changes nothing and logs nothing.
-            EinstellungenDB.AbteilungEinstellungenSpeichern(Einstellungen(10.456), abteilung);
-            Assert.Equal(vorher + 1, AenderungenVon("UeberstundenMax"));
+            Facade.Instance.AbteilungEinstellungenSpeichern(Einstellungen(10.456), abteilung);
+            Assert.Equal(1, AenderungenVon(abteilungId, "UeberstundenMax"));
 
-            EinstellungenDB.AbteilungEinstellungenSpeichern(Einstellungen(20), abteilung);
-            Assert.Equal("20", EinstellungenDB.GetEinstellungenFuerKontext(0, KontextTyp.Abteilung, DateTimeOffset.Now).Value("UeberstundenMax"));
-            ChangeLog letzte = ProtokollDB.GetChangeLogs(ChangeLogTyp.DepartmentConfig, ChangeLogSubTyp.AlleTypen, ChangeLogProperty.AlleEigenschaften)
-                .Where(l => l.Parameters == "UeberstundenMax").OrderBy(l => l.logId).Last();
+            Facade.Instance.AbteilungEinstellungenSpeichern(Einstellungen(20), abteilung);
+            Assert.Equal(20, Facade.Instance.ErmittleAbteilungsEinstellungen((ulong)abteilungId).UeberstundenMonatMax);
+            ChangeLog letzte = Facade.Instance.GetChangeLogs(ChangeLogTyp.DepartmentConfig, ChangeLogSubTyp.AlleTypen, ChangeLogProperty.AlleEigenschaften)
+                .Where(l => l.ContextId == (ulong)abteilungId && l.Parameters == "UeberstundenMax").OrderBy(l => l.logId).Last();
             Assert.Equal(10.46.ToString(), letzte.OldValue);
             Assert.Equal("20", letzte.NewValue);
         }

@@ -5,6 +5,7 @@ using Evrolor.Common.Core;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using Evrolor.Zeiterfassung.Data;
+using QuavaTor.Businnes;
 using QuavaTor.Tests.UserManagement;
 using Xunit;
 
@@ -30,7 +31,7 @@ namespace QuavaTor.Tests.Schichten
                 Dauer = 480,
                 ZeitprofilPrio = 1
             };
-            zp.ZeitprofilId = ZeitprofilDB.ZeitprofilErstellenAendern(zp);
+            zp.ZeitprofilId = Facade.Instance.ZeitprofilErstellenAendern(zp);
             return zp;
         }
 
@@ -39,7 +40,7 @@ namespace QuavaTor.Tests.Schichten
         {
             Zeitprofil zp = NeuesZeitprofil("F1");
 
-            Zeitprofil gelesen = ZeitprofilDB.ErmittleZeitprofil(zp.ZeitprofilId);
+            Zeitprofil gelesen = Facade.Instance.ErmittleZeitprofil(zp.ZeitprofilId);
             Assert.Equal("Frühschicht F1", gelesen.Bezeichnung);
             Assert.Equal(Tag.AddHours(6), gelesen.AZMontag.Von);
             Assert.Equal(Tag.AddHours(14), gelesen.AZMontag.Bis);
@@ -53,33 +54,33 @@ namespace QuavaTor.Tests.Schichten
         public void DeletedTimeProfileIsFoundByIdOnly()
         {
             Zeitprofil zp = NeuesZeitprofil("F2");
-            ZeitprofilDB.ZeitprofilLoeschen(zp.ZeitprofilId);
+            Facade.Instance.ZeitprofilLoeschen(zp.ZeitprofilId);
 
-            Assert.DoesNotContain(ZeitprofilDB.ErmittleAlleZeitprofile(), z => z.ZeitprofilId == zp.ZeitprofilId);
-            Assert.Contains(ZeitprofilDB.ErmittleAlleZeitprofile(true), z => z.ZeitprofilId == zp.ZeitprofilId);
-            Assert.NotNull(ZeitprofilDB.ErmittleZeitprofil(zp.ZeitprofilId));
-            Assert.Null(ZeitprofilDB.ErmittleZeitprofil(987654));
+            Assert.DoesNotContain(Facade.Instance.ErmittleAlleZeitprofile(), z => z.ZeitprofilId == zp.ZeitprofilId);
+            Assert.Contains(Facade.Instance.ErmittleAlleZeitprofile(true), z => z.ZeitprofilId == zp.ZeitprofilId);
+            Assert.NotNull(Facade.Instance.ErmittleZeitprofil(zp.ZeitprofilId));
+            Assert.Null(Facade.Instance.ErmittleZeitprofil(987654));
         }
 
         private static ulong NeueGruppe(string name, GruppenTyp typ)
         {
-            return GruppenDB.GruppeErstellenAendern(new Gruppe { Bezeichnung = name, Kommentar = "", Typ = typ });
+            return Facade.Instance.GruppeErstellenAendern(new Gruppe { Bezeichnung = name, Kommentar = "", Typ = typ });
         }
 
         [Fact]
         public void GroupWithMembersIsCreatedAndRead()
         {
             ulong gruppeId = NeueGruppe("Team Nord", GruppenTyp.Zeitarbeitgruppe);
-            Mitarbeiter anna = MitarbeiterDB.GetMitarbeiter(Employees.Create("Nordmann"));
+            Mitarbeiter anna = Facade.Instance.GetMitarbeiter(Employees.Create("Nordmann"));
             ulong ohneGruppe = Employees.Create("Suedmann");
 
-            GruppenDB.MitarbeiterGruppeZuordnen(gruppeId, new ObservableCollection<IKontext> { anna }, DateTimeOffset.Now.Date, null, true, null, null, 0, 0);
+            Facade.Instance.MitarbeiterGruppeZuordnen(gruppeId, new ObservableCollection<Mitarbeiter> { anna }, DateTimeOffset.Now.Date, null, true, null, null, 0, 0);
 
-            Assert.Equal("Team Nord", GruppenDB.ErmittleGruppe(gruppeId).Bezeichnung);
-            Assert.Equal(new[] { anna.ID }, GruppenDB.ErmittleZugeordneteMitarbeiter(gruppeId).Select(m => m.ID));
-            Assert.Contains(GruppenDB.ErmittleGruppenDesMitarbeiters(anna), g => g.GruppeId == gruppeId);
+            Assert.Equal("Team Nord", Facade.Instance.GetGruppe(gruppeId).Bezeichnung);
+            Assert.Equal(new[] { anna.ID }, Facade.Instance.ErmittleZugeordneteMitarbeiter(gruppeId).Select(m => m.ID));
+            Assert.Contains(Facade.Instance.ErmittleGruppenDesMitarbeiters(anna), g => g.GruppeId == gruppeId);
 
-            var verfuegbar = GruppenDB.ErmittleNichtZugeordneteMitarbeiter(gruppeId).Select(m => m.ID).ToList();
+            var verfuegbar = Facade.Instance.ErmittleNichtZugeordneteMitarbeiter(gruppeId).Select(m => m.ID).ToList();
             Assert.Contains(ohneGruppe, verfuegbar);
             Assert.DoesNotContain(anna.ID, verfuegbar);
         }
@@ -88,21 +89,21 @@ namespace QuavaTor.Tests.Schichten
         public void ShiftOfAGroupIsCreatedAndValidOnItsDaysOnly()
         {
             ulong gruppeId = NeueGruppe("Schichtgruppe A", GruppenTyp.ZeitprofilGruppe);
-            Zeitprofil zp = ZeitprofilDB.ErmittleZeitprofil(NeuesZeitprofil("S1").ZeitprofilId);
+            Zeitprofil zp = Facade.Instance.ErmittleZeitprofil(NeuesZeitprofil("S1").ZeitprofilId);
             DateTimeOffset von = new DateTimeOffset(2024, 3, 4, 0, 0, 0, TimeSpan.Zero);
 
             // A week of shift, then two days off (VersatzAmEnde 2).
-            ulong schichtId = SchichtDB.SchichtErstellen(gruppeId, zp, von, von.AddDays(30), true, null, null, 2, 1)[0];
+            ulong schichtId = Facade.Instance.SchichtErstellen(gruppeId, zp, von, von.AddDays(30), true, null, null, 2, 1);
 
-            Schicht schicht = SchichtDB.SchichtenErmitteln(gruppeId).Single();
+            Schicht schicht = Facade.Instance.SchichtenErmitteln(gruppeId).Single();
             Assert.Equal(schichtId, schicht.Id);
             Assert.Equal(zp.ZeitprofilId, schicht.ZeitprofilId);
-            Assert.Equal("Frühschicht S1", SchichtDB.ErmittleSchicht(schichtId).Bezeichnung);
-            Assert.Single(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 3, 6)));
-            Assert.Empty(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 3, 12)));
-            Assert.Single(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 3, 13)));
-            Assert.Empty(SchichtDB.ErmittleSchichtenDerGruppeGueltigAm(gruppeId, new DateTime(2024, 4, 20)));
-            Assert.DoesNotContain(SchichtDB.ErmittleNichtZugeordneteZeitprofile(gruppeId), z => z.ZeitprofilId == zp.ZeitprofilId);
+            Assert.Equal("Frühschicht S1", Facade.Instance.ErmittleSchicht(schichtId).Bezeichnung);
+            Assert.True(Facade.Instance.IstSchichtGueltigAmTag(schicht, new DateTime(2024, 3, 6)));
+            Assert.False(Facade.Instance.IstSchichtGueltigAmTag(schicht, new DateTime(2024, 3, 12)));
+            Assert.True(Facade.Instance.IstSchichtGueltigAmTag(schicht, new DateTime(2024, 3, 13)));
+            Assert.False(Facade.Instance.IstSchichtGueltigAmTag(schicht, new DateTime(2024, 4, 20)));
+            Assert.DoesNotContain(Facade.Instance.ErmittleNichtZugeordneteZeitprofile(gruppeId), z => z.ZeitprofilId == zp.ZeitprofilId);
         }
     }
 }
