@@ -9,7 +9,42 @@ namespace Evrolor.Common
     /// </summary>
     public class ArbeitszeitDefinition
     {
-        public ulong Id { get; set; }
+        public ArbeitszeitDefinition()
+        {
+        }
+
+        /// <summary>
+        /// A new definition for weekDay, valid from today, active and shown, with the hours and
+        /// leave deduction that the department's work days give that weekday (0 hours, 100 %
+        /// deduction when the department has none for it), counted in full.
+        /// </summary>
+        public ArbeitszeitDefinition(WorkDayList abteilungWorkDays, WorkWeekDay weekDay)
+        {
+            WeekDay = weekDay;
+            ValidFrom = DateTime.Today;
+            Prozentual = 100;
+            AbzugProzent = 100;
+            Aktiv = true;
+            IsVisible = true;
+            IsSomethingChanged = true;
+            if (abteilungWorkDays != null)
+            {
+                foreach (WorkDay day in abteilungWorkDays)
+                {
+                    if (day.WeekDay == weekDay)
+                    {
+                        WorkTime = day.WorkTime / 60.0;
+                        AbzugProzent = day.AbzugProzent;
+                        break;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The stored ID; null while the definition is not saved.
+        /// </summary>
+        public ulong? Id { get; set; }
 
         public ulong userID { get; set; }
 
@@ -35,6 +70,27 @@ namespace Evrolor.Common
         public bool IsVisible { get; set; }
 
         public bool IsReadyForDelete { get; set; }
+
+        /// <summary>
+        /// Whether the leave-deduction field is shown for the definition.
+        /// </summary>
+        public bool IsAbzugVisibility { get; set; }
+
+        /// <summary>
+        /// The hours that count: WorkTime reduced to Prozentual percent (8 h at 50 % gives 4).
+        /// </summary>
+        public double BerechnenSt
+        {
+            get { return WorkTime * Prozentual / 100; }
+        }
+
+        /// <summary>
+        /// A copy of the definition with all its values.
+        /// </summary>
+        public ArbeitszeitDefinition Clone()
+        {
+            return (ArbeitszeitDefinition)MemberwiseClone();
+        }
 
         /// <summary>
         /// WorkTime in whole minutes, as stored (7.5 h gives 450).

@@ -10,7 +10,12 @@ namespace Evrolor.Common
 
         public string ID { get; }
 
-        public string Description { get; }
+        public string Description { get; private set; }
+
+        /// <summary>
+        /// 0 for a right of the user management, 1 for an extra right of the time tracking.
+        /// </summary>
+        public int RightTyp { get; set; }
 
         /// <summary>
         /// Changing the value marks the right as changed.
@@ -28,15 +33,40 @@ namespace Evrolor.Common
             }
         }
 
+        /// <summary>
+        /// The right for a three-state view: null when it comes from a parent unit, else whether
+        /// it is allowed.
+        /// </summary>
+        public bool? AllowedVM
+        {
+            get { return ThroughInheritance ? (bool?)null : Allowed; }
+        }
+
         public bool IsChanged { get; set; }
 
         public bool ThroughInheritance { get; set; }
 
         public string SourceOfInheritance { get; set; }
 
+        /// <summary>
+        /// The right as the user management stores it (unit and user rights).
+        /// </summary>
+        public static implicit operator EvroLor.UserManagement.Authorisation(AuthorisationVM vm)
+        {
+            return new EvroLor.UserManagement.Authorisation { ID = vm.ID, Description = vm.Description, Allowed = vm.Allowed };
+        }
+
         public AuthorisationVM(string id, string description)
         {
             ID = id;
+            Description = description;
+        }
+
+        /// <summary>
+        /// Replaces the description, e.g. with its translation.
+        /// </summary>
+        public void setDescription(string description)
+        {
             Description = description;
         }
 

@@ -52,6 +52,17 @@ namespace Evrolor.Common
         public DeputyStatus deputyStatus4 { get; set; }
         public DeputyStatus deputyStatus5 { get; set; }
 
+        /// <summary>
+        /// The status id as the entry has it, kept when the lists of the planner show another
+        /// status in ActualStatus (e.g. a deputy request).
+        /// </summary>
+        public string ActualStatusOriginal { get; set; }
+
+        /// <summary>
+        /// Ticked in the entry lists of the planner.
+        /// </summary>
+        public bool IsChecked { get; set; }
+
         public CalendarEntryLight()
         {
         }
@@ -133,6 +144,74 @@ namespace Evrolor.Common
         public bool isDeputy(ulong userId)
         {
             return DeputyId == userId || Deputy2Id == userId || Deputy3Id == userId || Deputy4Id == userId || Deputy5Id == userId;
+        }
+
+        /// <summary>
+        /// Approved.
+        /// </summary>
+        public bool IsCompleted
+        {
+            get { return ActualStatus != null && ActualStatus.StringId == "APPROVAL"; }
+        }
+
+        /// <summary>
+        /// Waiting for a decision: applied for and not yet decided (partly approved or approved
+        /// by a deputy only), or an application to cancel.
+        /// </summary>
+        public bool IsPending
+        {
+            get
+            {
+                if (ActualStatus == null)
+                {
+                    return false;
+                }
+                string status = ActualStatus.StringId;
+                return status == "APPLICATION" || status == "PARTIALAPPROVAL" || status == "DEPUTYAPPROVAL" || status == "CANCELAPPLICATION";
+            }
+        }
+
+        /// <summary>
+        /// Whether the entry touches the period from von to bis (bis not included).
+        /// </summary>
+        public bool IsInPeriod(DateTime von, DateTime bis)
+        {
+            return EntryStart < bis && EntryEnd >= von;
+        }
+
+        /// <summary>
+        /// Whether deputies have to approve the entry: the setting deputyApprovals is on and the
+        /// entry has a deputy. user is the entry's user; the rule does not depend on it.
+        /// </summary>
+        public bool isDeputyMustApprove(bool deputyApprovals, AbsenceUser user)
+        {
+            return deputyApprovals && DeputyId.HasValue && DeputyId.Value != 0;
+        }
+
+        /// <summary>
+        /// Whether the user is a deputy of the entry who is asked to accept it (REQUEST).
+        /// </summary>
+        public bool isDeputyAndApplication(ulong userId)
+        {
+            return GetDeputyStatus(userId) == DeputyStatus.REQUEST;
+        }
+
+        /// <summary>
+        /// Whether the user is a deputy of the entry who has accepted it (APPROVE).
+        /// </summary>
+        public bool isDeputyAndApproval(ulong userId)
+        {
+            return GetDeputyStatus(userId) == DeputyStatus.APPROVE;
+        }
+
+        private DeputyStatus? GetDeputyStatus(ulong userId)
+        {
+            if (DeputyId == userId) return deputyStatus1;
+            if (Deputy2Id == userId) return deputyStatus2;
+            if (Deputy3Id == userId) return deputyStatus3;
+            if (Deputy4Id == userId) return deputyStatus4;
+            if (Deputy5Id == userId) return deputyStatus5;
+            return null;
         }
 
         /// <summary>

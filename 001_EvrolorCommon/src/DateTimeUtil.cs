@@ -14,6 +14,14 @@ namespace Evrolor.Common
         }
 
         /// <summary>
+        /// A copy of the date (null stays null).
+        /// </summary>
+        public static DateTime? Clone(this DateTime? datum)
+        {
+            return datum.HasValue ? new DateTime(datum.Value.Ticks, datum.Value.Kind) : (DateTime?)null;
+        }
+
+        /// <summary>
         /// ISO 8601 week number: the week belongs to the year of its Thursday, so 30 Dec 2024
         /// is in week 1 (of 2025).
         /// </summary>
@@ -40,9 +48,18 @@ namespace Evrolor.Common
             return GetFirstDayOfWeek(datum).AddDays(6);
         }
 
-        public static DateTime GetFirstDayOfMonth(DateTime datum)
+        public static DateTime GetFirstDayOfMonth(this DateTime datum)
         {
             return new DateTime(datum.Year, datum.Month, 1);
+        }
+
+        /// <summary>
+        /// The number of calendar months from von to bis, counted by month alone (15 Jan to
+        /// 1 Mar gives 2); negative when bis lies before von.
+        /// </summary>
+        public static int MonthDifference(DateTime von, DateTime bis)
+        {
+            return (bis.Year - von.Year) * 12 + bis.Month - von.Month;
         }
 
         /// <summary>
@@ -54,11 +71,57 @@ namespace Evrolor.Common
         }
 
         /// <summary>
+        /// 1 January of the year, at 00:00.
+        /// </summary>
+        /// <summary>
+        /// Easter Sunday of the year (Gregorian calendar).
+        /// </summary>
+        public static DateTime GetEasterOfYear(int year)
+        {
+            int a = year % 19;
+            int b = year / 100;
+            int c = year % 100;
+            int d = b / 4;
+            int e = b % 4;
+            int f = (b + 8) / 25;
+            int g = (b - f + 1) / 3;
+            int h = (19 * a + b - d - g + 15) % 30;
+            int i = c / 4;
+            int k = c % 4;
+            int l = (32 + 2 * e + 2 * i - h - k) % 7;
+            int m = (a + 11 * h + 22 * l) / 451;
+            int month = (h + l - 7 * m + 114) / 31;
+            int day = (h + l - 7 * m + 114) % 31 + 1;
+            return new DateTime(year, month, day);
+        }
+
+        public static DateTime GetStartOfYear(int year)
+        {
+            return new DateTime(year, 1, 1);
+        }
+
+        /// <summary>
+        /// The last millisecond of the year.
+        /// </summary>
+        public static DateTime GetEndOfYear(int year)
+        {
+            return GetStartOfYear(year).AddYears(1).AddMilliseconds(-1);
+        }
+
+        /// <summary>
         /// The last millisecond of the month.
         /// </summary>
         public static DateTime GetEndOfMonth(DateTime datum)
         {
             return GetFirstDayOfMonth(datum).AddMonths(1).AddMilliseconds(-1);
+        }
+
+        /// <summary>
+        /// The day at 00:00.
+        /// </summary>
+        public static DateTime GetStartOfDay(this DateTime zeitpunkt)
+        {
+            return zeitpunkt.Date;
         }
 
         public static DateTimeOffset GetStartOfDay(DateTimeOffset zeitpunkt)

@@ -34,6 +34,11 @@ namespace Evrolor.Common
         public ObservableCollection<SkillVM> SkillsVM { get; } = new ObservableCollection<SkillVM>();
 
         /// <summary>
+        /// The two texts of the yes/no choice the skill list shows for a category (yes first).
+        /// </summary>
+        public string[] cboYesNo { get; } = new string[2];
+
+        /// <summary>
         /// The root of a tree; it holds the category nodes.
         /// </summary>
         public SkillVM()

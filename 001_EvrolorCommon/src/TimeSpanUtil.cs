@@ -38,5 +38,30 @@ namespace Evrolor.Common
             TimeSpan betrag = dauer.Duration();
             return vorzeichen + ((long)betrag.TotalHours).ToString() + ":" + betrag.Minutes.ToString("00");
         }
+
+        /// <summary>
+        /// Hours given as a number (5.25) shown as getTimespanFormatted shows them ("5:15").
+        /// </summary>
+        public static string GetTimespanFormatted(decimal stunden, bool industrieZeit)
+        {
+            return getTimespanFormatted(FromDoubleHours((double)stunden), industrieZeit);
+        }
+
+        /// <summary>
+        /// Hours and minutes without a sign for positive values ("7:30", "-1:05").
+        /// </summary>
+        public static string ToHourMinuteString(TimeSpan dauer)
+        {
+            return getTimespanFormatted(dauer, false);
+        }
+
+        /// <summary>
+        /// A balance in hours and minutes with its sign: "+7:30", "-1:05", "0:00".
+        /// </summary>
+        public static string ToSignedHourMinuteString(this TimeSpan dauer)
+        {
+            string text = getTimespanFormatted(dauer, false);
+            return dauer > TimeSpan.Zero ? "+" + text : text;
+        }
     }
 }

@@ -1,8 +1,12 @@
+using System.ComponentModel;
+
 namespace Evrolor.Common
 {
     /// <summary>
     /// The global parameters of the suite. Their description (the name) is the parameter's key in
-    /// the database.
+    /// the database. Some settings have a German-named member (read by the global settings
+    /// dialog) next to the English-named one (written by it and read by the business layer); the
+    /// German member carries the English key as its Description, so both use one parameter.
     /// </summary>
     public enum UM4GlobaleEinstellung
     {
@@ -13,23 +17,34 @@ namespace Evrolor.Common
         ASISTENT_CAN_OWN_ENTRY_EDIT,
         ASISTENT_CAN_PROJEKT_EDIT,
         AbteilungsleiterDarfUrlaubsInformationenBearbeiten,
+        [Description("COLLIDES_WITH_ABSENCE_EXCLUSIONS_ACTION")]
         AbwesenheitAXOEAusschlussTyp,
+        [Description("OUTSIDE_OF_EMPLOYMENT_DATES")]
         AbwesenheitEintragAusserhalbderMitarbeiterEinsatzzeitTyp,
+        [Description("DOES_NOT_FULFILL_QUALIFICATIONS_ACTION")]
         AbwesenheitQualifikationenTypNotwendigkeit,
+        [Description("DISPLAY_ADDMONTH_IN_WEB")]
         AbwesenheitenInDenAnwesenheitstafelAnzeigenDiesLaufendenMonat,
         AbwesenheitenUeberstundenAnzeigen,
+        [Description("MANAGER_CAN_EDIT_OWN_PROPERTIES")]
         AdministratorKeineVerwaltungsrechteVorhanden,
         AdvancedMode,
         AlleDarfenUeberstundenSeheninApp,
         AnzeigeGeburtstag,
         AnzeigeJubilaum,
+        [Description("ASISTENT_CAN_ENTRY_VIEW")]
         AssistentDarfAbwesenheitenAnsehen,
+        [Description("ASISTENT_CAN_ENTRY_EDIT")]
         AssistentDarfAbwesenheitenBearbeiten,
+        [Description("ASISTENT_CAN_OWN_ENTRY_EDIT")]
         AssistentDarfEigeneAbwesenheitenBearbeiten,
+        [Description("ASISTENT_CAN_PROJEKT_EDIT")]
         AssistentDarfProjektkontenAndern,
         BEFORE_DEPUTY_DEACTIVATE,
         BP_APROVE_DAY_BY_DAY,
+        [Description("CALCULATE_LEAVE_REQUESTS")]
         BelegungenAnfordernWennReservekontostand0ist,
+        [Description("MALUALTYPS_ENABLE")]
         BenutzerEinstellungenManualTypFuerAbwesenheitAktivieren,
         Berchtstandard,
         CALCULATE_LEAVE_REQUESTS,
@@ -52,11 +67,13 @@ namespace Evrolor.Common
         DOES_NOT_FULFILL_QUALIFICATIONS_ACTION,
         DefaultHolidayDateList,
         DemoModulValidityLimit,
+        [Description("IMPORT_AU_KRANK")]
         EAU_Abwesenheit,
         EDIT_MAIL_TEMPLATE,
         ENTRY_REQUEST_CONFIRMATIONS,
         ErweiterteJahresurlaubsverwaltung,
         ErweiterteUrlaub,
+        [Description("ENTRY_REQUEST_CONFIRMATIONS")]
         ErweitertemBestaetigungsprozess,
         FiscalYearBegin,
         FreizeitausgleichBugFix,
@@ -65,8 +82,10 @@ namespace Evrolor.Common
         GS_GlobaleVersion,
         GS_ProduktUpdateWithChoice,
         GS_ProduktVersion,
+        [Description("DISPLAY_ANNIVERSARIES")]
         GeburtstagEinlogbereichAnAnwesenheitstafelAnzeigen,
         GenehmigteTageTageVerfuegbarkeitBerechnen,
+        [Description("DEPUTY_MUST_APPROVE")]
         GenehmigungenDurchStellvertreterBestaetigen,
         GlobalSchichtenAktiv,
         GlobalStartDatum,
@@ -81,7 +100,9 @@ namespace Evrolor.Common
         HALF_DAY_COLLEAGUE82,
         HOLYDAY_LIST,
         HistorischesModulEinstellung,
+        [Description("HOLYDAY_LIST")]
         ID_LOKALE_FEIERTAGE,
+        [Description("NoAbsenceEmployee")]
         ID_MITARBEITER_SPLIT,
         IMPORT_AU_KRANK,
         INSERT_IN_SHADOW_TABELLE,
@@ -90,8 +111,11 @@ namespace Evrolor.Common
         ISOCardIDInvert,
         InfoBoardVisible,
         InfoBoard_ShowInMenu,
+        [Description("NOTIFY_ALL_ALS_ON_ABSENCE")]
         InformAlsUeberNeueAbwesendheiten,
+        [Description("BEFORE_DEPUTY_DEACTIVATE")]
         InformStellVertreterUeberAnstehendeBenachrichtigungen,
+        [Description("SEND_DEPUTY_MESSAGE_AFTER_APPROVAL")]
         InformStellVertreterUeberDieEntscheidung,
         IsZEGLOBALGESTATTET,
         JahresUrlaubBerechnungParameter,
@@ -105,9 +129,13 @@ namespace Evrolor.Common
         LEADER_CAN_OWN_ENTRY_EDIT,
         LEADER_CAN_PROJEKT_EDIT,
         LEAVETYPE_FROM_PREVIOUS,
+        [Description("LEADER_CAN_ENTRY_VIEW")]
         LeiterDarfAbwesenheitenAnsehen,
+        [Description("LEADER_CAN_ENTRY_EDIT")]
         LeiterDarfAbwesenheitenBearbeiten,
+        [Description("LEADER_CAN_OWN_ENTRY_EDIT")]
         LeiterDarfEigeneAbwesenheitenBearbeiten,
+        [Description("LEADER_CAN_PROJEKT_EDIT")]
         LeiterDarfProjektkontenAndern,
         LetztesJahr,
         Licens_FullSuiteDemoStartDate,
@@ -121,15 +149,22 @@ namespace Evrolor.Common
         MANAGER_CAN_EDIT_OWN_PROPERTIES,
         MAX_OVERTIME_ACTION,
         MAX_OVERTIME_OVERCHARGE,
+        [Description("EDIT_MAIL_TEMPLATE")]
         MailvorlageRegistrierung,
+        [Description("MANAGER_CAN_EDIT_EMPLOYEE_PROPERTIES")]
         ManagerDarfBenutzerEigenschaftenVerwalten,
+        [Description("MANAGER_CAN_APPROVE_OWN_ENTRIES")]
         ManagerDarfEigeneBuchungenGenehmigen,
+        [Description("MANAGER_CAN_EDIT_ORGUNIT_PROPERTIES")]
         ManagerDarfOEigenschaftenVerwalten,
         ManningCountApplications,
         ManningCountHalfDays,
         MaximaleArbeitszeit,
+        [Description("MAX_OVERTIME_ACTION")]
         MaximaleUeberstundenbuffer,
+        [Description("MAX_OVERTIME_OVERCHARGE")]
         MaximaleUeberstundenstufe,
+        [Description("REQUIRE_ABSENT_APPROVAL")]
         MitarbeitereintragMussImmerVomLeiterBestaetigtWerden,
         NOTIFY_ALL_ALS_ON_ABSENCE,
         NO_PICTURE,
@@ -142,7 +177,9 @@ namespace Evrolor.Common
         PICTURE_ONLY,
         Personalplaung_AppAbstimmung,
         PositionenProtokoll_AnzeigeInformationstafel,
+        [Description("PERMISSION_INHERITANCE")]
         PositionsberechtigungenSindIdentischMitDenGruppenberechtigungen,
+        [Description("PERMISSION_INHERITANCE_EMAIL")]
         PositionsmailgruppenSindIdentischMitDenGruppenmailgruppen,
         PublicFolderDomain,
         PublicFolderPassword,
@@ -164,7 +201,9 @@ namespace Evrolor.Common
         STOP_CALENDARENTRY_DEPUTY,
         SUBSTITUTE_INHERITS_USER_RIGHTS,
         SYNC_LOCAL,
+        [Description("SHIFT_MODULE")]
         SchichtenModulSperren,
+        [Description("BP_APROVE_DAY_BY_DAY")]
         SerientifizierungNurLeiterAusgewaehlterPositionen,
         ShadowTabelleEndDate,
         ShadowTabelleInterval,
@@ -172,21 +211,29 @@ namespace Evrolor.Common
         ShadowTabellePreCalculated,
         ShadowTabelleStartDate,
         ShowDeputyColumnInOverview,
+        [Description("DEFAULT_CALENDAR_ENTRY_TYP")]
         Standard_Abwesenheit,
+        [Description("PICTURE_ONLY")]
         StandardfuerBilderGlobalBenutzerBild,
+        [Description("NO_PICTURE")]
         StandardfuerBilderGlobalKeinBild,
+        [Description("COMMON_PICTURE")]
         StandardfuerBilderGlobalUnternehmensBild,
+        [Description("SUBSTITUTE_INHERITS_USER_RIGHTS")]
         StellvertreterErbenDieRechteDerVertrteBenutzer,
         StellvertreterGenehmigungDurchAnderenFührenden,
         Stellvertretung_MussFreigegebenWerden,
         SuiteVersion,
         SyncDiensteAktiv,
+        [Description("SYNC_LOCAL")]
         SyncRootInformationsRekursiv,
         SyncServiceLocalRegCopiedToXML,
         SyncServiceLocalRegCopyedToSyncService,
         SyncServiceTemplateMigration,
+        [Description("COLLIDES_WITH_DEPUTY_ACTION")]
         SystemmeldungenTypKonfliktmitStellvertreterleaveentry,
         TA_CAN_EDIT_EMPLOYEE_PROPERTIES,
+        [Description("DISPLAY_BIRTHDAYS")]
         TerminkalenderEintraegeIHROEEinlogbereichAnAnwesenheitstafelAnzeigen,
         UM4_PERMISSION_INHERITANCE,
         UM4_UNITEDIT_LEADERPERMITTED,
@@ -208,12 +255,15 @@ namespace Evrolor.Common
         UmFeiertageKurzbezeichnung,
         UmFeiertageZeitBis,
         UmFeiertageZeitVon,
+        [Description("ROUND_UP_ANNUAL_LEAVE")]
         UrlaubImportMitRundenInEinerBelegung,
         UrlaubsInformationenDetailliertAnzeigen,
         Urlaubserechnungsmodi,
         UrlaubskalenderFeiertageVorrangVor,
         UrlaubskalenderSonntageVorrangVor,
+        [Description("OVERRUN_INTO_NEXT_YEAR")]
         VerfalleneUrlaubstageUeberziehbar,
+        [Description("DISPLAY_REMAINING_ANNUAL_LEAVE")]
         VonFristenDarfManVorverfallVormerken,
         VorgesetzterDarfUrlaubsInformationenAllgemeinBearbeiten,
         VorgesetzterDarfUrlaubsInformationenBearbeiten,
@@ -227,6 +277,7 @@ namespace Evrolor.Common
         ZeiterfCardReaderFormat,
         ZeiterfCardReaderStorageFormatIsBigEndian,
         ZeiterfassungAbsenceKrankheitImportAU,
+        [Description("TA_CAN_EDIT_EMPLOYEE_PROPERTIES")]
         ZeiterfassungsManagerKannAnwenderBearbeiten,
         Zeitwirtschaft_GenehmigteRequests__Siehe_auch_Abwesenheiten,
         kdZeitmodellFeiertageFarbe,

@@ -7,6 +7,11 @@ namespace Evrolor.Common
     /// </summary>
     public class UserAttributeVM : UserAttribute
     {
+        /// <summary>
+        /// The two texts of the yes/no choice the attribute lists show (yes first).
+        /// </summary>
+        public string[] cboYesNo { get; } = new string[2];
+
         public UserAttributeVM()
         {
         }

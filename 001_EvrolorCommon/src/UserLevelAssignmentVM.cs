@@ -26,6 +26,14 @@ namespace Evrolor.Common
             get { return ZugewiesenAbteilungId != AngezeigteAbteilungId; }
         }
 
+        /// <summary>
+        /// A user newly assigned to the unit that is shown.
+        /// </summary>
+        public UserLevelAssignmentVM(AbsenceUser user, EvroLor.UserManagement.OrganisationalUnit unit)
+            : this(user, unit.ID, unit.Name, unit.ID)
+        {
+        }
+
         public UserLevelAssignmentVM(AbsenceUser user, int zugewiesenAbteilungId, string zugewiesenAbteilungName, int angezeigteAbteilungId)
         {
             User = user;

@@ -295,7 +295,8 @@ CREATE TABLE [dbo].[DateList] (
     [dateListName] nvarchar(200) NOT NULL,
     [ownerUserID] bigint NOT NULL DEFAULT (0),
     [backColor] int NOT NULL DEFAULT (-1),
-    [foreColor] int NOT NULL DEFAULT (-16777216)
+    [foreColor] int NOT NULL DEFAULT (-16777216),
+    [laenderRegionCode] nvarchar(20) NULL
 )
 GO
 

@@ -18,6 +18,11 @@ namespace EvroLor.CommonDatabase
 
         private static object syncRoot = new object();
 
+        /// <summary>
+        /// The lock the working-time definition caches are changed under (one for both caches).
+        /// </summary>
+        public object AZDef_lock { get { return EvroLor.Utils.DBCache.Instance.AZDefinition_lock; } }
+
         public Dictionary<string, List<Evrolor.Common.ArbeitszeitDefinition>> AZDefinitionenDerWochentage { get; set; } = new Dictionary<string,List<Evrolor.Common.ArbeitszeitDefinition>>();
 
         #endregion

@@ -117,7 +117,7 @@ namespace EvroLor.CommonDatabase
             cmd.Parameters.Add("@GEMEINSAM", SqlDbType.Int).Value = (int)SicherGruppeTyp.Gemeinsam;
             List<SicherGruppe> gruppen = DbBefehl.Read(cmd, "FehlerDbLoadSicherGruppenAll", r => NeueGruppe(r, false));
             // A new group joins the groups of the user being edited; these belong to the full list.
-            SicherGruppe.UserSicherGruppen.RemoveAll(g => gruppen.Contains(g));
+            SicherGruppe.UserSicherGruppen?.RemoveAll(g => gruppen.Contains(g));
             SicherGruppe.AllSicherGruppen.Clear();
             SicherGruppe.AllSicherGruppen.AddRange(gruppen);
         }

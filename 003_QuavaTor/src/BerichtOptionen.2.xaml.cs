@@ -6,10 +6,7 @@ using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Property;
 using EvroLor.Utils.SyncService;
-using EvrolorUtils;
 using QuavaTor.Businnes;
-using AbsenceManagement;
-using AbsenceManagement.UIControls.DateRangeSelector;
 using Evrolor.Suite.Core.Services;
 using System;
 using System.Collections.Generic;
@@ -22,6 +19,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Media.Effects;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 
 namespace QuavaTor
 {
@@ -94,12 +92,12 @@ namespace QuavaTor
                 {
                     // If no delivery type is stored, the default is Directo. A stored value that
                     // is neither Directo nor EMail leaves both radio buttons as they are.
-                    ToSentTyp targetOption = (ToSentTyp)settings.ToInt(SyncSettingsEnum.ToSentTyp, (int)ToSentTyp.Directo);
-                    if (targetOption == ToSentTyp.Directo)
+                    ToSentTyp targetOption = (ToSentTyp)settings.ToInt(SyncSettingsEnum.ToSentTyp, (int)ToSentTyp.AllUsers);
+                    if (targetOption == ToSentTyp.AllUsers)
                     {
                         rcbDirectoBerichtUser.IsChecked = true;
                     }
-                    else if (targetOption == ToSentTyp.EMail)
+                    else if (targetOption == ToSentTyp.MitarbeiterAus)
                     {
                         rcbManualSelect.IsChecked = true;
                         var sentToIdList = syncServiceJob.HasObjectsList.GetToSentIdList();
@@ -189,7 +187,7 @@ namespace QuavaTor
                 // when it shows the panel.
                 foreach (SkillVM item in skillsListVM)
                 {
-                    if (skillIdList.Exists((t) => t == ((Skill)item).ID))
+                    if (skillIdList.Exists((t) => t == item.ID))
                     {
                         item.isChecked = true;
                     }
@@ -432,7 +430,7 @@ namespace QuavaTor
                             rcbExcel.IsChecked = true;
                         }
                         break;
-                    case BerichteFileTyp.ExcelWerte:
+                    case BerichteFileTyp.EXCELXML:
                         {
                             rcbExcelWerte.IsChecked = true;
                         }
@@ -560,7 +558,7 @@ namespace QuavaTor
             {
                 // Only visible boolean properties get a yes/no control. All other property types
                 // are skipped.
-                if (item.DataType == PropertyDataType.Bool && item.IsVisible)
+                if (item.DataType == PropertyDataType.Boolean && item.IsVisible)
                 {
                     StackPanel horizontal = new StackPanel();
                     horizontal.Height = 30;

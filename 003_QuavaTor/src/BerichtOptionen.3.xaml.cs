@@ -356,9 +356,9 @@ namespace QuavaTor
                     {
                         // If neither radio button is checked, sending directly to the employee is
                         // the default.
-                        ToSentTyp checkToSentTyp = ToSentTyp.DirectToMitarbeiter;
-                        if (rcbDirectoBerichtUser.IsChecked == true) { checkToSentTyp = ToSentTyp.DirectToMitarbeiter; }
-                        else if (rcbManualSelect.IsChecked == true) { checkToSentTyp = ToSentTyp.ManuallyElement; }
+                        ToSentTyp checkToSentTyp = ToSentTyp.AllUsers;
+                        if (rcbDirectoBerichtUser.IsChecked == true) { checkToSentTyp = ToSentTyp.AllUsers; }
+                        else if (rcbManualSelect.IsChecked == true) { checkToSentTyp = ToSentTyp.MitarbeiterAus; }
                         berichtsparameter.Add("ToSentTyp", (int)checkToSentTyp);
                     }
 

@@ -3,14 +3,11 @@ namespace QuavaTor
     using System.ComponentModel;
     using System.Windows.Controls;
 
-    using UMLib;
     using Evrolor.Zeiterfassung.Data;
     using Evrolor.Zeiterfassung.Logic;
     using QuavaTor.Businnes;
     using QuavaTor.Common;
     using QuavaTor.MWTabs.Tools;
-    using QuavaTor.Utils;
-    using Evrolor.Utils.Changes;
     using EvroLor;
     using QuavaTor.Core;
     using QuavaTor.Properties;
@@ -25,13 +22,10 @@ namespace QuavaTor
     using EvroLor.Utils.SyncService;
     using EvroLor.Utils;
     using Evrolor.Suite.Core.Services;
-    using EvroLor.Open.Tools.Excel;
     using System.Windows.Controls.Primitives;
-    using Evrolor.Zeiterfassung.Data.TemplateClasses;
     using System.Linq;
-    using Zeiterfassung.DataAccess.Services;
+    using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 
-    using MessageBox = QuavaTor.Core.WpfMessageBox;
     /// <summary>
     /// Interaction logic for BerichtOptionen.xaml
     /// </summary>
@@ -436,7 +430,7 @@ namespace QuavaTor
             // under icAnwAbw must carry an EvrolorAnAbwesenheitPresentationElement in Tag,
             // otherwise the cast or the Name access throws. Matching is by Name, and only the
             // first match is set.
-            IEnumerable<CheckBox> chkAnAbwesenheiten = GuiService.FindVisualChildren<CheckBox>(icAnwAbw);
+            IEnumerable<CheckBox> chkAnAbwesenheiten = Services.GUIServices.FindVisualChildren<CheckBox>(icAnwAbw);
             foreach (EvrolorAnAbwesenheitPresentationElement anAbwesenheit in this.AnAbwesenheiten) {
                 foreach (CheckBox chk in chkAnAbwesenheiten) {
                     if(((EvrolorAnAbwesenheitPresentationElement)chk.Tag).Name.Equals(anAbwesenheit.Name)){

@@ -1,19 +1,12 @@
 using Evrolor.Common;
-using Evrolor.Common.Beans;
 using Evrolor.Common.Core;
-using Evrolor.Suite.Common;
 using Evrolor.Suite.Core.Services;
-using Evrolor.WPF.Controls.Models;
-using EvroLor.KeymanagementNS;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
-using QuavaTor.SyncService;
 using Microsoft.Win32;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;
-using Stimulsoft.Report.Quality;
-using Stimulsoft.Report.Viewer;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -49,8 +42,8 @@ namespace QuavaTor
             {
                 // Each of the six intervals enables the same controls. Any other interval value
                 // changes nothing.
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     sbtnYearCurrent.IsEnabled = true;
@@ -65,8 +58,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.STAMMDATEN_EXCEL)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     // The master data and evaluation Excel reports offer only the current and last
@@ -84,8 +77,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.REDUZIERTE_STAMMDATEN_EXCEL)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     sbtnYearCurrent.IsEnabled = false;
@@ -102,8 +95,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.AUSWERTUNG_EXCEL)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     sbtnYearCurrent.IsEnabled = false;
@@ -125,8 +118,8 @@ namespace QuavaTor
                 bericht == BerichtTyp.ARBEITSZEIT_MIT_UHRZEIT_PDF
                 )
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     // For the working time reports, the relative range replaces the from and to
@@ -137,8 +130,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.JUBILÄENLISTE)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     // The week buttons are not set here, so for the anniversary list they keep
@@ -154,8 +147,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.JAHRESKALENDER)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     spVon.IsEnabled = false;
@@ -170,8 +163,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.MONATSKALENDER)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     // For the month calendar, the fixed year, month and month count inputs are
@@ -189,8 +182,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.KRANKHEITSTAGE)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     // For sick days, as for the daily balance below, only the year buttons keep
@@ -207,8 +200,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.ANWESENHEITSLISTE)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     // For the attendance list, the calendar week pickers and their text fields are
@@ -223,8 +216,8 @@ namespace QuavaTor
             }
             else if (bericht == BerichtTyp.TAGESSALDO)
             {
-                if (interval == EvroLor.Utils.SyncService.Interval.Day || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Week || interval == EvroLor.Utils.SyncService.Interval.Month ||
-                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Year)
+                if (interval == EvroLor.Utils.SyncService.Interval.Täglich || interval == EvroLor.Utils.SyncService.Interval.TwoWeek || interval == EvroLor.Utils.SyncService.Interval.Wöchentlich || interval == EvroLor.Utils.SyncService.Interval.Monatlich ||
+                    interval == EvroLor.Utils.SyncService.Interval.Quarter || interval == EvroLor.Utils.SyncService.Interval.Jährlich)
                 {
                     spRelativeView.IsEnabled = true;
                     spJahrForJahresKalendar.IsEnabled = false;
@@ -499,31 +492,31 @@ namespace QuavaTor
             // Seven fixed statuses, listed in display order. Each one's code is the enum name and
             // its caption is the localized text.
             var statusName = SuiteI18N.Res("CalendarEntryChangeTypeAPPLICATION");
-            CalendarEntryChange entry1 = new CalendarEntryChange(CalendarEntryChange.Type.APPLICATION.ToString(), statusName, DateTime.Now, null);
+            CalendarEntryChange entry1 = new CalendarEntryChange(EvroLor.AbsenceManagement.CalendarEntryChangeTypes.APPLICATION, statusName, DateTime.Now, null);
             listStatuses.Add(entry1);
 
             statusName = SuiteI18N.Res("CalendarEntryChangeTypeAPPROVAL");
-            CalendarEntryChange entry2 = new CalendarEntryChange(CalendarEntryChange.Type.APPROVAL.ToString(), statusName, DateTime.Now, null);
+            CalendarEntryChange entry2 = new CalendarEntryChange(EvroLor.AbsenceManagement.CalendarEntryChangeTypes.APPROVAL, statusName, DateTime.Now, null);
             listStatuses.Add(entry2);
 
             statusName = SuiteI18N.Res("CalendarEntryChangeTypeDISAPPROVAL");
-            CalendarEntryChange entry3 = new CalendarEntryChange(CalendarEntryChange.Type.DISAPPROVAL.ToString(), statusName, DateTime.Now, null);
+            CalendarEntryChange entry3 = new CalendarEntryChange(EvroLor.AbsenceManagement.CalendarEntryChangeTypes.DISAPPROVAL, statusName, DateTime.Now, null);
             listStatuses.Add(entry3);
 
             statusName = SuiteI18N.Res("CalendarEntryChangeTypeDEPUTYAPPROVAL");
-            CalendarEntryChange entry4 = new CalendarEntryChange(CalendarEntryChange.Type.DEPUTYAPPROVAL.ToString(), statusName, DateTime.Now, null);
+            CalendarEntryChange entry4 = new CalendarEntryChange(EvroLor.AbsenceManagement.CalendarEntryChangeTypes.DEPUTYAPPROVAL, statusName, DateTime.Now, null);
             listStatuses.Add(entry4);
 
             statusName = SuiteI18N.Res("CalendarEntryChangeTypeDEPUTYDISAPPROVAL");
-            CalendarEntryChange entry5 = new CalendarEntryChange(CalendarEntryChange.Type.DEPUTYDISAPPROVAL.ToString(), statusName, DateTime.Now, null);
+            CalendarEntryChange entry5 = new CalendarEntryChange(EvroLor.AbsenceManagement.CalendarEntryChangeTypes.DEPUTYDISAPPROVAL, statusName, DateTime.Now, null);
             listStatuses.Add(entry5);
 
             statusName = SuiteI18N.Res("CalendarEntryChangeTypeCANCELATION");
-            CalendarEntryChange entry6 = new CalendarEntryChange(CalendarEntryChange.Type.CANCELATION.ToString(), statusName, DateTime.Now, null);
+            CalendarEntryChange entry6 = new CalendarEntryChange(EvroLor.AbsenceManagement.CalendarEntryChangeTypes.CANCELATION, statusName, DateTime.Now, null);
             listStatuses.Add(entry6);
 
             statusName = SuiteI18N.Res("CalendarEntryChangeTypePLAN");
-            CalendarEntryChange entry7 = new CalendarEntryChange(CalendarEntryChange.Type.PLAN.ToString(), statusName, DateTime.Now, null);
+            CalendarEntryChange entry7 = new CalendarEntryChange(EvroLor.AbsenceManagement.CalendarEntryChangeTypes.PLAN, statusName, DateTime.Now, null);
             listStatuses.Add(entry7);
 
             lstvStatus.ItemsSource = listStatuses;
@@ -658,7 +651,7 @@ namespace QuavaTor
             rcbExcelDatei.Visibility = System.Windows.Visibility.Collapsed;
             rcbDruckvorschau.Visibility = System.Windows.Visibility.Collapsed;
             rcbDesigner.Visibility = System.Windows.Visibility.Collapsed;
-            FillcboKalendarYear();
+            FillcboKalendarYear(null);
 
             // When the global parameter is "1", the box starts unchecked. Any other value,
             // including none, checks it. Unlike the month calendar, the print options below always

@@ -11,7 +11,6 @@ using EvroLor.UserManagement;
 using Evrolor.Common.Core;
 using EvroLor.Utils;
 using EvroLor.Utils.SyncService;
-using EvroLor.Utils.SyncService.ZEMessages;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Logic;
 using Evrolor.Common.WPF;
@@ -24,6 +23,8 @@ using System.IO;
 
 using Evrolor.Suite.Core.Services;
 using EvroLor.Utils.Data.BL;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
+using User = EvroLor.UserManagement.User;
 
 namespace QuavaTor
 {
@@ -120,11 +121,11 @@ namespace QuavaTor
 
             // Print jobs take their prefix from the translated description of the report type. Any
             // umlauts, spaces or other characters outside the filter below are dropped from it.
-            if (job.JobTyp == SyncServiceJobs.AddReportToPrint)
+            if (job.JobTyp == SyncServiceJobs.UMBericht)
             {
                 name2 = (SuiteI18N.Res( EnumUtil.Description((BerichtTyp)job.ContextTyp)) + other_name2);
             }
-            else if (job.JobTyp == SyncServiceJobs.ZeReportToSend)
+            else if (job.JobTyp == SyncServiceJobs.ZEBericht)
             {
                 if (job.ContextTyp == (int)BerichtTyp.MonatsBericht)
                 {
@@ -169,11 +170,11 @@ namespace QuavaTor
             // Excel variants get no extension.
             switch (job.FileTyp)
             {
-                case BerichteFileTyp.BERICHT_PDF:
+                case BerichteFileTyp.PDF:
                     name += ".pdf";
                     break;
-                case BerichteFileTyp.BERICHT_EXCEL:
-                case BerichteFileTyp.BERICHT_EXCEL_WERTE:
+                case BerichteFileTyp.EXCEL:
+                case BerichteFileTyp.EXCELXML:
                     name += ".xls";
                     break;
             }
@@ -190,7 +191,7 @@ namespace QuavaTor
         {
             SyncServiceJob job = new SyncServiceJob();
             job.ContextTyp = (int)BerichtParameter.Value("BerichtTyp");
-            job.JobTyp = SyncServiceJobs.AddReportToPrint;
+            job.JobTyp = SyncServiceJobs.UMBericht;
             job.FileTyp = fileTyp;
 
             LargeData data = new LargeData();
@@ -200,15 +201,15 @@ namespace QuavaTor
             MemoryStream streamMemory = new MemoryStream();
             switch (fileTyp)
             {
-                case BerichteFileTyp.BERICHT_PDF:
+                case BerichteFileTyp.PDF:
                     StiPdfExportSettings pdfSettings = new StiPdfExportSettings();
                     // The same PDF/A-3 setting is used here and in Pdf_Click, so the stored copy
                     // and the opened copy are exported alike.
                     pdfSettings.PdfComplianceMode = StiPdfComplianceMode.A3;
                     report.ExportDocument(StiExportFormat.Pdf, streamMemory,pdfSettings);
                     break;
-                case BerichteFileTyp.BERICHT_EXCEL:
-                case BerichteFileTyp.BERICHT_EXCEL_WERTE:
+                case BerichteFileTyp.EXCEL:
+                case BerichteFileTyp.EXCELXML:
                     StiExcelExportSettings excelFileSettings = new StiExcelExportSettings();
                     excelFileSettings.UseOnePageHeaderAndFooter = true;
                     report.ExportDocument(StiExportFormat.Excel, streamMemory, excelFileSettings);
@@ -218,7 +219,7 @@ namespace QuavaTor
 
 
             data.OwnerId = ((User)Facade.Instance.GetLoggedUser()).ID;
-            data.ContextTyp = BericteContextTyp.BerichteContextTyp_Datei;
+            data.ContextTyp = BericteContextTyp.UmB;
             data.FileTyp = fileTyp;
 
             data.dataId = Facade.Instance.LargeDataHinzufiagen(data);
@@ -233,7 +234,7 @@ namespace QuavaTor
         {
             SyncServiceJob job = new SyncServiceJob();
             job.ContextTyp = (int)BerichtParameter.Value("BerichtTyp"); ;
-            job.JobTyp = SyncServiceJobs.AddReportToPrint;
+            job.JobTyp = SyncServiceJobs.UMBericht;
             job.FileTyp = fileTyp;
 
             LargeData data = new LargeData();
@@ -243,7 +244,7 @@ namespace QuavaTor
             data.data = File.ReadAllBytes(excelTmpPath);
 
             data.OwnerId = ((User)Facade.Instance.GetLoggedUser()).ID;
-            data.ContextTyp = BericteContextTyp.BerichteContextTyp_Datei;
+            data.ContextTyp = BericteContextTyp.UmB;
             data.FileTyp = job.FileTyp;
             data.dataId = Facade.Instance.LargeDataHinzufiagen(data);
 
@@ -261,7 +262,7 @@ namespace QuavaTor
                 using (new WaitCursor())
                 {
                     StringHashMap BerichtParameter = GetBerichtsparameter();
-                    BerichtParameter.Add("BerichteFileTyp", BerichteFileTyp.BERICHT_PDF);
+                    BerichtParameter.Add("BerichteFileTyp", BerichteFileTyp.PDF);
                     StringHashMap I18N = GetI18N4Bericht(bericht);
                     // Template path: nothing is rendered here, and LCID is not added to the
                     // parameters. The language is passed separately as a culture name, so LCID
@@ -275,7 +276,7 @@ namespace QuavaTor
                             emailTemplateId = ((EmailTemplate)cboEmailTemplate.SelectedItem).ID;
                         }
                         
-                        syncServiceJob.SyncJobId = AddTemplateReportInSql(BerichteFileTyp.BERICHT_PDF, BerichtParameter, I18N, syncServiceJob.IntervalDaten, emailTemplateId, ci.Name);
+                        syncServiceJob.SyncJobId = AddTemplateReportInSql(BerichteFileTyp.PDF, BerichtParameter, I18N, syncServiceJob.IntervalDaten, emailTemplateId, ci.Name);
 
 
                         // The recipient list is saved only while the send-to panel is visible.
@@ -304,15 +305,15 @@ namespace QuavaTor
                             ToSentTyp toSentTyp;
                             if (rcbDirectoBerichtUser.IsChecked == true)
                             {
-                                toSentTyp = ToSentTyp.Direct_Employee;
+                                toSentTyp = ToSentTyp.AllUsers;
                             }
                             else if (rcbManualSelect.IsChecked == true)
                             {
-                                toSentTyp = ToSentTyp.Manual_Select;
+                                toSentTyp = ToSentTyp.MitarbeiterAus;
                             }
                             else
                             {
-                                toSentTyp = ToSentTyp.Direct_Employee;
+                                toSentTyp = ToSentTyp.AllUsers;
                             }
                             SyncSetting setting = new SyncSetting(SyncSettingsTyp.ZeitErfassung, 1, SyncSettingsEnum.ZEReportToSendErlaubteSendeListe.ToString(),
                                                                                                  ((int)toSentTyp).ToString());
@@ -336,7 +337,7 @@ namespace QuavaTor
 
                         // The report is exported twice: once into the database, then to a temp
                         // file for display.
-                        SaveReportToSQL(report, BerichteFileTyp.BERICHT_PDF, BerichtParameter);
+                        SaveReportToSQL(report, BerichteFileTyp.PDF, BerichtParameter);
 
 
                         string fileName;
@@ -372,7 +373,7 @@ namespace QuavaTor
                 using (new WaitCursor())
                 {
                     StringHashMap BerichtParameter = GetBerichtsparameter();
-                    BerichtParameter.Add("BerichteFileTyp", BerichteFileTyp.BERICHT_EXCEL);
+                    BerichtParameter.Add("BerichteFileTyp", BerichteFileTyp.EXCEL);
                     StringHashMap I18N = GetI18N4Bericht(bericht);
                     BerichtParameter.Add("LCID", mainWindow.LCID);
                     StringHashMap result = Facade.Instance.GenerateBericht(BerichtParameter, I18N);
@@ -436,10 +437,10 @@ namespace QuavaTor
                 using (new WaitCursor())
                 {
                     StringHashMap BerichtParameter = GetBerichtsparameter();
-                    var ExcelTyp = BerichteFileTyp.BERICHT_EXCEL;
+                    var ExcelTyp = BerichteFileTyp.EXCEL;
                     if (rcbExcelWerte.IsChecked == true)
                     {
-                        ExcelTyp = BerichteFileTyp.BERICHT_EXCEL_WERTE;
+                        ExcelTyp = BerichteFileTyp.EXCELXML;
                     }
                     BerichtParameter.Add("BerichteFileTyp", ExcelTyp);
                     StringHashMap I18N = GetI18N4Bericht(bericht);
@@ -483,15 +484,15 @@ namespace QuavaTor
                             ToSentTyp toSentTyp;
                             if (rcbDirectoBerichtUser.IsChecked == true)
                             {
-                                toSentTyp = ToSentTyp.Direct_Employee;
+                                toSentTyp = ToSentTyp.AllUsers;
                             }
                             else if (rcbManualSelect.IsChecked == true)
                             {
-                                toSentTyp = ToSentTyp.Manual_Select;
+                                toSentTyp = ToSentTyp.MitarbeiterAus;
                             }
                             else
                             {
-                                toSentTyp = ToSentTyp.Direct_Employee;
+                                toSentTyp = ToSentTyp.AllUsers;
                             }
                             SyncSetting setting = new SyncSetting(SyncSettingsTyp.ZeitErfassung, 1, SyncSettingsEnum.ZEReportToSendErlaubteSendeListe.ToString(),
                                                                                                  ((int)toSentTyp).ToString());

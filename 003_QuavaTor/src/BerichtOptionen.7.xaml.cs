@@ -1,21 +1,10 @@
 using EvroLor.CommonDatabase;
-using EvroLor.CommonDatabase.BL;
-using EvroLor.CommonDatabase.DataModels;
-using EvroLor.CommonDatabase.EnumsAndInterfaces;
-using EvroLor.Logging;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.WPF;
-using EvroLor.WPF.MVVM.ViewModels;
 using QuavaTor.Businnes;
 using QuavaTor.Core;
-using QuavaTor.Model;
 using QuavaTor.MWTabs.Tools;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Utils.Data.Message;
-using Evrolor.Utils.MVVM.Models;
-using AppSuite.UserManagment;
-using AppSuite.WPF.ViewModels;
 using Microsoft.Win32;
 using System;
 using System.Linq;
@@ -24,10 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel;
 using System.Runtime.Remoting;
-using Zeiterfassung;
-using ExcelService = AbsenceManagement.Services.ExcelReport;
-using static logic.Abwesenheiten.State;
-using WPF.MDI;
 
 namespace QuavaTor
 {

@@ -13,6 +13,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 
 
 namespace QuavaTor
@@ -106,7 +107,7 @@ namespace QuavaTor
         /// Stays at the general report template unless a constructor maps the report type. Only the
         /// first constructor and the edit constructor do that mapping.
         /// </summary>
-        private SyncServiceJobs syncServiceJobTyp = SyncServiceJobs.EvrolorReportSyncTemplate;
+        private SyncServiceJobs syncServiceJobTyp = SyncServiceJobs.UMBericht;
 
         public List<Property> PropertyFilterList = new List<Property>();
 
@@ -135,19 +136,19 @@ namespace QuavaTor
 
             if (this.bericht == BerichtTyp.EvrolorABWMitgliederBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorAbsenceSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.UMBericht;
             }
             else if (this.bericht == BerichtTyp.EvrolorABWMitarbeiterBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorAbsenceSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.UMBericht;
             }
             else if (this.bericht == BerichtTyp.EvrolorABWMArbeiterBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorAbsenceSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.UMBericht;
             }
             else if (this.bericht == BerichtTyp.ZegeitgutschriftKabinenUserBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorWorkTimeSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.ZEBericht;
             }
             SetDefaultInterval();
 
@@ -237,19 +238,19 @@ namespace QuavaTor
 
             if (this.bericht == BerichtTyp.EvrolorABWMitgliederBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorAbsenceSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.UMBericht;
             }
             else if(this.bericht == BerichtTyp.EvrolorABWMitarbeiterBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorAbsenceSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.UMBericht;
             }
             else if(this.bericht == BerichtTyp.EvrolorABWMArbeiterBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorAbsenceSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.UMBericht;
             }
             else if(this.bericht == BerichtTyp.ZegeitgutschriftKabinenUserBericht)
             {
-                syncServiceJobTyp = SyncServiceJobs.EvrolorWorkTimeSyncTemplate;
+                syncServiceJobTyp = SyncServiceJobs.ZEBericht;
             }    
 
             // Must come after InitializeComponent, since the setter changes control visibility and
@@ -266,59 +267,59 @@ namespace QuavaTor
             // Types not listed below keep whatever interval the job already carries.
             if (this.bericht == BerichtTyp.ZegeitgutschriftKabinenUserBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.EvrolorABWMitgliederBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.EvrolorABWMitarbeiterBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.EvrolorABWMArbeiterBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.MitarbeiterBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.ExcelEintraegeBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.DetaillierterMitarbeiterBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.AUZeitenBericht)
             {
                 // AU times are sent monthly for the previous month, like night work below. Most
                 // other types default to Monday with last week.
-                syncServiceJob.IntervalDaten.Interval = Interval.Monat;
+                syncServiceJob.IntervalDaten.Interval = Interval.Monatlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.VorigenMonat;
             }
             else if (this.bericht == BerichtTyp.StundenbuchBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.MonatsübersichtBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.UrlaubsUebersichtBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.BerichtKWProWoche
@@ -331,24 +332,24 @@ namespace QuavaTor
             }
             else if (this.bericht == BerichtTyp.JahresAUBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }             
             else if (this.bericht == BerichtTyp.BerichtSaldo)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.LetzteWoche;
             }
             else if (this.bericht == BerichtTyp.BerichtJahresKalendar)
             {
                 // The annual calendar is sent on Monday but covers the current year rather than
                 // last week.
-                syncServiceJob.IntervalDaten.Interval = Interval.Montag;
+                syncServiceJob.IntervalDaten.Interval = Interval.Wöchentlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.DiesesJahr;
             }             
             else if (this.bericht == BerichtTyp.NachtarbeitUserBericht)
             {
-                syncServiceJob.IntervalDaten.Interval = Interval.Monat;
+                syncServiceJob.IntervalDaten.Interval = Interval.Monatlich;
                 syncServiceJob.IntervalDaten.RelativeView = BerichtRelativeView.VorigenMonat;
             }
         }

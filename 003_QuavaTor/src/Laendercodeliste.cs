@@ -7,7 +7,6 @@ using EvroLor.UserManagement;
 using EvroLor.Utils.Data.DAL;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using Evrolor.Suite.Core.BO;
 
 namespace QuavaTor
 {

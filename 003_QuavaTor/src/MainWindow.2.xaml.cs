@@ -1,11 +1,9 @@
-using AbsenceManagement;
 using Evrolor.Common;
 using Evrolor.Common.Core;
 using Evrolor.Common.Core.Zeiterfassung;
 using Evrolor.Common.WPF;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
-using Evrolor.WPF.Controls.Convert;
 using Evrolor.Zeiterfassung.Data;
 using EvroLor.Common;
 using EvroLor.Utils;
@@ -14,7 +12,6 @@ using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.Data.Utils;
 using EvroLor.Utils.Licence;
 using EvroLor.Utils.Property;
-using EvroLor.Utils.WPF.Controls;
 using QuavaTor.Core;
 using QuavaTor.DataFlexGrid;
 using System;
@@ -49,7 +46,7 @@ namespace QuavaTor
 			{
 				// Only visible bool properties get a yes/no control. All other properties are left
 				// out.
-				if (filter.DataType == PropertyDataType.@bool)
+				if (filter.DataType == PropertyDataType.Boolean)
 				{
 					if (filter.IsVisible)
 					{
@@ -291,7 +288,7 @@ namespace QuavaTor
 			if (update)
 			{
 				// Modal dialog owned by this window.
-				new WndUpdate(ProduktList.quavator)
+				new WndUpdate(ProduktList.UM4)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -303,14 +300,14 @@ namespace QuavaTor
 			CommandMessageType commandMessageType = CommandParameterService.CheckCalendarEntry();
 			// Returns true whenever a message was shown, including a No answer. It returns false
 			// for NoAktion or for a button type other than Ok or YesNo.
-			if (commandMessageType.AktionType != AktionTypeEnum.NoAktion)
+			if (commandMessageType.AktionType != AktionTypeEnum.NULL)
 			{
 				switch (commandMessageType.ButtonType)
 				{
-				case ButtonTypeEnum.Ok:
+				case ButtonTypeEnum.OK:
 					MessageBox.Show(commandMessageType.Message, "Evrolor Suite", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 					return true;
-				case ButtonTypeEnum.YesNo:
+				case ButtonTypeEnum.YESNO:
 					if (MessageBox.Show(commandMessageType.Message, "Evrolor Suite", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 					{
 						// The entry is applied only on Yes.
@@ -504,7 +501,7 @@ namespace QuavaTor
 				{
 					foreach (User item in tabAnmeldung.comboUser.Items)
 					{
-						if (item.ID == UserSettings.LoginUserID)
+						if ((long)item.ID == UserSettings.LoginUserID)
 						{
 							tabAnmeldung.comboUser.SelectedItem = item;
 							autoLoginUser = item;

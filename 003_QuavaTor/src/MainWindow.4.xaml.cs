@@ -11,16 +11,12 @@ using Microsoft.Exchange.WebServices.Data;
 using Stimulsoft.Base;
 using EvroLor.Utils;
 using EvroLor.UserManagement;
-using EvroLor.DataFlexGrid;
 using EvroLor.Utils.Data;
-using EvrolorUtils;
 using QuavaTor.DataFlexGrid;
 using QuavaTor.Businnes;
-using Evrolor.Ribbon;
 using QuavaTor.MWTabs;
 using QuavaTor.ZEDialoge;
 using QuavaTor.Schichten;
-using QuavaTor.AbsenceManagementForm;
 using EvroLor.Common;
 using System.Windows.Controls.Ribbon;
 using System.Windows;
@@ -32,28 +28,19 @@ using System.ComponentModel;
 using Evrolor.Common.WPF;
 using System.Windows.Threading;
 using EvroLor.Utils.Data.BL;
-using Zeiterfassung.Data.BL;
 using QuavaTor.Progress;
 using QuavaTor.Progress.Enums;
-using QuavaTor.Businnes.Sync;
 using System.Windows.Controls.Primitives;
-using ListFilter = EvroLor.Utils.Data.ListFilter;
-using QuavaTor.Utils;
-using QuavaTor.Save;
-using AbsenceManagement.Data;
-using AbsenceManagement.Data.BL;
 using QuavaTor.Interface;
 using System.Net.Mail;
 using System.Security.Cryptography;
 using System.Dynamic;
-using ComprimirArchivo;
 using System.DirectoryServices.AccountManagement;
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using Evrolor.Suite.Core;
 using System.Data;
 using System.Text.Json;
-using Zeiterfassung.Logic;
 
 namespace QuavaTor
 {
@@ -447,7 +434,7 @@ namespace QuavaTor
 
                         EvroLor.Utils.Data.BL.SyncManager.UpdateSyncObject(new EvroLor.Utils.SyncObject()
                         {
-                            SyncTyp = SyncTypEnum.UserSettings,
+                            SyncTyp = SyncTypEnum.Einstellungen,
                             SubTyp = 1,
                             UserId = 0
                         }, ((User)Facade.Instance.GetLoggedUser()).ID);

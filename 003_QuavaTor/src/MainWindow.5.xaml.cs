@@ -1,8 +1,5 @@
 using Evrolor.Common;
 using Evrolor.WPF.Controls;
-using QuavaTor.AddComponents;
-using QuavaTor.Business;
-using QuavaTor.Util;
 using ClosedXML.Excel;
 using Microsoft.Win32;
 using System;
@@ -662,6 +659,8 @@ namespace QuavaTor
         }
         #endregion  --> Ende Layout <--
 
+        // Another version's copies of the handlers that MainWindow.2/.3/.4/.g.cs hold (built from there), with their helpers.
+#if DUPLICATE_OF_MainWindow_2_3_4_g
         private void RibbonBtnShowUMTab_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = true;
@@ -1258,6 +1257,7 @@ namespace QuavaTor
             CloseMainWindow();
         }
         #endregion  --> Ende MainMenu Datei <--
+#endif
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace QuavaTor {
-      public partial class MainWindow : RibbonWindow, IComponentConnector {
+      public partial class MainWindow : RibbonWindow {
 
          private void ImporteAU() {
             OpenFileDialog open = new OpenFileDialog();
@@ -23,7 +23,7 @@ namespace QuavaTor {
                      result = Facade.Instance.ImporteAU(open.FileName, new System.Globalization.CultureInfo(LCID).Name);
                   }
                   if (result != null) {
-                     Evrolor.Common.FileUtil.DefaultLaunch(result.Value("excel"));
+                     Utils.FileUtil.DefaultLaunch(result.Value("excel"));
                   }
                } catch (Exception eX) {
                   MessageBox.Show(eX.Message, Evrolor.Suite.Core.Services.SuiteI18N.Res("MsgFehler"), MessageBoxButton.OK, MessageBoxImage.Error);

@@ -3,21 +3,12 @@ using EvroLor.Utils;
 using EvroLor.Utils.Data;
 using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.Property;
-using EvroLor.Utils.Telegram;
 using Evrolor.Common.Core.Zeiterfassung;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Zeiterfassung.Data.License;
-using Evrolor.Zeiterfassung.Logic.Token;
-using QuavaTor.QuavaTor;
-using QuavaTor.QuavaTor.Service.Threading;
-using QuavaTor.QuavaTor.StellenAnzeigen;
 using QuavaTor.Businnes;
 using QuavaTor.Core;
-using QuavaTor.DragNDrop;
-using QuavaTor.Erfassungsgeräte;
 using QuavaTor.Services;
 using QuavaTor.Themes;
-using QuavaTorResourceLibrary;
 using Microsoft.Exchange.WebServices.Data;
 using NFCSharp;
 using Stimulsoft.Report;
@@ -49,39 +40,16 @@ using System.Windows.Threading;
 using System.Xml;
 using Evrolor.Common;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.EvroLorJournal;
-using Evrolor.Zeiterfassung.Data.AngeboteOrState;
-using Evrolor.Zeiterfassung.Data.AppointmentData;
-using Evrolor.Zeiterfassung.Data.Berechtigungen;
-using Evrolor.Zeiterfassung.Data.BMD;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
-using Evrolor.Zeiterfassung.Data.Geraet;
-using Evrolor.Zeiterfassung.Data.Journal;
-using Evrolor.Zeiterfassung.Data.JournaleBuchungen;
-using Evrolor.Zeiterfassung.Data.MasterslaveTransfer;
-using Evrolor.Zeiterfassung.Data.Pausen;
-using Evrolor.Zeiterfassung.Data.QS;
-using Evrolor.Zeiterfassung.Data.Rechtevergabe;
-using Evrolor.Zeiterfassung.Data.RueckmeldungenLanguageList;
-using Evrolor.Zeiterfassung.Data.Schichtplan;
-using Evrolor.Zeiterfassung.Data.Schichtplaene;
-using Evrolor.Zeiterfassung.Data.SlaveDatabakup;
-using Evrolor.Zeiterfassung.Data.StempelLogs;
-using Evrolor.Zeiterfassung.Data.Termin;
-using Evrolor.Zeiterfassung.Data.Umlaufplan;
-using Evrolor.Zeiterfassung.Data.Zuschlaege;
-using QuavaTor.DragNDrop.ZugriffssteuerungBaum;
 using Evrolor.Common.Core;
-using Evrolor.Common.Core.UM4Generics;
-using Evrolor.Zeiterfassung.Data.Abstract;
-using QuavaTor.Businnes.Users;
+using QuavaTor.ZEDialoge;
 
 namespace QuavaTor
 {
       /// <summary>
       /// The Mainwindow of the QuavaTor programm
       /// </summary>
-      public partial class MainWindow : RibbonWindow, IComponentConnector
+      public partial class MainWindow : RibbonWindow
       {
         /// <summary>
         /// Fills the language list. Entry 0 means "use system language", followed by one entry per
@@ -791,7 +759,7 @@ namespace QuavaTor
           // Only visible enum properties count. With none, both filter areas are hidden. With one,
           // the compact single panel is used. With more, the expander is used, each with its own
           // sizes.
-          int num = PropertyFilterList.FindAll((Predicate<Property>)(f => f.DataType == PropertyDataType.Enum && f.IsVisible)).Count;
+          int num = PropertyFilterList.FindAll((Predicate<Property>)(f => f.DataType == PropertyDataType.List && f.IsVisible)).Count;
           if (num == 0)
           {
             this.expandePropertyView.Visibility = System.Windows.Visibility.Hidden;

@@ -15,8 +15,6 @@ using EvroLor.UserManagement;
 using Evrolor.Common;
 using Evrolor.Common.Core;
 using EvroLor.Utils.ChangeLog;
-using Evrolor.Common.Log;
-using Evrolor.Common.NFCData;
 using EvroLor.Utils;
 using IO = System.IO;
 using QuavaTor.Businnes;
@@ -28,12 +26,10 @@ using QuavaTor.MWTabs.Tools;
 using QuavaTor.Core;
 using QuavaTor.Progress.Enums;
 using QuavaTor.Progress;
-using EvrolorUtils;
 using Evrolor.Common.WPF;
 using System.Xml;
 using System.Windows.Threading;
 using System.Security.Principal;
-using UMLib.Core.Data;
 using Evrolor.Suite.Core.Services;
 using EvroLor.Utils.Data;
 using System.IO.Pipes;
@@ -335,7 +331,7 @@ namespace QuavaTor
                 Facade.Instance.LoadSicherGruppenAll();
                 Facade.Instance.LoadGruppenForLoggedUser();
 
-                Facade.Instance.LoadTreeFolder(FolderTyp.Private, 0);
+                Facade.Instance.LoadTreeFolder(FolderTyp.Individual, 0);
             }
         }
 
@@ -423,7 +419,7 @@ namespace QuavaTor
 
             if (GlobalCache.Instance.zeAktiv)
             {
-                foreach (AbsenceUser user in QuavaTor.Businnes.Facade.Instance.GetUserList(UserListFilterType.ON_ENTRY_DATE))
+                foreach (AbsenceUser user in QuavaTor.Businnes.Facade.Instance.GetUserList())
                 {
                     // wen user nicht in Datumbereich
                     if (user.RetirementDate <= start)
@@ -480,7 +476,7 @@ namespace QuavaTor
                 // The version shown for UM is the suite version with its first character replaced
                 // by 5; "4.1.7" is shown as "5.1.7".
                 tabInformationen.lblUMVersion.Text = "5" + zuVersion.Substring(1);
-                tabInformationen.lblUMLizenz.Text = QuavaTor.Businnes.Facade.Instance.GetLicensTyp(ProduktList.User);
+                tabInformationen.lblUMLizenz.Text = QuavaTor.Businnes.Facade.Instance.GetLicensTyp(ProduktList.UM4);
 
                 tabInformationen.lblZEVersion.Text = @"not installed";
                 if (zePath != null)

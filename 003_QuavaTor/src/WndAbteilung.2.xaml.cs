@@ -1,31 +1,20 @@
 using Evrolor.Common;
 using Evrolor.Common.Core.Zeiterfassung;
-using Evrolor.Common.TreeView;
 using Evrolor.Common.WPF;
-using Evrolor.Services.RestCalls;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.BL;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
-using Evrolor.Zeiterfassung.Data.Zeiten;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using QuavaTor.Businnes;
-using QuavaTor.Classes;
-using QuavaTor.Controls;
 using QuavaTor.Core;
-using QuavaTor.Helpers.DataPersistence;
-using QuavaTor.Messages;
-using QuavaTor.Models;
 using QuavaTor.Progress;
 using QuavaTor.Progress.Enums;
 using QuavaTor.Services;
 using ClosedXML.Excel;
 using Microsoft.Exchange.WebServices.Data;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -42,9 +31,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Xml;
 using System.Xml.Linq;
-using WpfXmlMessageBox;
-using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.Primitives;
 
 
 namespace QuavaTor
@@ -80,7 +66,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Sonntag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Sunday, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Sonntag, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Montag.Value == true)
@@ -89,7 +75,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Montag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Monday, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Montag, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Dienstag.Value == true)
@@ -98,7 +84,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Dienstag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Tuesday, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Dienstag, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Mittwoch.Value == true)
@@ -107,7 +93,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Mittwoch.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Wednesday, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Mittwoch, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Donnerstag.Value == true)
@@ -116,7 +102,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Donnerstag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Thursday, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Donnerstag, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Freitag.Value == true)
@@ -125,7 +111,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Freitag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Friday, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Freitag, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Samstag.Value == true)
@@ -134,7 +120,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Samstag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Saturday, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Samstag, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             return list;
@@ -336,7 +322,7 @@ namespace QuavaTor
                 changedUsers = changedUsers.Distinct().ToList();
                 foreach (var uid in changedUsers)
                 {
-                    SyncManager.UpdateSyncObject(new SyncObject() { SyncTyp = SyncTypEnum.User, SubTyp = (int)UserSyncSubTypEnum.OrgUnit, UserId = uid }, Facade.Instance.GetLoggedUser().ID);
+                    SyncManager.UpdateSyncObject(new SyncObject() { SyncTyp = SyncTypEnum.UserHasUnit, SubTyp = (int)SyncSubTyp.SYNC_UPDATE, UserId = uid }, Facade.Instance.GetLoggedUser().ID);
                 }
                 #endregion
 
@@ -420,7 +406,7 @@ namespace QuavaTor
                     // negative, this.abt was not reloaded, and the previous list is used.
                     foreach (Mitarbeiter m in this.abt.Mitarbeiter)
                     {
-                        Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate(m.ID);
+                        Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate((long)m.ID);
                     }
                 }
 

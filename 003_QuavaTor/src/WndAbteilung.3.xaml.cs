@@ -1,4 +1,3 @@
-using AbsenceManagement;
 using Evrolor.Common;
 using Evrolor.WPF.Controls;
 using EvroLor.Common;

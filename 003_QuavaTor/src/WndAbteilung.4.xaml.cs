@@ -1,10 +1,8 @@
-using EvroLor.ActiveDirectory;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
 using Evrolor.Suite.Core;
-using Evrolor.Suite.Core.Report;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
 using Evrolor.Zeiterfassung.Data;
@@ -13,12 +11,8 @@ using Evrolor.Zeiterfassung.Logic;
 using QuavaTor;
 using QuavaTor.Businnes;
 using QuavaTor.Common;
-using QuavaTor.Controls;
 using QuavaTor.MWTabs;
-using QuavaTor.MWTabs.Controls;
 using QuavaTor.MWTabs.Tools;
-using QuavaTor.MWTabs.Tools.Abteilung;
-using QuavaTor.WPFWindows;
 using Microsoft.Win32;
 using Stimulsoft.Report;
 using System;
@@ -27,7 +21,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Zeiterfassung.Logic.Controller;
 
 namespace QuavaTor
 {
@@ -61,7 +54,7 @@ namespace QuavaTor
                     ausgebuderList.Add(((EvroLor.UserManagement.User)uservm.User).ID);
                 }
 
-                WndSelectUnitUsers wndSelectUnitUsers = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, teilnehmnerList, ausgebuderList, EnumAbtAuswahlHierarchisch.HIERARCHISCH);
+                WndSelectUnitUsers wndSelectUnitUsers = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, teilnehmnerList, ausgebuderList, EvroLor.Common.EnumAbtAuswahlHierarchisch.Hierarchisch);
                 wndSelectUnitUsers.Owner = Window.GetWindow(this);
                 bool? result = wndSelectUnitUsers.ShowDialog();
                 // A null result (dialog closed without a choice) counts as cancel, the same as
@@ -210,7 +203,7 @@ namespace QuavaTor
             try
             {
                 // Single-user selection with nothing preselected.
-                WndSelectUnitUsers wndSelectUnitUsers = new WndSelectUnitUsers(EnumSelectUnitUserTyp.ONE_USER_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, new List<ulong>());
+                WndSelectUnitUsers wndSelectUnitUsers = new WndSelectUnitUsers(EnumSelectUnitUserTyp.ONE_USER_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, new List<ulong>(), null);
                 wndSelectUnitUsers.Owner = Window.GetWindow(this);
                 bool? result = wndSelectUnitUsers.ShowDialog();
                 // The Count check guards the [0] access below.

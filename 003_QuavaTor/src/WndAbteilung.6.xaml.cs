@@ -5,11 +5,9 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Evrolor.Zeiterfassung.Data.AttESWorkTime;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
-using Evrolor.Utils.Data;
 using Evrolor.WPF.Controls;
 using EvroLor.Utils;
 
@@ -18,7 +16,6 @@ namespace QuavaTor
     using Evrolor.Suite.Core.Services;
     using Evrolor.Zeiterfassung.Data;
     using Evrolor.Zeiterfassung.Logic;
-    using EvroLor.Utils.ExLogger;
     using QuavaTor.Businnes;
     using System.Windows.Input;
     using System.Windows.Media.TextFormatting;
@@ -76,7 +73,7 @@ namespace QuavaTor
                         if (globaleEinstellungen.ZeiterfassungAktiv == true &&
                             globaleEinstellungen.ZeiterfassungAktivSeit.HasValue == true &&
                             globaleEinstellungen.ZeiterfassungAktivSeit.Value.Date > ZeiterfassungAbteilungAktivSeit.Date &&
-                            SwitchAlgemeinEinstellungen.IsChecked == false)
+                            SwitchAlgemeinEinstellungen == false)
                         {
                             validatingResult.valide = false;
                             validatingResult.msg = SuiteI18N.Res("MsgNichtVorGlobalenAktivierungszeit");

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using WPFCommon;
 
 
 namespace QuavaTor

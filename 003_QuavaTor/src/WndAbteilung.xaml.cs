@@ -5,7 +5,6 @@ using EvroLor.Utils.Data.BL;
 using QuavaTor.Businnes;
 using Microsoft.Win32;
 using Redemption;
-using RegistryConfig;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -24,11 +23,8 @@ using System.Windows.Media;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Common;
 using Evrolor.Common.WPF;
-using Evrolor.Zeiterfassung.Common;
 using QuavaTor.MWTabs;
 using Microsoft.Exchange.WebServices.Data;
-using Term_Management.BaseClasses;
-using static QuavaTor.WinAuthorisation;
 
 namespace QuavaTor
 {
@@ -470,7 +466,7 @@ namespace QuavaTor
       {
         switch (d.WeekDay)
         {
-          case EvroLor.Utils.WorkWeekDay.Monday:
+          case EvroLor.Utils.WorkWeekDay.Montag:
             chcArebetszeit.IsChecked = true;
             janain_Montag.Value = true;
             ArbeitszeitSlider_Montag.sliderValue = FormatToHour(d.WorkTime);
@@ -478,7 +474,7 @@ namespace QuavaTor
               janain_Montag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Tuesday:
+          case EvroLor.Utils.WorkWeekDay.Dienstag:
             chcArebetszeit.IsChecked = true;
             janain_Dienstag.Value = true;
             ArbeitszeitSlider_Dienstag.sliderValue = FormatToHour(d.WorkTime);
@@ -486,7 +482,7 @@ namespace QuavaTor
               janain_Dienstag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Wednesday:
+          case EvroLor.Utils.WorkWeekDay.Mittwoch:
             chcArebetszeit.IsChecked = true;
             janain_Mittwoch.Value = true;
             ArbeitszeitSlider_Mittwoch.sliderValue = FormatToHour(d.WorkTime);
@@ -494,7 +490,7 @@ namespace QuavaTor
               janain_Mittwoch.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Thursday:
+          case EvroLor.Utils.WorkWeekDay.Donnerstag:
             chcArebetszeit.IsChecked = true;
             janain_Donnerstag.Value = true;
             ArbeitszeitSlider_Donnerstag.sliderValue = FormatToHour(d.WorkTime);
@@ -502,7 +498,7 @@ namespace QuavaTor
               janain_Donnerstag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Friday:
+          case EvroLor.Utils.WorkWeekDay.Freitag:
             chcArebetszeit.IsChecked = true;
             janain_Freitag.Value = true;
             ArbeitszeitSlider_Freitag.sliderValue = FormatToHour(d.WorkTime);
@@ -510,7 +506,7 @@ namespace QuavaTor
               janain_Freitag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Saturday:
+          case EvroLor.Utils.WorkWeekDay.Samstag:
             chcArebetszeit.IsChecked = true;
             janain_Samstag.Value = true;
             ArbeitszeitSlider_Samstag.sliderValue = FormatToHour(d.WorkTime);
@@ -518,7 +514,7 @@ namespace QuavaTor
               janain_Samstag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Sunday:
+          case EvroLor.Utils.WorkWeekDay.Sonntag:
             chcArebetszeit.IsChecked = true;
             janain_Sonntag.Value = true;
             ArbeitszeitSlider_Sonntag.sliderValue = FormatToHour(d.WorkTime);

@@ -26,7 +26,7 @@ namespace QuavaTor
             get { return this.mainWindow.IsLanguageEditMode; }
             set
             {
-                foreach (var item in this.GetLogicalChildCollection<ButtonLanguageEdit>().ToList())
+                foreach (var item in GUIServices.GetLogicalChildCollection<ButtonLanguageEdit>(this).ToList())
                 {
                     item.Visibility = value;
                 }

@@ -1,26 +1,16 @@
 using EvroLor.AbsenceManagement;
-using EvroLor.Ganttchart;
-using EvroLor.Interfaces.Exchange;
-using EvroLor.License;
 using EvroLor.UserManagement;
 using EvroLor.Utils.Data;
 using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.Licence;
-using EvroLor.WPF.Controls;
 using Evrolor.Common;
 using QuavaTor.Businnes;
 using QuavaTor.Core;
-using QuavaTor.Core.XAMLConverter;
-using QuavaTor.Entitys;
 using QuavaTor.MWTabs;
 using Evrolor.Suite.Core.Services;
 using QuavaTor.MWTabs.Tools;
 using QuavaTor.Properties;
-using Core.Interfaces;
-using Ganttchart;
-using LicenceConnector;
 using Microsoft.Win32;
-using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -76,7 +66,7 @@ namespace QuavaTor
             List<AktivePassiveBenutzerElement> aktivListe = new List<AktivePassiveBenutzerElement>();
             List<AktivePassiveBenutzerElement> passivListe = new List<AktivePassiveBenutzerElement>();
 
-            foreach (User element in alleUser)
+            foreach (EvroLor.Utils.AbsenceUser element in alleUser)
             {
 
                 AktivePassiveBenutzerElement newUser = new AktivePassiveBenutzerElement();

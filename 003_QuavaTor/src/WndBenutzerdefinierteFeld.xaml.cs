@@ -1,12 +1,9 @@
 using EvroLor.AbsenceManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.WPF.Controls;
 using QuavaTor.Businnes;
 using QuavaTor.Core;
 using Evrolor.Suite.Core.Services;
-using EvrolorUtils;
-using Core.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

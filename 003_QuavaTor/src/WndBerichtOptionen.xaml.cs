@@ -1,9 +1,7 @@
 using EvroLor.Common;
-using EvroLor.Common.Logic;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Reporting;
 using EvroLor.Utils.SyncService;
 using QuavaTor.Businnes;
 using QuavaTor.MWTabs.Tools;
@@ -12,7 +10,6 @@ using Evrolor.Common.Core;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Zeiterfassung.Data;
 using Microsoft.Win32;
-using Stimulsoft.Report.NaturalSort;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -23,7 +20,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using static Evrolor.Common.WndTimeSync;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 
 namespace QuavaTor
 {
@@ -753,15 +750,15 @@ namespace QuavaTor
             // leaves the last one in place.
             if (rcbPDF.IsChecked == true)
             {
-                syncServiceJob.FileTyp = BerichteFileTyp.FileTypPdf;
+                syncServiceJob.FileTyp = BerichteFileTyp.PDF;
             }
             else if (rcbExcel.IsChecked == true)
             {
-                syncServiceJob.FileTyp = BerichteFileTyp.FileTypExcel;
+                syncServiceJob.FileTyp = BerichteFileTyp.EXCEL;
             }
             else if (rcbExcelWerte.IsChecked == true)
             {
-                syncServiceJob.FileTyp = BerichteFileTyp.FileTypExcelWerte; 
+                syncServiceJob.FileTyp = BerichteFileTyp.EXCELXML; 
             }
         }
         private void dpFixDatum_SelectedDateChanged(object sender, SelectionChangedEventArgs e)

@@ -15,7 +15,6 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using EvroLor.Utils.Data.BL;
 using EvroLor.UserManagement;
-using EvroLor.Utils.Data.DL;
 using QuavaTor.Businnes;
 
 namespace QuavaTor
@@ -308,7 +307,7 @@ namespace QuavaTor
                 if ((bool)e.NewValue == true) 
                 {
                     lstvMyReports.ItemsSource = null;
-                    myBericteList = Facade.Instance.GetLargeDataMetaDaten(((User)Facade.Instance.GetLoggedUser()).ID, BericteContextTyp.Bericht);
+                    myBericteList = Facade.Instance.GetLargeDataMetaDaten(((User)Facade.Instance.GetLoggedUser()).ID, BericteContextTyp.UmB);
                     lstvMyReports.ItemsSource = myBericteList;
                     mainWindow.isBerichListeChanged = false;
                 } 
@@ -332,7 +331,7 @@ namespace QuavaTor
             if (this.TabMyCreatedReports.IsSelected && mainWindow.isBerichListeChanged)
             {
                 lstvMyReports.ItemsSource = null;
-                myBericteList = Facade.Instance.GetLargeDataMetaDaten(((User)Facade.Instance.GetLoggedUser()).ID, BericteContextTyp.Bericht);
+                myBericteList = Facade.Instance.GetLargeDataMetaDaten(((User)Facade.Instance.GetLoggedUser()).ID, BericteContextTyp.UmB);
                 lstvMyReports.ItemsSource = myBericteList;
                 mainWindow.isBerichListeChanged = false;
             }

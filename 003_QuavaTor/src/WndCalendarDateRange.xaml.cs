@@ -159,7 +159,7 @@ namespace QuavaTor
                 cd2.Name = this.txtCaption.Text.Trim();
                 cd2.DateValue = dt;
                 cd2.ID = id;
-                cd2.CalendarDateType = "FIXED_DATE";
+                cd2.CalendarDateType = DateListEntryType.FIXED_DATE;
 
                 this.dateList.Dates.Add(cd2);
             }

@@ -9,11 +9,9 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Evrolor.Common;
 using Evrolor.Common.Core;
-using Evrolor.Common.Core.Message;
 using Evrolor.Common.Core.Serie;
 using Evrolor.Common.WPF;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Suite.Core.Wpf.Controls.Input;
 using Evrolor.Zeiterfassung.Database;
 using Evrolor.Zeiterfassung.Logic;
 using EvroLor.AbsenceManagement;
@@ -25,6 +23,7 @@ using EvroLor.Utils.Data.Utils;
 using QuavaTor.Businnes;
 using QuavaTor.Core;
 using QuavaTor.MWTabs;
+using Tools = QuavaTor.MWTabs.Tools;
 using QuavaTor.Services;
 
 namespace QuavaTor
@@ -1403,7 +1402,7 @@ namespace QuavaTor
                             txtArea.Margin = new Thickness(15, 0, 0, 0);
                             Binding bindingTB = new Binding();
                             bindingTB.Source = field;
-                            bindingTB.Path = new PropertyPath("TxtValue");
+                            bindingTB.Path = new PropertyPath("Value");
                             bindingTB.Mode = BindingMode.TwoWay;
 
                             BindingOperations.SetBinding(txtArea, TextBox.TextProperty, bindingTB);
@@ -1427,7 +1426,7 @@ namespace QuavaTor
 
                             Binding bindingCB = new Binding();
                             bindingCB.Source = field;
-                            bindingCB.Path = new PropertyPath("TxtValue");
+                            bindingCB.Path = new PropertyPath("Value");
                             bindingCB.Mode = BindingMode.TwoWay;
 
                             BindingOperations.SetBinding(cbListvalue, ComboBox.TextProperty, bindingCB);
@@ -1645,7 +1644,7 @@ namespace QuavaTor
         /// </summary>
         private bool SaveCalendarEntry(CalendarEntry calEntryToSave, bool readFormularDaten = true, bool msgBox = true, bool isAlwaysAllowed = false)
         {
-            EntryCreationWarningLevel udfLevel = EntryCreationWarningLevel.Undefined;
+            EntryCreationWarningLevel udfLevel = EntryCreationWarningLevel.OK;
             this.IsSavedSomething = false;
             bool isUserGroup = this.entryEditTyp == EdityTyp.Group;
 
@@ -1663,7 +1662,7 @@ namespace QuavaTor
             // A missing mandatory field (ErrorUndCancel) always stops, even if the warning dialog
             // returns OK.
             if (entryService.EvaluateWarningLevel(udfLevel, false, false, calEntryToSave, null, msgBox, isUserGroup) == Response.Cancel
-                || udfLevel == EntryCreationWarningLevel.ErrorUndCancel)
+                || udfLevel == EntryCreationWarningLevel.FORBIDDEN)
             {
                 return false;
             }
@@ -1916,7 +1915,7 @@ namespace QuavaTor
                 var acAttEval = Facade.Instance.TestSkillAttendanceOnDates(usersTimespans.AllDays, usersTimespans.Associations);
 
                 if (entryService.EvaluateWarningLevel(acAttEval, false, false, calendarEntryTemplate, null, true, false) == Response.Cancel ||
-                    acAttEval == EntryCreationWarningLevel.ErrorUndCancel)
+                    acAttEval == EntryCreationWarningLevel.FORBIDDEN)
                 {
                         return results;
                 }
@@ -1924,7 +1923,7 @@ namespace QuavaTor
 
             foreach (EvroLor.Utils.AbsenceUser user in users)
             {
-                EntryCreationWarningLevel warningLevel = EntryCreationWarningLevel.Undefined;
+                EntryCreationWarningLevel warningLevel = EntryCreationWarningLevel.OK;
 
                 // This local calEntry shadows the field. this.calEntry still means the dialog's
                 // entry, whose stored version is reloaded for an existing entry.
@@ -1958,7 +1957,7 @@ namespace QuavaTor
                 if (users.Count == 1)
                 {
                     var exceedsOnlyWarn = Facade.Instance.EntryExceeds(calendarEntryTemplate, user);
-                    if (exceedsOnlyWarn != EntryCreationWarningLevel.Undefined)
+                    if (exceedsOnlyWarn != EntryCreationWarningLevel.OK)
                     {
                         exceeding = true;
                     }
@@ -1967,7 +1966,7 @@ namespace QuavaTor
 
                 // user-specific and the whole-process-compromising warnings
                 if (entryService.EvaluateWarningLevel(warningLevel, false, false, calendarEntryTemplate, null, true, false) != Response.OK
-                    || warningLevel == EntryCreationWarningLevel.ErrorUndCancel || warningLevel == EntryCreationWarningLevel.Critical)
+                    || warningLevel == EntryCreationWarningLevel.FORBIDDEN || warningLevel == EntryCreationWarningLevel.FORBIDDEN)
                 {
                     return null;
                 }
@@ -1991,7 +1990,7 @@ namespace QuavaTor
                     Response eval = entryService.EvaluateWarningLevel(warningLevel, multimode, false, newEntry, result, true, false);
 
                     // #2777: add entries that collide at warning level with their adjusted variants to the nonserial list, too
-                    if (eval == Response.OK && (warningLevel == EntryCreationWarningLevel.ErrorUndCancel || warningLevel == EntryCreationWarningLevel.Critical))
+                    if (eval == Response.OK && (warningLevel == EntryCreationWarningLevel.FORBIDDEN || warningLevel == EntryCreationWarningLevel.FORBIDDEN))
                     {
                         continue;
                     }
@@ -2005,7 +2004,7 @@ namespace QuavaTor
                             {
                                 CreationEntry = newEntry,
                                 AdjustedCollidingEntries = result.EntryCollisions
-                                     .FindAll(ec => ec.CollisionLevel == EntryCreationWarningLevel.ErrorUndCancel)
+                                     .FindAll(ec => ec.CollisionLevel == EntryCreationWarningLevel.FORBIDDEN)
                             });
                             break;
                         case Response.Cancel:
@@ -2184,7 +2183,7 @@ namespace QuavaTor
                     entry.Deputy = this.calEntry.Deputy;
                     entry.GroupId = 0;
 
-                    EntryCreationWarningLevel errorLevel = EntryCreationWarningLevel.Undefined;
+                    EntryCreationWarningLevel errorLevel = EntryCreationWarningLevel.OK;
                     if (serialOrder.IgnoresDeputyEntries == false)
                     {
                         errorLevel |= Facade.Instance.TestForDeputyCollisions(entry, user);
@@ -2195,14 +2194,14 @@ namespace QuavaTor
                     // the date, and Cancel discards the whole series for this user.
                     if (serialOrder.SkipsCollisions)
                     {
-                        if (errorLevel == EntryCreationWarningLevel.Undefined)
+                        if (errorLevel == EntryCreationWarningLevel.OK)
                         {
                             entries.Add(entry);
                         }
                         else
                         {
                             ActionMessageEX action = new ActionMessageEX();
-                            action.ActionType = AType.Info;
+                            action.ActionType = AType.INFORMATION;
                             action.AssociatedUser = user;
                             action.dontAskTyp = ActionMessageTyp.DeputyEntryCollisionSkipResume;
                             if (this.overTimeMode || this.istAuszahlung || serialOrder.EntryLength <= 1)
@@ -2308,7 +2307,7 @@ namespace QuavaTor
                     entry.Comment = this.calEntry.Comment;
                     entry.Deputy = this.calEntry.Deputy;
 
-                    EntryCreationWarningLevel errorLevel = EntryCreationWarningLevel.Undefined;
+                    EntryCreationWarningLevel errorLevel = EntryCreationWarningLevel.OK;
                     if (serialOrder.IgnoresDeputyEntries == false)
                     {
                         errorLevel |= Facade.Instance.TestForDeputyCollisions(entry, user);
@@ -2316,14 +2315,14 @@ namespace QuavaTor
 
                     if (serialOrder.SkipsCollisions)
                     {
-                        if (errorLevel == EntryCreationWarningLevel.Undefined)
+                        if (errorLevel == EntryCreationWarningLevel.OK)
                         {
                             entries.Add(entry);
                         }
                         else
                         {
                             ActionMessageEX action = new ActionMessageEX();
-                            action.ActionType = AType.Info;
+                            action.ActionType = AType.INFORMATION;
                             action.AssociatedUser = user;
                             action.dontAskTyp = ActionMessageTyp.DeputyEntryCollisionSkipResume;
                             if (this.overTimeMode || this.istAuszahlung || serialOrder.EntryLength <= 1)
@@ -2750,7 +2749,7 @@ namespace QuavaTor
 
                 WndSelectUnitUsers dlg = new WndSelectUnitUsers(Tools.EnumSelectUnitUserTyp.DEPUTYS_SELECT, Tools.EnumAbtAuswahlHierarchischVisible.Off,
                             Tools.EnumButtonsVisible.Off, TreeViewControlTypEnum.ALL,
-                            deputyCount: deputyCount, calendarEntry: this.calEntry);
+                            obligatorySelectionNumberUser: deputyCount, entry: this.calEntry);
                 dlg.Owner = GetWindow(this);
 
                 if (this.Users.Count == 1)
@@ -3426,13 +3425,13 @@ namespace QuavaTor
             // for blanks, so numeric fields are never flagged. A blank mandatory field raises
             // ErrorUndCancel. A blank optional field raises ErrorOk, but never lowers an earlier
             // ErrorUndCancel.
-            udfLevel = EntryCreationWarningLevel.Undefined;
+            udfLevel = EntryCreationWarningLevel.OK;
             Dictionary<CustomField, string> udfDict = new Dictionary<CustomField, string>();
             foreach (FeldBenutzerdefiniert udf in userDefinedFields)
             {
                 if (udf.UDFClass == "TEXT" || udf.UDFClass == "LISTVALUE")
                 {
-                    if (String.IsNullOrWhiteSpace(udf.TxtValue))
+                    if (String.IsNullOrWhiteSpace(udf.Value))
                     {
                         ActionMessageEX action = new ActionMessageEX();
                         action.AssociatedUser = this.loggedUser;
@@ -3442,14 +3441,14 @@ namespace QuavaTor
                         if (udf.IsMandatory)
                         {
                             action.ActionType = AType.Error;
-                            udfLevel = EntryCreationWarningLevel.ErrorUndCancel;
+                            udfLevel = EntryCreationWarningLevel.FORBIDDEN;
                         }
                         else
                         {
                             action.ActionType = AType.Warn;
-                            if (udfLevel != EntryCreationWarningLevel.ErrorUndCancel)
+                            if (udfLevel != EntryCreationWarningLevel.FORBIDDEN)
                             {
-                                udfLevel = EntryCreationWarningLevel.ErrorOk;
+                                udfLevel = EntryCreationWarningLevel.BOOKING_CAN_CONTINUE;
                             }
                         }
                         Facade.Instance.InsertActionInfo(action);

@@ -3,7 +3,6 @@ using Evrolor.Common.PersonalAkte;
 using QuavaTor.Businnes;
 using Evrolor.Suite.Core.Services;
 using EvroLor.Utils.Data.BL;
-using EvrolorUtils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -87,7 +86,7 @@ namespace QuavaTor
                 {
                     BtnRemoveWerte.IsEnabled = false;
                 }
-                else if (property.SystemTyp == SystemDocTyp.DocTyp)
+                else if (property.SystemTyp == SystemDocTyp.DocumentTyp)
                 {
                     PropertyWerte wl = (PropertyWerte)lstPropertyWerte.SelectedItem;
                     // For DocTyp properties a value may only be removed when the facade allows
@@ -203,7 +202,7 @@ namespace QuavaTor
                     {
                         BtnRemoveWerte.IsEnabled = false;
                     }
-                    else if (property.SystemTyp == SystemDocTyp.DocTyp)
+                    else if (property.SystemTyp == SystemDocTyp.DocumentTyp)
                     {
                         PropertyWerte w = (PropertyWerte)lstPropertyWerte.SelectedItem;
                         BtnRemoveWerte.IsEnabled = Facade.Instance.KannIch_DokumentTyps_Loschen(w.PropertyWerteId);
@@ -269,7 +268,7 @@ namespace QuavaTor
                         {
                             BtnRemoveWerte.IsEnabled = false;
                         }
-                        else if (property.SystemTyp == SystemDocTyp.DocTyp)
+                        else if (property.SystemTyp == SystemDocTyp.DocumentTyp)
                         {
                             PropertyWerte w = (PropertyWerte)lstPropertyWerte.SelectedItem;
                             BtnRemoveWerte.IsEnabled = Facade.Instance.KannIch_DokumentTyps_Loschen(w.PropertyWerteId);
@@ -411,7 +410,7 @@ namespace QuavaTor
                 {
                     BtnRemoveWerte.IsEnabled = false;
                 }
-                else if (property.SystemTyp == SystemDocTyp.DocTyp)
+                else if (property.SystemTyp == SystemDocTyp.DocumentTyp)
                 {
                     PropertyWerte w = (PropertyWerte)lstPropertyWerte.SelectedItem;
                     // For DocTyp properties the remove button follows the facade's delete

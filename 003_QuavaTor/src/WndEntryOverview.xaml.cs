@@ -6,7 +6,6 @@ using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
-using QuavaTor.BL;
 using QuavaTor.Core;
 using QuavaTor.DataFlexGrid;
 using QuavaTor.MWTabs;
@@ -98,7 +97,7 @@ namespace QuavaTor
             this.mainWindow = Application.Current.MainWindow as MainWindow;
             // The left header's ContextId is passed as the user ID. If the result is not a
             // Mitarbeiter, the 'as' cast gives null and the next line throws.
-            mitarbeiter = (QuavaTor.Businnes.Facade.Instance.GetMitarbeiter(left.ContextId, false, false, false) as Evrolor.Zeiterfassung.Data.Mitarbeiter);
+            mitarbeiter = (QuavaTor.Businnes.Facade.Instance.GetMitarbeiter((ulong)left.ContextId, false, false, false) as Evrolor.Zeiterfassung.Data.Mitarbeiter);
             userEinstellungen = QuavaTor.Businnes.Facade.Instance.ErmittleMitarbeiterEinstellungen(mitarbeiter.ID);
             // The year is taken from the main window's entry start date.
             this.year = mainWindow.EntryStartDate.Year;
@@ -344,7 +343,7 @@ namespace QuavaTor
                     }
                 }
                 CalendarEntryType calendarEntryType = calendarEntryTypeList.Find((CalendarEntryType ct) => ct.ID == calEntry.Type.ID);
-                decimal lengthOfTime = calEntry.DisplayLength;
+                decimal lengthOfTime = (decimal)calEntry.DisplayLength;
                 if (calEntry.ActualStatus == "PLAN")
                 {
                     calendarEntryType.CounterPlaned += lengthOfTime;
@@ -1040,7 +1039,7 @@ namespace QuavaTor
                     _active = this.dtpFrom.SelectedDate.Value;
 
                 // The calendar report receives only the start date of the range.
-                BerichtOptionen wnd = new BerichtOptionen(BerichtTyp.CalendarSummaryReport, user.ID, _active);
+                BerichtOptionen wnd = new BerichtOptionen(BerichtTyp.CalendarSummaryReport, user.ID, _active, null);
                 wnd.Owner = this;
                 wnd.ShowDialog();
             }

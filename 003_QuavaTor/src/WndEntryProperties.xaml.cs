@@ -178,7 +178,7 @@ namespace QuavaTor
             this.EntryPropertyCollection.Add(new EntryProperty(EntryPropertyRowTyp.Caption, entryPropertyCaption, entryPropertyValue, entryPropertyImageUri));
 
             //custom fields
-            List<FeldBenutzerdefiniert> entryCustomFields = Facade.Instance.GetUserDefinedFields(calEntry.Type.ID, calEntry.ID);
+            var entryCustomFields = Facade.Instance.GetUserDefinedFields(calEntry.Type.ID, calEntry.ID);
             // Each custom field of the entry type adds one row. With no fields, the section keeps
             // only its caption.
             foreach (FeldBenutzerdefiniert customField in entryCustomFields)
@@ -206,7 +206,7 @@ namespace QuavaTor
             this.EntryPropertyCollection.Add(new EntryProperty(EntryPropertyRowTyp.Item, entryPropertyCaption, entryPropertyValue, null));
 
             entryPropertyCaption = ">" + SuiteI18N.Res("DialogEntryPropertiesLabelRegion");
-            DateList region = Facade.Instance.GetRegionOfUser(calEntry.User.ID);
+            Datelist region = Facade.Instance.GetRegionOfUser(calEntry.User.ID);
             // An empty region name shows the "no region" label. Otherwise a named parent comes
             // first with the region in brackets, for example "Parent (Child)". The region object
             // itself is dereferenced, so it must not be null.

@@ -1,11 +1,7 @@
 using Evrolor.Common;
 using Evrolor.Common.Core.Zeiterfassung;
 using Evrolor.Common.WPF;
-using Evrolor.Common.WPF.UControls;
 using Evrolor.WPF.Controls;
-using EvroLor.CommonLogic;
-using EvroLor.CommonLogic.UserManagement;
-using EvroLor.DataLayer;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
 using QuavaTor.Services;

@@ -15,7 +15,6 @@ using QuavaTor.Businnes;
 using QuavaTor.Core;
 using System.Diagnostics.Eventing.Reader;
 using QuavaTor.Services;
-using UMLibrary.EntityObjects;
 
 namespace QuavaTor
 {
@@ -1624,7 +1623,7 @@ namespace QuavaTor
             {
                 // A new list has ID 0 and is flagged, so the next save writes it and stores the
                 // returned ID. It is added under the selected node, which may be the root.
-                DatelistVM newDateListVM = new DatelistVM(0, string.Empty, DateListType.Country);
+                DatelistVM newDateListVM = new DatelistVM(0, string.Empty, DateListType.Region);
                 newDateListVM.DateListName = Evrolor.Suite.Core.Services.SuiteI18N.Res("DialogFeiertageBoxLaenderNeueListe");
                 newDateListVM.ParentVM = this.selectedCountriesRegions;
                 newDateListVM.isSomethingChanged = true;

@@ -1,11 +1,8 @@
 using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
 using EvroLor.Utils;
-using EvroLor.Utils.Actions;
-using EvroLor.Utils.Controls;
 using EvroLor.Utils.Data.BL;
 using QuavaTor.Businnes;
-using QuavaTor.Classes;
 using QuavaTor.DataFlexGrid;
 using QuavaTor.Progress;
 using QuavaTor.Progress.Enums;

@@ -200,7 +200,7 @@ namespace QuavaTor
 
             // The field is in hours and the parameter in minutes, e.g. 1.5 becomes 90.0.
             // Value.Value throws InvalidOperationException when the field is empty.
-            parsedValue = numMaxOvertimeOvercharge.Value.Value * 60;
+            parsedValue = (decimal)(numMaxOvertimeOvercharge.Value.Value * 60);
 
             // Invariant culture keeps the decimal separator a dot, so "90.0" is never written as
             // "90,0" on a German system.
@@ -340,7 +340,7 @@ namespace QuavaTor
             // If chcArebetszeit is unchecked, every working day gets the single time from
             // numWorkTime. If it is checked, each day reads its own slider. If its state is null,
             // neither branch runs and every day is saved with 0 minutes.
-            decimal dayTime = 0;
+            double dayTime = 0;
             if (chcArebetszeit.IsChecked == false)
                dayTime = numWorkTime.Value.Value * 60;
 

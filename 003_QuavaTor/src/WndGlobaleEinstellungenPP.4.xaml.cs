@@ -12,7 +12,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using QuavaTor.Businnes;
 using QuavaTor.Core;
-using QuavaTor.Dialogs.SecondaryDialogs;
 using Evrolor.Common;
 using Evrolor.Common.WPF;
 using Evrolor.Suite.Core.Services;
@@ -211,7 +210,7 @@ namespace QuavaTor
             // #78122
             SyncObject so = new SyncObject();
             // Welches Objekt?
-            so.SyncTyp = SyncTypEnum.Mitarbeiter;
+            so.SyncTyp = SyncTypEnum.UserSyncTyp;
             // Was ist passiert?
             so.SubTyp = (int)MitarbeiterSyncSubTypEnum.ALAdded;
             // Welchen Mitarbeiter (legacy!!) hat es getroffen?

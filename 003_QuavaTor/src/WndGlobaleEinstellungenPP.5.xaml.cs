@@ -13,7 +13,7 @@ namespace QuavaTor
             var property = (Property)lstvDocEigenschaften.SelectedItem;
             // Private properties can always be edited; others only with permission from the
             // facade.
-            if (property.SystemTyp != SystemDocTyp.Privat &&
+            if (property.SystemTyp != SystemDocTyp.None &&
                 !Businnes.Facade.Instance.KannIch_Propertys_Andern(property.PropertyId))
                 return;
             var wnd = new WndDocPropertyAdd(property) { Owner = GetWindow(this) };

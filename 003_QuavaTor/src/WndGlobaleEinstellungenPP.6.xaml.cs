@@ -1,6 +1,4 @@
 using EvroLor;
-using EvrolorUtils;
-using Stimulsoft.Base.Json.Linq;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Linq.Expressions;
@@ -8,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Controls = System.Windows.Controls;
-using static EvrolorUtils.ConstCommon;
 
 namespace QuavaTor
 {

@@ -1,44 +1,17 @@
-using MyControl.Utils;
 using Microsoft.Win32;
-using CommonDb;
-using Zeiterfassung.DataAccess;
-using Evrolor.Shared;
 using Evrolor.WPF.Controls;
-using Evrolor.WPF.Controls.Scheduling;
-using CommonUtils;
-using Stimulsoft.Base.Meters;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;
 using Stimulsoft.Report.Dictionary;
 using Stimulsoft.Report.Components;
 using Evrolor.Common;
-using QuavaTor.Benachrichtigungen;
 using QuavaTor.Businnes;
-using QuavaTor.Businnes.Schichten;
-using QuavaTor.UCPersonalkuehler;
-using QuavaTor.PremiumWorkShiftMaster;
-using QuavaTor.Administration;
-using QuavaTor.ReportsStimulsoft;
 using GalriNex;
-using Melvevex.TransferObject;
-using Melvevex.TransferObject.Tasks;
 using Microsoft.Exchange.WebServices.Data;
-using SuiteSerializeProtocol.Extension;
-using SuiteSerializeProtocol;
-using Ubiety.Dns.Core;
 using EvroLor;
-using hwh;
 using QuavaTor;
 using QuavaTor.Businnes;
-using QuavaTor.Administration.Terminal;
-using QuavaTor.Dialogs.Terminal.Firmware;
-using QuavaTor.Logging;
 using Evrolor.Suite.Core.Services;
-using Evrolor.WPF.Controls.Form;
-using CommonDb.Contracts;
-using CommonDb.Contracts.Dto;
-using EvroLor.Transfer;
-using CommonDb.Models;
 using Timer = System.Threading.Timer;
 
 using System;
@@ -51,18 +24,12 @@ using System.Windows.Controls;
 using System.Windows.Forms.VisualStyles;
 using System.Windows.Media;
 using EvroLor.Utils;
-using Zeiterfassung.Database;
 using Point = System.Windows.Point;
 using Calendar = System.Windows.Controls.Calendar;
-using EvroLor.Utils.Data.BO;
 using EvroLor.Utils.Data.BL;
+using EvroLor.Utils.Data.BO;
+using EvroLor.Utils.Data;
 using System.Diagnostics.Eventing.Reader;
-using Evrolor.Suite.Core.Infrastructure;
-using Evrolor.WPF.Controls.Area;
-using QuavaTor.Dialogs;
-using EvrolorUtils;
-using GalriNex.LocationsInfo;
-using CommonDb;
 
 
 namespace QuavaTor
@@ -872,7 +839,7 @@ namespace QuavaTor
             {
                 switch (workWeek.WeekDay)
                 {
-                    case WorkWeekDay.Monday:
+                    case WorkWeekDay.Montag:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Montag.Value = true;
@@ -886,7 +853,7 @@ namespace QuavaTor
                             janain_Montag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Tuesday:
+                    case WorkWeekDay.Dienstag:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Dienstag.Value = true;
@@ -896,7 +863,7 @@ namespace QuavaTor
                             janain_Dienstag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Wednesday:
+                    case WorkWeekDay.Mittwoch:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Mittwoch.Value = true;
@@ -906,7 +873,7 @@ namespace QuavaTor
                             janain_Mittwoch.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Thursday:
+                    case WorkWeekDay.Donnerstag:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Donnerstag.Value = true;
@@ -916,7 +883,7 @@ namespace QuavaTor
                             janain_Donnerstag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Friday:
+                    case WorkWeekDay.Freitag:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Freitag.Value = true;
@@ -926,7 +893,7 @@ namespace QuavaTor
                             janain_Freitag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Saturday:
+                    case WorkWeekDay.Samstag:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Samstag.Value = true;
@@ -936,7 +903,7 @@ namespace QuavaTor
                             janain_Samstag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Sunday:
+                    case WorkWeekDay.Sonntag:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Sonntag.Value = true;

@@ -364,7 +364,7 @@ namespace QuavaTor
                 else
                 {
                     // An ID of 0 displays the current user's name.
-                    txtNoALMitarbeiter.Text = QuavaTor.Businnes.Facade.Instance.GetUserOrDefault().UserFullName;
+                    txtNoALMitarbeiter.Text = QuavaTor.Businnes.Facade.Instance.GetUserOrDefault(0).UserFullName;
                 }
             }
         }

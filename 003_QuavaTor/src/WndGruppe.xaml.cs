@@ -21,6 +21,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using DBCache = EvroLor.CommonDatabase.DBCache;
 
 namespace QuavaTor
 {

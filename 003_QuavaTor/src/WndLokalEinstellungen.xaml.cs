@@ -11,10 +11,8 @@ using Evrolor.Common;
 using Evrolor.Common.Core;
 using Evrolor.Common.Core.Zeiterfassung;
 using EvroLor.Common.Core;
-using EvroLor.DataAccess.Core;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
-using QuavaTor.Control.UserManagement;
 using QuavaTor.Core;
 using QuavaTor.DataFlexGrid;
 using QuavaTor.Services;
@@ -23,6 +21,7 @@ using System.Windows.Input;
 using System.ComponentModel;
 using EvroLor.Utils.Data;
 using Evrolor.Suite.Core.Services;
+using QuavaTor.ZEDialoge;
 
 namespace QuavaTor
 {

@@ -154,7 +154,7 @@ namespace QuavaTor
                 }
                 else
                 {
-                    selected = new EvroLor.Utils.CalendarEntry((DateTime)this.dtiManualDate.SelectedDate, (DateTime)this.dtiManualDate.SelectedDate, 0, null, null, "", null, null, 0, null, "");
+                    selected = new EvroLor.Utils.CalendarEntry { EntryStart = (DateTime)this.dtiManualDate.SelectedDate, EntryEnd = (DateTime)this.dtiManualDate.SelectedDate, Comment = "" };
                 }
 
                 selected.EntryStart = dtFrom;

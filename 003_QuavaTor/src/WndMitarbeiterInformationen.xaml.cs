@@ -701,7 +701,7 @@ namespace QuavaTor
             // Nothing opens for user id 0.
             if (UserId != 0 )
             {
-                WndSpecialVacation w = new WndSpecialVacation(ItemType.User, UserId, selectedYear, userVacationData);
+                WndSpecialVacation w = new WndSpecialVacation(QuavaTor.DataFlexGrid.MitarbeiterInformationenen.ActionEnum.Sonderurlaub, UserId, selectedYear, userVacationData);
                 w.Owner = Window.GetWindow(this);
                 w.NoSave = true;
 

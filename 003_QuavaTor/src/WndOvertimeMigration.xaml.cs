@@ -87,7 +87,7 @@ namespace QuavaTor
             TxtVorschlagUM.Text = tsResults.TotalHours.ToString("N", CultureInfo.CurrentUICulture.NumberFormat);
 
             // UM Konto Standard Vorheriger Monat
-            decimal stdKontoStandVMon = Facade.Instance.GetKontostandUeberstundenStandardkonto(mitarbeiter.ID, vorhMonat);
+            decimal stdKontoStandVMon = Facade.Instance.GetKontostandUeberstundenStandardkonto((long)mitarbeiter.ID, vorhMonat);
             TxtNeuerKontostand.Text = stdKontoStandVMon.ToString("N", CultureInfo.CurrentUICulture.NumberFormat);
 
             // Berechtigung prüfen

@@ -11,7 +11,6 @@ using EvroLor.Utils;
 using System.Security.Cryptography.X509Certificates;
 using System.DirectoryServices.ActiveDirectory;
 using System.Net.Sockets;
-using err = EvroLor.Utils.Data.BL.ErrCodeManager;
 using AppLog = EvroLor.Utils.Data.BL.AppLogManager;
 using QuavaTor.Businnes;
 using Evrolor.Common;
@@ -406,7 +405,7 @@ namespace QuavaTor
 
                 if (rcbAktuelle.IsChecked == true)
                 {
-                    tempList = Facade.Instance.GetLogs(lastRefreshTime, WithInfo: true, WithError: true, WithEx: true);
+                    tempList = Facade.Instance.GetLogs(lastRefreshTime, infoShov: true, errorShov: true, important: true);
                     lastRefreshTime = newTimeFilter;
                 }
                 else if (rcbNach.IsChecked == true)
@@ -415,12 +414,12 @@ namespace QuavaTor
                     {
                         if (isTimeFilterChanged == true)
                         {
-                            tempList = Facade.Instance.GetLogs(dateFilterNach.SelectedDate.Value.Date, WithInfo: true, WithError: true, WithEx: true);
+                            tempList = Facade.Instance.GetLogs(dateFilterNach.SelectedDate.Value.Date, infoShov: true, errorShov: true, important: true);
                             lastRefreshTime = newTimeFilter;
                         }
                         else
                         {
-                            tempList = Facade.Instance.GetLogs(lastRefreshTime, WithInfo: true, WithError: true, WithEx: true);
+                            tempList = Facade.Instance.GetLogs(lastRefreshTime, infoShov: true, errorShov: true, important: true);
                             lastRefreshTime = newTimeFilter;
                         }
 
@@ -429,7 +428,7 @@ namespace QuavaTor
                     {
                         // Without a date, today's entries are fetched by the local clock and
                         // lastRefreshTime is left unchanged.
-                        tempList = Facade.Instance.GetLogs(DateTime.Now.Date, WithInfo: true, WithError: true, WithEx: true);
+                        tempList = Facade.Instance.GetLogs(DateTime.Now.Date, infoShov: true, errorShov: true, important: true);
                     }
                 }
                 else if (rcbSelectedJob.IsChecked == true)
@@ -596,7 +595,7 @@ namespace QuavaTor
                         continue;
                     }
 
-                    if (checkEmailSenden.IsChecked == false && (log.KontextTyp == 202 || log.KontextTyp == (int)SyncServiceJobs.SendMessagSofort))
+                    if (checkEmailSenden.IsChecked == false && (log.KontextTyp == 202 || log.KontextTyp == (int)SyncServiceJobs.SendMessagesJob))
                     {
                         log.IsVisible = false;
                         continue;
@@ -614,25 +613,25 @@ namespace QuavaTor
                         continue;
                     }
 
-                    if (checkBerichtShow.IsChecked == false && (log.KontextTyp == (int)SyncServiceJobs.TimeAccountReport || log.KontextTyp == (int)SyncServiceJobs.AbsenceReport))
+                    if (checkBerichtShow.IsChecked == false && (log.KontextTyp == (int)SyncServiceJobs.ZEBericht || log.KontextTyp == (int)SyncServiceJobs.UMBericht))
                     {
                         log.IsVisible = false;
                         continue;
                     }
 
-                    if (checkEWSShow.IsChecked == false && log.KontextTyp == (int)SyncServiceJobs.EWS_Sync)
+                    if (checkEWSShow.IsChecked == false && log.KontextTyp == (int)SyncServiceJobs.EWSSyncronization)
                     {
                         log.IsVisible = false;
                         continue;
                     }
 
-                    if (checkFingerShow.IsChecked == false && log.KontextTyp == (int)SyncServiceJobs.FingerPrintSync)
+                    if (checkFingerShow.IsChecked == false && log.KontextTyp == (int)SyncServiceJobs.FingerPeriod)
                     {
                         log.IsVisible = false;
                         continue;
                     }
 
-                    if (checkKernArbeitsZeit.IsChecked == false && log.KontextTyp == (int) SyncServiceJobs.KernArbeitsZeitAktualisieren)
+                    if (checkKernArbeitsZeit.IsChecked == false && log.KontextTyp == (int) SyncServiceJobs.JedeMitabeiterArbeitsZeitBerechnung)
                     {
                         log.IsVisible = false;
                         continue;

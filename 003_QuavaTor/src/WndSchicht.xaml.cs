@@ -15,7 +15,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Evrolor.Suite.Core.Security;
 using EvroLor.Utils;
 using Evrolor.Common.Core;
 using Evrolor.Zeiterfassung.Data;

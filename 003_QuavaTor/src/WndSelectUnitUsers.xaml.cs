@@ -1,4 +1,3 @@
-using Evrolor.Common.Services;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
 using Evrolor.Zeiterfassung.Data;
@@ -8,7 +7,6 @@ using EvroLor.Utils.Data.BL;
 using QuavaTor.Businnes;
 using QuavaTor.Interface;
 using QuavaTor.MWTabs.Tools;
-using QuavaTor.MWTabs.Users;
 using QuavaTor.Services;
 using System;
 using System.Collections.Generic;
@@ -397,7 +395,7 @@ namespace QuavaTor
 
             foreach (OrgUnitVM vm in authOrgUnitsVM.vmOrgUnits)
             {
-                if (vm.TypeNode == NodeType.Unit)
+                if (vm.TypeNode == NodeType.Abteilung)
                 {
                     MitarbeiterListeFilter(vm);
 

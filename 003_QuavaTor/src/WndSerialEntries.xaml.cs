@@ -164,7 +164,7 @@ namespace QuavaTor
                 // DayOfWeek starts at Sunday.
                 this.cboMonthDay.SelectedIndex = 0;
                 this.cboWeekDay.SelectedIndex = 0;
-                this.ShowSerienMusten(SerienMusterEnum.Tag);
+                this.ShowSerienMusten(SerienMusterEnum.DAY);
                 return;
             }
 
@@ -179,7 +179,7 @@ namespace QuavaTor
             this.serienMuster = this.serialEntry.SerienMuster;
             this.ShowSerienMusten(this.serialEntry.SerienMuster);
 
-            if (this.serialEntry.EveryDay == EveryDayEnum.EveryDay)
+            if (this.serialEntry.EveryDay == EveryDayEnum.EVERYDAY)
             {
                 this.rbtnEvery.IsChecked = true;
             }
@@ -197,7 +197,7 @@ namespace QuavaTor
             this.numMonthX.Value = (double)this.serialEntry.NumMonthX;
             this.numMonthXByWeekDay.Value = (double)this.serialEntry.NumMonthXByWeekDay;
 
-            if (this.serialEntry.EveryDay == EveryDayEnum.EveryDay)
+            if (this.serialEntry.EveryDay == EveryDayEnum.EVERYDAY)
             {
                 this.rbtnEvery.IsChecked = true;
             }
@@ -206,7 +206,7 @@ namespace QuavaTor
                 this.rbtnEveryWorkDay.IsChecked = true;
             }
 
-            if (this.serialEntry.EndDateTypCalculate == EndDateTypCalculateEnum.EndsAfter)
+            if (this.serialEntry.EndDateTypCalculate == EndDateTypCalculateEnum.CountRepeats)
             {
                 this.rbtnEndsAfter.IsChecked = true;
             }
@@ -217,7 +217,7 @@ namespace QuavaTor
 
             this.FillDayCheckBox(this.serialEntry.DayList);
 
-            if (this.serialEntry.OnMonthlyBy == OnMonthlyByEnum.OnDayOfMonth)
+            if (this.serialEntry.OnMonthlyBy == OnMonthlyByEnum.byDay)
             {
                 this.rbtnOnMonthlyByDayOfMonth.IsChecked = true;
             }
@@ -359,34 +359,34 @@ namespace QuavaTor
             // gives EveryWorkDay. The same holds for EndsOn and OnWeekdayInMonth below.
             if (this.rbtnEvery.IsChecked == true)
             {
-                this.serialEntry.EveryDay = EveryDayEnum.EveryDay;
+                this.serialEntry.EveryDay = EveryDayEnum.EVERYDAY;
                 this.serialEntry.EveryWorkDay = false;
 
             }
             else
             {
-                this.serialEntry.EveryDay = EveryDayEnum.EveryWorkDay;
+                this.serialEntry.EveryDay = EveryDayEnum.EVERYXWORKDAY;
                 this.serialEntry.EveryWorkDay = true;
             }
 
             if (this.rbtnEndsAfter.IsChecked == true)
             {
-                this.serialEntry.EndDateTypCalculate = EndDateTypCalculateEnum.EndsAfter;
+                this.serialEntry.EndDateTypCalculate = EndDateTypCalculateEnum.CountRepeats;
             }
             else
             {
-                this.serialEntry.EndDateTypCalculate = EndDateTypCalculateEnum.EndsOn;
+                this.serialEntry.EndDateTypCalculate = EndDateTypCalculateEnum.EndDate;
             }
 
             this.serialEntry.DayList = this.GetDayList();
 
             if (this.rbtnOnMonthlyByDayOfMonth.IsChecked == true)
             {
-                this.serialEntry.OnMonthlyBy = OnMonthlyByEnum.OnDayOfMonth;
+                this.serialEntry.OnMonthlyBy = OnMonthlyByEnum.byDay;
             }
             else
             {
-                this.serialEntry.OnMonthlyBy = OnMonthlyByEnum.OnWeekdayInMonth;
+                this.serialEntry.OnMonthlyBy = OnMonthlyByEnum.byWeekDay;
             }
 
             // A week day must be selected even for daily and weekly patterns. SetDialog always
@@ -610,17 +610,17 @@ namespace QuavaTor
         {
             switch (serienMuster)
             {
-                case SerienMusterEnum.Tag:
+                case SerienMusterEnum.DAY:
                     this.gridEveryDay.Visibility = Visibility.Visible;
                     this.rbtnEveryDay.IsChecked = true;
                     break;
 
-                case SerienMusterEnum.Woche:
+                case SerienMusterEnum.WEEK:
                     this.gridWeekly.Visibility = Visibility.Visible;
                     this.rbtnWeekly.IsChecked = true;
                     break;
 
-                case SerienMusterEnum.Monat:
+                case SerienMusterEnum.MONTH:
                     this.gridMonthly.Visibility = Visibility.Visible;
                     this.rbtnMonthly.IsChecked = true;
                     break;

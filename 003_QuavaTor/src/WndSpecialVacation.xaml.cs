@@ -1,7 +1,6 @@
 using EvroLor.AbsenceManagement;
 using EvroLor.Utils.Data.BL;
 using QuavaTor.Businnes;
-using QuavaTor.DataFlexGrid.MitarbeiterInformationenen;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -118,7 +117,7 @@ namespace QuavaTor
                         catch(Exception exc)
                         {
                             AppLogManager.Error(exc, EvroLor.Utils.LogAppModul.OTHER);
-                            MessageBox.Show(exc.Message, Services.SuiteI18N.Res("UMTitleSuite"), MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(exc.Message, Evrolor.Suite.Core.Services.SuiteI18N.Res("UMTitleSuite"), MessageBoxButton.OK, MessageBoxImage.Error);
                         }
 
                         if (Facade.Instance.SetAnnualSpecialLeave(userId, year, (decimal)numChargeValue.Value.Value, txtComment.Text))
@@ -143,8 +142,8 @@ namespace QuavaTor
             {
                 if (actionEnum == QuavaTor.DataFlexGrid.MitarbeiterInformationenen.ActionEnum.Sonderurlaub)
                 {
-                    Title = Services.SuiteI18N.Res("DialogMitarbeiterInformationenLblSpecialLeave");
-                    txtLabel.Text = Services.SuiteI18N.Res("DialogMitarbeiterInformationenLblSpecialLeave");
+                    Title = Evrolor.Suite.Core.Services.SuiteI18N.Res("DialogMitarbeiterInformationenLblSpecialLeave");
+                    txtLabel.Text = Evrolor.Suite.Core.Services.SuiteI18N.Res("DialogMitarbeiterInformationenLblSpecialLeave");
 
                     if (vacationYearStatistics != null)
                     {

@@ -26,7 +26,7 @@ using User = EvroLor.UserManagement.User;
 
 namespace QuavaTor
 {
-    public partial class WndSupportEinstellungen : Window, INotifyPropertyChanged, IComponentConnector, IStyleConnector
+    public partial class WndSupportEinstellungen : Window, INotifyPropertyChanged
     {
         /// <summary>
         /// Returns null without touching anything when either property box has no selection.

@@ -44,7 +44,7 @@ namespace QuavaTor
             {
                 // Linear search of all pairs for each user, so the cost grows with users times
                 // pairs.
-                if (!userHasUnit.Any(h => h.Key == user.ID))
+                if (!userHasUnit.Any(h => h.Key == (long)user.ID))
                 {
                     if (user.IsDeleted)
                         errorList.Add(new KeyValuePair<string, string>(string.Format("{0}", user.FullName + " (" + user.ID.ToString()+")"), "gelöscht"));
@@ -53,7 +53,7 @@ namespace QuavaTor
                     // The repair runs inside the loop, as each user is found. If a later step such
                     // as SaveAs throws, the repairs already made stay, but the report listing them
                     // is never written.
-                    QuavaTor.Businnes.Facade.Instance.FixErrorInOrganisationalUnit_has_User(user.ID);
+                    QuavaTor.Businnes.Facade.Instance.FixErrorInOrganisationalUnit_has_User((long)user.ID);
                     d++;
                 }
             }

@@ -1,8 +1,6 @@
 using EvroLor.Utils.Data.BL;
 
-using Evrolor.Common.Businnes;
 using Evrolor.Common.WPF;
-using Evrolor.Parser.Excel;
 
 using QuavaTor.Businnes;
 using QuavaTor.DataFlexGrid;

@@ -13,16 +13,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Evrolor.Common;
 using Evrolor.Common.WPF;
-using Evrolor.Common.WPF.Controls;
 using Evrolor.WPF.Controls;
-using Evrolor.WPF.Extensions;
 using Evrolor.Zeiterfassung.Data;
 using EvroLor.AbsenceManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Data.DataAccess;
-using EvroLor.Utils.Wpfv4;
-using EvroLor.Utils.Wpfv4.Misc;
 using QuavaTor.Businnes;
 using QuavaTor.Common;
 
@@ -343,7 +338,7 @@ namespace QuavaTor {
             users.Sort(mi);
             // The year read is one above the number box, e.g. 2018 entered gives 2019.
             int restToLoad2018 = (int)numUvonAlteJahr.Value.Value + 1;
-            List<int> yearsList = Facade.Instance.GetCalendarEntriesYearsList();
+            SortedSet<int> yearsList = Facade.Instance.GetCalendarEntriesYearsList();
 
             int row = 6;
             int column = 5;

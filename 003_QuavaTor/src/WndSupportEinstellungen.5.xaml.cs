@@ -2,11 +2,9 @@ using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Data.BL.Interfaces;
 using QuavaTor.Businnes;
 using QuavaTor.Common;
 using QuavaTor.DataFlexGrid;
-using GalriNex.Employee.LDAP;
 using Evrolor.Common;
 using Evrolor.Common.WPF;
 using Evrolor.Zeiterfassung.Data;
@@ -320,7 +318,7 @@ namespace QuavaTor
                     Facade.Instance.ResetAMEntryCache(item.UserId);
                     Facade.Instance.GetCalendarEntriesOfUser(item.UserId, lowestYear, new(2200, 1, 1));
                     Facade.Instance.UpdateCarriedLeaveForUser(item.UserId, lowestYear.Year);
-                    Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate(item.UserId);
+                    Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate((long)item.UserId);
                     amountUser++;
                 }
                 // The grids are refreshed once after all employees, not per employee.

@@ -128,13 +128,13 @@ namespace QuavaTor
 
                     // The new entry is added to the Saturday definitions already loaded instead of
                     // replacing them, and it takes effect from the start date.
-                    var workTimesNeu = Facade.Instance.GetPartTimesForOneDay(arItem.UserId, WorkWeekDay.Saturday, false);
+                    var workTimesNeu = Facade.Instance.GetPartTimesForOneDay(arItem.UserId, WorkWeekDay.Samstag, false);
                     // The cast drops any fraction, so 8.5 is stored as 8 while the report shows
                     // 8.5.
-                    workTimesNeu.Add(new ArbeitszeitDefinition() { WeekDay = WorkWeekDay.Saturday, WorkTime = (int)arItem.workTimeVonFreiteag, ValidFrom = startDateValid });
+                    workTimesNeu.Add(new ArbeitszeitDefinition() { WeekDay = WorkWeekDay.Samstag, WorkTime = (int)arItem.workTimeVonFreiteag, ValidFrom = startDateValid });
 
                     // Save and reload cache
-                    Facade.Instance.SaveUserPartWorkDays(workTimesNeu, arItem.UserId, WorkWeekDay.Saturday);
+                    Facade.Instance.SaveUserPartWorkDays(workTimesNeu, arItem.UserId, WorkWeekDay.Samstag);
 
                     Facade.Instance.GetMitarbeiter(arItem.UserId, true, false); // muss leider extra reloaded werden, ist nicht so elegant
 
@@ -162,7 +162,7 @@ namespace QuavaTor
                     // The cache is cleared first so the following load reads the new Saturday
                     // time. The year 2200 serves as an open end.
                     Facade.Instance.ResetAMEntryCache(arItem.UserId);
-                    Facade.Instance.GetCalendarEntriesOfUser(arItem.UserId, localDateTime, new DateTime(2200, 1, 1), showOnlyCalendarEntries: true, sloppyCaching:true);
+                    Facade.Instance.GetCalendarEntriesOfUser(arItem.UserId, localDateTime, new DateTime(2200, 1, 1), true, true, false);
 
                     // Carried leave is recalculated from the year the calendar reload started in.
                     Facade.Instance.UpdateCarriedLeaveForUser(arItem.UserId, localDateTime.Year);

@@ -10,7 +10,6 @@ using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.Property;
 using QuavaTor.Businnes;
 using QuavaTor.DataFlexGrid;
-using QuavaTor.Logic;
 using ClosedXML.Excel;
 using System;
 using System.CodeDom.Compiler;
@@ -132,7 +131,7 @@ namespace QuavaTor
 			iXLRange4.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.General);
 			iXLRange4.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
 			// Organisation 0 supplies the sheet title.
-			iXLWorksheet.Cell(1, 1).Value = Facade.Instance.GetOrganisationName(0uL);
+			iXLWorksheet.Cell(1, 1).Value = Facade.Instance.GetOrganisationName(0);
 			iXLWorksheet.Cell(2, 1).Value = string.Format("Druckdatum, {0:dd.MM.yyyy HH:mm}", DateTime.Now);
 			iXLWorksheet.Cell(3, 1).Value = "Bericht";
 			if (nurBericht)
@@ -220,7 +219,7 @@ namespace QuavaTor
 		/// </summary>
 		public void SaveUrlaubsDaten(ulong userId, double newValue)
 		{
-			string globalParameter = Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.Urlaubserechnungsmodi.Description<UM4GlobaleEinstellung>(), true);
+			string globalParameter = Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.Urlaubserechnungsmodi.Description(), true);
 			if (globalParameter == "1")
 			{
 				Facade.Instance.SetUserSettings(userId, Evrolor.Common.UserSettingsEnum.UM4UrlaubAlleCarryOver1.ToString(), newValue.ToString());
@@ -330,7 +329,7 @@ namespace QuavaTor
 		private void NeuJahrStatus()
 		{
 			int result;
-			if (!int.TryParse(Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.LetztesJahr.Description<UM4GlobaleEinstellung>(), true), out result))
+			if (!int.TryParse(Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.LetztesJahr.Description(), true), out result))
 			{
 				result = DateTime.Now.Year;
 			}
@@ -345,7 +344,7 @@ namespace QuavaTor
 				// A year of zero or less only hides the panel and starts nothing.
 				if (toolsNewYearData.Year > 0)
 				{
-					mainWindow.NeueJahrPruefen(toolsNewYearData.Year, startProcess: true);
+					mainWindow.NeueJahrPruefen(toolsNewYearData.Year, needStart: true);
 					NeuJahrStatus();
 				}
 			}
@@ -362,7 +361,7 @@ namespace QuavaTor
 				// The spinner's minimum is the next calendar year and its maximum is the last
 				// created year plus one. A missing or non-numeric parameter counts as the current
 				// year.
-				if (!int.TryParse(Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.LetztesJahr.Description<UM4GlobaleEinstellung>(), true), out var result))
+				if (!int.TryParse(Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.LetztesJahr.Description(), true), out var result))
 				{
 					result = DateTime.Now.Year;
 				}
@@ -400,8 +399,8 @@ namespace QuavaTor
 			}
 			Property property = new Property();
 			property.Name = globalParameter;
-			property.appType = PropertyAppType.MitarbeiterUND_Artikel;
-			property.DataType = PropertyDataType.CheckBox;
+			property.appType = PropertyAppType.Mitarbeiter;
+			property.DataType = PropertyDataType.Boolean;
 			property.IsFilter = true;
 			property.IsVisible = true;
 			property.Description = "";
@@ -616,7 +615,7 @@ namespace QuavaTor
 								// deleted entries, are left unchanged.
 								if (!(calendarEntryByID.EntryStart < dateTime) && !calendarEntryByID.IsDeleted)
 								{
-									double totalMinutes = Facade.Instance.GetSollArbeitsZeit(num, calendarEntryByID.EntryStart, checkEntryDayTime: false, calendarEntryByID.ID).TotalMinutes;
+									double totalMinutes = Facade.Instance.GetSollArbeitsZeit(num, calendarEntryByID.EntryStart, ohneGleichZeit: false, calendarEntryByID.ID).TotalMinutes;
 									if (calendarEntryByID.EntryDayTime.ID != "ALL_DAY")
 									{
 										// Entries that are not all-day get half the target time,

@@ -16,33 +16,15 @@ using ClosedXML.Excel;
 using Microsoft.Win32;
 using Stimulsoft.Report;
 
-using EvroLor.UserAccounting;
 using EvroLor.Utils;
-using QuavaTor.Businnes.Models.AbsenceManagement;
-using QuavaTor.Businnes.Models;
 using QuavaTor.Businnes.Service;
 using QuavaTor.MWTabs.Tools;
-using QuavaTor.MWTabs.Berichte;
-using QuavaTor.Sync;
-using QuavaTor.Sync.Models.Exchange;
-using QuavaTor.Sync.Models.MailKit;
-using QuavaTor.Sync.Services.Exchange;
-using QuavaTor.Sync.Services.MailKit;
 
-using MALDefinitionsProvider = QuavaTor.Businnes.MALDefinitionsProvider;
-using MALFeiertageProvider = QuavaTor.Businnes.MALFeiertageProvider;
-using MALRestUrlaubProvider = QuavaTor.Businnes.MALRestUrlaubProvider;
-using MitarbeiterProvider = QuavaTor.Businnes.MitarbeiterProvider;
-using MandantenProvider = QuavaTor.Businnes.MandantenProvider;
-using UserProvider = QuavaTor.Businnes.UserProvider;
-using FullUser = QuavaTor.Businnes.FullUser;
-using TaskProvider = QuavaTor.Businnes.TaskProvider;
 using Mitarbeiter = Evrolor.Zeiterfassung.Data.Mitarbeiter;
 using User = EvroLor.UserManagement.User;
 
 using Common = QuavaTor;
 using Logic = Evrolor.Zeiterfassung.Logic;
-using ZEBusinnes = Evrolor.Zeiterfassung.Businnes;
 
 #endregion
 
@@ -147,10 +129,12 @@ namespace QuavaTor
     public partial class WndSupportEinstellungen : Window, INotifyPropertyChanged
     {
         #region Global Definitions
+#if DUPLICATE_OF_WndSupportEinstellungen_9_copies
         private QuavaTor.Businnes.MandantenProvider provider;
         private QuavaTor.Businnes.Models.Mandant clMandant;
         private DbHandler dbHandler;
         private AnnualReductionService annualReductionService;
+#endif
         #endregion
 
         #region Layout
@@ -516,6 +500,7 @@ namespace QuavaTor
         #endregion
 
         #region Button ZEFehlerCacheDelete
+#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
         private void btnZEFehlerCacheDelete_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -580,8 +565,10 @@ namespace QuavaTor
             }
 
         }
+#endif
         #endregion
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void WawiPriceChange_Click(object sender, RoutedEventArgs e)
         {
             mouseOverlay.Visibility = Visibility.Visible;
@@ -593,6 +580,7 @@ namespace QuavaTor
             // task ended, including after an exception, so the overlay is always hidden.
             task.ContinueWith(t => mouseOverlay.Visibility = Visibility.Hidden, TaskScheduler.FromCurrentSynchronizationContext());
         }
+#endif
         
         
         #region Button UserBerechtigungenExportieren
@@ -601,10 +589,12 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen
         private void btnExportUserBerechtigungen_Click(object sender, RoutedEventArgs e)
         {
             ExportUserBerechtigungen();
         }
+#endif
 
 
 
@@ -617,6 +607,7 @@ namespace QuavaTor
         /// <param name="sender"></param>
         /// <param name="e"></param>
         /// <remarks></remarks>
+#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
         private void btnExportPruefung_Click(object sender, RoutedEventArgs e)
         {
             StatistikProvider statistikprovider = new StatistikProvider();
@@ -677,9 +668,11 @@ namespace QuavaTor
                 }//if (dh.SetMandantenconnection(mandant))
             }//if (mandant != null)
         }
+#endif
         #endregion
 
         #region Button Verfallsdatum
+#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
         private void btnVerfallsdatumReset_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -699,12 +692,15 @@ namespace QuavaTor
                 MessageBox.Show(ex.Message);
             }
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
         private void btnDeleteDuplicateDolidays_Click(object sender, RoutedEventArgs e)
         {
             DateListService dateListService = new DateListService();
             dateListService.DeleteDuplicateHolidays();
         }
+#endif
 
         #endregion
 
@@ -714,10 +710,12 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen
         private void btnExportADUsers_Click(object sender, RoutedEventArgs e)
         {
             ADExport(true);
         }
+#endif
         #endregion
 
         #region Button FindFrom
@@ -726,6 +724,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen
         private void btnFindFrom_Click(object sender, RoutedEventArgs e)
         {
             myItemsControl.ItemsSource = null;
@@ -751,8 +750,10 @@ namespace QuavaTor
             // so repeated searches build up the import source.
             lstADUsersFrom.Add(adUser);
         }
+#endif
         #endregion
         #region Button FindTo
+#if DUPLICATE_OF_WndSupportEinstellungen_5_xaml
         private void btnFindTo_Click(object sender, RoutedEventArgs e)
         {
             myItemsControlTo.ItemsSource = null;
@@ -775,6 +776,7 @@ namespace QuavaTor
             // As with the From search, results accumulate in lstADUsersTo.
             lstADUsersTo.Add(adUser);
         }
+#endif
         #endregion
 
         #region Button ImportADUsers
@@ -783,6 +785,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_5_xaml
         private void btnImportADUsers_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -927,6 +930,7 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
         #endregion
 
         #region Button ExportUrlaubProUser
@@ -935,12 +939,15 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_xaml
         private void btnExportJahresUrlaub_Click(object sender, RoutedEventArgs e)
         {
             // The year comes from numAnnualReductionJahr on the tools tab. An empty field gives 0,
             // which is passed to OldYear.
             JahresUrlaubExport(OldYear(numAnnualReductionJahr.Value.GetValueOrDefault()));
         }
+#endif
+#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
         private void btnImportJahresUrlaub_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -953,6 +960,7 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
         #endregion
 
         #region Button Resturlaub2019VonAlte
@@ -961,6 +969,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
         private void btnExportResturlaub2019VonAlte_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -973,17 +982,20 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
 
         /// <summary>
         /// Import Resturlaub aus Alte Jahr
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
         private void btnImportResturlaub2019InNEue_Click(object sender, RoutedEventArgs e)
         {
             // An empty field passes year 0.
             ImportResturlaubVonAlteJahr(numUvonAlteJahr.Value.GetValueOrDefault());
         }
+#endif
         #endregion 
 
         #region Button ExportRestUrlaubToExcel
@@ -992,6 +1004,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_2_xaml
         private void btnExportRestUrlaubToExcel_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1004,6 +1017,7 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
         #endregion
 
         #region ExportUeberstundenWerte
@@ -1012,6 +1026,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
         private void btnExportUeberstundenWerte_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1025,15 +1040,19 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
         #endregion
 
         #region btnNeuesJahrErstellen_Click
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnSNeuesJahrErstellen_Click(object sender, RoutedEventArgs e)
         {
             FehlerListen fehlerlist = new FehlerListen();
             fehlerlist.ViewFehlerListNeuesJahr();
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen
         private void btnIndexesRebuid_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1055,14 +1074,18 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnMigrationVonCheckToDinamischeProperty_Click(object sender, RoutedEventArgs e)
         {
             DinamischeProperty dy = new DinamischeProperty();
             dy.MigrationVonCheckToDinamischeProperty();
             dy.Save();
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnUberstundenMaximal_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1080,9 +1103,11 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
 
         #endregion 
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnOrganisationalUnit_has_User_Click(object sender, RoutedEventArgs e)
         {
             PersonalService personalService = new PersonalService();
@@ -1105,7 +1130,9 @@ namespace QuavaTor
 
             MessageBox.Show("Organisationsuot-has_User ist In Ordnung!" + ApplicationContext.DbHandle.Result, "Organisationsuot-has_User", MessageBoxButton.OK, MessageBoxImage.Information);
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnManualLogsDelete_Click(object sender, RoutedEventArgs e)
         {
             // A missing or negative day count aborts and sets _dayForlogsdelete back to 1. Zero is
@@ -1129,7 +1156,9 @@ namespace QuavaTor
                 MessageBox.Show("Loschung ist erfolgreich!.", "Manuele Loschung von LogsDaten", MessageBoxButton.OK, MessageBoxImage.Information);
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnManualFullLogsDelete_Click(object sender, RoutedEventArgs e)
         {
             Task task = Task.Factory.StartNew(() => this.manualFullLogsDelete());
@@ -1140,7 +1169,9 @@ namespace QuavaTor
                 MessageBox.Show("Loschung ist erfolgreich!.", "Manuele Loschung von LogsDaten", MessageBoxButton.OK, MessageBoxImage.Information);
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnShowLogStats_Click(object sender, RoutedEventArgs e)
         {
             manualLogsDeleteTitle.Visibility = Visibility.Visible;
@@ -1155,6 +1186,7 @@ namespace QuavaTor
                 txtLogsForDelete.Text = manualLogsQuery();
             }
         }
+#endif
 
         #region Button: btnDBVersionSave_click
         /// <summary>
@@ -1162,6 +1194,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnDBVersionSave_Click(object sender, RoutedEventArgs e)
         {
             // Empty text does nothing. Any other text is stored exactly as entered after the user
@@ -1177,9 +1210,11 @@ namespace QuavaTor
                 }
             }
         }
+#endif
         #endregion
 
         #region HistorischCheck and HistorischRepair button
+#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
         private void btnHistorischCheck_Click (object sender, RoutedEventArgs e)
         {
             try
@@ -1206,6 +1241,7 @@ namespace QuavaTor
                 this.mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
         #endregion
 
         #region NeedTestSaveMethod - Einstellungen
@@ -1214,6 +1250,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_xaml
         private void chcNeedTestSaveMethods_checked(object sender, RoutedEventArgs e)
         {
             // Nothing is written unless approved is true and the box is checked.
@@ -1223,12 +1260,14 @@ namespace QuavaTor
                 worker.Save();
             }
         }
+#endif
 
         /// <summary>
         /// Globale einstellung Test Save Methods Löschung
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+#if DUPLICATE_OF_WndSupportEinstellungen_xaml
         private void chcNeedTestSaveMethods_unchecked(object sender, RoutedEventArgs e)
         {
             if (approved & chcNeedTestSaveMethods.IsChecked == false)
@@ -1240,8 +1279,10 @@ namespace QuavaTor
                 worker.Save();
             }
         }
+#endif
         #endregion
         #region Bereich umbennant
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnLoadImportTool_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1259,7 +1300,9 @@ namespace QuavaTor
                 mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnADimport_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1277,7 +1320,9 @@ namespace QuavaTor
                 mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnSamstagSet_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1296,7 +1341,9 @@ namespace QuavaTor
                 mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnAnnualReduction_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1329,8 +1376,10 @@ namespace QuavaTor
                 mouseOverlay.Visibility = Visibility.Hidden;
             }
         }
+#endif
         #endregion
 
+#if DUPLICATE_OF_WndSupportEinstellungen_8_xaml
         private void btnUMUberstundenMigationBericht_Click (object sender, RoutedEventArgs e)
         {
             // The report runs on a thread-pool thread. The continuation hides the overlay on the
@@ -1339,7 +1388,9 @@ namespace QuavaTor
 
             task.ContinueWith(t => mouseOverlay.Visibility = Visibility.Hidden, TaskScheduler.FromCurrentSynchronizationContext());
         }
+#endif
 
+#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
         private void btnMehrArbeitsZeitGenehmigen_Click(object sender, RoutedEventArgs e)
         {
             ZEBusinnes.ExportManager exp = new ZEBusinnes.ExportManager();
@@ -1350,5 +1401,6 @@ namespace QuavaTor
                 80, "", new DateTime(2020, 01, 01), new DateTime(2020, 12, 31), new ulong[] { 105020, 105021, 105022, 105025 , 105026 }, null)
             .MehrarbeitenExportieren();
         }
+#endif
     }
 }

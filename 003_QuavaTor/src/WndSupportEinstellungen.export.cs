@@ -555,7 +555,7 @@ namespace QuavaTor
                 {
                     ueberstundenMonatMax = einstellungen.UeberstundenMonatMax.Value;
                 }
-                ueberstundenVerfall = einstellungen.UeberstundenVerfall;
+                ueberstundenVerfall = einstellungen.UeberstundenVerfall.GetValueOrDefault();
                 minusstundenVerrechnen = einstellungen.MinusstundenVerrechnen;
 
 

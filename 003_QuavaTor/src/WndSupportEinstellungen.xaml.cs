@@ -36,7 +36,9 @@ namespace QuavaTor
 
         private List<string> listOfADAttributes = new List<string>();
         private List<string> listOfSuiteAttributes = new List<string>();
+#if DUPLICATE_OF_WndSupportEinstellungen_8_xaml
         private string fileFullName = "";
+#endif
 
         List<ADDomainEntry> listFromDomains;
         List<ADDomainEntry> listToDomains;

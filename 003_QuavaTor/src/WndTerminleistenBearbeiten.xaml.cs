@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Evrolor.Suite.Core.Services;
+using CalendarDateRange = EvroLor.Utils.CalendarDateRange;
 
 namespace QuavaTor
 {
@@ -220,7 +221,7 @@ namespace QuavaTor
                 this.txtDateBarName.BorderBrush = Brushes.Red;
                 return;
             }
-            this.editDateList.DateListType = DateListType.UserDefinedBar;
+            this.editDateList.DateListType = DateListType.UserDefined;
             this.editDateList.DateListName = this.txtDateBarName.Text.Trim();
             System.Windows.Media.Color c = this.cpBGColour.CurrentColor.Color;
             // This is the inverse of the unpacking in Window_Loaded. A=255, R=0, G=0, B=255 packs

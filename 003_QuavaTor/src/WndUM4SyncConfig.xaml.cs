@@ -4,7 +4,6 @@ using System.Windows.Controls;
 
 using EvroLor.Common;
 using QuavaTor.Businnes;
-using Evrolor.EvrolorUtils;
 using Evrolor.Suite.Core.Services;
 
 namespace QuavaTor

@@ -18,9 +18,9 @@ namespace QuavaTor
         private string tmpDownloadFilename = string.Empty;
 
         private UpdateChecker updatecheck;
-        private EvroLor.Utils.Licence.ProduktList produkt;
+        private EvroLor.Utils.ProduktList produkt;
         
-        public WndUpdate(EvroLor.Utils.Licence.ProduktList p)
+        public WndUpdate(EvroLor.Utils.ProduktList p)
         {
             InitializeComponent();
             produkt = p;
@@ -29,10 +29,10 @@ namespace QuavaTor
             {
                 switch (produkt)
                 {
-                    case EvroLor.Utils.Licence.ProduktList.QuavaTor:
+                    case EvroLor.Utils.ProduktList.UM4:
                         updatecheck = new UpdateChecker("http://updates.example/Download/Update/Update_Suite.xml");
                         break;
-                    case EvroLor.Utils.Licence.ProduktList.EvroLorZeit:
+                    case EvroLor.Utils.ProduktList.ZEITERFASSUNG:
                         updatecheck = new UpdateChecker("http://updates.example/Download/Update/Update_ZE-Client.xml");
                         break;
                 }
@@ -51,10 +51,10 @@ namespace QuavaTor
         {
             switch (produkt)
             {
-                case EvroLor.Utils.Licence.ProduktList.QuavaTor:
+                case EvroLor.Utils.ProduktList.UM4:
                     txtProduktName.Text = SuiteI18N.Res("LblQuavaTor");
                     break;
-                case EvroLor.Utils.Licence.ProduktList.EvroLorZeit:
+                case EvroLor.Utils.ProduktList.ZEITERFASSUNG:
                     txtProduktName.Text = SuiteI18N.Res("LblZeiterfassung");
                     break;
                 default:
@@ -78,7 +78,7 @@ namespace QuavaTor
 
             switch (produkt)
             {
-                case EvroLor.Utils.Licence.ProduktList.QuavaTor:
+                case EvroLor.Utils.ProduktList.UM4:
                     if (update == true)
                     {
                         txtUpdateStatus.Text = SuiteI18N.Res("TxtUpdateAvailable");
@@ -94,7 +94,7 @@ namespace QuavaTor
                         btnSave.Visibility = Visibility.Hidden;
                     }
                     break;
-                case EvroLor.Utils.Licence.ProduktList.EvroLorZeit:
+                case EvroLor.Utils.ProduktList.ZEITERFASSUNG:
 
                     string installedZEFile = String.Format(@"{0}\{1}", RegistryService.GetZEInstallPath(), "Zeiterfassung.DesktopClient.exe");
                     string installedZEVersion = "not installed";

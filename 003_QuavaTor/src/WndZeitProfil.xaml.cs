@@ -15,7 +15,6 @@ using QuavaTor.Businnes;
 using QuavaTor.Common;
 
 using Evrolor.Suite.Core.Services;
-using Evrolor.WPF.Core;
 using QuavaTor.DataFlexGrid;
 using ApplicationException = Evrolor.Zeiterfassung.Data.Exceptions.ApplicationException;
 

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Evrolor.Common.Core.Zeiterfassung;
-using EvroLorSync.Logic;
 using Evrolor.Common.Core;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;

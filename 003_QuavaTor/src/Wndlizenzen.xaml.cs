@@ -107,7 +107,7 @@ namespace QuavaTor {
                 }
 
                 var histActivated = Facade.Instance.IsHistorischeArbeitszeitenModulAktiviert();
-                Facade.Instance.ResetAMEntryCache();
+                Facade.Instance.ResetAMEntryCache(0);
                 bool hasMitarbeitermitHist = false;
                 foreach (var mitarb in mitarbeiter4Update) {
                     if (Facade.Instance.IstHistorischeArbeitszeitAktiv(mitarb.ID)) {
@@ -123,7 +123,7 @@ namespace QuavaTor {
                             // not the current one. Example: open since March and now May gives an
                             // update. Open since May and now May does not.
                             if (firstMonth.Year != DateTime.Now.Year || (firstMonth.Month != DateTime.Now.Month)) {
-                                Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate(mitarb.ID);
+                                Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate((long)mitarb.ID);
                             }
                         }
                         hasMitarbeitermitHist = true;
@@ -295,14 +295,14 @@ DataFlexGrid.ExterneChangedVariant.All
             bool isMasterZEKalandDebitorenUndFactoring = false;
             #region CurentLizenz
             if (isCurent) {
-                prodList.Add(ProduktList.Suite);
-                prodList.Add(ProduktList.ZE);
+                prodList.Add(ProduktList.UM4);
+                prodList.Add(ProduktList.ZEITERFASSUNG);
                 var isfistRow = true;
                 foreach (ProduktList prod in prodList) {
                     LizenzElement elMaster = new LizenzElement();
                     elMaster.Beschreibung = Facade.Instance.GetLicensTyp(prod);
                     elMaster.Produkt = Evrolor.Suite.Core.Services.SuiteI18N.Res(EnumUtil.Description(prod));
-                    if (prod == ProduktList.ZE) {
+                    if (prod == ProduktList.ZEITERFASSUNG) {
                         // ZE is always in prodList here, so this flag is always true by the time
                         // the detail rows are built.
                         elMaster.AnzahlPasiveUser = "-";
@@ -443,7 +443,7 @@ DataFlexGrid.ExterneChangedVariant.All
                     detEl2.Rest = quatiented;
                     licDetailList.Add(detEl2);
                     if (isMasterZEKalandDebitorenUndFactoring) {
-                        var maxUsersZe = Facade.Instance.GetActiveUserCount(ProduktList.ZE);
+                        var maxUsersZe = Facade.Instance.GetActiveUserCount(ProduktList.ZEITERFASSUNG);
                         var usedUsersZE = Facade.Instance.GetUsedZEUserCount();
                         LizenzDetailElement detEl3 = new LizenzDetailElement();
                         detEl3.Bezeichnung = Evrolor.Suite.Core.Services.SuiteI18N.Res("DialogLizenzenZEBenutzer");
@@ -459,7 +459,7 @@ DataFlexGrid.ExterneChangedVariant.All
             #region NewLicens
             else {
                 prodList.Add(ProduktList.UM4);
-                prodList.Add(ProduktList.ZE);
+                prodList.Add(ProduktList.ZEITERFASSUNG);
 
                 LizenzModulListe newLic = Facade.Instance.GetUM4LicensList();
                 bool isfistRow = true;

@@ -8,7 +8,6 @@ using System.Xml;
 using Evrolor.Common;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Services;
 using QuavaTor;
 using Evrolor.Common.Core.Zeiterfassung;
 using Evrolor.Common.Core;

@@ -3,9 +3,7 @@ using QuavaTor.Core;
 using QuavaTor.MWTabs;
 using QuavaTor.MWTabs.Tools;
 using Evrolor.Common.Core;
-using Evrolor.Common.Gui;
 using Evrolor.Suite.Core.Services;
-using QuavaTor.Reports.Classes;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
@@ -539,7 +537,7 @@ namespace QuavaTor
                         EmailTemplateName = ssjIn.EmailTemplateName,
                         FileTyp = ssjIn.FileTyp
                     };
-                    ssj.IntervalDaten.Interval = Interval.Einmalig;
+                    ssj.IntervalDaten.Interval = Interval.Einmal;
                     ssj.NextTermin = ssj.IntervalDaten.GetNexttermin();
 
                     // Each object entry is copied into a new SyncJobHasObject with only ObjectId,

@@ -193,12 +193,12 @@ namespace QuavaTor
             // count as a change and the ComboBox would not re-read the items.
             cboTageszeit.ItemsSource = null;
             Zeittypen.Clear();
-            Zeittypen.Add(CreateComboBoxItem("TxtDaytimeAllDay", EventTimeTypes.AllDay));
-            Zeittypen.Add(CreateComboBoxItem("TxtDaytimeAM", EventTimeTypes.AM));
-            Zeittypen.Add(CreateComboBoxItem("TxtDaytimePM", EventTimeTypes.PM));
+            Zeittypen.Add(CreateComboBoxItem("TxtDaytimeAllDay", EventTimeTypes.WholeDay));
+            Zeittypen.Add(CreateComboBoxItem("TxtDaytimeAM", EventTimeTypes.MorningHalfDay));
+            Zeittypen.Add(CreateComboBoxItem("TxtDaytimePM", EventTimeTypes.AfternoonHalfDay));
             if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto)
             {
-                Zeittypen.Add(CreateComboBoxItem("DialogMitarbeiterTab3Benutzerdefiniert", EventTimeTypes.AbfeiernBenutzerdefiniert));
+                Zeittypen.Add(CreateComboBoxItem("DialogMitarbeiterTab3Benutzerdefiniert", EventTimeTypes.Uberstunden));
             }
             cboTageszeit.ItemsSource = Zeittypen;
             cboTageszeit.DisplayMemberPath = "Content";
@@ -396,7 +396,7 @@ namespace QuavaTor
 				// An ID other than these three leaves the current selection unchanged.
 				if (ZahlungAbfeiernListeneintrag.EntryDayTime.ID == "ALL_DAY")
 				{
-					if ((EventTimeTypes)item.Tag == EventTimeTypes.AllDay)
+					if ((EventTimeTypes)item.Tag == EventTimeTypes.WholeDay)
 					{
 						cboTageszeit.SelectedItem = item;
 						break;
@@ -404,13 +404,13 @@ namespace QuavaTor
 				}
 				else if (ZahlungAbfeiernListeneintrag.EntryDayTime.ID == "MORNING")
 				{
-					if ((EventTimeTypes)item.Tag == EventTimeTypes.AM)
+					if ((EventTimeTypes)item.Tag == EventTimeTypes.MorningHalfDay)
 					{
 						cboTageszeit.SelectedItem = item;
 						break;
 					}
 				}
-				else if (ZahlungAbfeiernListeneintrag.EntryDayTime.ID == "AFTERNOON" && (EventTimeTypes)item.Tag == EventTimeTypes.PM)
+				else if (ZahlungAbfeiernListeneintrag.EntryDayTime.ID == "AFTERNOON" && (EventTimeTypes)item.Tag == EventTimeTypes.AfternoonHalfDay)
 				{
 					cboTageszeit.SelectedItem = item;
 					break;
@@ -485,7 +485,7 @@ namespace QuavaTor
                 // filling in the form does not trigger extra reloads. The first balance load comes
                 // from the cboArtSelectionChanged call above.
                 cboTageszeit.SelectionChanged += new SelectionChangedEventHandler(cboTageszeit_SelectionChanged);
-                datepickerDate.SelectedDateChanged += new SelectionChangedEventHandler(datepickerDate_SelectedDateChanged);
+                datepickerDate.SelectedDateChanged += new EventHandler<SelectionChangedEventArgs>(datepickerDate_SelectedDateChanged);
                 tpStunden.LostFocus += new RoutedEventHandler(tpStunden_LostFocus);
 
                 tpStunden.Focus();
@@ -580,7 +580,7 @@ namespace QuavaTor
                     }
 
 
-                    if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto && cboTageszeit.SelectedItem != null && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.AbfeiernBenutzerdefiniert)
+                    if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto && cboTageszeit.SelectedItem != null && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.Uberstunden)
                     {
                         // Custom period length in minutes. Example: Von 8.0 and Bis 12.5 give 270
                         // minutes.
@@ -616,7 +616,7 @@ namespace QuavaTor
 						// box shows.
 						uebEintrag.EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY");
 					}
-					else if (typ == UberstundenEintragArt.AbfeiernVonGleitzeitkonto && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.AbfeiernBenutzerdefiniert)
+					else if (typ == UberstundenEintragArt.AbfeiernVonGleitzeitkonto && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.Uberstunden)
 					{
 						//are both dates on the same day
 						if ((uebEintrag.EntryStart.Year == uebEintrag.EntryEnd.Year) &&
@@ -657,15 +657,15 @@ namespace QuavaTor
 							uebEintrag.EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY");
 						}
 					}
-                    else if (eventTimeType == EventTimeTypes.AllDay)
+                    else if (eventTimeType == EventTimeTypes.WholeDay)
                     {
                         uebEintrag.EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY");
                     }
-                    else if (eventTimeType == EventTimeTypes.AM)
+                    else if (eventTimeType == EventTimeTypes.MorningHalfDay)
                     {
                         uebEintrag.EntryDayTime = new CalendarEntryDayTime("MORNING", "MORNING");
                     }
-                    else if (eventTimeType == EventTimeTypes.PM)
+                    else if (eventTimeType == EventTimeTypes.AfternoonHalfDay)
                     {
                         uebEintrag.EntryDayTime = new CalendarEntryDayTime("AFTERNOON", "AFTERNOON");
                     }
@@ -800,7 +800,7 @@ namespace QuavaTor
                     ignoredIDZeitsaldo = ZahlungAbfeiernListeneintrag.ID;
                 }
 
-                AuswertungMonatsberichtTagDto tagDaten = Facade.Instance.ErmittleTagesdaten(mitarbeiter, datepickerDate.SelectedDate.Value, abwesenheitsGrund: abwesenheitenAnzeigen, eintragsIdAusschluss: ignoredIDZeitsaldo);
+                AuswertungMonatsberichtTagDto tagDaten = Facade.Instance.ErmittleTagesdaten(mitarbeiter, datepickerDate.SelectedDate.Value, null, null, null, null, null, null, null, null, ohneCalendarEntry: ignoredIDZeitsaldo);
                 if (tagDaten.IsFeiertag)
                 {
                     MessageBox.Show(SuiteI18N.Res("DialogUeberstundenErfassenAbfeiernAnFeiertag"), SuiteI18N.Res("TxtError"), MessageBoxButton.OK, MessageBoxImage.Error);
@@ -866,7 +866,7 @@ namespace QuavaTor
                     panelNewKontoStand.Visibility = Visibility.Collapsed;
 
                     if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto && cboTageszeit.SelectedItem != null &&
-                        (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.AbfeiernBenutzerdefiniert)
+                        (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.Uberstunden)
                     {
                         double vonBisStunden = 0;
                         if (dtpBis.Value != null && dtpVon.Value != null)
@@ -950,7 +950,7 @@ namespace QuavaTor
 
                 if (KontostandAktualisieren_RequestEnabled)
                 {
-                    if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto && cboTageszeit.SelectedItem != null && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.AbfeiernBenutzerdefiniert)
+                    if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto && cboTageszeit.SelectedItem != null && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.Uberstunden)
                     {
                         if (!dtpBis.Value.HasValue || !dtpVon.Value.HasValue)
                         {
@@ -976,7 +976,7 @@ namespace QuavaTor
         {
             // The balances are always read for the current month, whatever date is selected in the
             // picker.
-            DateTime curDate = DateTimeUtil.GetStartOfMonth(DateTime.Now);
+            DateTime curDate = DateTimeUtil.GetFirstDayOfMonth(DateTime.Now);
             bool kuerzenAufZEAktivierungszeitTrue = true;
 
             MonatsAllWerte mitarbeiterdaten = Facade.Instance.GetData4Monatsbericht(mitarbeiter, curDate, kuerzenAufZEAktivierungszeitTrue);
@@ -1184,7 +1184,7 @@ namespace QuavaTor
         {
             try
             {
-                if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto&& cboTageszeit.SelectedItem != null && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.AbfeiernBenutzerdefiniert)
+                if (ArtSelected != null && ArtSelected.Art == UberstundenEintragArt.AbfeiernVonGleitzeitkonto&& cboTageszeit.SelectedItem != null && (EventTimeTypes)((ComboBoxItem)cboTageszeit.SelectedItem).Tag == EventTimeTypes.Uberstunden)
                 {
                     dockVonBis.Visibility = Visibility.Visible;
                     dockAusbezahlen.Visibility = Visibility.Collapsed;

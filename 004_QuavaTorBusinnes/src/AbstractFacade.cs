@@ -450,6 +450,13 @@ namespace QuavaTor.Businnes
             return MitarbeiterService.GetUser(userId, getExclusion, getRegion, getDeputy, getNTSID, isWithoutCache);
         }
         /// <summary>
+        /// Saves the employee (new one: ID 0) with the password; returns the employee's ID.
+        /// </summary>
+        public ulong SetUser(AbsenceUser user, string password)
+        {
+            return MitarbeiterService.SetUser(user, password);
+        }
+        /// <summary>
         /// wird von anderen Funktionen (GetUser, GetAbsenceUser) aufgerufen
         /// </summary>
         /// <param name="userId"></param>

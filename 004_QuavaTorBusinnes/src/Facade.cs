@@ -3120,7 +3120,7 @@ namespace QuavaTor.Businnes
             return UeberstundenService.IsMonatAbgeschlossen(mitarbeiterId, monat);
         }
 
-        public void AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate(long maId, DateTime? startDate)
+        public void AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate(long maId, DateTime? startDate = null)
         {
             // The id is cast from long to ulong without a check, so a negative id wraps to a very
             // large value. startDate may be null and is passed through.

@@ -55,6 +55,45 @@ namespace Evrolor.WPF.Controls
             get { return Value; }
         }
 
+        private bool isCanChangeValue = true;
+        private bool isWorkTimeNull;
+        private bool isHistorische;
+
+        /// <summary>
+        /// False makes the switch read-only: clicks no longer change the value.
+        /// </summary>
+        public bool IsCanChangeValue
+        {
+            get { return isCanChangeValue; }
+            set { isCanChangeValue = value; }
+        }
+
+        /// <summary>
+        /// Marks a day that is switched on but has no work time: the "yes" text is shown in red.
+        /// </summary>
+        public bool IsWorkTimeNull
+        {
+            get { return isWorkTimeNull; }
+            set
+            {
+                isWorkTimeNull = value;
+                ChangeValue();
+            }
+        }
+
+        /// <summary>
+        /// Marks a value that comes from a historic definition: both texts are shown in italics.
+        /// </summary>
+        public bool IsHistorische
+        {
+            get { return isHistorische; }
+            set
+            {
+                isHistorische = value;
+                ChangeValue();
+            }
+        }
+
         public string LeftText
         {
             get { return lblLeft.Text; }
@@ -126,6 +165,10 @@ namespace Evrolor.WPF.Controls
                 lblLeft.Opacity = 0.4;
                 lblRight.Opacity = 1.0;
             }
+
+            lblLeft.Foreground = isWorkTimeNull ? Brushes.Red : Brushes.Black;
+            lblLeft.FontStyle = isHistorische ? FontStyles.Italic : FontStyles.Normal;
+            lblRight.FontStyle = lblLeft.FontStyle;
         }
 
         private static Brush Gradient(Color topAndBottom, Color center)
@@ -139,12 +182,18 @@ namespace Evrolor.WPF.Controls
 
         private void Left_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            Value = true;
+            if (isCanChangeValue)
+            {
+                Value = true;
+            }
         }
 
         private void Right_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            Value = false;
+            if (isCanChangeValue)
+            {
+                Value = false;
+            }
         }
     }
 }

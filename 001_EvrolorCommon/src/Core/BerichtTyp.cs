@@ -123,6 +123,12 @@ namespace Evrolor.Common.Core
         ZegeitgutschriftKabinenUserBericht,
         Zeitjournal,
         Zeitzuschlag,
-        ZuschlagMitarbeiter
+        ZuschlagMitarbeiter,
+
+        // the monthly booking-status reports the report options know (appended, so the numbers
+        // above stay)
+        KalenderErfassungsstatusFehlend,
+        DieKalenderErfassungsstatus,
+        ErfassungsMonatübersicht
     }
 }

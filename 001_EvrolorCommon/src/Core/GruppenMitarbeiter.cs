@@ -28,6 +28,10 @@ namespace Evrolor.Common.Core
 
         public int Prioritaet { get; set; }
 
+        public GruppenMitarbeiter()
+        {
+        }
+
         public GruppenMitarbeiter(Mitarbeiter mitarbeiter) : base(mitarbeiter)
         {
         }

@@ -30,6 +30,10 @@ namespace Evrolor.Common.Core
 
         public int Prioritaet { get; set; }
 
+        public Schicht()
+        {
+        }
+
         public Schicht(Zeitprofil zeitprofil) : base(zeitprofil)
         {
         }

@@ -22,6 +22,15 @@ namespace Evrolor.Common.Core
         }
 
         /// <summary>
+        /// A pair from times that may be missing (e.g. empty input fields).
+        /// </summary>
+        public UhrzeitPaar(DateTime? von, DateTime? bis)
+        {
+            Von = von;
+            Bis = bis;
+        }
+
+        /// <summary>
         /// A pair counts only when both times are set.
         /// </summary>
         public bool IstGueltig()

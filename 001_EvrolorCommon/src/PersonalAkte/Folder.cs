@@ -26,5 +26,10 @@ namespace Evrolor.Common.PersonalAkte
         public Folder ParentFolder { get; set; }
 
         public List<Folder> ChildFolders { get; } = new List<Folder>();
+
+        /// <summary>
+        /// The documents filed in the folder, by name.
+        /// </summary>
+        public System.Collections.ObjectModel.ObservableCollection<string> Listakte { get; } = new System.Collections.ObjectModel.ObservableCollection<string>();
     }
 }

@@ -15,6 +15,41 @@ namespace Evrolor.Common.PersonalAkte
 
         public SystemDocTyp SystemTyp { get; set; }
 
+        public PropertyDataTyp DataTyp { get; set; }
+
+        public string Beschreibung { get; set; }
+
+        public Property()
+        {
+        }
+
+        /// <summary>
+        /// A property being edited, not yet among the loaded ones.
+        /// </summary>
+        public Property(string name, PropertyDataTyp dataTyp)
+        {
+            Name = name;
+            DataTyp = dataTyp;
+        }
+
+        /// <summary>
+        /// A property that joins the loaded ones (AllPropertys); ID 0 is stored as a new one.
+        /// </summary>
+        public Property(int propertyId, SystemDocTyp systemTyp, string name, PropertyDataTyp dataTyp, string beschreibung)
+        {
+            PropertyId = propertyId;
+            SystemTyp = systemTyp;
+            Name = name;
+            DataTyp = dataTyp;
+            Beschreibung = beschreibung;
+            AllPropertys.Add(this);
+        }
+
+        public void Rename(string name)
+        {
+            Name = name;
+        }
+
         /// <summary>
         /// The loaded values that belong to this property.
         /// </summary>

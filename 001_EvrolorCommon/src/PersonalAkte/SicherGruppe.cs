@@ -10,7 +10,17 @@ namespace Evrolor.Common.PersonalAkte
     {
         public static List<SicherGruppe> MySicherGruppen { get; } = new List<SicherGruppe>();
 
-        public static List<SicherGruppe> UserSicherGruppen { get; } = new List<SicherGruppe>();
+        /// <summary>
+        /// The groups of the user being edited; null while all shared groups are edited (a new
+        /// group then joins AllSicherGruppen).
+        /// </summary>
+        public static List<SicherGruppe> UserSicherGruppen { get; set; } = new List<SicherGruppe>();
+
+        /// <summary>
+        /// The name of the group that can be neither edited nor deleted in the security tab;
+        /// null: no group is kept that way.
+        /// </summary>
+        public static string adminGruppeName { get; set; }
 
         public static List<SicherGruppe> AllSicherGruppen { get; } = new List<SicherGruppe>();
 
@@ -34,9 +44,13 @@ namespace Evrolor.Common.PersonalAkte
             {
                 MySicherGruppen.Add(this);
             }
-            else
+            else if (UserSicherGruppen != null)
             {
                 UserSicherGruppen.Add(this);
+            }
+            else
+            {
+                AllSicherGruppen.Add(this);
             }
         }
 

@@ -19,5 +19,39 @@ namespace Evrolor.Common.PersonalAkte
         {
             get { return SicherGruppe.MySicherGruppen; }
         }
+
+        /// <summary>
+        /// The groups being edited: those of the edited user, or all shared groups when no user's
+        /// groups are loaded (SicherGruppe.UserSicherGruppen null).
+        /// </summary>
+        public List<SicherGruppe> UserSicherGruppen
+        {
+            get { return SicherGruppe.UserSicherGruppen ?? SicherGruppe.AllSicherGruppen; }
+        }
+
+        /// <summary>
+        /// The group chosen in the security tab.
+        /// </summary>
+        public SicherGruppe UserSicherGruppeSelected { get; set; }
+
+        /// <summary>
+        /// Whether a group of the logged-in user grants the permission (or all permissions) on
+        /// the area as a whole.
+        /// </summary>
+        public bool IstErlaubt(SicherProperty property, Berechtigungen berechtigung)
+        {
+            foreach (SicherGruppe gruppe in MySicherGruppen)
+            {
+                foreach (KontextItem kontext in KontextItem.AllKontext)
+                {
+                    if (kontext.SicherGruppeId == gruppe.SicherGruppeId && kontext.Property == property && kontext.KontextId == 0
+                        && kontext.BerechtigungenValue.Exists(b => b.IsChecked && (b.Item == Berechtigungen.Alles || b.Item == berechtigung)))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
     }
 }

@@ -1,13 +1,9 @@
 using EvroLor.Common;
-using EvroLor.UserMng;
 using EvroLor.Utils;
 using EvroLor.Utils.Property;
 using Evrolor.Common;
-using Evrolor.Common.Class.App;
-using Evrolor.Stimsoft;
 using Evrolor.Suite.Core;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Zeiterfassung.Business;
 using Evrolor.Zeiterfassung.Data;
 using QuavaTor.Businnes;
 using QuavaTor.Services;
@@ -837,7 +833,7 @@ namespace QuavaTor.DataFlexGrid
             {
                 if (parseResult)
                 {
-                    sortBy = MitarbeiterSortEnum.FullName;
+                    sortBy = MitarbeiterSortEnum.Name;
                 }
             }
             if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.SortUserByPersonalnummer), out parseResult))

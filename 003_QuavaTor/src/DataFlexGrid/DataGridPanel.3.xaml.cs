@@ -3,8 +3,6 @@ using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
 using QuavaTor;
 using QuavaTor.Businnes;
-using QuavaTor.Controls;
-using QuavaTor.EditWindows;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,13 +1,10 @@
-using EvroLor.SimpleCache;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Data.Tools;
 using EvroLor.UserManagement;
 using QuavaTor;
 using QuavaTor.Businnes;
 using QuavaTor.Services;
 using Evrolor.Common;
-using Common.Utils;
 using Stimulsoft.Report;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using EvroLor.Common;
 using EvroLor.UserManagement;
-using QuavaTor.DataFlexGrid.DialogWindow;
 using QuavaTor.Services;
 using Evrolor.Common;
 using Evrolor.WPF.Controls;
@@ -21,12 +20,9 @@ using Microsoft.Win32;
 using System.Collections.Concurrent;
 using Evrolor.Suite.Core.Services;
 using EvroLor.Utils.Data.BL;
-using EvroLor.ViewStyle;
-using PropertyAttribute = Evrolor.Common.PropertyAttribute;
 using System.Globalization;
 using System.Windows.Markup;
 using Calendar = System.Windows.Controls.Calendar;
-using Evrolor.Zeiterfassung.Data.Planung;
 
 namespace QuavaTor.DataFlexGrid
 {
@@ -215,7 +211,7 @@ namespace QuavaTor.DataFlexGrid
         /// </summary>
         /// <param name="datum">zieldatum welches angesteuerst werden soll, falls nicht im bereich, passiert nichts.</param>
         /// <param name="row">gesetzt: springt zu der spezifizierten Zeile ; null: bleibt wo er eben ist.</param>
-        public void ScrollTooDate(DateTime zieldatum, int? row)
+        public void ScrollTooDate(DateTime zieldatum, int? row = null)
         {
             // The time part is dropped so the range check and the day difference work in whole
             // days. A target at 15:30 four days after EntryStartDate still gives 4 columns, and

@@ -4,7 +4,6 @@ using Evrolor.Suite.Core.Services;
 using EvroLor.UserManagement;
 using QuavaTor.Businnes;
 using QuavaTor.Common;
-using QuavaTor.Utils;
 using System;
 using System.Threading;
 using System.Windows;

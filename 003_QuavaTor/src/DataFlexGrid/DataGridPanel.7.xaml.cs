@@ -1,12 +1,9 @@
-using AbsenceManagement.DataAccess.DTO;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
 using QuavaTor.Common;
-using QuavaTor.Common.UI.Windows;
 using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Suite.Core.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,10 +1,7 @@
 using EvroLor;
 using EvroLor.AbsenceManagement;
-using EvroLor.Attachments;
-using EvroLor.Settings;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Zeit.View;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -16,13 +13,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Serialization;
 using QuavaTor.Common;
-using UMLib;
 using Evrolor.Common;
 using QuavaTor.Businnes;
 using Evrolor.Common.WPF;
 using Evrolor.WPF.Controls;
 using Evrolor.Zeiterfassung.Data;
-using EvrolorUtils;
 
 namespace QuavaTor.DataFlexGrid
 {

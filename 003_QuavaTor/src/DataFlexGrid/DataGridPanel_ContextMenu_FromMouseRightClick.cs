@@ -1,18 +1,16 @@
 using Evrolor.Common;
 using Evrolor.Common.WPF;
 using QuavaTor.Businnes;
-using QuavaTor.Common.Constanst;
 using EvroLor.CommonDatabase;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Common.Log;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Evrolor.Common.Services;
+using KhFreigabeMeldungStatusID = EvroLor.AbsenceManagement.CalendarEntryChangeTypes;
 
 namespace QuavaTor.DataFlexGrid
 {

@@ -2,7 +2,6 @@ using EvroLor.UserManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using QuavaTor.Businnes;
-using QuavaTor.GlobalHelper;
 using QuavaTor.Services;
 using Evrolor.Common;
 using Evrolor.Common.WPF;

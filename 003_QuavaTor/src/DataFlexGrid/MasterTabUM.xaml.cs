@@ -2,23 +2,18 @@ using EvroLor.AbsenceManagement;
 using EvroLor.Common;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
-using EvroLor.Utils.Common;
 using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.Data.BO;
-using EvroLor.Utils.Data.BO.Results;
 using EvroLor.Utils.Data.Utils;
 using Evrolor.Common;
 using Evrolor.Common.Core;
 using Evrolor.Common.WPF;
-using Evrolor.Suite.Core.Extensions;
-using Evrolor.Suite.Core.GlobalCache;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Logic;
 using QuavaTor.Businnes;
 using QuavaTor.Core;
-using QuavaTor.DataAccessLibrary;
 using QuavaTor.Interface;
 using QuavaTor.MWTabs.Tools;
 using QuavaTor.Services;
@@ -29,6 +24,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using CalendarDateRange = EvroLor.Utils.CalendarDateRange;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -373,7 +369,7 @@ namespace QuavaTor.DataFlexGrid
             }
             else if (entry.SerialID > 0)
             {
-                var liste = QuavaTor.Businnes.Facade.Instance.GetCalendarEntrysInySerial(entry.SerialID);
+                var liste = QuavaTor.Businnes.Facade.Instance.GetCalendarEntrysInySerial(entry.SerialID.Value);
 
                 foreach (CalendarEntry ce in liste)
                 {
@@ -524,7 +520,7 @@ namespace QuavaTor.DataFlexGrid
                 List<CalendarEntry> liste;
                 using (var wc = new WaitCursor())
                 {
-                    liste = QuavaTor.Businnes.Facade.Instance.GetCalendarEntrysInySerial(entry.SerialID);
+                    liste = QuavaTor.Businnes.Facade.Instance.GetCalendarEntrysInySerial(entry.SerialID.Value);
                 }
                 foreach (CalendarEntry ce in liste)
                 {
@@ -664,7 +660,7 @@ namespace QuavaTor.DataFlexGrid
                     }
 
                     string error = "";
-                    QuavaTor.Businnes.Facade.Instance.SetCalendarEntry(entry, CalendarEntryChangeTypes.CANCELATION, ref error, isAlwaysAllowed: isAlwaysAllowed, isSendMail: sendMails);
+                    QuavaTor.Businnes.Facade.Instance.SetCalendarEntry(entry, CalendarEntryChangeTypes.CANCELATION, ref error, isAlwaysAllowed: isAlwaysAllowed, sendMails: sendMails);
                     // msgBox false skips both the message dialog and the recording of skip
                     // answers.
                     if (msgBox)
@@ -695,7 +691,7 @@ namespace QuavaTor.DataFlexGrid
                     {
                         string error = "";
 
-                        QuavaTor.Businnes.Facade.Instance.SetCalendarEntry(entry, CalendarEntryChangeTypes.CANCELAPPLICATION, ref error, isAlwaysAllowed: isAlwaysAllowed, isSendMail: sendMails);
+                        QuavaTor.Businnes.Facade.Instance.SetCalendarEntry(entry, CalendarEntryChangeTypes.CANCELAPPLICATION, ref error, isAlwaysAllowed: isAlwaysAllowed, sendMails: sendMails);
 
                         if (msgBox)
                         {
@@ -1979,7 +1975,7 @@ namespace QuavaTor.DataFlexGrid
 
                 // One line per project dated on this day, as "name: leader", with the leader added
                 // only when it has an ID above 0.
-                var string2 = string.Join(Environment.NewLine, absenceUser.ActualProjects.Where(prj => prj.Dates.Any(dt => dt.DateValue == date)).Select(prj => prj.DateListName + (prj.Leader != null && prj.Leader.ID > 0 ? ": " + prj.Leader.UserFullName : string.Empty)));
+                var string2 = string.Join(Environment.NewLine, absenceUser.ActualProjects.Where(prj => prj.Dates.Any(dt => dt.DateValue == date)).Select(prj => prj.DateListName + (prj.Owner != null && prj.Owner.ID > 0 ? ": " + prj.Owner.UserFullName : string.Empty)));
 
                 if (!string.IsNullOrEmpty(string2))
                 {

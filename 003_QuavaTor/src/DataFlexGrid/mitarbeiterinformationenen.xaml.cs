@@ -220,7 +220,7 @@ namespace QuavaTor.DataFlexGrid
         Dictionary<DateTime, TimeSpan> arbeitszeitProTagDict = new Dictionary<DateTime, TimeSpan>();
         Evrolor.Zeiterfassung.Data.User user = new Evrolor.Zeiterfassung.Data.User()
         {
-          ID = (long) this.currentUser.ID,
+          ID = this.currentUser.ID,
           FirstName = this.currentUser.FirstName,
           SurName = this.currentUser.SurName,
           PersonnelNumber = this.currentUser.PersonalNumber,

@@ -11,10 +11,8 @@ namespace QuavaTor.MWTabs {
     using EvroLor.UserManagement;
     using EvroLor.Utils;
     using EvroLor.Utils.Data.BL;
-    using EvroLor.Utils.Data.Tools;
     using QuavaTor.Businnes;
     using QuavaTor.Themes;
-    using GalriNex;
     using Evrolor.Common;
     using Evrolor.Common.Core;
     using Evrolor.Common.Core.Zeiterfassung;
@@ -300,7 +298,7 @@ namespace QuavaTor.MWTabs {
             var bIsShadowTabelleNichtVoll = false;
             int? iAnzahlMonateAufStatusist0 = null;
             try {
-                if (li.Method == LoginMethod.WindowsId) {
+                if (li.Method == LoginMethod.ADVANCED_LOGIN) {
                     this.mainWindow.bWindowsUser = true;
                     UserSettings.LoginAsWindowsUser = true;
                     this.pwdPasswordUser.Password = "";
@@ -525,7 +523,7 @@ namespace QuavaTor.MWTabs {
             try {
                 this.pwdPasswordUser.Password = "";
                 if (this.comboUser.SelectedItem != null) {
-                    UserSettings.LoginUserID = ((User)this.comboUser.SelectedItem).ID;
+                    UserSettings.LoginUserID = (long)((User)this.comboUser.SelectedItem).ID;
                     UserSettings.LoginWithUserID = true;
                     UserSettings.LoginAsWindowsUser = false;
                     this.mainWindow.SaveSettings();

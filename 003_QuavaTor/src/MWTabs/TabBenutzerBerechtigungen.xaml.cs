@@ -1,5 +1,4 @@
 using Evrolor.Common;
-using EvroLor.Utils.Logging;
 using QuavaTor.Businnes;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -120,7 +119,7 @@ namespace QuavaTor.MWTabs
 
             // Only levels 1 and 2 are listed, labelled by WORD_Rank_TA and WORD_Rank_AL; other
             // levels are left out.
-            foreach (var unit in orgUnitList)
+            foreach (EvroLor.Utils.AbsenceOrganisationalUnit unit in orgUnitList)
             {
                 if (unit.OrgUnitLevelOfLoggedUser == 1)
                 {

@@ -1,7 +1,6 @@
 using Evrolor.Common;
 using Evrolor.WPF.Controls;
 using EvroLor.Utils;
-using EvroLor.Utils.Logging;
 using EvroLor.Utils.Property;
 using QuavaTor.Businnes;
 using QuavaTor.Services;
@@ -65,7 +64,7 @@ namespace QuavaTor.MWTabs
             // No guard here: every Loaded re-fetches propertyList and rebuilds the property rows,
             // while DatenLoaded keeps the attribute lists after the first time. propertyList has
             // to be set before UserPropertyLoad iterates it.
-            propertyList = QuavaTor.Businnes.Facade.Instance.GetPropertysWithValue(mitarbeiterWindow.SpeichernMitarbeiter.AbsUser.ID, PropertyAppType.SMUser);
+            propertyList = QuavaTor.Businnes.Facade.Instance.GetPropertysWithValue(mitarbeiterWindow.SpeichernMitarbeiter.AbsUser.ID, PropertyAppType.Mitarbeiter);
 
             DatenLoaded();
 
@@ -106,7 +105,7 @@ namespace QuavaTor.MWTabs
 
                 switch (p.DataType)
                 {
-                    case PropertyDataType.Bool:
+                    case PropertyDataType.Boolean:
                         {
                             YesNoControl control = new YesNoControl();
                             control.Height = 22;
@@ -137,7 +136,7 @@ namespace QuavaTor.MWTabs
                             singleLine.Children.Add(control);
                             break;
                         }
-                    case PropertyDataType.Int:
+                    case PropertyDataType.Number:
                         {
                             NumericUpDownControl control = new NumericUpDownControl();
                             control.NumOfDecimals = 2;
@@ -176,7 +175,7 @@ namespace QuavaTor.MWTabs
                             singleLine.Children.Add(control);
                             break;
                         }
-                    case PropertyDataType.Predefinded:
+                    case PropertyDataType.List:
                         {
                             ComboBox control = new ComboBox();
                             control.Style = FindResource("styleComboBox_No1") as Style;

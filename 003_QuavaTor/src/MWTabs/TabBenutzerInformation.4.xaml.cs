@@ -11,20 +11,12 @@ using System.Timers;
 using EvroLor.UserManagement;
 using QuavaTor.Businnes;
 using EvroLor.Utils.Data.BL;
-using QuavaTor.Diagnostics;
-using QuavaTor.Test;
-using EvroLor.Utils.Data.Common;
 using QuavaTor.Common;
-using QuavaTor.Data.Mitarbeiter;
-using QuavaTor.Data.Mitarbeiter.Sonstiges;
 using EvroLor.Utils;
 using Evrolor.Suite.Core.Services;
-using static QuavaTor.MWTabs.ArbeitszeitenHelper;
 using System.Windows.Media.Effects;
-using EvroLor.Utils.Information;
 using Evrolor.Common;
 using Evrolor.WPF.Controls;
-using Evrolor.Common.Helper;
 using Calendar = System.Windows.Controls.Calendar;
 
 namespace QuavaTor.MWTabs
@@ -44,8 +36,8 @@ namespace QuavaTor.MWTabs
         // von
         VonDefs.Clear();
 
-        ErwTagesdefinitionFilterElement vonAb = new ErwTagesdefinitionFilterElement((Int32)ErwTagesdefinitionFilter.AbSofort,
-                                                                   SuiteI18N.Res(EnumUtil.Description(ErwTagesdefinitionFilter.AbSofort)));
+        ErwTagesdefinitionFilterElement vonAb = new ErwTagesdefinitionFilterElement((Int32)ErwTagesdefinitionFilter.vonAnfang,
+                                                                   SuiteI18N.Res(EnumUtil.Description(ErwTagesdefinitionFilter.vonAnfang)));
 
         ErwTagesdefinitionFilterElement vonAnfangDiesenJahres = new ErwTagesdefinitionFilterElement((Int32)ErwTagesdefinitionFilter.AnfangDiesenJahres,
                                                              SuiteI18N.Res(EnumUtil.Description(ErwTagesdefinitionFilter.AnfangDiesenJahres)));
@@ -76,8 +68,8 @@ namespace QuavaTor.MWTabs
 
         // bis
         BisDefs.Clear();
-        ErwTagesdefinitionFilterElement bisElement1 = new ErwTagesdefinitionFilterElement((Int32)ErwTagesdefinitionFilter.NochEinmal,
-                                                                           SuiteI18N.Res(EnumUtil.Description(ErwTagesdefinitionFilter.NochEinmal)));
+        ErwTagesdefinitionFilterElement bisElement1 = new ErwTagesdefinitionFilterElement((Int32)ErwTagesdefinitionFilter.bisEnde,
+                                                                           SuiteI18N.Res(EnumUtil.Description(ErwTagesdefinitionFilter.bisEnde)));
         ErwTagesdefinitionFilterElement bisElement2 = new ErwTagesdefinitionFilterElement((Int32)ErwTagesdefinitionFilter.EndeDiesenJahres,
                                                                            SuiteI18N.Res(EnumUtil.Description(ErwTagesdefinitionFilter.EndeDiesenJahres)));
         ErwTagesdefinitionFilterElement bisElement3 = new ErwTagesdefinitionFilterElement((Int32)ErwTagesdefinitionFilter.EndeDiesenQuartals,

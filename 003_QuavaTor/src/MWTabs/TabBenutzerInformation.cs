@@ -13,23 +13,17 @@ using System.Windows.Threading;
 using EvroLor.Common;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
-using EvroLor.Utils.EvrolorUtils;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
 using Evrolor.Common.Core;
 using Evrolor.Common.WPF;
 using Evrolor.WPF.Controls;
 using Evrolor.Zeiterfassung.Data;
-using EvrolorUtils;
 using QuavaTor.Businnes;
 using QuavaTor.Common;
-using QuavaTor.Dialogs;
 using QuavaTor.MWTabs.Tools;
 using QuavaTor.Services.Converters;
-using QuavaTor.TimeTracking.Masterdaten;
-using QuavaTor.TimeTracking.UserInterface;
 
-using static QuavaTor.TimeTracking.Masterdaten.MasterdataEmployeeAndBasicSettings;
 
 namespace QuavaTor.MWTabs
 {

@@ -1,9 +1,7 @@
-using AbsenceManagement;
 using EvroLor.Common;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using QuavaTor.Common;
-using Evrolor.Suite.Core.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,7 +12,6 @@ using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization.Json;
 using System.Security.Principal;
-using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -1,9 +1,5 @@
-using EvroLor.BenutzerManagement.BenutzerLogging;
-using EvroLor.Businnes;
 using EvroLor.UserManagement;
 using QuavaTor;
-using QuavaTor.Logger;
-using QuavaTor.Utils;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -11,10 +11,7 @@ using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
 using QuavaTor.Businnes;
-using QuavaTor.Databases;
 using EvroLor.AbsenceManagement;
-using EvroLor.DatabaseConnection;
-using EvroLor.Employee.BL;
 using EvroLor.Utils;
 using Evrolor.WPF.Controls;
 using EvroLor.UserManagement;
@@ -253,7 +250,7 @@ namespace QuavaTor.MWTabs
             {
                 // The day count is passed as the fifth argument and the hour count as the sixth.
                 // The (int) cast truncates, so 5.5 becomes 5.
-                calculatedAnnualLeave = QuavaTor.Businnes.Facade.Instance.GetCalculatedAnnualLeave(userId, dateOfEntry, dateOfExpiration, (decimal)(double)this.numAnnualLeaveBeiTagen.Value, (int)(double)numTagenAnzahl.Value);
+                calculatedAnnualLeave = QuavaTor.Businnes.Facade.Instance.GetCalculatedAnnualLeave(userId, dateOfEntry, dateOfExpiration, (decimal)(double)this.numAnnualLeaveBeiTagen.Value, (int)(double)numTagenAnzahl.Value, null);
             }
             else if (globalParameter == "2")
             {

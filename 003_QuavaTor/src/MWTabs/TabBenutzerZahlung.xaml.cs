@@ -16,9 +16,6 @@ using Evrolor.Common.WPF;
 using Evrolor.Suite.Core.Services;
 using QuavaTor.Businnes;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.Reports.Zahlungsuebersicht;
-using Evrolor.Zeiterfassung.Data.Overtime;
-using Evrolor.Zeiterfassung.Data.Proxy;
 
 namespace QuavaTor.MWTabs
 {
@@ -572,7 +569,7 @@ namespace QuavaTor.MWTabs
                                     // not yet closed are recalculated, starting from the deleted
                                     // entry's start date. This runs before the refresh so the list
                                     // reflects it.
-                                    QuavaTor.Businnes.Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate(SelectedEntry.User.ID, SelectedEntry.EntryStart);
+                                    QuavaTor.Businnes.Facade.Instance.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate((long)SelectedEntry.User.ID, SelectedEntry.EntryStart);
 
                                     ExecuteSearch();
 

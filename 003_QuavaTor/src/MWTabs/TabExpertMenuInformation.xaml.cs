@@ -1,6 +1,4 @@
 using QuavaTor.Businnes;
-using QuavaTor.Mitarbeiter.Forms;
-using QuavaTor.SyncServiceSetup;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

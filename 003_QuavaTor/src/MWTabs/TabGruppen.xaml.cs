@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using DBCache = EvroLor.CommonDatabase.DBCache;
 
 #pragma warning disable S1006
 

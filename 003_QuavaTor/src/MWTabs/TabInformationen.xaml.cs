@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using EvroLor.Suite.UM;
 using QuavaTor.Businnes;
 using EvroLor.Utils.Data.BL;
 

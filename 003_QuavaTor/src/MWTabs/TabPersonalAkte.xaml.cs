@@ -39,12 +39,12 @@ namespace QuavaTor.MWTabs
             get
             {
                 // A logged user with ID 0 may always read. Anyone else needs read permission on
-                // SicherProperty.Berechtigungen.
+                // SicherProperty.SicherPropertys.
                 if (((User)Facade.Instance.GetLoggedUser()).ID == 0)
                 {
                     return true;
                 }
-                return UserSicherheit.SicherheitInstance.IstErlaubt(SicherProperty.Berechtigungen, Berechtigungen.Lesen);
+                return UserSicherheit.SicherheitInstance.IstErlaubt(SicherProperty.SicherPropertys, Berechtigungen.Lesen);
             }
         }
 
@@ -105,7 +105,7 @@ namespace QuavaTor.MWTabs
                 // the tab would add the two root folders again.
                 if (!isLoaded)
                 {
-                    Facade.Instance.LoadTreeFolder(FolderTyp.Gemeinshaft, ((User)mitarbeiterWindow.SpeichernMitarbeiter.AbsUser).ID);
+                    Facade.Instance.LoadTreeFolder(FolderTyp.Gemeinsam, ((User)mitarbeiterWindow.SpeichernMitarbeiter.AbsUser).ID);
                     tvFoldersTree.Items.Add(Folder.GemeinsamFolder);
                     tvFoldersTree.Items.Add(Folder.IndividualFolder);
                     // Raised after loading so that bindings read the permission again.

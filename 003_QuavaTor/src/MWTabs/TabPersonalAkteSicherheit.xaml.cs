@@ -219,7 +219,7 @@ namespace QuavaTor.MWTabs
                 }
                 else
                 {
-                    if (g.Typ == SicherGruppeTyp.User)
+                    if (g.Typ == SicherGruppeTyp.Eigen)
                     {
                         return true;
                     }
@@ -291,7 +291,7 @@ namespace QuavaTor.MWTabs
                         return;
                     }
                  
-                    SicherGruppe neueGruppe = new SicherGruppe(SicherGruppeTyp.Internal, neuerName, null, false);
+                    SicherGruppe neueGruppe = new SicherGruppe(SicherGruppeTyp.Gemeinsam, neuerName, null, false);
                     Facade.Instance.FillKontextItem(neueGruppe, false);
                     lstvSicherGruppen.ItemsSource = null;
                     lstvSicherGruppen.ItemsSource = Sicherheit.UserSicherGruppen;
@@ -306,7 +306,7 @@ namespace QuavaTor.MWTabs
                     List<KeyValuePair<int, string>> keyList = new List<KeyValuePair<int, string>>();
                     foreach (SicherGruppe gruppe in SicherGruppe.AllSicherGruppen)
                     {
-                        if (gruppe.Typ == SicherGruppeTyp.Internal)
+                        if (gruppe.Typ == SicherGruppeTyp.Gemeinsam)
                         {
                             if (!SicherGruppe.UserSicherGruppen.Any(g => g.SicherGruppeId == gruppe.SicherGruppeId))
                             {
@@ -404,7 +404,7 @@ namespace QuavaTor.MWTabs
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Sicherheit"));
 
                     SicherGruppe g = (SicherGruppe)lstvSicherGruppen.SelectedItem;
-                    if (g.Typ == SicherGruppeTyp.Internal)
+                    if (g.Typ == SicherGruppeTyp.Gemeinsam)
                     {
                         btnRemove.IsEnabled = btnDeleteIsEnabled;
                     }

@@ -3,16 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using EvroLor.Utils.Data.Translation;
 using System.ComponentModel;
 using EvroLor.UserManagement;
-using EvroLor.Suite.UM;
 using UM = EvroLor.UserManagement;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
-using UMLib;
-using QuavaTor.UILogic.UM;
-using EvrolorUtils;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Common.Core;
 using Evrolor.Common;
@@ -168,7 +163,7 @@ namespace QuavaTor.MWTabs
                     return;
                 // Cancelling leaves the box unchanged; otherwise the path is stored as
                 // FileUtil.GetUNCPath returns it, not the raw selection.
-                txtLocalPathUM.Text = Evrolor.Common.FileUtil.GetUNCPath(path);
+                txtLocalPathUM.Text = EvroLor.Utils.FileUtil.GetUNCPath(path);
             }
             catch (Exception ex)
             {

@@ -16,26 +16,14 @@ using Evrolor.Suite.Core;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
 using EvroLor.Utils;
-using EvroLor.Utils.Communication;
-using EvroLor.Utils.Communication.OutLook;
 using EvroLor.Utils.Data;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Encryption;
-using EvroLor.Utils.FileIO;
 using EvroLor.Utils.SyncService;
-using QuavaTor.BasicControls;
 using QuavaTor.Businnes;
 using QuavaTor.Common;
-using QuavaTor.Common.MWTab;
-using QuavaTor.DataAccess;
-using QuavaTor.Report;
 using QuavaTor.Services;
-using QuavaTor.Websites;
-using QuavaTor.Windows.ZE;
-using QuavaTor.Windows.ZE3;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Win32;
-using UMLib;
 using Process = System.Diagnostics.Process;
 using System.ComponentModel;
 using System.Linq;
@@ -44,16 +32,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Evrolor.Suite.Core;
 using EvroLor.Utils;
-using EvroLor.Utils.Encryption;
 using EvroLor.Utils.SyncService;
 using QuavaTor.Businnes;
-using QuavaTor.DataAccess;
 using Microsoft.Exchange.WebServices.Data;
-using System.Text.Json;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Suite.Core.Services;
 using QuavaTor.Common;
-using QuavaTor.DataAccess.DAL;
 
 namespace QuavaTor.MWTabs
 {
@@ -200,12 +184,12 @@ namespace QuavaTor.MWTabs
             chkImpersonation.IsChecked = syncSettings.ToBool(SyncSettingsEnum.Impersonation, false);
             // FirstAL is the default when nothing is stored. A stored value outside the three
             // cases leaves all three options unchecked.
-            switch ((TeamLeaderOptions)syncSettings.ToInt(SyncSettingsEnum.TeamLeaderIdentifier, (int)TeamLeaderOptions.FirstAL))
+            switch ((TeamLeaderOptions)syncSettings.ToInt(SyncSettingsEnum.TeamLeaderIdentifier, (int)TeamLeaderOptions.firstTeamLeader))
             {
-                case TeamLeaderOptions.FirstAL:
+                case TeamLeaderOptions.firstTeamLeader:
                     chkFirstAL.IsChecked = true;
                     break;
-                case TeamLeaderOptions.ALOwnOrgUnit:
+                case TeamLeaderOptions.sameUnit:
                     chkALOwnOrgUnit.IsChecked = true;
                     break;
                 case TeamLeaderOptions.AllAL:

@@ -17,7 +17,6 @@ using EvroLor.Utils.SyncService;
 using QuavaTor.Businnes;
 using QuavaTor.MWTabs.Tools;
 using Evrolor.WPF.Controls;
-using QuavaTor.Model;
 
 namespace QuavaTor.MWTabs
 {
@@ -380,7 +379,7 @@ namespace QuavaTor.MWTabs
         {
             try
             {
-                var lstStatus = Facade.Instance.GetCalendarStatus(CalendarTyp.PERSONAL_IN_PRIVATE);
+                var lstStatus = Facade.Instance.GetCalendarStatus(CalendarTyp.Personal);
                 // Only checked entries count as current, so a user with an unchecked entry is
                 // treated as new and switched on if picked.
                 lstStatus = lstStatus.Where(s => s.IsChecked).ToList();
@@ -388,7 +387,7 @@ namespace QuavaTor.MWTabs
 
                 var wnd = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT,
                     EnumAbtAuswahlHierarchischVisible.Off, EnumButtonsVisible.Off,
-                    checkedUsers);
+                    checkedUsers, null);
 
                 // Setting Owner keeps the modal dialog above this window and centred relative to
                 // it.
@@ -433,13 +432,13 @@ namespace QuavaTor.MWTabs
         {
             try
             {
-                var lstStatus = Facade.Instance.GetCalendarStatus(CalendarTyp.PERSONAL_MEMBERS_IN_TEAMPLANNER);
+                var lstStatus = Facade.Instance.GetCalendarStatus(CalendarTyp.FromTeamleaders);
                 lstStatus = lstStatus.Where(s => s.IsChecked).ToList();
                 var checkedUsers = lstStatus.Select(m => m.UserId).ToList();
 
                 var wnd = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT,
                     EnumAbtAuswahlHierarchischVisible.Off, EnumButtonsVisible.Off,
-                    checkedUsers);
+                    checkedUsers, null);
 
                 wnd.Owner = Window.GetWindow(this);
                 var dlg = wnd.ShowDialog();
@@ -477,13 +476,13 @@ namespace QuavaTor.MWTabs
         {
             try
             {
-                var lstStatus = Facade.Instance.GetCalendarStatus(CalendarTyp.PERSONAL_IN_PUBLIC);
+                var lstStatus = Facade.Instance.GetCalendarStatus(CalendarTyp.Public);
                 lstStatus = lstStatus.Where(s => s.IsChecked).ToList();
                 var checkedUsers = lstStatus.Select(m => m.UserId).ToList();
 
                 var wnd = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT,
                     EnumAbtAuswahlHierarchischVisible.Off, EnumButtonsVisible.Off,
-                    checkedUsers);
+                    checkedUsers, null);
 
                 wnd.Owner = Window.GetWindow(this);
                 var dlg = wnd.ShowDialog();
@@ -750,7 +749,7 @@ namespace QuavaTor.MWTabs
             }
             else if (fileExt == "jpg" || fileExt == "jpeg")
             {
-                ld.FileTyp = BerichteFileTyp.JPEG;
+                ld.FileTyp = BerichteFileTyp.JPG;
             }
             else if (fileExt == "svg")
             {

@@ -2,7 +2,6 @@ using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.SyncService;
 using QuavaTor.Businnes;
-using QuavaTor.Settings.UI;
 using ClosedXML.Excel;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Win32;

@@ -1,23 +1,17 @@
 using EvroLor.Common;
-using EvroLor.Common.WPF;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Excel;
-using EvroLor.Utils.FlexColumn;
 using EvroLor.Utils.SyncService;
 using Evrolor.Common;
 using Evrolor.Common.WPF;
 using Evrolor.Suite.Core;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
-using Evrolor.WPF.Controls.Toolkit;
 using QuavaTor.Businnes;
 using QuavaTor.MWTabs.Tools;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
-using Evrolor.Zeiterfassung.DataAccess;
 using GalriNex;
-using Microsoft.Exchange.WebServices.Autodiscover;
 using Microsoft.Exchange.WebServices.Data;
 using NFCSharp;
 using System;
@@ -34,7 +28,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using UMLib;
 
 namespace QuavaTor.MWTabs
 {
@@ -150,7 +143,7 @@ namespace QuavaTor.MWTabs
             try
             {
                 job = new SyncServiceJob();
-                job.JobTyp = SyncServiceJobs.UM4_OFFICE;
+                job.JobTyp = SyncServiceJobs.EWS;
 
                 TestEWS_1(job);
             }
@@ -166,14 +159,14 @@ namespace QuavaTor.MWTabs
             try
             {
                 job = new SyncServiceJob();
-                job.JobTyp = SyncServiceJobs.UM4_OFFICE;
+                job.JobTyp = SyncServiceJobs.EWS;
 
                 TestEWS_2(job);
             }
             catch (Exception exp)
             {
                 MessageBox.Show("Login to Exchange Server No2 failed." + Environment.NewLine + exp.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.TabCalendarSynchsettings, 0UL, (int)SyncServiceJobs.UM4_OFFICE, "EWS No2 Test, Error, Windows Message: " + exp.Message, exp.StackTrace);
+                AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.TabCalendarSynchsettings, 0UL, (int)SyncServiceJobs.EWS, "EWS No2 Test, Error, Windows Message: " + exp.Message, exp.StackTrace);
             }
         }
         private bool TestEWS_1(SyncServiceJob job)
@@ -284,7 +277,7 @@ namespace QuavaTor.MWTabs
                     catch (Exception exp)
                     {
                         MessageBox.Show("Login to Exchange Server No1 failed." + Environment.NewLine + exp.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.TabCalendarSynchsettings, 0UL, (int)SyncServiceJobs.UM4_OFFICE, "EWS No1 Test, Error, Windows Message: " + exp.Message, exp.StackTrace);
+                        AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.TabCalendarSynchsettings, 0UL, (int)SyncServiceJobs.EWS, "EWS No1 Test, Error, Windows Message: " + exp.Message, exp.StackTrace);
                         return false;
                     }
                 }
@@ -403,7 +396,7 @@ namespace QuavaTor.MWTabs
                     catch (Exception exp)
                     {
                         MessageBox.Show("Login to Exchange Server No2 failed." + Environment.NewLine + exp.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.TabCalendarSynchsettings, 0UL, (int)SyncServiceJobs.UM4_OFFICE, "EWS No2 Test, Error, Windows Message: " + exp.Message, exp.StackTrace);
+                        AppLogManager.AddLog(LogErrorTyp.Error, LogAppModul.TabCalendarSynchsettings, 0UL, (int)SyncServiceJobs.EWS, "EWS No2 Test, Error, Windows Message: " + exp.Message, exp.StackTrace);
                         return false;
                     }
                 }
@@ -481,7 +474,7 @@ namespace QuavaTor.MWTabs
             try
             {
                 string mails = "";
-                WndSelectUnitUsers wnd = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, new List<ulong>());
+                WndSelectUnitUsers wnd = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, new List<ulong>(), null);
                 wnd.Owner = Window.GetWindow(this);
                 bool? result = wnd.ShowDialog();
                 if (result.HasValue && result.Value)
@@ -541,7 +534,7 @@ namespace QuavaTor.MWTabs
             try
             {
                 string mails = "";
-                WndSelectUnitUsers wnd = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, new List<ulong>());
+                WndSelectUnitUsers wnd = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, new List<ulong>(), null);
                 wnd.Owner = Window.GetWindow(this);
                 bool? result = wnd.ShowDialog();
                 if (result.HasValue && result.Value)

@@ -1,15 +1,9 @@
 using EvroLor.Utils;
-using EvroLor.Utils.DBUpdate;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.Data.DAL.DTOs;
 using EvroLor.Utils.SyncService;
 using Evrolor.Suite.Core.Services;
-using Evrolor.UserManagement;
-using Evrolor.Zeiterfassung.BL;
 using Evrolor.Zeiterfassung.Data;
 using QuavaTor.Businnes;
-using QuavaTor.Schichtplanung;
-using QuavaTor.WPF.Utils;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

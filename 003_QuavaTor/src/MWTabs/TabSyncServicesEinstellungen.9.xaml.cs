@@ -1,7 +1,5 @@
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
-using EvroLor.Utils.LicenseKey;
-using EvroLor.Utils.Models;
 using EvroLor.Utils.SyncService;
 using QuavaTor.Businnes;
 using Evrolor.Suite.Core.Services;
@@ -9,7 +7,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using EvroLor.CommonDatabase.Entities;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
 using Evrolor.Common.Core;
@@ -128,7 +127,7 @@ namespace QuavaTor.MWTabs
                     // CanExecute calls this method each time WPF requeries commands, so the facade
                     // is asked for shift plans on every requery. A profile that any shift plan
                     // uses cannot be deleted.
-                    List<Schichtplanung> schichtplanungen = Facade.Instance.SchichtenDesZeitprofilsErmitteln(selectedZeitprofil);
+                    ObservableCollection<Schicht> schichtplanungen = Facade.Instance.SchichtenDesZeitprofilsErmitteln(selectedZeitprofil);
                     darfGeloeschtWerden = schichtplanungen.Count == 0;
                 }
             }

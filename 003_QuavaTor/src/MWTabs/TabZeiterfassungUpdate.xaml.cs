@@ -57,7 +57,7 @@ namespace QuavaTor.MWTabs
 
                 // The folder is stored in the form GetUNCPath returns; cancelling the dialog
                 // leaves the text box unchanged.
-                txtLocalPathZE.Text = Evrolor.Common.FileUtil.GetUNCPath(path);
+                txtLocalPathZE.Text = EvroLor.Utils.FileUtil.GetUNCPath(path);
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace QuavaTor.MWTabs
         /// </summary>
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
-            WndUpdate wndUp = new WndUpdate(EvroLor.Utils.Licence.ProduktList.Zeiterfassung)
+            WndUpdate wndUp = new WndUpdate(EvroLor.Utils.ProduktList.ZEITERFASSUNG)
             {
                 Owner = Window.GetWindow(this),
             };

@@ -71,9 +71,9 @@ namespace QuavaTor.MWTabs
             string statusName = string.Empty;
             typeList = Facade.Instance.GetCalendarEntryTypesVM();
             AbsenceUser user = Facade.Instance.GetMitarbeiter(userID).AbsUser;
-            OrganisationalUnit orgUnit = Facade.Instance.GetAbteilung(unitID);
+            AbsenceOrganisationalUnit orgUnit = Facade.Instance.GetAbteilung(unitID);
             ruleVM = new ExtendedNotificationRuleVM(user);
-            foreach (CalendarEntryType type in typeList)
+            foreach (CalendarEntryTypeVM type in typeList)
             {
                 // Statuses 1 to 4 map to the four names in the dialog's column order.
                 for (int status = 1; status < 5; status++)
@@ -90,7 +90,7 @@ namespace QuavaTor.MWTabs
                     ExtendedNotificationRule  rule = new ExtendedNotificationRule();
                     rule.User = user;
                     rule.OrgUnit = orgUnit;
-                    rule.Type = type;
+                    rule.Type = type.Type;
                     rule.SendMail = false;
                     rule.Status = statusName;
                     ruleVM.notifications.Add(rule);

@@ -45,7 +45,7 @@ namespace QuavaTor.MWTabs
                 // Replaces the first character with "5", so "4.3.12" becomes "5.3.12" and "12.3.4"
                 // becomes "52.3.4".
                 lblUMVersion.Text = "5" + wawiVersion.Substring(1);
-                lblUMLizenz.Text = Facade.Instance.GetLicensTyp(EvroLor.Utils.Licence.ProduktList.UserManagement);
+                lblUMLizenz.Text = Facade.Instance.GetLicensTyp(EvroLor.Utils.ProduktList.UM4);
 
                 lblZEVersion.Text = "not installed";
                 if (zeiterfassungPath != null)

@@ -181,7 +181,7 @@ namespace QuavaTor.Progress
 
                 switch (progressTyp)
                 {
-                    case (int)Enums.WorktypeProgress.ProgressRecalculateBalance:
+                    case (int)Enums.ProgressWorktype.AlleMonatszwischenstaendeAktualisieren:
                         // Only employees whose AbsUser is AppVisible are included. The same filter
                         // is used for the leave job.
                         var myMitarbeiters = facade.GetAllMitarbeiters().FindAll(m => m.AbsUser.AppVisible);
@@ -190,7 +190,7 @@ namespace QuavaTor.Progress
                             facade.AktualisierungMonatzwischenstaendeAlleNichtAbgeschlMonate((long)Mitarbeiter.ID, null);
                         }
                         break;
-                    case (int)Enums.WorktypeProgress.ProgressFillHistoryData:
+                    case (int)Enums.ProgressWorktype.Mitarbeiter_ShadowTableUpdate:
                         if (sender != null && parameter != null)
                         {
                             var text = (string)parameter.Value("DialogTimeLineSpinningProgressFillHistorische");
@@ -221,7 +221,7 @@ namespace QuavaTor.Progress
                         var backgroundWorker1 = sender as BackgroundWorker;
                         backgroundWorker1.ReportProgress(100, null);
                         break;
-                    case (int)Enums.WorktypeProgress.ProgressFillShadowTable:
+                    case (int)Enums.ProgressWorktype.All_ShadowTableUpdate:
                         if (sender != null && parameter != null)
                         {
                             var text = (string)parameter.Value("DialogTimeLineSpinningProgressFillHistorische");
@@ -242,7 +242,7 @@ namespace QuavaTor.Progress
                         backgroundWorker1 = sender as BackgroundWorker;
                         backgroundWorker1.ReportProgress(100, null);
                         break;
-                    case (int)Enums.WorktypeProgress.ProgressCalendarEntry:
+                    case (int)Enums.ProgressWorktype.NeuesJahrErstellen:
                         if (sender != null && parameter != null)
                         {
                             // The title shows the current clock year, not NewJahr.

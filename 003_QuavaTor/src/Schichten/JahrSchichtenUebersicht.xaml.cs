@@ -16,7 +16,6 @@ using Evrolor.Common.Core.Zeiterfassung;
 using QuavaTor.Businnes;
 using EvroLor.Utils.Data.BL;
 using ClosedXML.Excel;
-using Evrolor.Utils.ClosedXml;
 using System.IO;
 using System.Windows.Media;
 using System.Diagnostics;

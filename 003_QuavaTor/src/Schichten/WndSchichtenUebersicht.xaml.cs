@@ -3,7 +3,6 @@ using Evrolor.Common.Core;
 using Evrolor.Common.WPF;
 using Evrolor.Suite.Core.Services;
 using Evrolor.WPF.Controls;
-using Evrolor.WPF.Core;
 using Evrolor.Zeiterfassung.Data;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
@@ -336,7 +335,7 @@ namespace QuavaTor.Schichten
                 // Example: Zieldatum in month 5 with ladezeitraumGesamtMonate 3 gives a period
                 // from the first of month 5 to the end of month 7.
                 LadezeitraumVon
-                    = Evrolor.Common.DateTimeUtil.GetStartOfMonth(Zieldatum);
+                    = Evrolor.Common.DateTimeUtil.GetFirstDayOfMonth(Zieldatum);
                 LadezeitraumBis
                     = Evrolor.Common.DateTimeUtil.GetEndOfMonth(
                        LadezeitraumVon.AddMonths(ladezeitraumGesamtMonate - 1));
@@ -1611,7 +1610,7 @@ namespace QuavaTor.Schichten
                 // spreadsheet application.
                 var filename = System.IO.Path.GetTempFileName() + ".xlsx";
                 filename = ExcelExportMitClosedXML(filename);
-                Evrolor.Common.FileUtil.DefaultLaunch(filename);
+                EvroLor.Utils.FileUtil.DefaultLaunch(filename);
             }
             catch (Exception fex)
             {

@@ -1,15 +1,12 @@
 using EvroLor.AbsenceManagement;
-using EvroLor.Data.Classes;
 using EvroLor.Utils;
 using EvroLor.Utils.Data;
 using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.Data.BO;
-using EvroLor.Utils.Data.DAO;
 using EvroLor.Utils.Data.Utils;
 using EvroLor.UserManagement;
 using QuavaTor.Businnes;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Suite.Core.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -41,7 +41,7 @@ namespace QuavaTor.Services {
             T childItem;
             TreeViewItem item = (TreeViewItem)tree.ItemContainerGenerator.ContainerFromItem(tree.Items[0]);
             if (((OrgUnitVM)tree.Items[0]).Equals(unitVM)) {
-                if (unitVM.TypeNode == NodeType.User) {
+                if (unitVM.TypeNode == NodeType.Mitarbeiter) {
                     childItem = FindChild<T>(item, unitVM.UserID, varTag);
                 } else {
                     childItem = FindChild<T>(item, (ulong)unitVM.UnitID, varTag);
@@ -71,7 +71,7 @@ namespace QuavaTor.Services {
                     }
                 }
             } else {
-                if (unit.TypeNode == NodeType.User) {
+                if (unit.TypeNode == NodeType.Mitarbeiter) {
                     childItem = FindChild<T>(item, unit.UserID, varTag);
                 } else {
                     childItem = FindChild<T>(item, (ulong)unit.UnitID, varTag);

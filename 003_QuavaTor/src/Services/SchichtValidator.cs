@@ -7,12 +7,12 @@ namespace QuavaTor.Services {
     public class SchichtValidator {
         public static List<Mitarbeiter> PruefeAufGleichzeitigeSchichten(Schicht schicht, Gruppe gruppe) {
             List<Mitarbeiter> gleichzeitigeMitarbeiter = new List<Mitarbeiter>();
-            List<Schicht> schichten = Facade.Instance.SchichtenErmitteln(gruppe.Id);
+            IList<Schicht> schichten = Facade.Instance.SchichtenErmitteln(gruppe.Id);
             // For each group shift other than the given one, every employee assigned to the group
             // is appended again, so an employee appears once per other shift.
             foreach (Schicht schichtTemp in schichten) {
                 if (!schichtTemp.Equals(schicht)) {
-                    List<GruppenMitarbeiter> mitarbeiters = Facade.Instance.ErmittleZugeordneteMitarbeiter(gruppe.Id);
+                    IList<GruppenMitarbeiter> mitarbeiters = Facade.Instance.ErmittleZugeordneteMitarbeiter(gruppe.Id);
                     foreach (Mitarbeiter ma in mitarbeiters)
                         gleichzeitigeMitarbeiter.Add(ma);
                 }

@@ -10,6 +10,7 @@ using EvroLor.Common;
 using Evrolor.Common;
 
 using Evrolor.Zeiterfassung.Data;
+using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 using QuavaTor.Businnes;
 
 using Evrolor.Suite.Core;
@@ -19,7 +20,6 @@ using QuavaTor.Core;
 using EvroLor.CommonDatabase;
 
 using Microsoft.Exchange.WebServices.Data;
-using Microsoft.Exchange.WebServices.Autodiscover;
 using System.Windows;
 using System.Net;
 using System.Net.Security;
@@ -210,7 +210,7 @@ namespace QuavaTor.Services
             unit.IsExpanded = false;
             foreach (OrgUnitVM child in unit.vmOrgUnits)
             {
-                if (child.TypeNode == NodeType.ORGUNIT)
+                if (child.TypeNode == NodeType.Abteilung)
                     SetAllFalseExpanded(child);
             }
             return unit;
@@ -230,7 +230,7 @@ namespace QuavaTor.Services
                     unit.IsExpanded = true;
                     break;
                 }
-                else if (child.TypeNode == NodeType.ORGUNIT)
+                else if (child.TypeNode == NodeType.Abteilung)
                     SetExpandedOneUnit(child, unitId);
             }
             unit.IsExpanded = true;
@@ -249,7 +249,7 @@ namespace QuavaTor.Services
             authOrgUnitsVM.FillUsers(_list, showDeactivated, nurZeUser, nurOhneZeUser);
             foreach (OrgUnitVM vmOrgUnit in authOrgUnitsVM.vmOrgUnits)
             {
-                if (vmOrgUnit.TypeNode == NodeType.ORGUNIT)
+                if (vmOrgUnit.TypeNode == NodeType.Abteilung)
                     FillWithUsers(vmOrgUnit, showDeactivated);
             }
         }
@@ -263,7 +263,7 @@ namespace QuavaTor.Services
             for (int i = 0; i < unit.vmOrgUnits.Count; i++)
             {
                 OrgUnitVM vmOrgUnit = unit.vmOrgUnits[i];
-                if (vmOrgUnit.TypeNode == NodeType.ORGUNIT)
+                if (vmOrgUnit.TypeNode == NodeType.Abteilung)
                     SetAllisChecked(ref vmOrgUnit, ischecked);
             }
         }
@@ -277,7 +277,7 @@ namespace QuavaTor.Services
             list.Add(a);
             foreach (OrgUnitVM u in unit.vmOrgUnits)
             {
-                if (u.TypeNode == NodeType.ORGUNIT)
+                if (u.TypeNode == NodeType.Abteilung)
                     FillAbteilungenList(ref list, u);
             }
         }
@@ -292,7 +292,7 @@ namespace QuavaTor.Services
             {
                 if (vmOrgUnit.vmOrgUnits.Count > 0)
                     SetDisableForBusyUser(vmOrgUnit, BusyUserIDList);
-                if (vmOrgUnit.TypeNode == NodeType.USER)
+                if (vmOrgUnit.TypeNode == NodeType.Mitarbeiter)
                 {
                     vmOrgUnit.IsEnabled = true;
                     foreach (ulong user in BusyUserIDList)
@@ -309,7 +309,7 @@ namespace QuavaTor.Services
         /// Returns whether word occurs in itemForProbe, ignoring case under the current culture. An
         /// empty word always matches, and a null itemForProbe throws.
         /// </summary>
-        public static bool ContainsAny(string word, string itemForProbe)
+        public static bool ContainsAny(this string word, string itemForProbe)
         {
             if (itemForProbe.IndexOf(word, StringComparison.CurrentCultureIgnoreCase) == -1)
                 return false;

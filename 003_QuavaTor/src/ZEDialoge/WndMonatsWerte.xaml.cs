@@ -1,7 +1,6 @@
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Common;
-using Evrolor.Common.Core.Zeiterfassung.Ueberstunden;
 using Evrolor.Suite.Core.Services;
 using QuavaTor.Businnes;
 using Evrolor.WPF.Controls;
@@ -107,7 +106,7 @@ namespace QuavaTor.ZEDialoge
 
         void FillZuschlag(MitarbeiterAbschluss mitarbeiter)
         {
-            MonatsAllWerte monatsWerte = mitarbeiter.ueWerte;
+            MonatsAllWerte monatsWerte = mitarbeiter.UeWerte;
 
             // The panel is cleared before the null checks, so a refill never keeps old rows. With
             // no ueWerte or no ZuschlagWerte the panel stays empty, and GetZuschlag then finds no
@@ -248,7 +247,7 @@ namespace QuavaTor.ZEDialoge
 
             TextBlock lblResZwSaldoWithOutSteuer = new TextBlock();
             lblResZwSaldoWithOutSteuer.Text =
-                TimeSpanUtil.getTimeSpanStundenFormatted(zuschlagWerte.GetSumOfMonatOfProzent(mitarbeiter.month, false));
+                TimeSpanUtil.getTimespanFormatted(zuschlagWerte.GetSumOfMonatOfProzent(mitarbeiter.month, false), false);
             lblResZwSaldoWithOutSteuer.Height = 18;
             lblResZwSaldoWithOutSteuer.Width = 47;
             lblResZwSaldoWithOutSteuer.Margin = new Thickness(0, 2, 3, 0);
@@ -260,7 +259,7 @@ namespace QuavaTor.ZEDialoge
 
             TextBlock lblResZwSaldoWithSteuer = new TextBlock();
             lblResZwSaldoWithSteuer.Text =
-                TimeSpanUtil.getTimeSpanStundenFormatted(zuschlagWerte.GetSumOfMonatOfProzent(mitarbeiter.month, true));
+                TimeSpanUtil.getTimespanFormatted(zuschlagWerte.GetSumOfMonatOfProzent(mitarbeiter.month, true), false);
             lblResZwSaldoWithSteuer.Height = 18;
             lblResZwSaldoWithSteuer.Width = 47;
             lblResZwSaldoWithSteuer.Margin = new Thickness(width, 2, 3, 0);
@@ -288,7 +287,7 @@ namespace QuavaTor.ZEDialoge
             if (monatsWerte.ZuschlageZahlungTax != 0)
             {
                 TextBlock paramResValue = new TextBlock();
-                paramResValue.Text = TimeSpanUtil.getTimeSpanStundenFormatted(TimeSpan.FromHours(monatsWerte.ZuschlageZahlungTax));
+                paramResValue.Text = TimeSpanUtil.getTimespanFormatted(TimeSpan.FromHours(monatsWerte.ZuschlageZahlungTax), false);
                 paramResValue.Height = 18;
                 paramResValue.Width = 47;
                 paramResValue.Margin = new Thickness(0, 2, 3, 0);
@@ -301,7 +300,7 @@ namespace QuavaTor.ZEDialoge
             if (monatsWerte.ZuschlageZahlungTaxFree != 0)
             {
                 TextBlock paramResValue = new TextBlock();
-                paramResValue.Text = TimeSpanUtil.getTimeSpanStundenFormatted(TimeSpan.FromHours(monatsWerte.ZuschlageZahlungTaxFree));
+                paramResValue.Text = TimeSpanUtil.getTimespanFormatted(TimeSpan.FromHours(monatsWerte.ZuschlageZahlungTaxFree), false);
                 paramResValue.Height = 18;
                 paramResValue.Width = 47;
                 paramResValue.Margin = new Thickness(width, 2, 3, 0);
@@ -328,7 +327,7 @@ namespace QuavaTor.ZEDialoge
             if (monatsWerte.UeberstundenAusZuschlageTax != 0)
             {
                 TextBlock paramResValue = new TextBlock();
-                paramResValue.Text = TimeSpanUtil.getTimeSpanStundenFormatted(TimeSpan.FromHours(monatsWerte.UeberstundenAusZuschlageTax));
+                paramResValue.Text = TimeSpanUtil.getTimespanFormatted(TimeSpan.FromHours(monatsWerte.UeberstundenAusZuschlageTax), false);
                 paramResValue.Height = 18;
                 paramResValue.Width = 47;
                 paramResValue.Margin = new Thickness(0, 2, 3, 0);
@@ -341,7 +340,7 @@ namespace QuavaTor.ZEDialoge
             if (monatsWerte.UeberstundenAusZuschlageTaxFree != 0)
             {
                 TextBlock paramResValue = new TextBlock();
-                paramResValue.Text = TimeSpanUtil.getTimeSpanStundenFormatted(TimeSpan.FromHours(monatsWerte.UeberstundenAusZuschlageTaxFree));
+                paramResValue.Text = TimeSpanUtil.getTimespanFormatted(TimeSpan.FromHours(monatsWerte.UeberstundenAusZuschlageTaxFree), false);
                 paramResValue.Height = 18;
                 paramResValue.Width = 47;
                 paramResValue.Margin = new Thickness(width, 2, 3, 0);
@@ -377,7 +376,7 @@ namespace QuavaTor.ZEDialoge
                 TimeSpan.FromHours(monatsWerte.ZuschlageZahlungTaxFree + monatsWerte.UeberstundenAusZuschlageTaxFree);
 
             TextBlock paramResValueWithout = new TextBlock();
-            paramResValueWithout.Text = TimeSpanUtil.getTimeSpanStundenFormatted(timeSpan);
+            paramResValueWithout.Text = TimeSpanUtil.getTimespanFormatted(timeSpan, false);
             paramResValueWithout.Height = 18;
             paramResValueWithout.Width = 47;
             paramResValueWithout.Margin = new Thickness(0, 2, 3, 0);
@@ -388,7 +387,7 @@ namespace QuavaTor.ZEDialoge
             stackMonEinn.Children.Add(paramResValueWithout);
 
             TextBlock paramResValueWith = new TextBlock();
-            paramResValueWith.Text = TimeSpanUtil.getTimeSpanStundenFormatted(timeSpanWithSteuer);
+            paramResValueWith.Text = TimeSpanUtil.getTimespanFormatted(timeSpanWithSteuer, false);
             paramResValueWith.Height = 18;
             paramResValueWith.Width = 47;
             paramResValueWith.Margin = new Thickness(width, 2, 3, 0);
@@ -413,7 +412,7 @@ namespace QuavaTor.ZEDialoge
             stackVormonMonat.Children.Add(lblVormonatValue);
 
             TextBlock paramValue = new TextBlock();
-            paramValue.Text = TimeSpanUtil.getTimeSpanStundenFormatted(zuschlagWerte.VorMonatTax);
+            paramValue.Text = TimeSpanUtil.getTimespanFormatted(zuschlagWerte.VorMonatTax, false);
             paramValue.Height = 18;
             paramValue.Width = 47;
             paramValue.Margin = new Thickness(0, 2, 3, 0);
@@ -424,7 +423,7 @@ namespace QuavaTor.ZEDialoge
             stackVormonMonat.Children.Add(paramValue);
 
             TextBlock paramValueFree = new TextBlock();
-            paramValueFree.Text = TimeSpanUtil.getTimeSpanStundenFormatted(zuschlagWerte.VorMonatTaxFree);
+            paramValueFree.Text = TimeSpanUtil.getTimespanFormatted(zuschlagWerte.VorMonatTaxFree, false);
             paramValueFree.Height = 18;
             paramValueFree.Width = 47;
             paramValueFree.Margin = new Thickness(width, 2, 3, 0);
@@ -452,7 +451,7 @@ namespace QuavaTor.ZEDialoge
             TextBlock lblValue = new TextBlock();
             // The total is the month balance plus the previous month of the same column, e.g. 5 h
             // + 1.5 h = 6.5 h.
-            lblValue.Text = TimeSpanUtil.getTimeSpanStundenFormatted(timeSpan + zuschlagWerte.VorMonatTax);
+            lblValue.Text = TimeSpanUtil.getTimespanFormatted(timeSpan + zuschlagWerte.VorMonatTax, false);
             lblValue.Height = 18;
             lblValue.Width = 47;
             lblValue.Margin = new Thickness(0, 2, 3, 0);
@@ -463,7 +462,7 @@ namespace QuavaTor.ZEDialoge
             stackTotal.Children.Add(lblValue);
 
             TextBlock lblValueWithTax = new TextBlock();
-            lblValueWithTax.Text = TimeSpanUtil.getTimeSpanStundenFormatted(timeSpanWithSteuer + zuschlagWerte.VorMonatTaxFree);
+            lblValueWithTax.Text = TimeSpanUtil.getTimespanFormatted(timeSpanWithSteuer + zuschlagWerte.VorMonatTaxFree, false);
             lblValueWithTax.Height = 18;
             lblValueWithTax.Width = 47;
             lblValueWithTax.Margin = new Thickness(width, 2, 3, 0);

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using System.Windows;
 using Evrolor.WPF.Controls;
 using System.Xml;
-using WPFControls;
 using System;
 using System.Windows.Input;
 using Evrolor.Common;

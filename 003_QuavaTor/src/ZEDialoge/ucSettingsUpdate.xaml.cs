@@ -64,7 +64,7 @@ namespace QuavaTor.ZEDialoge
                         // the flag stays set and the next OK retries. If the sync throws, the
                         // parameter is already stored and will not be sent again.
                         isDisableSkipSelectionChanged = false;
-                        SyncManager.UpdateSyncObject(new SyncObject { SyncTyp = SyncTypEnum.GLOBALSETTING, SubTyp = 3 }, 0);
+                        SyncManager.UpdateSyncObject(new SyncObject { SyncTyp = SyncTypEnum.Einstellungen, SubTyp = 3 }, 0);
                     }
 
                     MessageBox.Show(SuiteI18N.Res("DialogEinstellungenMsgSpeicherungErfolgreich"));

@@ -294,9 +294,7 @@ namespace QuavaTor.ZEDialoge
             foreach (zuweisungItem item in listMitarbeiter.Items)
             {
                 item.check = false;
-                // The Mitarbeiter ID is cast to long so it can be compared with User.ID. An ID
-                // above long.MaxValue would wrap to a negative number and match nothing.
-                if (mitarbeiters.Any(pm => (long)pm.ID == ((User)item.tag).ID))
+                if (mitarbeiters.Any(pm => pm.ID == ((User)item.tag).ID))
                     item.check = true;
             }
 
@@ -356,7 +354,7 @@ namespace QuavaTor.ZEDialoge
             foreach (zuweisungItem item in listMitarbeiter.Items)
             {
                 item.check = false;
-                if (mitarbeiters.Any(pm => (long)pm.ID == ((User)item.tag).ID))
+                if (mitarbeiters.Any(pm => pm.ID == ((User)item.tag).ID))
                     item.check = true;
             }
 

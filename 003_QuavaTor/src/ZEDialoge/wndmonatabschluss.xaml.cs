@@ -1,12 +1,7 @@
 using Evrolor.Common.WPF;
 using Evrolor.Common;
-using Evrolor.Common.Core.DB;
-using Evrolor.Common.Core.Extensions;
-using Evrolor.Common.Core.Services;
 using Evrolor.Suite.Core.Services;
-using Evrolor.Zeiterfassung.DataAccess.Services;
 using Evrolor.Zeiterfassung.Logic.Service;
-using EvroLor.Common.UnorderedComponents;
 using EvroLor.Utils.Data.BL;
 using QuavaTor.Businnes;
 using QuavaTor.MWTabs.Tools;
@@ -19,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Collections.ObjectModel;
 using EvroLor.Utils;
-using Evrolor.Common.Core.Zeiterfassung.Ueberstunden;
 using EvroLor.Common;
 
 namespace QuavaTor.ZEDialoge
@@ -265,7 +259,7 @@ namespace QuavaTor.ZEDialoge
                 case MitarbeiterSortEnum.Firstname:
                     sortBy = "FirstName";
                     break;
-                case MitarbeiterSortEnum.Personalnumber:
+                case MitarbeiterSortEnum.PersonalNumber:
                     sortBy = "PersonnelNumber";
                     break;
                 case MitarbeiterSortEnum.JobTitle:

@@ -165,7 +165,7 @@ namespace QuavaTor.Businnes.Service
                 CalendarDateVM dux = new CalendarDateVM();
                 dux.Name = ts.Tag;
                 dux.DateValue = ts.StartDate;
-                dux.CalendarDateType = DateListEntryType.FIXED_DATE;
+                dux.CalendarDateType = DateListEntryType.FIXED_DATE.ToString();
                 retVal.DatesVM.Add(dux);
 
             }
@@ -284,7 +284,7 @@ namespace QuavaTor.Businnes.Service
                 CalendarDateVM dux = new CalendarDateVM();
                 dux.Name = ts.Tag;
                 dux.DateValue = ts.StartDate;
-                dux.CalendarDateType = DateListEntryType.FIXED_DATE;
+                dux.CalendarDateType = DateListEntryType.FIXED_DATE.ToString();
 
                 // The do-while always adds the start day and then each day strictly before
                 // EndDate: start 1 Jan with EndDate 3 Jan adds 1 and 2 Jan. An EndDate at or

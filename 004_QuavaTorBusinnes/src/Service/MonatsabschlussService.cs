@@ -80,7 +80,7 @@ namespace QuavaTor.Businnes.Service
                 m.SurName = mitarbeiter.SurName;
                 m.UnitId = mitarbeiter.OrgUnit.ID;
                 m.UnitName = mitarbeiter.OrgUnit.Name;
-                m.PersonalNumber = mitarbeiter.PersonnelNumber;
+                m.PersonnelNumber = mitarbeiter.PersonnelNumber;
                 m.Position = mitarbeiter.AbsUser.Position;
 
                 mitarbeiters.Add(m);
@@ -145,7 +145,7 @@ namespace QuavaTor.Businnes.Service
                 // yet.
                 dayStart = Evrolor.Common.DateTimeUtil.GetFirstDayOfMonth(letzenMonat.Value.AddMonths(1));
 
-                mitarbeiter.AbgeschlossAm = SingletonBusinessFacade.Instance.GetAbschlussdatumUeberstundenStandardkonto((long)mitarbeiter.ID, letzenMonat.Value.Date);
+                mitarbeiter.AbgeschlossenAm = SingletonBusinessFacade.Instance.GetAbschlussdatumUeberstundenStandardkonto((long)mitarbeiter.ID, letzenMonat.Value.Date);
 
             }
 

@@ -9,20 +9,11 @@ namespace Evrolor.Common.Core.Serie
     /// weekdays every n weeks, or monthly on a day or a weekday; ending after a number of
     /// repetitions or on a date. Dates receives the days the pattern yields.
     /// </summary>
-    public class CalendarEntrySeriaDefinition
+    public class CalendarEntrySeriaDefinition : CalendarEntrySerial
     {
-        public DateTime StartDate { get; set; }
-
-        public DateTime EndDate { get; set; }
-
         public SerienMusterEnum SerienMuster { get; set; }
 
         public EndDateTypCalculateEnum EndDateTypCalculate { get; set; }
-
-        /// <summary>
-        /// Number of repetitions when the series ends after a count.
-        /// </summary>
-        public int Repeats { get; set; }
 
         public EveryDayEnum EveryDay { get; set; }
 
@@ -30,8 +21,6 @@ namespace Evrolor.Common.Core.Serie
         /// Days between two entries of a daily series.
         /// </summary>
         public double NumEveryDay { get; set; }
-
-        public bool EveryWorkDay { get; set; }
 
         /// <summary>
         /// The weekdays of a weekly series.
@@ -52,6 +41,14 @@ namespace Evrolor.Common.Core.Serie
 
         public DayOfWeek WeekDaySelect { get; set; }
 
-        public List<DateTime> Dates { get; set; }
+        /// <summary>
+        /// The part of the day each entry of the series takes (all day, morning, afternoon).
+        /// </summary>
+        public CalendarEntryDayTime CalDayTime { get; set; }
+
+        /// <summary>
+        /// The entries are made even where exclusion rules forbid it.
+        /// </summary>
+        public bool IgnoresExclusions { get; set; }
     }
 }

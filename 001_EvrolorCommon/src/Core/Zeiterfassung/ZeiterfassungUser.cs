@@ -10,14 +10,7 @@ namespace Evrolor.Common.Core.Zeiterfassung
     /// </summary>
     public class ZeiterfassungUser : User
     {
-        public string LoginName { get; set; }
-
-        public string Email { get; set; }
-
         public Gender Gender { get; set; }
 
-        public DateTime? EntryDate { get; set; }
-
-        public bool IsHidden { get; set; }
     }
 }

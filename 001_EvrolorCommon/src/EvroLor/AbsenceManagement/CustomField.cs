@@ -10,5 +10,21 @@ namespace EvroLor.AbsenceManagement
         public string Name { get; set; }
 
         public int Position { get; set; }
+
+        public int CalendarEntryTypeID { get; set; }
+
+        public string Description { get; set; }
+
+        public bool IsMandatory { get; set; }
+
+        /// <summary>
+        /// The values of a LISTVALUE field, one per line.
+        /// </summary>
+        public string ListOfValues { get; set; } = string.Empty;
+
+        /// <summary>
+        /// TEXT, NUMERIC or LISTVALUE.
+        /// </summary>
+        public string UDFClass { get; set; }
     }
 }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using EvroLor.Utils;
 
 namespace EvroLor.AbsenceManagement
@@ -40,6 +43,11 @@ namespace EvroLor.AbsenceManagement
         public decimal SpecialLeave { get; set; }
 
         /// <summary>
+        /// Why the special leave was granted.
+        /// </summary>
+        public string SpecialLeaveComment { get; set; }
+
+        /// <summary>
         /// Additional leave on top of the special leave.
         /// </summary>
         public decimal Zusatzurlaub { get; set; }
@@ -78,7 +86,37 @@ namespace EvroLor.AbsenceManagement
 
         public decimal LeaveSubstractionsRequestedUptoDueDate { get; set; }
 
-        public decimal LeaveRemaining { get; set; }
+        private decimal leaveRemaining;
+
+        /// <summary>
+        /// Leave left at the end of the year. While CalculateRequestedEx is set it is worked out
+        /// from the current figures (so edits show at once), counting requested leave as taken.
+        /// </summary>
+        public decimal LeaveRemaining
+        {
+            get
+            {
+                if (!CalculateRequestedEx)
+                {
+                    return leaveRemaining;
+                }
+                decimal expiredByYearEnd = ExpiryDate.HasValue && ExpiryDate.Value <= YearEndDate ? ExpiredLeave : 0m;
+                return AnnualLeave + CarriedLeave + SpecialLeave + Zusatzurlaub
+                    - LeavePaidBeforeExpiry - LeavePaidAfterExpiry
+                    - LeaveSubtractionsApprovedEndYear - LeaveSubtractionsRequestedEndYear - expiredByYearEnd;
+            }
+            set { leaveRemaining = value; }
+        }
+
+        /// <summary>
+        /// See LeaveRemaining.
+        /// </summary>
+        public bool CalculateRequestedEx { get; set; }
+
+        /// <summary>
+        /// The carried leave as last saved by hand.
+        /// </summary>
+        public decimal CarriedLeaveCache { get; set; }
 
         /// <summary>
         /// Sum of the leave modifications of the year (entries of class LEAVEMOD_PRESENCE).
@@ -96,5 +134,73 @@ namespace EvroLor.AbsenceManagement
         /// The entries of the user the statistics were calculated from.
         /// </summary>
         public CalendarEntryList UserEntries { get; set; } = new CalendarEntryList();
+
+        /// <summary>
+        /// When the leave carried into the year expires, for the label: the stored day and month
+        /// in the given year, prefixed with textAm while it lies ahead and textIst once it has
+        /// passed; textNone when no expiry is set (none, or the "never" date in 2200).
+        /// </summary>
+        public string VerfaelltText(string textAm, string textIst, string textNone, int year)
+        {
+            if (!ExpiryDate.HasValue || ExpiryDate.Value.Year >= 2200)
+            {
+                return textNone;
+            }
+            DateTime verfall = new DateTime(year, ExpiryDate.Value.Month, Math.Min(ExpiryDate.Value.Day, DateTime.DaysInMonth(year, ExpiryDate.Value.Month)));
+            return (verfall < DateTime.Today ? textIst : textAm) + " " + verfall.ToShortDateString();
+        }
+
+        /// <summary>
+        /// Approved leave of the year in days.
+        /// </summary>
+        public string GenemigtText(bool showDenied)
+        {
+            return LeaveSubtractionsApprovedEndYear.ToString("0.##");
+        }
+
+        /// <summary>
+        /// The approved entries of the year, one per line; with showDenied the refused ones too.
+        /// </summary>
+        public string GenemigtToolTip(bool showDenied)
+        {
+            return EntryLines(e => e.IsCompleted, showDenied);
+        }
+
+        /// <summary>
+        /// Requested (not yet decided) leave of the year in days.
+        /// </summary>
+        public string BeantragtText(bool showDenied)
+        {
+            return LeaveSubtractionsRequestedEndYear.ToString("0.##");
+        }
+
+        /// <summary>
+        /// The requested entries of the year, one per line; with showDenied the refused ones too.
+        /// </summary>
+        public string BeantragtToolTip(bool showDenied)
+        {
+            return EntryLines(e => e.IsApplication, showDenied);
+        }
+
+        private string EntryLines(Func<CalendarEntry, bool> filter, bool showDenied)
+        {
+            StringBuilder lines = new StringBuilder();
+            IEnumerable<CalendarEntry> entries = UserEntries == null ? Enumerable.Empty<CalendarEntry>()
+                : UserEntries.Where(e => filter(e) || (showDenied && (e.ActualStatus == CalendarEntryChangeTypes.DISAPPROVAL || e.ActualStatus == CalendarEntryChangeTypes.DEPUTYDISAPPROVAL)));
+            foreach (CalendarEntry entry in entries.OrderBy(e => e.EntryStart))
+            {
+                decimal tage = entry.EntryDays == null ? 0m : entry.EntryDays.Where(d => d.DayDate.Year == YearNumber).Sum(d => d.DayMultiplier);
+                if (lines.Length > 0)
+                {
+                    lines.AppendLine();
+                }
+                lines.Append(entry.EntryStart.ToShortDateString() + " - " + entry.EntryEnd.ToShortDateString() + ": " + tage.ToString("0.##"));
+                if (!filter(entry))
+                {
+                    lines.Append(" (" + entry.ActualStatus + ")");
+                }
+            }
+            return lines.ToString();
+        }
     }
 }

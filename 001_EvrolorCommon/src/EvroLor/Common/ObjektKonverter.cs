@@ -70,5 +70,17 @@ namespace EvroLor.Common
             user.IsActive = mitarbeiter.IsActive;
             return user;
         }
+
+        /// <summary>
+        /// The time-tracking copy (id and name) of an organisational unit; null for null.
+        /// </summary>
+        public static Evrolor.Zeiterfassung.Data.OrganisationalUnit OrganisationalUnit2ZEOrgUnit(EvroLor.UserManagement.OrganisationalUnit unit)
+        {
+            if (unit == null)
+            {
+                return null;
+            }
+            return new Evrolor.Zeiterfassung.Data.OrganisationalUnit { ID = unit.ID, Name = unit.Name };
+        }
     }
 }

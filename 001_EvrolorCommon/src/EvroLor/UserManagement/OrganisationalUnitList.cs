@@ -33,6 +33,20 @@ namespace EvroLor.UserManagement
             return FlattenTree().FirstOrDefault(u => u.ID == id);
         }
 
+        /// <summary>
+        /// The units below the unit with that ID (children, their children, ...), or an empty
+        /// list when the trees do not hold it.
+        /// </summary>
+        public List<OrganisationalUnit> GetSubOrganisationalUnitInTrees(int id)
+        {
+            OrganisationalUnit unit = GetOrganisationalUnitByIDInTrees(id);
+            if (unit == null || unit.OrganisationalUnits == null)
+            {
+                return new List<OrganisationalUnit>();
+            }
+            return unit.OrganisationalUnits.FlattenTree();
+        }
+
         public bool IDExistsInTrees(int id)
         {
             return GetOrganisationalUnitByIDInTrees(id) != null;

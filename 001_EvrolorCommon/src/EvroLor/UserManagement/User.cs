@@ -20,6 +20,17 @@ namespace EvroLor.UserManagement
 
         public DateTime RetirementDate { get; set; }
 
+        public string LoginName { get; set; }
+
+        public string NTSID { get; set; }
+
+        public DateTime Birthday { get; set; }
+
+        /// <summary>
+        /// False for a user that is hidden in the program.
+        /// </summary>
+        public bool AppVisible { get; set; }
+
         public bool EmailIstLeer
         {
             get { return string.IsNullOrWhiteSpace(Email); }

@@ -11,9 +11,13 @@ namespace EvroLor.Utils
     /// </summary>
     public class AbsenceUser : User
     {
-        public string LoginName { get; set; }
+        public AbsenceUser()
+        {
+        }
 
-        public string NTSID { get; set; }
+        public AbsenceUser(ulong id, string surName, string firstName) : base(id, surName, firstName)
+        {
+        }
 
         public string PersonalNumber { get; set; }
 
@@ -21,19 +25,12 @@ namespace EvroLor.Utils
 
         public Gender Gender { get; set; }
 
-        public DateTime Birthday { get; set; }
-
         public bool IsActive { get; set; }
 
         /// <summary>
         /// False for a deleted user.
         /// </summary>
         public bool Visible { get; set; }
-
-        /// <summary>
-        /// False for a user that is hidden in the program.
-        /// </summary>
-        public bool AppVisible { get; set; }
 
         public bool HasPassword { get; set; }
 
@@ -47,6 +44,39 @@ namespace EvroLor.Utils
         public int ObligatorySubstitutionNumber { get; set; }
 
         public bool IstUrlaubsTeilAbzugAktiv { get; set; }
+
+        /// <summary>
+        /// The notes on the user (memo column); the part after the "&lt;PUBLIC&gt;" marker is shown
+        /// to others.
+        /// </summary>
+        public string Memo { get; set; } = string.Empty;
+
+        /// <summary>
+        /// How many approvals an entry of the user needs (1: the first approver's).
+        /// </summary>
+        public int EntryApprovalCount { get; set; } = 1;
+
+        /// <summary>
+        /// Whether the user's entry types need approval as set for the user, not as the default.
+        /// </summary>
+        public bool UserDefinedApproval { get; set; }
+
+        /// <summary>
+        /// The date the user's leave of a year expires by default (the day and month count).
+        /// </summary>
+        public DateTime? DefaultVacationExpiryDate { get; set; }
+
+        /// <summary>
+        /// Whether the logged-in user may edit the special leave of the employee last shown in
+        /// the employee information panel (set by that panel).
+        /// </summary>
+        public bool HatRechteSonderUrlaub { get; set; }
+
+        /// <summary>
+        /// The projects (date lists) the user is assigned to, as the planner grid's tooltips show
+        /// them; filled by the grid.
+        /// </summary>
+        public DateListCollection ActualProjects { get; set; }
 
         public AbsenceUser DefaultDeputy { get; set; }
         public AbsenceUser DefaultDeputy2 { get; set; }

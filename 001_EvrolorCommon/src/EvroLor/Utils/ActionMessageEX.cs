@@ -15,5 +15,10 @@ namespace EvroLor.Utils
         public AbsenceUser AssociatedUser { get; set; }
 
         public ActionMessageTyp dontAskTyp { get; set; }
+
+        /// <summary>
+        /// What the entry check that raised the message decided for the entry.
+        /// </summary>
+        public EvroLor.Utils.Data.Utils.EnumCheckCalenderEntryPrio CheckCalenderEntryPrio { get; set; }
     }
 }

@@ -30,6 +30,9 @@ namespace EvroLor.Utils
         UmB = 0,
         TEMPLATE,
         MAIL_TEMPLATE,
-        MANDANT
+        MANDANT,
+        // the logo of the mails of the sync service, and files of the sync service (sync settings tab)
+        EMAIL,
+        SyncService
     }
 }

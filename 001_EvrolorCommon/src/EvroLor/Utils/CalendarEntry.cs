@@ -8,7 +8,7 @@ namespace EvroLor.Utils
     /// An entry of the absence calendar (leave, sickness, overtime, ...) of one user, with its
     /// deputies and its history of changes. Its status is the latest displayed change.
     /// </summary>
-    public class CalendarEntry
+    public class CalendarEntry : IComparable<CalendarEntry>
     {
         public const string DayTimeAllDay = "ALL_DAY";
         public const string DayTimeMorning = "MORNING";
@@ -108,9 +108,71 @@ namespace EvroLor.Utils
             ID = id;
         }
 
+        public CalendarEntry(DateTime entryStart, DateTime entryEnd)
+        {
+            EntryStart = entryStart;
+            EntryEnd = entryEnd;
+        }
+
+        /// <summary>
+        /// A new entry for the user with the data of the template (period, type, part of the
+        /// day, comment, overtime, deputies); it has no ID and no history yet.
+        /// </summary>
+        public CalendarEntry(CalendarEntry template, AbsenceUser user)
+            : this(template.EntryStart, template.EntryEnd)
+        {
+            User = user;
+            UserID = user.ID;
+            Type = template.Type;
+            EntryDayTime = template.EntryDayTime;
+            StartNachmittag = template.StartNachmittag;
+            EndVormittag = template.EndVormittag;
+            Comment = template.Comment;
+            Caption = template.Caption;
+            OverTime = template.OverTime;
+            Deputy = template.Deputy;
+            Deputy2 = template.Deputy2;
+            Deputy3 = template.Deputy3;
+            Deputy4 = template.Deputy4;
+            Deputy5 = template.Deputy5;
+            GroupId = template.GroupId;
+        }
+
+        /// <summary>
+        /// The subject shown in the entry dialog.
+        /// </summary>
+        public string Caption { get; set; }
+
+        /// <summary>
+        /// The start the entry had when it was loaded for editing; time data is recalculated from
+        /// the earlier of this and the new start.
+        /// </summary>
+        public DateTime? DateForReCalculation { get; set; }
+
+        /// <summary>
+        /// The overtime minutes each entry made from this one (e.g. of a series) takes over.
+        /// </summary>
+        public int GetOverTimeRichtigWerte()
+        {
+            return OverTime;
+        }
+
         public int OverTimeMinutes
         {
             get { return OverTime; }
+        }
+
+        private bool? istOverTimeCustom;
+
+        /// <summary>
+        /// Time off from the overtime account for a period of the day typed in (from/to) rather
+        /// than a whole or half day. Unless set, an entry read back counts as such when its start
+        /// has a time of day.
+        /// </summary>
+        public bool IstOverTimeCustom
+        {
+            get { return istOverTimeCustom ?? (Type != null && Type.IsZeAbsenceDays && EntryStart.TimeOfDay != TimeSpan.Zero); }
+            set { istOverTimeCustom = value; }
         }
 
         /// <summary>
@@ -145,6 +207,12 @@ namespace EvroLor.Utils
         {
             get { return IsApplication || ActualStatus == "CANCELAPPLICATION"; }
         }
+
+        /// <summary>
+        /// Whether the month of the entry is closed for the employee (set where the entries of
+        /// the payments tab are loaded).
+        /// </summary>
+        public bool MonatAbgeschlossen { get; set; }
 
         /// <summary>
         /// Cancelled or refused.
@@ -203,6 +271,44 @@ namespace EvroLor.Utils
             return (Deputy != null && Deputy.ID == userId) || (Deputy2 != null && Deputy2.ID == userId)
                 || (Deputy3 != null && Deputy3.ID == userId) || (Deputy4 != null && Deputy4.ID == userId)
                 || (Deputy5 != null && Deputy5.ID == userId);
+        }
+
+        /// <summary>
+        /// Entries sort by their start, then by their ID.
+        /// </summary>
+        public int CompareTo(CalendarEntry other)
+        {
+            if (other == null)
+            {
+                return 1;
+            }
+            int result = EntryStart.CompareTo(other.EntryStart);
+            return result != 0 ? result : ID.CompareTo(other.ID);
+        }
+
+        /// <summary>
+        /// The entry's deputies, in their order.
+        /// </summary>
+        public List<AbsenceUser> GetAllDeputys()
+        {
+            List<AbsenceUser> deputies = new List<AbsenceUser>();
+            foreach (AbsenceUser deputy in new[] { Deputy, Deputy2, Deputy3, Deputy4, Deputy5 })
+            {
+                if (deputy != null)
+                {
+                    deputies.Add(deputy);
+                }
+            }
+            return deputies;
+        }
+
+        /// <summary>
+        /// True when the user has given a partial approval of the entry.
+        /// </summary>
+        public bool HasPartialApprovalBy(EvroLor.UserManagement.User user)
+        {
+            return user != null && ChangeEntries != null
+                && ChangeEntries.Any(c => c.ChangeID == "PARTIALAPPROVAL" && c.ChangerUser != null && c.ChangerUser.ID == user.ID);
         }
 
         /// <summary>

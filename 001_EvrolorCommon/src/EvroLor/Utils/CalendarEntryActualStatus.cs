@@ -5,7 +5,12 @@ namespace EvroLor.Utils
     /// </summary>
     public class CalendarEntryActualStatus
     {
-        public string StringId { get; private set; }
+        public string StringId { get; set; }
+
+        /// <summary>
+        /// The status as the lists show it (localised).
+        /// </summary>
+        public string DisplayName { get; set; }
 
         /// <summary>
         /// Set on a CANCELAPPLICATION that withdraws a still open application.

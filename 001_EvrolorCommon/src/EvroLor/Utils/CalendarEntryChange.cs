@@ -18,6 +18,11 @@ namespace EvroLor.Utils
         public ulong calendarEntryID { get; set; }
 
         /// <summary>
+        /// Chosen in a list of statuses (report options).
+        /// </summary>
+        public bool IstSelected { get; set; }
+
+        /// <summary>
         /// The label is not kept; readers take it from the change type.
         /// </summary>
         public CalendarEntryChange(string changeId, string label, DateTime changeDate, User changerUser)

@@ -9,6 +9,11 @@ namespace EvroLor.Utils
 
         public string CalendarEntryClassID { get; private set; }
 
+        /// <summary>
+        /// The class as the program shows it (localised).
+        /// </summary>
+        public string CalendarEntryClassName { get; set; }
+
         public CalendarEntryClass(string name, string calendarEntryClassId)
         {
             Name = name;

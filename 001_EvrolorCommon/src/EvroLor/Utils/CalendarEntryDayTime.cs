@@ -12,6 +12,12 @@ namespace EvroLor.Utils
 
         public string Name { get; private set; }
 
+        /// <summary>
+        /// The user-defined span of a time-tracking absence (from/to times instead of a part of
+        /// the day).
+        /// </summary>
+        public bool IstOverTimeCustom { get; set; }
+
         public CalendarEntryDayTime(string id, string name)
         {
             ID = id;

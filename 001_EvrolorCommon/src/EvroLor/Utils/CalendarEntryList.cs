@@ -13,6 +13,11 @@ namespace EvroLor.Utils
         public const string OvertimeMadeClass = "OVERTIME_MADE";
         public const string OvertimeTakenClass = "OVERTIME_TAKEN";
 
+        /// <summary>
+        /// Holidays shown together with the entries (e.g. the user's region holidays).
+        /// </summary>
+        public CalendarDateList CalendarDates { get; } = new CalendarDateList();
+
         private int SumMinutes(string calClass)
         {
             return this.Where(e => e.Type != null && e.Type.CalClass == calClass).Sum(e => e.OverTimeMinutes);

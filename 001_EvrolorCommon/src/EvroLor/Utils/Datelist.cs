@@ -32,6 +32,11 @@ namespace EvroLor.Utils
 
         public int ForeColor { get; set; }
 
+        /// <summary>
+        /// Land and region of a date bar, as "land-region" (e.g. "DE-BY"); empty when user-defined.
+        /// </summary>
+        public string LaenderRegionCode { get; set; }
+
         public Datelist()
         {
         }
@@ -52,6 +57,48 @@ namespace EvroLor.Utils
             BackColor = backColor;
             ForeColor = foreColor;
             Parent = parent;
+        }
+
+        /// <summary>
+        /// The list's own dates as ranges: days that follow each other and carry the same name.
+        /// </summary>
+        public CalendarDateRangeList Ranges
+        {
+            get
+            {
+                CalendarDateRangeList ranges = new CalendarDateRangeList();
+                List<CalendarDate> dates = new List<CalendarDate>(Dates ?? new CalendarDateList());
+                dates.Sort((a, b) => a.DateValue.CompareTo(b.DateValue));
+                CalendarDateRange range = null;
+                foreach (CalendarDate date in dates)
+                {
+                    if (range != null && date.Name == range.EndDate.Name && date.DateValue.Date <= range.EndDate.DateValue.Date.AddDays(1))
+                    {
+                        range.EndDate = date;
+                    }
+                    else
+                    {
+                        range = new CalendarDateRange { StartDate = date, EndDate = date };
+                        ranges.Add(range);
+                    }
+                }
+                return ranges;
+            }
+        }
+
+        /// <summary>
+        /// The range of this list that holds the date, or null.
+        /// </summary>
+        public CalendarDateRange GetCalendarDateRange(CalendarDate date)
+        {
+            foreach (CalendarDateRange range in Ranges)
+            {
+                if (date.DateValue.Date >= range.StartDate.DateValue.Date && date.DateValue.Date <= range.EndDate.DateValue.Date)
+                {
+                    return range;
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -15,6 +15,21 @@ namespace EvroLor.Utils
 
         public bool isRootNode { get; set; }
 
+        public bool isSomethingChanged { get; set; }
+
+        /// <summary>
+        /// The holidays of this list and of the lists above it.
+        /// </summary>
+        public System.Collections.Generic.List<CalendarDateVM> GetAllDatesVM()
+        {
+            System.Collections.Generic.List<CalendarDateVM> all = new System.Collections.Generic.List<CalendarDateVM>();
+            for (DatelistVM list = this; list != null; list = list.ParentVM)
+            {
+                all.AddRange(list.DatesVM);
+            }
+            return all;
+        }
+
         public DatelistVM()
         {
         }

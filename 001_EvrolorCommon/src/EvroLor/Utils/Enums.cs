@@ -7,7 +7,13 @@ namespace EvroLor.Utils
     {
         OK = 0,
         BOOKING_CAN_CONTINUE,
-        FORBIDDEN
+        FORBIDDEN,
+        // The entry checks of the program (CalendarEntryLocalService) combine levels as bits and
+        // test each against NULL: ERROR offers only Cancel, IMPORTANT and SIENNA Continue/Cancel.
+        NULL = OK,
+        IMPORTANT = BOOKING_CAN_CONTINUE,
+        ERROR = FORBIDDEN,
+        SIENNA = 4
     }
 
     /// <summary>
@@ -16,7 +22,10 @@ namespace EvroLor.Utils
     public enum AType
     {
         INFORMATION = 0,
-        QUESTION
+        QUESTION,
+        // the messages of the entry dialog about unset custom fields (WndCalendarEntry)
+        Warn,
+        Error
     }
 
     /// <summary>
@@ -24,7 +33,14 @@ namespace EvroLor.Utils
     /// </summary>
     public enum ActionMessageTyp
     {
-        entryExceedsLimit = 0
+        entryExceedsLimit = 0,
+        // the questions of the entry checks in the program (CalendarEntryLocalService, WndCalendarEntry)
+        ENTRY_SAME_TYPE,
+        SameEntryType,
+        LowPriNotPossible,
+        ChangeEntryType,
+        DeputyEntryCollisionSkipResume,
+        CalendarEntryUserInputSkip
     }
 
     public enum CalendarTyp
@@ -43,7 +59,11 @@ namespace EvroLor.Utils
 
     public enum DateListEntryType
     {
-        FIXED_DATE = 0
+        FIXED_DATE = 0,
+        ROTATION,
+        RELATED_TO_EASTER,
+        RELATED_TO_OTHER_HOLIDAY,
+        COMPLEX
     }
 
     /// <summary>
@@ -233,7 +253,10 @@ namespace EvroLor.Utils
         PRS,
         MitarbeiterLevel,
         Hierarchy,
-        BY_NO
+        BY_NO,
+        None,
+        Timestamp,
+        JobTitle
     }
 
     public enum ModulList
@@ -248,7 +271,9 @@ namespace EvroLor.Utils
         ImportKdData,
         AutomaticReporting,
         DomainMigration,
-        Reminder
+        Reminder,
+        // licensed with the product but not shown to the user (Wndlizenzen)
+        Organisatzionseinheit
     }
 
     public enum ProduktList
@@ -256,7 +281,9 @@ namespace EvroLor.Utils
         UM4 = 0,
         ZEITERFASSUNG = 1,
         Zeiterfassung = ZEITERFASSUNG,
-        ZEITERFASSUNG_SYNCSERVICE = 2
+        ZEITERFASSUNG_SYNCSERVICE = 2,
+        // the time-clock product; the licence dialog shows no user counts while it is the active one
+        Zeit = 3
     }
 
     public enum NodeTypeSkill
@@ -293,7 +320,20 @@ namespace EvroLor.Utils
         Program = 0,
         Einstellungen,
         UserHasUnit,
-        ZEProjektZuweisung
+        ZEProjektZuweisung,
+        // data of a user changed (the employee editor: card, picture ...)
+        UserSyncTyp,
+        // a calendar entry was made for the user
+        neuerKalendereintrag
+    }
+
+    /// <summary>
+    /// What changed for the users when a sync object of type UserSyncTyp is written for all users
+    /// (user id 0).
+    /// </summary>
+    public enum MitarbeiterSyncSubTypEnum
+    {
+        ALAdded = 1
     }
 
     public enum SyncSubTyp
@@ -306,7 +346,11 @@ namespace EvroLor.Utils
         undefined = 0,
         NONE,
         ALL,
-        USERS_ONLY
+        USERS_ONLY,
+        // tree types the 003 tree controls name
+        Checke,
+        CopyFilters_u_Permissions,
+        Hojem
     }
 
     /// <summary>
@@ -353,7 +397,18 @@ namespace EvroLor.Utils
         ZuschlagTaxAusbezahlen = -6,
         ZuschlagFreeAusbezahlen = -7,
         ZuschlageTaxConvertToZeitsaldo = -8,
-        ZuschlageTaxFreeConvertToZeitsaldo = -9
+        ZuschlageTaxFreeConvertToZeitsaldo = -9,
+        // The accounts the payments tab of an employee lists (positive values: accounts, not
+        // withdrawals).
+        RestzeitBuchung = 1,
+        Seminar = 2,
+        Mehrarbeit = 3,
+        Nachtarbeit = 4,
+        Gleitzeit = 5,
+        Zuschlag25 = 6,
+        Zuschlag50 = 7,
+        Zuschlag100 = 8,
+        ZuschlagSumme = 9
     }
 
     /// <summary>
@@ -380,6 +435,8 @@ namespace EvroLor.Utils
     public enum TeamLeaderOptions
     {
         firstTeamLeader = 0,
-        sameUnit = 1
+        sameUnit = 1,
+        // every team leader of the user's units (sync settings tab)
+        AllAL = 2
     }
 }

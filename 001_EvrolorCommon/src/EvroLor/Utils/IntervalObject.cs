@@ -12,7 +12,25 @@ namespace EvroLor.Utils
     /// </summary>
     public class IntervalObject
     {
-        public Interval Interval { get; set; }
+        private Interval interval;
+
+        /// <summary>
+        /// The interval; a change raises IntervalTypChanged (sender: this object, no arguments).
+        /// </summary>
+        public Interval Interval
+        {
+            get { return interval; }
+            set
+            {
+                if (!Equals(interval, value))
+                {
+                    interval = value;
+                    IntervalTypChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public event EventHandler IntervalTypChanged;
 
         /// <summary>
         /// The interval's name as shown to the user.

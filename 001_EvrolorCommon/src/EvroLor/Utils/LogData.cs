@@ -36,5 +36,30 @@ namespace EvroLor.Utils
         public string UserName { get; set; }
 
         public string HostName { get; set; }
+
+        /// <summary>
+        /// Whether the entry passes the filters of the log view.
+        /// </summary>
+        public bool IsVisible { get; set; } = true;
+
+        /// <summary>
+        /// Whether the log view shows the details (the stack trace) under each message.
+        /// </summary>
+        public static bool WithTrace { get; set; }
+
+        /// <summary>
+        /// The message as the log view shows it: with its details below when WithTrace is set.
+        /// </summary>
+        public string MessageSyncShow
+        {
+            get
+            {
+                if (WithTrace && !string.IsNullOrWhiteSpace(Details))
+                {
+                    return Message + Environment.NewLine + Details;
+                }
+                return Message;
+            }
+        }
     }
 }

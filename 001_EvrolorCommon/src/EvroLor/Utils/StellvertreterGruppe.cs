@@ -5,7 +5,7 @@ namespace EvroLor.Utils
     /// </summary>
     public class StellvertreterGruppe
     {
-        public ulong KtxId { get; private set; }
+        public ulong KtxId { get; set; }
 
         public ulong UserID { get; set; }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,7 +9,7 @@ namespace EvroLor.Utils
     /// Values of any type by string key, kept in the order they were added. Reports get their
     /// parameters and labels in one and return their result in one.
     /// </summary>
-    public class StringHashMap
+    public class StringHashMap : IEnumerable<StringHashMap.Entry>
     {
         /// <summary>
         /// One key with its value, as GetList returns them.
@@ -44,6 +46,29 @@ namespace EvroLor.Utils
         }
 
         /// <summary>
+        /// An enum member as key stands for its name (the progress dialog's ProgressUnit keys).
+        /// </summary>
+        public void Add(Enum key, object value)
+        {
+            Add(key.ToString(), value);
+        }
+
+        public object Value(Enum key)
+        {
+            return Value(key.ToString());
+        }
+
+        public IEnumerator<Entry> GetEnumerator()
+        {
+            return entries.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        /// <summary>
         /// The value of the key, or null when the key is not there.
         /// </summary>
         public object Value(string key)
@@ -67,7 +92,7 @@ namespace EvroLor.Utils
             }
         }
 
-        public IEnumerable<string> GetKeys()
+        public List<string> GetKeys()
         {
             return entries.Select(e => e.Label).ToList();
         }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using EvroLor.UserManagement;
 
 namespace EvroLor.Utils
@@ -6,8 +7,26 @@ namespace EvroLor.Utils
     /// <summary>
     /// A message of the absence management to a user about a calendar entry, to be sent as mail.
     /// </summary>
-    public class UserMessage
+    public class UserMessage : INotifyPropertyChanged
     {
+        private bool isAfterFilterVisible = true;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Whether the message passes the filter of the message list (shown until a filter hides
+        /// it).
+        /// </summary>
+        public bool IsAfterFilterVisible
+        {
+            get { return isAfterFilterVisible; }
+            set
+            {
+                isAfterFilterVisible = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsAfterFilterVisible)));
+            }
+        }
+
         public ulong ID { get; set; }
 
         public User FromUser { get; set; }

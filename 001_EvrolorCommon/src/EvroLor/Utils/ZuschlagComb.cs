@@ -44,9 +44,14 @@ namespace EvroLor.Utils
         FeiertagNacht
     }
 
+    /// <summary>
+    /// Day: the time a surcharge is paid for on a day; Prozent: the surcharge itself as time;
+    /// monat: the surcharge as time set for the whole month at the month closing.
+    /// </summary>
     public enum ZuschlagPeriod
     {
         Day = 0,
-        Prozent
+        Prozent,
+        monat
     }
 }

@@ -17,5 +17,13 @@ namespace EvroLor.Utils
         public bool IsTaxFree { get; set; }
 
         public TimeSpan Value { get; set; }
+
+        /// <summary>
+        /// The place of the surcharge kind in lists (the order of ZuschlagComb).
+        /// </summary>
+        public int Position
+        {
+            get { return (int)Comb; }
+        }
     }
 }

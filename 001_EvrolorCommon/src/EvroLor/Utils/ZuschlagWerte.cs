@@ -38,20 +38,48 @@ namespace EvroLor.Utils
         }
 
         /// <summary>
-        /// The surcharges of the month as time (Period Prozent).
+        /// The surcharges of the month as time (Period Prozent, and monat for the values set
+        /// for the whole month).
         /// </summary>
         public List<ZuschlagProTag> GetValuesOfMonatOfProzent()
         {
-            return GetValuesOfMonat().Where(w => w.Period == ZuschlagPeriod.Prozent).ToList();
+            return GetValuesOfMonat().Where(w => w.Period == ZuschlagPeriod.Prozent || w.Period == ZuschlagPeriod.monat).ToList();
         }
 
         /// <summary>
         /// The surcharges of the month with both the times they are paid for and the
-        /// surcharges as time, for saving the month.
+        /// surcharges as time, and the values set for the whole month, for saving the month.
         /// </summary>
         public List<ZuschlagProTag> GetValuesOfMonatWithProzent()
         {
-            return GetValuesOfMonat().Where(w => w.Period == ZuschlagPeriod.Day || w.Period == ZuschlagPeriod.Prozent).ToList();
+            return GetValuesOfMonat().ToList();
+        }
+
+        /// <summary>
+        /// Sets the surcharge of one kind for the whole month (Period monat, on the given first
+        /// day of the month): the time it is paid for, turned into the surcharge as time by its
+        /// rate in percent. An earlier month value of that kind is replaced.
+        /// </summary>
+        public void AddMonatValue(ZuschlagComb comb, DateTime monat, TimeSpan arbeitszeit, int prozent, bool isTaxFree)
+        {
+            DeteleMonatValue(comb, monat);
+            Werte.Add(new ZuschlagProTag
+            {
+                Tag = monat,
+                Comb = comb,
+                Period = ZuschlagPeriod.monat,
+                IsTaxFree = isTaxFree,
+                Value = TimeSpan.FromTicks(arbeitszeit.Ticks * prozent / 100)
+            });
+        }
+
+        /// <summary>
+        /// Removes the month value of one kind in the month of the given date.
+        /// </summary>
+        public void DeteleMonatValue(ZuschlagComb comb, DateTime monat)
+        {
+            Werte.RemoveAll(w => w.Period == ZuschlagPeriod.monat && w.Comb == comb
+                                 && w.Tag.Year == monat.Year && w.Tag.Month == monat.Month);
         }
 
         /// <summary>
@@ -69,6 +97,23 @@ namespace EvroLor.Utils
         public TimeSpan GetSumOfMonatOfArbeitszeit(DateTime monat, bool isTaxFree)
         {
             return Sum(monat, ZuschlagPeriod.Day, isTaxFree);
+        }
+
+        /// <summary>
+        /// The taxed surcharge balance at the end of the month: the balance carried over from the
+        /// month before plus the surcharge time earned in the month.
+        /// </summary>
+        public TimeSpan SaldoMonatTax()
+        {
+            return VorMonatTax + GetSumOfMonatOfProzent(new DateTime(Jahr, Monat, 1), false);
+        }
+
+        /// <summary>
+        /// As SaldoMonatTax, for the tax-free surcharges.
+        /// </summary>
+        public TimeSpan SaldoMonatTaxFree()
+        {
+            return VorMonatTaxFree + GetSumOfMonatOfProzent(new DateTime(Jahr, Monat, 1), true);
         }
 
         private TimeSpan Sum(DateTime monat, ZuschlagPeriod period, bool isTaxFree)

@@ -13,9 +13,9 @@ namespace EvroLor.AbsenceManagement
     /// </summary>
     public partial class AbsenceManager
     {
-        private const string SQL_SELECT_ENTRY_TYPES = "SELECT calendarEntryTypeID, calendarEntryType, calendarEntryType_DE, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted FROM CalendarEntryType ORDER BY calendarEntryTypeID";
-        private const string SQL_INSERT_ENTRY_TYPE = "INSERT INTO CalendarEntryType (calendarEntryType, calendarEntryType_DE, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted) VALUES (@NAME, @NAME, @FORE, @BACK, @CLASS, @IGNORE_ALTA, @VISIBLE, @ABSENCE, @PRIO, @EXCHANGE, @OOF, @LIMIT_POSSIBLE, @LIMIT_TYPE, @LIMIT_VALUE, @WARNING, @DELETED);SELECT SCOPE_IDENTITY()";
-        private const string SQL_UPDATE_ENTRY_TYPE = "UPDATE CalendarEntryType SET {0} = @NAME, foreColor = @FORE, backColor = @BACK, calendarEntryClassID = @CLASS, ignoreVisibleALTA = @IGNORE_ALTA, visible = @VISIBLE, isAbsence = @ABSENCE, prioritaet = @PRIO, doExchangeEntry = @EXCHANGE, outOfOfficeMail = @OOF, limitPossible = @LIMIT_POSSIBLE, limitType = @LIMIT_TYPE, limitValue = @LIMIT_VALUE, notificationTypeWarningLevel = @WARNING, isDeleted = @DELETED WHERE calendarEntryTypeID = @TYPE_ID";
+        private const string SQL_SELECT_ENTRY_TYPES = "SELECT calendarEntryTypeID, calendarEntryType, calendarEntryType_DE, shortName, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted, deputyActivation FROM CalendarEntryType ORDER BY calendarEntryTypeID";
+        private const string SQL_INSERT_ENTRY_TYPE = "INSERT INTO CalendarEntryType (calendarEntryType, calendarEntryType_DE, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted, deputyActivation) VALUES (@NAME, @NAME, @FORE, @BACK, @CLASS, @IGNORE_ALTA, @VISIBLE, @ABSENCE, @PRIO, @EXCHANGE, @OOF, @LIMIT_POSSIBLE, @LIMIT_TYPE, @LIMIT_VALUE, @WARNING, @DELETED, @DEPUTY);SELECT SCOPE_IDENTITY()";
+        private const string SQL_UPDATE_ENTRY_TYPE = "UPDATE CalendarEntryType SET {0} = @NAME, foreColor = @FORE, backColor = @BACK, calendarEntryClassID = @CLASS, ignoreVisibleALTA = @IGNORE_ALTA, visible = @VISIBLE, isAbsence = @ABSENCE, prioritaet = @PRIO, doExchangeEntry = @EXCHANGE, outOfOfficeMail = @OOF, limitPossible = @LIMIT_POSSIBLE, limitType = @LIMIT_TYPE, limitValue = @LIMIT_VALUE, notificationTypeWarningLevel = @WARNING, isDeleted = @DELETED, deputyActivation = @DEPUTY WHERE calendarEntryTypeID = @TYPE_ID";
         private const string SQL_SELECT_APPROVAL_SETTINGS = "SELECT calendarEntryTypeID, multipleApproval, deputyNeeded, approvalNeeded FROM CalendarEntryTypeApprovalSetting WHERE userID = @USER_ID";
         private const string SQL_DELETE_APPROVAL_SETTING = "DELETE FROM CalendarEntryTypeApprovalSetting WHERE userID = @USER_ID AND calendarEntryTypeID = @TYPE_ID";
         private const string SQL_INSERT_APPROVAL_SETTING = "INSERT INTO CalendarEntryTypeApprovalSetting (userID, calendarEntryTypeID, multipleApproval, deputyNeeded, approvalNeeded) VALUES (@USER_ID, @TYPE_ID, @MULTIPLE, @DEPUTY, @APPROVAL)";
@@ -65,7 +65,8 @@ namespace EvroLor.AbsenceManagement
                 Param("@LIMIT_TYPE", SqlDbType.Int, type.LimitType),
                 Param("@LIMIT_VALUE", SqlDbType.Float, type.LimitValue),
                 Param("@WARNING", SqlDbType.Int, (int)type.NotificationTypeWarningLevel),
-                Param("@DELETED", SqlDbType.Bit, type.IsDeleted)
+                Param("@DELETED", SqlDbType.Bit, type.IsDeleted),
+                Param("@DEPUTY", SqlDbType.Int, (int)type.DeputyActivation)
             };
             if (type.ID <= 0)
             {
@@ -153,6 +154,8 @@ namespace EvroLor.AbsenceManagement
                     {
                         type.AbsName = string.IsNullOrWhiteSpace(name) ? "!" : name;
                     }
+                    string shortName = reader["shortName"] as string;
+                    type.ShortName = shortName ?? (type.AbsName.Length > 2 ? type.AbsName.Substring(0, 2) : type.AbsName);
                     type.ClassLabel = new CalendarEntryClass(type.AbsName, (string)reader["calendarEntryClassID"]);
                     type.ForeColor = (int)reader["foreColor"];
                     type.BackColor = (int)reader["backColor"];
@@ -167,6 +170,7 @@ namespace EvroLor.AbsenceManagement
                     type.LimitValue = reader["limitValue"] == DBNull.Value ? (double?)null : Convert.ToDouble(reader["limitValue"]);
                     type.NotificationTypeWarningLevel = (EntryCreationWarningLevel)(int)reader["notificationTypeWarningLevel"];
                     type.IsDeleted = (bool)reader["isDeleted"];
+                    type.DeputyActivation = (DeputyTypesOfActivation)(int)reader["deputyActivation"];
                     types.Add(type);
                 }
             }

@@ -24,11 +24,11 @@ namespace EvroLor.AbsenceManagement
         internal const int DATELIST_TYPE_USERDEFINED = 3;
         internal const int DATELIST_TYPE_PROJECT = 4;
 
-        private const string SQL_SELECT_DATELISTS = "SELECT dateListID, dateListTypeID, parentDateListID, dateListName, ownerUserID, backColor, foreColor FROM DateList";
+        private const string SQL_SELECT_DATELISTS = "SELECT dateListID, dateListTypeID, parentDateListID, dateListName, ownerUserID, backColor, foreColor, laenderRegionCode FROM DateList";
         private const string SQL_SELECT_DATES = "SELECT calendarDateID, dateListID, calendarDate, name, calendarDateType, vacationSubtractionValue FROM CalendarDate ORDER BY calendarDate";
         private const string SQL_SELECT_DATELIST_USERS = "SELECT User_Has_DateList.dateListID, [User].userID, [User].surname, [User].firstname FROM User_Has_DateList, [User] WHERE User_Has_DateList.userID = [User].userID";
-        private const string SQL_INSERT_DATELIST = "INSERT INTO DateList (dateListTypeID, parentDateListID, dateListName, ownerUserID, backColor, foreColor) VALUES (@TYPE_ID, @PARENT_ID, @NAME, @OWNER_ID, @BACK, @FORE);SELECT SCOPE_IDENTITY()";
-        private const string SQL_UPDATE_DATELIST = "UPDATE DateList SET dateListTypeID = @TYPE_ID, parentDateListID = @PARENT_ID, dateListName = @NAME, ownerUserID = @OWNER_ID, backColor = @BACK, foreColor = @FORE WHERE dateListID = @LIST_ID";
+        private const string SQL_INSERT_DATELIST = "INSERT INTO DateList (dateListTypeID, parentDateListID, dateListName, ownerUserID, backColor, foreColor, laenderRegionCode) VALUES (@TYPE_ID, @PARENT_ID, @NAME, @OWNER_ID, @BACK, @FORE, @REGION_CODE);SELECT SCOPE_IDENTITY()";
+        private const string SQL_UPDATE_DATELIST = "UPDATE DateList SET dateListTypeID = @TYPE_ID, parentDateListID = @PARENT_ID, dateListName = @NAME, ownerUserID = @OWNER_ID, backColor = @BACK, foreColor = @FORE, laenderRegionCode = @REGION_CODE WHERE dateListID = @LIST_ID";
         private const string SQL_DELETE_DATELIST = "DELETE FROM DateList WHERE dateListID = @LIST_ID";
         private const string SQL_DELETE_DATES_OF_LIST = "DELETE FROM CalendarDate WHERE dateListID = @LIST_ID";
         private const string SQL_DELETE_USERS_OF_LIST = "DELETE FROM User_Has_DateList WHERE dateListID = @LIST_ID";
@@ -253,7 +253,8 @@ namespace EvroLor.AbsenceManagement
                 Param("@NAME", SqlDbType.NVarChar, dl.DateListName ?? ""),
                 Param("@OWNER_ID", SqlDbType.BigInt, dl.Owner != null ? (long)dl.Owner.ID : 0L),
                 Param("@BACK", SqlDbType.Int, dl.BackColor),
-                Param("@FORE", SqlDbType.Int, dl.ForeColor)
+                Param("@FORE", SqlDbType.Int, dl.ForeColor),
+                Param("@REGION_CODE", SqlDbType.NVarChar, (object)dl.LaenderRegionCode ?? DBNull.Value)
             };
             if (dl.DateListID <= 0)
             {
@@ -332,6 +333,7 @@ namespace EvroLor.AbsenceManagement
                     list.Owner = owner > 0 ? new User(owner, "", "") : null;
                     list.BackColor = (int)reader["backColor"];
                     list.ForeColor = (int)reader["foreColor"];
+                    list.LaenderRegionCode = reader["laenderRegionCode"] as string;
                     list.UserList = new List<User>();
                     lists[id] = list;
                     parents[id] = (int)reader["parentDateListID"];

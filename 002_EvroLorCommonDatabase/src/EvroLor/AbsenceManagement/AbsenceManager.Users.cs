@@ -480,6 +480,7 @@ namespace EvroLor.AbsenceManagement
             user.SubstitutionRequired = (bool)reader["substitutionRequired"];
             user.ObligatorySubstitutionNumber = reader["obligatorySubstitutes"] as int? ?? 0;
             user.IstUrlaubsTeilAbzugAktiv = (bool)reader["urlaubsTeilAbzugAktiv"];
+            user.Memo = reader["memo"] as string ?? "";
             string password = reader["loginPassword"] as string;
             string ntsid = reader["ntsid"] as string;
             user.HasPassword = !string.IsNullOrEmpty(password);

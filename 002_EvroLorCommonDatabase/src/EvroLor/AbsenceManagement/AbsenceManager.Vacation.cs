@@ -20,7 +20,7 @@ namespace EvroLor.AbsenceManagement
     /// </summary>
     public partial class AbsenceManager
     {
-        private const string SQL_SELECT_VACATION_ROWS = "SELECT userId, vacationYear, vacationLimitInDays, vacationExpiryDate, leaveOfPrevYear, overTimeLeaveOfPrevYear, leavePaid, extraLeave, zusatzurlaub, notes, manuallySet, leavePaidBeforeExpiry, carriedLeaveIsModified FROM VacationLimit WHERE userId = @USER_ID ORDER BY vacationYear";
+        private const string SQL_SELECT_VACATION_ROWS = "SELECT userId, vacationYear, vacationLimitInDays, vacationExpiryDate, leaveOfPrevYear, overTimeLeaveOfPrevYear, leavePaid, extraLeave, extraLeaveComment, zusatzurlaub, notes, manuallySet, leavePaidBeforeExpiry, carriedLeaveIsModified FROM VacationLimit WHERE userId = @USER_ID ORDER BY vacationYear";
         private const string SQL_SELECT_VACATION_USERS = "SELECT DISTINCT userId FROM VacationLimit WHERE vacationYear > 0";
         private const string SQL_INSERT_VACATION_ROW = "INSERT INTO VacationLimit (userId, vacationYear, vacationLimitInDays, vacationExpiryDate, leaveOfPrevYear, manuallySet, setByUserID, carriedLeaveIsModified) VALUES (@USER_ID, @YEAR, @LEAVE, @EXPIRY, @CARRIED, 0, @SET_BY, 0)";
         private const string SQL_UPDATE_VACATION_COLUMN = "UPDATE VacationLimit SET {0} = @VALUE, setByUserID = @SET_BY WHERE userId = @USER_ID AND vacationYear = @YEAR";
@@ -49,6 +49,7 @@ namespace EvroLor.AbsenceManagement
             public int OvertimeCarriedMinutes;
             public decimal LeavePaid;
             public decimal SpecialLeave;
+            public string SpecialLeaveComment;
             public decimal Zusatzurlaub;
             public string Notes;
             public int ManuallySet;
@@ -399,6 +400,7 @@ namespace EvroLor.AbsenceManagement
                 stats.CarriedLeave = row.CarriedLeave ?? CarriedInto(userId, year, rows);
                 stats.CarriedLeaveIsModified = row.CarriedLeaveIsModified;
                 stats.SpecialLeave = row.SpecialLeave;
+                stats.SpecialLeaveComment = row.SpecialLeaveComment;
                 stats.Zusatzurlaub = row.Zusatzurlaub;
                 stats.LeavePaidAfterExpiry = row.LeavePaid;
                 stats.LeavePaidBeforeExpiry = row.LeavePaidBeforeExpiry;
@@ -538,6 +540,7 @@ namespace EvroLor.AbsenceManagement
                     row.OvertimeCarriedMinutes = (int)Math.Round(Days(reader["overTimeLeaveOfPrevYear"]) ?? 0m);
                     row.LeavePaid = Days(reader["leavePaid"]) ?? 0m;
                     row.SpecialLeave = Days(reader["extraLeave"]) ?? 0m;
+                    row.SpecialLeaveComment = reader["extraLeaveComment"] as string;
                     row.Zusatzurlaub = Days(reader["zusatzurlaub"]) ?? 0m;
                     row.Notes = reader["notes"] as string;
                     row.ManuallySet = reader["manuallySet"] == DBNull.Value ? 0 : (int)reader["manuallySet"];

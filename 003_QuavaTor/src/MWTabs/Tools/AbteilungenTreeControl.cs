@@ -13,7 +13,6 @@ using EvroLor.Utils.Data.BL;
 using EvroLor.UserManagement;
 using Evrolor.Common;
 using Evrolor.Suite.Core.Services;
-using Evrolor.UI;
 using Evrolor.Common.WPF;
 
 namespace QuavaTor.MWTabs.Tools
@@ -467,7 +466,7 @@ namespace QuavaTor.MWTabs.Tools
             if (TreeViewControlTyp == TreeViewControlTypEnum.undefined)
                 return;
 
-            if (abtAuswahlHierarchischVisible == EnumAbtAuswahlHierarchischVisible.Visible)
+            if (abtAuswahlHierarchischVisible == EnumAbtAuswahlHierarchischVisible.On)
             {
                 if (abtAuswahlHierarchish == EnumAbtAuswahlHierarchisch.AlleAbteilungen)
                 {
@@ -641,7 +640,7 @@ namespace QuavaTor.MWTabs.Tools
                 btnDeleteUnit.Visibility = Visibility.Collapsed;
             }
 
-            if (abtAuswahlHierarchischVisible == EnumAbtAuswahlHierarchischVisible.Visible)
+            if (abtAuswahlHierarchischVisible == EnumAbtAuswahlHierarchischVisible.On)
             {
                 janain_AuswahlEinzeln.Visibility = Visibility.Visible;
                 isVisibility = true;
@@ -728,7 +727,7 @@ namespace QuavaTor.MWTabs.Tools
             foreach (OrgUnitVM unit in authOrgUnitsVM.vmOrgUnits)
             {
                 // Only employee nodes change. The recursion still visits every node.
-                if (unit.TypeNode == NodeType.Arbeiter)
+                if (unit.TypeNode == NodeType.Mitarbeiter)
                 {
                     if (isVisibility)
                     {
@@ -793,7 +792,7 @@ namespace QuavaTor.MWTabs.Tools
         {
             // Runs on every refresh and overwrites any IsAllowed*Unit values set from outside, so
             // buttonsVisible decides.
-            if (buttonsVisible == EnumButtonsVisible.Visible)
+            if (buttonsVisible == EnumButtonsVisible.On)
             {
                 IsAllowedDeleteUnit = true;
                 IsAllowedEditUnit = true;
@@ -817,7 +816,7 @@ namespace QuavaTor.MWTabs.Tools
         {
             // Date lists load one facade call per department. Employee nodes and their subtrees
             // are skipped.
-            if (orgUnit.TypeNode == NodeType.Arbeiter)
+            if (orgUnit.TypeNode == NodeType.Mitarbeiter)
                 return;
 
             orgUnit.Datelists = Facade.Instance.GetUserDefinedDateListsOfOrganisationalUnit(orgUnit.UnitID);
@@ -1470,7 +1469,7 @@ namespace QuavaTor.MWTabs.Tools
                     // LoggedUserId.Value.
                     LoggedUserId = (ulong)mainWindow.li.LoggedUser.ID;
 
-                    if (abtAuswahlHierarchischVisible == EnumAbtAuswahlHierarchischVisible.Visible)
+                    if (abtAuswahlHierarchischVisible == EnumAbtAuswahlHierarchischVisible.On)
                     {
                         // Key per control type, for example "AbteilungsAuswahlHierarchish_3" when
                         // TreeViewControlTyp has the value 3.

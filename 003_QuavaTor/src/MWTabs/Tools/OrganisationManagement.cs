@@ -6,13 +6,9 @@ using System.Windows.Input;
 using System.Linq;
 using System.Windows.Markup;
 using System.Collections.ObjectModel;
-using QuavaTor.MWTabs.List;
 using QuavaTor.Services;
-using QuavaTor.ConfigurationReports;
-using UserManagement;
 using QuavaTor.Businnes;
 using EvroLor.Utils;
-using QuavaTor.Businnes.IRepositories;
 using Exception = System.Exception;
 using MessageBox = System.Windows.MessageBox;
 
@@ -55,7 +51,7 @@ namespace QuavaTor.MWTabs.Tools
             if (Interval == null)
                 return;
 
-            Interval.IntervalTypChanged += Interval_IntervalTypChanged;
+            Interval.IntervalTypChanged += (s, args) => Interval_IntervalTypChanged(s, null);
 
             if (!IsSofortVisible)
                 panelSofort.Visibility = Visibility.Collapsed;
@@ -532,7 +528,7 @@ namespace QuavaTor.MWTabs.Tools
             bool isFree = true;
             if (mitarbeiterWindow != null)
             {
-                foreach (Evrolor.Common.VacationYearStatisticsVM item in mitarbeiterWindow.SpeichernMitarbeiter.listUserVacationData)
+                foreach (EvroLor.Utils.VacationYearStatisticsVM item in mitarbeiterWindow.SpeichernMitarbeiter.listUserVacationData)
                 {
                     if (this.numericUpDownYear.Value == item.YearNumber)
                     {

@@ -13,8 +13,8 @@ namespace QuavaTor.Services.Converters {
       // value[0] is read as three different Gender enums. A Male or Female match in any of them
       // decides the icon.
       var oParaSex1 = (Gender)value[0];
-      var oParaSex2 = (Evrolor.Zeiterfassung.Data.Gender)value[0];
-      var oParaSex3 = (Evrolor.Common.Core.Zeiterfassung.Gender)value[0];
+      var oParaSex2 = (Gender)value[0];
+      var oParaSex3 = (Gender)value[0];
       // A null status counts as active; only false selects the passive icons.
       var oStatus = (bool?)value[1];
 
@@ -24,13 +24,13 @@ namespace QuavaTor.Services.Converters {
       var isFromAlias = (bool?)value[2];
       if (isFromAlias == true) {
         imgSource = new BitmapImage(new Uri("/Images/" + ImageNames.SexAndStatusImageUserAlias.Description(), UriKind.Relative));
-      } else if (oParaSex1 == Gender.Male || oParaSex2 == Evrolor.Zeiterfassung.Data.Gender.Male || oParaSex3 == Evrolor.Common.Core.Zeiterfassung.Gender.Male) {
+      } else if (oParaSex1 == Gender.MALE || oParaSex2 == Gender.MALE || oParaSex3 == Gender.MALE) {
         if (oStatus == false) {
           imgSource = new BitmapImage(new Uri("/Images/" + ImageNames.SexAndStatusImageMalePassive.Description(), UriKind.Relative));
         } else {
           imgSource = new BitmapImage(new Uri("/Images/" + ImageNames.SexAndStatusImageMaleActive.Description(), UriKind.Relative));
         }
-      } else if (oParaSex1 == Gender.Female || oParaSex2 == Evrolor.Zeiterfassung.Data.Gender.Female || oParaSex3 == Evrolor.Common.Core.Zeiterfassung.Gender.Female) {
+      } else if (oParaSex1 == Gender.FEMALE || oParaSex2 == Gender.FEMALE || oParaSex3 == Gender.FEMALE) {
         if (oStatus == false) {
           imgSource = new BitmapImage(new Uri("/Images/" + ImageNames.SexAndStatusImageFemalePassive.Description(), UriKind.Relative));
         } else {

@@ -14,5 +14,8 @@ namespace EvroLor.Common.Core
         /// reports show for a missing date).
         /// </summary>
         public static readonly DateTime DEFAULT_USER_ENTRY_DATE = new DateTime(1900, 1, 1);
+
+        // LCID of the program's default language de-DE (the language file used when the system language has none).
+        public const int DEFAULT_LANGUAGE_LCDI = 1031;
     }
 }

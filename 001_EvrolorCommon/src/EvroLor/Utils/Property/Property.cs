@@ -25,6 +25,13 @@ namespace EvroLor.Utils.Property
         public bool IsVisible { get; set; }
 
         /// <summary>
+        /// Whether the property is offered as a filter.
+        /// </summary>
+        public bool IsFilter { get; set; }
+
+        public string Description { get; set; }
+
+        /// <summary>
         /// The values a List property offers.
         /// </summary>
         public List<PropertyPredefinedValue> ListPredefinedValue { get; set; } = new List<PropertyPredefinedValue>();
@@ -41,6 +48,21 @@ namespace EvroLor.Utils.Property
         public int ListValueId { get; set; }
 
         public bool ValueIsChanged { get; set; }
+
+        /// <summary>
+        /// The yes/no choice of the filter control shown for the property (main window, report
+        /// options); null while nothing is chosen, so the filter does not apply.
+        /// </summary>
+        public bool? FilterBoolValue { get; set; }
+
+        /// <summary>
+        /// Whether a filter control is shown for the property: the filter controls are built
+        /// for the visible properties.
+        /// </summary>
+        public bool IsFilterShow
+        {
+            get { return IsVisible; }
+        }
 
         public DateTimeOffset? ExpiryDate { get; set; }
 

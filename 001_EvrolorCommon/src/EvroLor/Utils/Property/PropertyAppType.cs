@@ -6,6 +6,8 @@ namespace EvroLor.Utils.Property
     public enum PropertyAppType
     {
         Mitarbeiter = 0,
-        EvroLorPortable = 1
+        EvroLorPortable = 1,
+        // the filter of the program's main window (MainWindow.LoadPropertyFilterForMainWnd)
+        QuavaTorMainWnd = 2
     }
 }

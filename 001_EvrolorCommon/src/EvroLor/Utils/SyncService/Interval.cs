@@ -15,6 +15,9 @@ namespace EvroLor.Utils.SyncService
         Jährlich = 5,
         OUTDATEORBIRTHDAY = 6,
         OneTime = 7,
-        SingleEvent = 8
+        SingleEvent = 8,
+        // report periods the report options also know
+        TwoWeek = 9,
+        Quarter = 10
     }
 }

@@ -21,5 +21,29 @@ namespace EvroLor.Utils.SyncService
         public string SqlServer { get; set; }
 
         public string DbName { get; set; }
+
+        /// <summary>
+        /// The sync-service entry the program itself reports errors of the service list under.
+        /// </summary>
+        public static SyncService Instance { get; } = new SyncService();
+
+        /// <summary>
+        /// The name of the Windows service the sync service (GalriNex.exe) is installed as.
+        /// </summary>
+        public string serviceName { get; set; } = "GalriNex";
+
+        /// <summary>
+        /// Whether the Windows account of the program may ask the service's host for the
+        /// service's state; cleared when asking fails.
+        /// </summary>
+        public bool IHaveRight { get; set; } = true;
+
+        /// <summary>
+        /// Logs an error of the service list as an error of the program's log.
+        /// </summary>
+        public void ServuceError(string message)
+        {
+            EvroLor.Utils.Data.BL.AppLogManager.Error("SyncService: " + message);
+        }
     }
 }

@@ -49,6 +49,10 @@ namespace EvroLor.Utils.SyncService
         // expiry notices of user properties
         UMWarninExpiryDatumByUserOrOuthDate = 16,
 
+        // the service itself being stopped (the log view shows them with the service entries)
+        ServiceStop = 200,
+        ServiceStopped = 201,
+
         // the log view hides entries of this number together with the message sending ones
         SendMessages = 202,
         EMailService = SendMessages

@@ -40,6 +40,12 @@ namespace EvroLor.Utils.SyncService
             return found == null ? defaultValue : found.ToTimeSpan(defaultValue);
         }
 
+        public DateTime? ToDateTime(SyncSettingsEnum setting, DateTime? defaultValue = null)
+        {
+            SyncSetting found = Find(setting);
+            return found == null ? defaultValue : found.ToDateTime(defaultValue);
+        }
+
         /// <summary>
         /// The value as it is stored; the default when the setting is missing or its value null.
         /// </summary>

@@ -62,6 +62,14 @@ namespace EvroLor.Utils.SyncService
         ZEBerichtBearbeitung,
         ZeBerichte,
         ZeitErfassung,
-        ZEXMLAll
+        ZEXMLAll,
+        // groups the sync settings tab (003) uses
+        EMail,
+        IP,
+        LogSetting,
+        NA,
+        Options,
+        UserManagementReport,
+        ZeiterfasstungReport
     }
 }

@@ -17,6 +17,11 @@ namespace EvroLor.Utils.SyncService
         public string Details { get; set; }
 
         /// <summary>
+        /// The title the settings tab shows for the task.
+        /// </summary>
+        public string Description { get; set; }
+
+        /// <summary>
         /// Switched on (true) or off.
         /// </summary>
         public void SetStatus(bool aktiv)

@@ -21,6 +21,12 @@ namespace Evrolor.Zeiterfassung.Data
         {
         }
 
+        public Abteilung(int id, string bezeichnung)
+        {
+            ID = id;
+            Bezeichnung = bezeichnung;
+        }
+
         public Abteilung(OrganisationalUnit unit)
         {
             ID = unit.ID;

@@ -14,5 +14,32 @@ namespace Evrolor.Zeiterfassung.Data
         public LoginMethod Method { get; set; }
 
         public DateTimeOffset TimeStamp { get; set; }
+
+        // the client the user logged in from (the program fills them in after login)
+        public string SourceDeviceName { get; set; }
+
+        public string SourceIpaddress { get; set; }
+
+        public string ServerVersion { get; set; }
+
+        public AppGeretTyp SourceGeretTyp { get; set; }
+
+        public AppSoftwareTyp SoftwareTyp { get; set; }
+    }
+
+    /// <summary>
+    /// Kind of device a login comes from.
+    /// </summary>
+    public enum AppGeretTyp
+    {
+        PC = 0
+    }
+
+    /// <summary>
+    /// Program a login comes from.
+    /// </summary>
+    public enum AppSoftwareTyp
+    {
+        ZE = 0
     }
 }

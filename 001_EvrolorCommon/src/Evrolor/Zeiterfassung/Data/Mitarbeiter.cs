@@ -22,6 +22,16 @@ namespace Evrolor.Zeiterfassung.Data
 
         public MitarbeiterEinstellungen Einstellungen { get; set; }
 
+        /// <summary>
+        /// The ID of the stored picture of the employee (0: none).
+        /// </summary>
+        public ulong BildId { get; set; }
+
+        /// <summary>
+        /// The group the employee's deputies come from (null: single deputies).
+        /// </summary>
+        public EvroLor.Utils.StellvertreterGruppe StellvertreterGruppe { get; set; }
+
         public List<EvroLor.Utils.Property.Property> ListProperty { get; set; }
 
         /// <summary>
@@ -81,7 +91,11 @@ namespace Evrolor.Zeiterfassung.Data
         {
         }
 
-        public Mitarbeiter(ZeiterfassungUser user)
+        /// <summary>
+        /// The employee of a user; login name, e-mail and gender come along when the user is a
+        /// time-tracking user.
+        /// </summary>
+        public Mitarbeiter(User user)
         {
             ID = user.ID;
             KtxId = user.ID;
@@ -92,18 +106,22 @@ namespace Evrolor.Zeiterfassung.Data
             OrgUnit = user.OrgUnit;
             OrgUnitLevel = user.OrgUnitLevel;
             RetirementDate = user.RetirementDate;
-            LoginName = user.LoginName;
-            Email = user.Email;
             PersonnelNumber = user.PersonnelNumber;
-            Gender = user.Gender;
             EntryDate = user.EntryDate;
             IsHidden = user.IsHidden;
+            ZeiterfassungUser zeUser = user as ZeiterfassungUser;
+            if (zeUser != null)
+            {
+                LoginName = zeUser.LoginName;
+                Email = zeUser.Email;
+                Gender = zeUser.Gender;
+            }
         }
 
         /// <summary>
         /// Copies the employee; the referenced objects (AbsUser, settings, unit) are shared.
         /// </summary>
-        public Mitarbeiter(Mitarbeiter mitarbeiter) : this((ZeiterfassungUser)mitarbeiter)
+        public Mitarbeiter(Mitarbeiter mitarbeiter) : this((User)mitarbeiter)
         {
             KtxId = mitarbeiter.KtxId;
             KtxTyp = mitarbeiter.KtxTyp;

@@ -31,6 +31,17 @@ namespace Evrolor.Zeiterfassung.Data
 
         public DateTime? RetirementDate { get; set; }
 
+        public DateTime? EntryDate { get; set; }
+
+        public string LoginName { get; set; }
+
+        public string Email { get; set; }
+
+        /// <summary>
+        /// Hidden in the program (the absence user is not AppVisible).
+        /// </summary>
+        public bool IsHidden { get; set; }
+
         /// <summary>
         /// First name and surname, e.g. "Anna Berg".
         /// </summary>

@@ -64,7 +64,7 @@ namespace Evrolor.Zeiterfassung.Logic
             List<AuthorisationVM> result = new List<AuthorisationVM>();
             for (int i = 0; i < ExtraRechte.GetLength(0); i++)
             {
-                result.Add(new AuthorisationVM(ExtraRechte[i, 0], ExtraRechte[i, 1]));
+                result.Add(new AuthorisationVM(ExtraRechte[i, 0], ExtraRechte[i, 1]) { RightTyp = 1 });
             }
             return result;
         }
@@ -76,7 +76,7 @@ namespace Evrolor.Zeiterfassung.Logic
         {
             AbsenceUser user = MitarbeiterDB.GetUser(userId);
             return GetAuthorisationExtraList().Where(r => userId == 0 || (user != null && user.HasAuthorisation(r.ID)))
-                .Select(r => new AuthorisationVM(r.ID, r.Description, true))
+                .Select(r => new AuthorisationVM(r.ID, r.Description, true) { RightTyp = 1 })
                 .ToList();
         }
 

@@ -31,7 +31,12 @@ namespace Evrolor.Zeiterfassung.Logic
                     : UeEintragArt == (int)UberstundenEintragArt.AbfeiernVonGleitzeitkonto ? e.Type.CalClass == CalendarEntryList.OvertimeTakenClass
                     : e.Type.IstAusZahlung || e.Type.CalClass == CalendarEntryList.OvertimeTakenClass)
                 .Where(e => !nurMit0Stunden || e.OverTimeMinutes == 0);
-            return new ObservableCollection<CalendarEntry>(eintraege.OrderBy(e => e.EntryStart));
+            ObservableCollection<CalendarEntry> liste = new ObservableCollection<CalendarEntry>(eintraege.OrderBy(e => e.EntryStart));
+            foreach (CalendarEntry eintrag in liste)
+            {
+                eintrag.MonatAbgeschlossen = UeberstundenService.IsMonatAbgeschlossen(mitarbeiter.ID, eintrag.EntryStart);
+            }
+            return liste;
         }
 
         /// <summary>

@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using EvroLor.Utils.Data.DAL;
 
 namespace EvroLor.Utils.Data.BL
 {
@@ -40,6 +44,24 @@ namespace EvroLor.Utils.Data.BL
             lock (users)
             {
                 users[user.ID] = user;
+            }
+        }
+
+        /// <summary>
+        /// The ID of the (lowest numbered) user of the database with that first name and
+        /// surname, or 0 when there is none.
+        /// </summary>
+        public static ulong GetUserIdByFirstSurName(string firstName, string surName)
+        {
+            using (SqlConnection connection = new SqlConnection(Contect.ConnectionString))
+            using (SqlCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT TOP 1 userID FROM [User] WHERE firstname = @FIRSTNAME AND surname = @SURNAME ORDER BY userID";
+                command.Parameters.Add("@FIRSTNAME", SqlDbType.NVarChar, 100).Value = (object)firstName ?? DBNull.Value;
+                command.Parameters.Add("@SURNAME", SqlDbType.NVarChar, 100).Value = (object)surName ?? DBNull.Value;
+                connection.Open();
+                object result = command.ExecuteScalar();
+                return result == null || result == DBNull.Value ? 0UL : (ulong)(long)result;
             }
         }
 

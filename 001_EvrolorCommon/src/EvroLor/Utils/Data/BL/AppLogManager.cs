@@ -239,11 +239,45 @@ namespace EvroLor.Utils.Data.BL
         }
 
         /// <summary>
+        /// Opens the local log file with the program Windows associates with it.
+        /// </summary>
+        public static void ShowLogFile()
+        {
+            if (File.Exists(LogFilePath))
+            {
+                FileUtil.DefaultLaunch(LogFilePath);
+            }
+        }
+
+        /// <summary>
+        /// Days of log entries the program keeps when an administrator logs in.
+        /// </summary>
+        public const int SuiteLogDays = 30;
+
+        /// <summary>
+        /// Run by the program when an administrator logs in: deletes the entries older than
+        /// SuiteLogDays.
+        /// </summary>
+        public static void DeleteLogsWithSuite()
+        {
+            DeleteLogsOlderThan(SuiteLogDays);
+        }
+
+        /// <summary>
         /// Deletes every entry.
         /// </summary>
         public static void DeleteLogsFull()
         {
             Execute("DELETE FROM AppLog", null);
+        }
+
+        /// <summary>
+        /// Shrinks the transaction log file of the database after entries were deleted, so that
+        /// the space they took is given back.
+        /// </summary>
+        public static void ShringLogFile()
+        {
+            Execute("DECLARE @logFileId int; SELECT @logFileId = file_id FROM sys.database_files WHERE type = 1; DBCC SHRINKFILE (@logFileId)", null);
         }
 
         private static int Count(string sql, DateTimeOffset? before)

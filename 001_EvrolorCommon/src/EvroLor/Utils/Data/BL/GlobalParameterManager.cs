@@ -49,6 +49,31 @@ namespace EvroLor.Utils.Data.BL
             return parameter;
         }
 
+        /// <summary>
+        /// Writes the parameter (adds it when the database has none of that name) and keeps the
+        /// new value.
+        /// </summary>
+        public static void Save(string name, string value)
+        {
+            using (SqlConnection connection = new SqlConnection(Contect.ConnectionString))
+            using (SqlCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "UPDATE GlobalParameter SET [value] = @VALUE WHERE [name] = @NAME";
+                command.Parameters.Add("@NAME", SqlDbType.VarChar).Value = name;
+                command.Parameters.Add("@VALUE", SqlDbType.NVarChar).Value = (object)value ?? DBNull.Value;
+                connection.Open();
+                if (command.ExecuteNonQuery() == 0)
+                {
+                    command.CommandText = "INSERT INTO GlobalParameter ([name], [value]) VALUES (@NAME, @VALUE)";
+                    command.ExecuteNonQuery();
+                }
+            }
+            lock (cache)
+            {
+                cache[name] = new GlobalParameter { name = name, value = value };
+            }
+        }
+
         private static string Read(string name)
         {
             using (SqlConnection connection = new SqlConnection(Contect.ConnectionString))

@@ -36,10 +36,15 @@ namespace Evrolor.Zeiterfassung.Logic.Service
             for (DateTime tag = von; tag <= bis; tag = tag.AddDays(1))
             {
                 TagesErgebnis e = Tagesrechner.Berechne(k, tag);
+                CalendarDate feiertag = Tagesrechner.Feiertag(k.Feiertage, tag);
                 result.Add(new TimeTableDay
                 {
                     Date = tag,
                     IsPlannedWorkDay = e.Soll > TimeSpan.Zero,
+                    AccountPlannedWorkTime = e.Soll,
+                    RegularWorkTime = e.IstAktiv ? Tagesrechner.Sollzeit(k, tag) : TimeSpan.Zero,
+                    Holidays = feiertag == null ? new List<TimeTableHoliday>()
+                        : new List<TimeTableHoliday> { new TimeTableHoliday { Name = feiertag.Name, Multiplier = (double)feiertag.VacationSubtractionValue } },
                     TimeStamps = mitGeloeschten == null ? e.Stempel
                         : mitGeloeschten.FindAll(s => s.TimeStamp >= new DateTimeOffset(tag) && s.TimeStamp < new DateTimeOffset(tag.AddDays(1))),
                     CalendarEntries = e.Ereignisse

@@ -79,6 +79,7 @@ namespace Evrolor.Zeiterfassung.Logic.Service
         {
             bool zuschlag = GlobalCache.Instance.GlobaleEinstellungen.ZuschlagIsAktiv;
             return Enum.GetValues(typeof(UberstundenEintragArt)).Cast<UberstundenEintragArt>()
+                .Where(a => (int)a < 0)
                 .Where(a => zuschlag || (a != UberstundenEintragArt.ZuschlagTaxAusbezahlen && a != UberstundenEintragArt.ZuschlagFreeAusbezahlen
                     && a != UberstundenEintragArt.ZuschlageTaxConvertToZeitsaldo && a != UberstundenEintragArt.ZuschlageTaxFreeConvertToZeitsaldo))
                 .OrderBy(a => (int)a)
