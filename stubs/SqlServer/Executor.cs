@@ -171,6 +171,14 @@ namespace SqlServerStandIn
                 case "ALTER":
                     if (w1 == "TABLE") { Ddl.AlterTable(Db, t, NewTranslator(scope)); return; }
                     if (w1 == "DATABASE") return;
+                    if (w1 == "INDEX")
+                    {
+                        // ALTER INDEX ALL|name ON table REBUILD|REORGANIZE: SQLite rebuilds the table's indexes.
+                        int k = t.FindIndex(x => x.Is("ON")) + 1;
+                        if (k <= 0) break;
+                        Db.Exec("REINDEX " + Translator.Quote(Ddl.ObjectName(t, ref k), '"'));
+                        return;
+                    }
                     break;
                 case "DROP":
                     Drop(t);

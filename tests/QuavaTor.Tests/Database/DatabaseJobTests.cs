@@ -93,5 +93,11 @@ namespace QuavaTor.Tests.Database
         {
             Assert.True(BaseDB.SetSADBOwner(db.ConnectionString));
         }
+
+        [Fact]
+        public void TheIndexesOfAllTablesAreRebuilt()
+        {
+            Assert.True(QuavaTor.Businnes.Facade.Instance.IndexesRebuild());
+        }
     }
 }
