@@ -13,7 +13,7 @@ CREATE TABLE [dbo].[User] (
     [visible] bit NOT NULL DEFAULT (1),
     [appVisible] bit NOT NULL DEFAULT (1),
     [entryDate] datetime NOT NULL DEFAULT ('19000101'),
-    [retirementDate] datetime NOT NULL DEFAULT ('19000101'),
+    [retirementDate] datetime NOT NULL DEFAULT ('22000101'),
     [StellvertreterGruppe] bigint NULL,
     [obligatorySubstitutes] int NULL,
     [userProperty1] bit NULL,

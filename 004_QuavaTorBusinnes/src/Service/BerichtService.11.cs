@@ -149,31 +149,31 @@ namespace QuavaTor.Businnes.Service
                 double arbeitszeit = 0;
                 foreach (WorkDay day in ma.AbsUser.WorkDays)
                 {
-                    if (day.WeekDay == WorkWeekDay.MONTAG)
+                    if (day.WeekDay == WorkWeekDay.Montag)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.DIENSTAG)
+                    else if (day.WeekDay == WorkWeekDay.Dienstag)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.MITTWOCH)
+                    else if (day.WeekDay == WorkWeekDay.Mittwoch)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.DONNERSTAG)
+                    else if (day.WeekDay == WorkWeekDay.Donnerstag)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.FREITAG)
+                    else if (day.WeekDay == WorkWeekDay.Freitag)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.SAMSTAG)
+                    else if (day.WeekDay == WorkWeekDay.Samstag)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.SONNTAG)
+                    else if (day.WeekDay == WorkWeekDay.Sonntag)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
@@ -454,38 +454,38 @@ namespace QuavaTor.Businnes.Service
 
             foreach (WorkDay day in selectedMitarbeiter.AbsUser.WorkDays)
             {
-                if (day.WeekDay == WorkWeekDay.MONTAG)
+                if (day.WeekDay == WorkWeekDay.Montag)
                 {
                     useArbeite18WochenTag = day.WorkTime > 0;
                     // WorkTime is in minutes. For example, 450 becomes a TimeSpan of 7:30.
                     arbeitstagMontag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.DIENSTAG)
+                else if (day.WeekDay == WorkWeekDay.Dienstag)
                 {
                     useArbeite18DienstTag = day.WorkTime > 0;
                     arbeitstagDienstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.MITTWOCH)
+                else if (day.WeekDay == WorkWeekDay.Mittwoch)
                 {
                     useArbeite18MittwochTag = day.WorkTime > 0;
                     arbeitstagMittwoch = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.DONNERSTAG)
+                else if (day.WeekDay == WorkWeekDay.Donnerstag)
                 {
                     useArbeite18DonnerstagTag = day.WorkTime > 0;
                     arbeitstagDonnerstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.FREITAG)
+                else if (day.WeekDay == WorkWeekDay.Freitag)
                 {
                     useArbeite18FreitagTag = day.WorkTime > 0;
                     arbeitstagFreitag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.SAMSTAG)
+                else if (day.WeekDay == WorkWeekDay.Samstag)
                 {
                     useArbeite18SamstagTag = day.WorkTime > 0;
                     arbeitstagSzmstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.SONNTAG)
+                else if (day.WeekDay == WorkWeekDay.Sonntag)
                 {
                     useArbeite18SonntagTag = day.WorkTime > 0;
                     arbeitstagSonntag = TimeSpan.FromMinutes(day.WorkTime);

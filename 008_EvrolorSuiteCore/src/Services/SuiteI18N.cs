@@ -24,7 +24,7 @@ namespace Evrolor.Suite.Core.Services
         /// <summary>
         /// The text of key in the language lang (a culture name such as "de-DE"), or in the current
         /// UI language when lang is null. A language without a file uses the default language's
-        /// file; with no text for the key the key itself comes back.
+        /// file; with no text for the key the key itself comes back. Also called as "key".Res().
         /// </summary>
         public static string Res(this string key, string lang = null)
         {

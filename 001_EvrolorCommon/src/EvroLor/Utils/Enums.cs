@@ -180,9 +180,13 @@ namespace EvroLor.Utils
     {
     }
 
+    /// <summary>
+    /// Which users GetUserList(appVisible) gives: 1 the users shown in the program (as the
+    /// out-of-office pass asks with GetUserList(1)).
+    /// </summary>
     public enum ShowUsersFilter
     {
-        AllUsersWOInactiveUsers = 0
+        AllUsersWOInactiveUsers = 1
     }
 
     /// <summary>

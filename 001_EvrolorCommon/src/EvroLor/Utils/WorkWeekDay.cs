@@ -12,13 +12,6 @@ namespace EvroLor.Utils
         Donnerstag = 4,
         Freitag = 5,
         Samstag = 6,
-        Sonntag = 7,
-        MONTAG = Montag,
-        DIENSTAG = Dienstag,
-        MITTWOCH = Mittwoch,
-        DONNERSTAG = Donnerstag,
-        FREITAG = Freitag,
-        SAMSTAG = Samstag,
-        SONNTAG = Sonntag
+        Sonntag = 7
     }
 }

@@ -466,7 +466,7 @@ namespace EvroLor.AbsenceManagement
             user.SurName = reader["surname"] as string ?? "";
             user.FirstName = reader["firstname"] as string ?? "";
             user.LoginName = reader["loginName"] as string;
-            user.Email = reader["email"] as string;
+            user.Email = reader["email"] as string ?? "";
             user.PersonalNumber = reader["personalNumber"] as string;
             user.Position = reader["position"] as string;
             user.Gender = (Gender)(int)reader["gender"];
