@@ -162,19 +162,7 @@ namespace QuavaTor.Tests.Berichte
             parameter.Add("BerichtMonat", new DateTime(2023, 3, 1));
             parameter.Add("BerichtOwner", Facade.Instance.GetMitarbeiter(0));
             parameter.Add(BerichtParameter.IsIndustriestunden, false);
-            // With surcharges on, as the surcharge columns of the report are filled from them.
-            GlobaleEinstellungen global = GlobalCache.Instance.GlobaleEinstellungen;
-            bool zuschlag = global.ZuschlagIsAktiv;
-            global.ZuschlagIsAktiv = true;
-            StringHashMap result;
-            try
-            {
-                result = Facade.Instance.GenerateBericht(parameter, Texte());
-            }
-            finally
-            {
-                global.ZuschlagIsAktiv = zuschlag;
-            }
+            StringHashMap result = Facade.Instance.GenerateBericht(parameter, Texte());
 
             string[] woerter = PdfText((StiReport)result.Value("report")).Split(' ');
             Assert.Contains("Monatsliste", woerter);

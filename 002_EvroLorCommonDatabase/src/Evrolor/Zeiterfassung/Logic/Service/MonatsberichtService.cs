@@ -159,10 +159,9 @@ namespace Evrolor.Zeiterfassung.Logic.Service
                 w.ZuschlageZahlungTax = zuschlagTax;
                 w.ZuschlageZahlungTaxFree = zuschlagTaxFree;
             }
-            if (mitZuschlag)
-            {
-                w.ZuschlagWerte = zuschlaege;
-            }
+            // The surcharges of the month are handed on whether or not the caller asked for them:
+            // the department report reads them every time.
+            w.ZuschlagWerte = zuschlaege;
 
             m.Stand = Kontoregel(w, k.Me, zuschlagImKonto);
             w.StandardkontoAktuell = m.Stand;
