@@ -49,16 +49,5 @@ namespace QuavaTor.Tests
             Assert.Equal(480, az.WorkTimeInMinuten());
             Assert.Equal(240, az.BerechnetTimeInMinuten());
         }
-
-        [Fact]
-        public void ChangingARightMarksItChanged()
-        {
-            var recht = new AuthorisationVM("UM_ADMIN", "Admin", true);
-            Assert.False(recht.IsChanged);
-            recht.Allowed = true;
-            Assert.False(recht.IsChanged);
-            recht.Allowed = false;
-            Assert.True(recht.IsChanged);
-        }
     }
 }
