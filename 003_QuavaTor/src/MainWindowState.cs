@@ -168,6 +168,9 @@ namespace QuavaTor
         public MainWindow()
         {
             InitializeComponent();
+            // The code-built view hands the two side panels' choices on to their handlers.
+            toolsControlListUser.IsSelectedUsers += toolsControlListUser_IsSelectedUsers;
+            toolsControlListUnit.IsSelectedUnit += toolsControlListUnit_IsSelectedUnit;
 
             resizeTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
             entriesSyncTimer = new DispatcherTimer();
