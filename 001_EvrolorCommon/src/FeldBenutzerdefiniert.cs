@@ -14,6 +14,11 @@ namespace Evrolor.Common
             ID = feld.ID;
             Name = feld.Name;
             Position = feld.Position;
+            CalendarEntryTypeID = feld.CalendarEntryTypeID;
+            Description = feld.Description;
+            IsMandatory = feld.IsMandatory;
+            ListOfValues = feld.ListOfValues;
+            UDFClass = feld.UDFClass;
             Value = value;
         }
     }

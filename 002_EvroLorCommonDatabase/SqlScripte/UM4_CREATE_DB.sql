@@ -33,7 +33,9 @@ CREATE TABLE [dbo].[User] (
     [birthday] datetime NULL,
     [memo] nvarchar(max) NULL,
     [substitutionRequired] bit NOT NULL DEFAULT (0),
-    [urlaubsTeilAbzugAktiv] bit NOT NULL DEFAULT (0)
+    [urlaubsTeilAbzugAktiv] bit NOT NULL DEFAULT (0),
+    [entryApprovalCount] int NOT NULL DEFAULT (1),
+    [userDefinedApproval] bit NOT NULL DEFAULT (0)
 )
 GO
 
@@ -151,7 +153,11 @@ CREATE TABLE [dbo].[CalendarEntryUserField] (
     [calendarEntryTypeID] int NOT NULL,
     [fieldName] nvarchar(200) NOT NULL,
     [position] int NOT NULL DEFAULT (0),
-    [isDeleted] bit NOT NULL DEFAULT (0)
+    [isDeleted] bit NOT NULL DEFAULT (0),
+    [description] nvarchar(max) NULL,
+    [isMandatory] bit NOT NULL DEFAULT (0),
+    [listOfValues] nvarchar(max) NULL,
+    [udfClass] varchar(20) NULL
 )
 GO
 
@@ -225,7 +231,9 @@ CREATE TABLE [dbo].[CalendarEntryType] (
     [limitType] int NOT NULL DEFAULT (0),
     [limitValue] float NULL,
     [notificationTypeWarningLevel] int NOT NULL DEFAULT (1),
-    [isDeleted] bit NOT NULL DEFAULT (0)
+    [isDeleted] bit NOT NULL DEFAULT (0),
+    [defaultStatus] varchar(50) NOT NULL DEFAULT ('APPLICATION'),
+    [planMode] bit NOT NULL DEFAULT (0)
 )
 GO
 
@@ -306,7 +314,15 @@ CREATE TABLE [dbo].[CalendarDate] (
     [calendarDate] datetime NOT NULL,
     [name] nvarchar(200) NULL,
     [calendarDateType] int NOT NULL DEFAULT (0),
-    [vacationSubtractionValue] decimal(5, 2) NOT NULL DEFAULT (0)
+    [vacationSubtractionValue] decimal(5, 2) NOT NULL DEFAULT (0),
+    [relatedCalendarDateID] bigint NOT NULL DEFAULT (0),
+    [offsetDays] int NOT NULL DEFAULT (0),
+    [calendarWeekOffset] int NOT NULL DEFAULT (0),
+    [complexMonth] int NOT NULL DEFAULT (0),
+    [switchWeekDay1] int NOT NULL DEFAULT (0),
+    [switchWeekDay2] int NOT NULL DEFAULT (0),
+    [offsetDaysSWD1] int NOT NULL DEFAULT (0),
+    [offsetDaysSWD2] int NOT NULL DEFAULT (0)
 )
 GO
 
@@ -612,7 +628,8 @@ GO
 CREATE TABLE [dbo].[PersonalAkteProperty] (
     [propertyId] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [name] nvarchar(200) NOT NULL,
-    [systemTyp] int NOT NULL DEFAULT (0)
+    [systemTyp] int NOT NULL DEFAULT (0),
+    [dataTyp] int NOT NULL DEFAULT (0)
 )
 GO
 
@@ -714,8 +731,8 @@ INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_D
 VALUES (N'Overtime taken', N'Überstunden genommen', N'Ü-', -3358502, 'OVERTIME_TAKEN', 1, 9)
 GO
 
--- The document property whose values are the document types.
-INSERT INTO [dbo].[PersonalAkteProperty] ([name], [systemTyp]) VALUES (N'Dokumenttyp', 1)
+-- The document property (a list) whose values are the document types.
+INSERT INTO [dbo].[PersonalAkteProperty] ([name], [systemTyp], [dataTyp]) VALUES (N'Dokumenttyp', 1, 4)
 GO
 
 -- The rights the program checks (description = the right's name until a text is set).

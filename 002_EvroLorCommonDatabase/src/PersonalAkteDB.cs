@@ -21,7 +21,7 @@ namespace EvroLor.CommonDatabase
 
         private const string SQL_SELECT_PROPERTY_WERTE = "SELECT * FROM PersonalAktePropertyWerte ORDER BY propertyWerteId";
 
-        private const string SQL_INSERT_PROPERTY = "INSERT INTO PersonalAkteProperty (name, systemTyp) VALUES (@NAME, @SYSTEM_TYP)" + SQL_SELECT_SCOPE_IDENTITY;
+        private const string SQL_INSERT_PROPERTY = "INSERT INTO PersonalAkteProperty (name, systemTyp, dataTyp) VALUES (@NAME, @SYSTEM_TYP, @DATA_TYP)" + SQL_SELECT_SCOPE_IDENTITY;
 
         private const string SQL_UPDATE_PROPERTY = "UPDATE PersonalAkteProperty SET name = @NAME, systemTyp = @SYSTEM_TYP WHERE propertyId = @ID";
 
@@ -79,7 +79,8 @@ namespace EvroLor.CommonDatabase
             {
                 PropertyId = (int)r["propertyId"],
                 Name = (string)r["name"],
-                SystemTyp = (SystemDocTyp)(int)r["systemTyp"]
+                SystemTyp = (SystemDocTyp)(int)r["systemTyp"],
+                DataTyp = (PropertyDataTyp)(int)r["dataTyp"]
             }));
         }
 
@@ -160,6 +161,8 @@ namespace EvroLor.CommonDatabase
                 cmd.Parameters.Add("@ID", SqlDbType.Int).Value = alteId;
                 cmd.Parameters.Add("@NAME", SqlDbType.NVarChar).Value = property.Name ?? string.Empty;
                 cmd.Parameters.Add("@SYSTEM_TYP", SqlDbType.Int).Value = (int)property.SystemTyp;
+                // Only a new property gets its data type; it is not changed afterwards.
+                cmd.Parameters.Add("@DATA_TYP", SqlDbType.Int).Value = (int)property.DataTyp;
                 object id = DbBefehl.Execute(cmd, "FehlerDbSaveProperty", alteId == 0);
                 if (alteId == 0)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using EvroLor.AbsenceManagement;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using Evrolor.Suite.Core.Services;
@@ -36,6 +37,8 @@ namespace QuavaTor
             cboKlasse.ItemsSource = Facade.Instance.GetCalendarEntryTypes()
                 .Select(t => t.CalClass).Where(c => !string.IsNullOrEmpty(c)).Distinct().OrderBy(c => c).ToList();
             cboVertretung.ItemsSource = Enum.GetValues(typeof(DeputyTypesOfActivation));
+            // The statuses WndCalendarEntry starts a new entry of the type with.
+            cboStandardstatus.ItemsSource = new[] { CalendarEntryChangeTypes.APPLICATION, CalendarEntryChangeTypes.PLAN, CalendarEntryChangeTypes.APPROVAL };
 
             txtName.Text = EntryType.AbsName;
             cboKlasse.Text = EntryType.CalClass;
@@ -47,6 +50,8 @@ namespace QuavaTor
             chkAbwesenheit.IsChecked = EntryType.IsAbsence;
             chkExchange.IsChecked = EntryType.DoExchangeEntry;
             chkAbwesenheitsnotiz.IsChecked = EntryType.OutOfOfficeMail;
+            chkPlanung.IsChecked = EntryType.PlanMode;
+            cboStandardstatus.SelectedItem = EntryType.DefaultStatus.ChangeID;
         }
 
         private void btnSpeichern_Click(object sender, RoutedEventArgs e)
@@ -71,6 +76,8 @@ namespace QuavaTor
             EntryType.IsAbsence = chkAbwesenheit.IsChecked == true;
             EntryType.DoExchangeEntry = chkExchange.IsChecked == true;
             EntryType.OutOfOfficeMail = chkAbwesenheitsnotiz.IsChecked == true;
+            EntryType.PlanMode = chkPlanung.IsChecked == true;
+            EntryType.DefaultStatus = new CalendarEntryChange(cboStandardstatus.SelectedItem as string ?? CalendarEntryChangeTypes.APPLICATION);
 
             try
             {

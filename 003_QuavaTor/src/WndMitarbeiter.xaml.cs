@@ -227,6 +227,13 @@ namespace QuavaTor
                         user.OrgUnit = created.OrgUnit;
                     }
 
+                    // The approval choices of the dependencies tab, once changed there.
+                    MWTabs.TabBenutzerAbhaengigkeiten abhaengigkeiten = tabBenutzerAbhangigkeiten;
+                    if (abhaengigkeiten.isChangeEntryApprovalCount && abhaengigkeiten.numEntryApprovalCount.Value.HasValue)
+                        user.EntryApprovalCount = (int)abhaengigkeiten.numEntryApprovalCount.Value.Value;
+                    if (abhaengigkeiten.isChangedUserDefinedApproval)
+                        user.UserDefinedApproval = abhaengigkeiten.rbtnUserDefined.IsChecked == true;
+
                     string password = tabBenutzerInformation.pwdPassword.Password;
                     if (Facade.Instance.SetUser(user, password == "***" ? null : password) == 0)
                         return Fehler();

@@ -3,6 +3,7 @@ using System.Linq;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.Absences
@@ -37,6 +38,26 @@ namespace QuavaTor.Tests.Absences
             Assert.Contains(listed.Children.Single().UserList, u => u.ID == staff.EmployeeId);
             // The leader has no list of his own: no holidays (no global default is set).
             Assert.Empty(MitarbeiterDB.GetHolidaysOfUser(MitarbeiterDB.GetUser(staff.LeaderId)));
+        }
+
+        [Fact]
+        public void RuleBasedHolidaysSavedInTheEditorFallOnTheirDatesInAnotherYear()
+        {
+            // As WndFeiertage.SaveDatelist: the list first, then each changed holiday with its rule.
+            DatelistVM country = new DatelistVM(0, "Osterland", DateListType.Region);
+            country.DateListID = Facade.Instance.SetRegionDateList(country);
+            CalendarDateVM karfreitag = new CalendarDateVM { Name = "Karfreitag", DateValue = new DateTime(2030, 4, 19), CalendarDateType = "RELATED_TO_EASTER", OffsetDays = -2 };
+            karfreitag.ID = Facade.Instance.SetRegionHoliday(karfreitag, country.DateListID);
+            CalendarDateVM danach = new CalendarDateVM { Name = "Samstag danach", DateValue = DateTime.Today, CalendarDateType = "RELATED_TO_OTHER_HOLIDAY", RelatedCalendarDate = karfreitag, OffsetDays = 1 };
+            Facade.Instance.SetRegionHoliday(danach, country.DateListID);
+
+            DatelistVM read = Facade.Instance.GetHolidaysDateListVM().ChildrenVM.Single(l => l.DateListID == country.DateListID);
+            CalendarDateVM readKarfreitag = read.DatesVM.Single(d => d.Name == "Karfreitag");
+            Assert.Equal("RELATED_TO_EASTER", readKarfreitag.CalendarDateType);
+            Assert.Equal(new DateTime(2031, 4, 11), readKarfreitag.GetHolidayValue(2031));
+            CalendarDateVM readDanach = read.DatesVM.Single(d => d.Name == "Samstag danach");
+            Assert.Equal(karfreitag.ID, readDanach.RelatedCalendarDate.ID);
+            Assert.Equal(new DateTime(2031, 4, 12), readDanach.GetHolidayValue(2031));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using Evrolor.CommonDatabase;
 using EvroLor.AbsenceManagement;
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.UserManagement
@@ -95,5 +96,21 @@ namespace QuavaTor.Tests.UserManagement
             Assert.Equal(240, days[0].WorkTime);
             Assert.False(Am.IstHistorischeArbeitszeitAktiv(id));
         }
+
+        [Fact]
+        public void TheApprovalChoicesOfTheDependenciesTabAreKept()
+        {
+            ulong id = Employees.Create("Vogt");
+            // As WndMitarbeiter.Speichern takes them from TabBenutzerAbhaengigkeiten.
+            AbsenceUser user = Facade.Instance.GetUser(id, true, true, true, true, true);
+            user.EntryApprovalCount = 2;
+            user.UserDefinedApproval = true;
+            Assert.Equal(id, Facade.Instance.SetUser(user, null));
+
+            AbsenceUser read = Facade.Instance.GetUser(id, true, true, true, true, true);
+            Assert.Equal(2, read.EntryApprovalCount);
+            Assert.True(read.UserDefinedApproval);
+        }
     }
 }
+

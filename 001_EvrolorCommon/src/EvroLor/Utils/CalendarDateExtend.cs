@@ -13,8 +13,8 @@ namespace EvroLor.Utils
             DateListID = date.DateListID;
             Name = date.Name;
             DateValue = date.DateValue;
-            CalendarDateType = date.CalendarDateType;
             VacationSubtractionValue = date.VacationSubtractionValue;
+            CopyRule(date);
         }
 
         /// <summary>

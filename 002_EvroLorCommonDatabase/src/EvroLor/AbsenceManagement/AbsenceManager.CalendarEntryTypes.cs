@@ -13,9 +13,9 @@ namespace EvroLor.AbsenceManagement
     /// </summary>
     public partial class AbsenceManager
     {
-        private const string SQL_SELECT_ENTRY_TYPES = "SELECT calendarEntryTypeID, calendarEntryType, calendarEntryType_DE, shortName, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted, deputyActivation FROM CalendarEntryType ORDER BY calendarEntryTypeID";
-        private const string SQL_INSERT_ENTRY_TYPE = "INSERT INTO CalendarEntryType (calendarEntryType, calendarEntryType_DE, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted, deputyActivation) VALUES (@NAME, @NAME, @FORE, @BACK, @CLASS, @IGNORE_ALTA, @VISIBLE, @ABSENCE, @PRIO, @EXCHANGE, @OOF, @LIMIT_POSSIBLE, @LIMIT_TYPE, @LIMIT_VALUE, @WARNING, @DELETED, @DEPUTY);SELECT SCOPE_IDENTITY()";
-        private const string SQL_UPDATE_ENTRY_TYPE = "UPDATE CalendarEntryType SET {0} = @NAME, foreColor = @FORE, backColor = @BACK, calendarEntryClassID = @CLASS, ignoreVisibleALTA = @IGNORE_ALTA, visible = @VISIBLE, isAbsence = @ABSENCE, prioritaet = @PRIO, doExchangeEntry = @EXCHANGE, outOfOfficeMail = @OOF, limitPossible = @LIMIT_POSSIBLE, limitType = @LIMIT_TYPE, limitValue = @LIMIT_VALUE, notificationTypeWarningLevel = @WARNING, isDeleted = @DELETED, deputyActivation = @DEPUTY WHERE calendarEntryTypeID = @TYPE_ID";
+        private const string SQL_SELECT_ENTRY_TYPES = "SELECT calendarEntryTypeID, calendarEntryType, calendarEntryType_DE, shortName, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted, deputyActivation, defaultStatus, planMode FROM CalendarEntryType ORDER BY calendarEntryTypeID";
+        private const string SQL_INSERT_ENTRY_TYPE = "INSERT INTO CalendarEntryType (calendarEntryType, calendarEntryType_DE, foreColor, backColor, calendarEntryClassID, ignoreVisibleALTA, visible, isAbsence, prioritaet, doExchangeEntry, outOfOfficeMail, limitPossible, limitType, limitValue, notificationTypeWarningLevel, isDeleted, deputyActivation, defaultStatus, planMode) VALUES (@NAME, @NAME, @FORE, @BACK, @CLASS, @IGNORE_ALTA, @VISIBLE, @ABSENCE, @PRIO, @EXCHANGE, @OOF, @LIMIT_POSSIBLE, @LIMIT_TYPE, @LIMIT_VALUE, @WARNING, @DELETED, @DEPUTY, @DEFAULT_STATUS, @PLAN_MODE);SELECT SCOPE_IDENTITY()";
+        private const string SQL_UPDATE_ENTRY_TYPE = "UPDATE CalendarEntryType SET {0} = @NAME, foreColor = @FORE, backColor = @BACK, calendarEntryClassID = @CLASS, ignoreVisibleALTA = @IGNORE_ALTA, visible = @VISIBLE, isAbsence = @ABSENCE, prioritaet = @PRIO, doExchangeEntry = @EXCHANGE, outOfOfficeMail = @OOF, limitPossible = @LIMIT_POSSIBLE, limitType = @LIMIT_TYPE, limitValue = @LIMIT_VALUE, notificationTypeWarningLevel = @WARNING, isDeleted = @DELETED, deputyActivation = @DEPUTY, defaultStatus = @DEFAULT_STATUS, planMode = @PLAN_MODE WHERE calendarEntryTypeID = @TYPE_ID";
         private const string SQL_SELECT_APPROVAL_SETTINGS = "SELECT calendarEntryTypeID, multipleApproval, deputyNeeded, approvalNeeded FROM CalendarEntryTypeApprovalSetting WHERE userID = @USER_ID";
         private const string SQL_DELETE_APPROVAL_SETTING = "DELETE FROM CalendarEntryTypeApprovalSetting WHERE userID = @USER_ID AND calendarEntryTypeID = @TYPE_ID";
         private const string SQL_INSERT_APPROVAL_SETTING = "INSERT INTO CalendarEntryTypeApprovalSetting (userID, calendarEntryTypeID, multipleApproval, deputyNeeded, approvalNeeded) VALUES (@USER_ID, @TYPE_ID, @MULTIPLE, @DEPUTY, @APPROVAL)";
@@ -66,7 +66,9 @@ namespace EvroLor.AbsenceManagement
                 Param("@LIMIT_VALUE", SqlDbType.Float, type.LimitValue),
                 Param("@WARNING", SqlDbType.Int, (int)type.NotificationTypeWarningLevel),
                 Param("@DELETED", SqlDbType.Bit, type.IsDeleted),
-                Param("@DEPUTY", SqlDbType.Int, (int)type.DeputyActivation)
+                Param("@DEPUTY", SqlDbType.Int, (int)type.DeputyActivation),
+                Param("@DEFAULT_STATUS", SqlDbType.VarChar, type.DefaultStatus != null ? type.DefaultStatus.ChangeID : CalendarEntryChangeTypes.APPLICATION),
+                Param("@PLAN_MODE", SqlDbType.Bit, type.PlanMode)
             };
             if (type.ID <= 0)
             {
@@ -171,6 +173,8 @@ namespace EvroLor.AbsenceManagement
                     type.NotificationTypeWarningLevel = (EntryCreationWarningLevel)(int)reader["notificationTypeWarningLevel"];
                     type.IsDeleted = (bool)reader["isDeleted"];
                     type.DeputyActivation = (DeputyTypesOfActivation)(int)reader["deputyActivation"];
+                    type.DefaultStatus = new CalendarEntryChange((string)reader["defaultStatus"]);
+                    type.PlanMode = (bool)reader["planMode"];
                     types.Add(type);
                 }
             }

@@ -25,7 +25,7 @@ namespace EvroLor.AbsenceManagement
         internal const int DATELIST_TYPE_PROJECT = 4;
 
         private const string SQL_SELECT_DATELISTS = "SELECT dateListID, dateListTypeID, parentDateListID, dateListName, ownerUserID, backColor, foreColor, laenderRegionCode FROM DateList";
-        private const string SQL_SELECT_DATES = "SELECT calendarDateID, dateListID, calendarDate, name, calendarDateType, vacationSubtractionValue FROM CalendarDate ORDER BY calendarDate";
+        private const string SQL_SELECT_DATES = "SELECT calendarDateID, dateListID, calendarDate, name, calendarDateType, vacationSubtractionValue, relatedCalendarDateID, offsetDays, calendarWeekOffset, complexMonth, switchWeekDay1, switchWeekDay2, offsetDaysSWD1, offsetDaysSWD2 FROM CalendarDate ORDER BY calendarDate";
         private const string SQL_SELECT_DATELIST_USERS = "SELECT User_Has_DateList.dateListID, [User].userID, [User].surname, [User].firstname FROM User_Has_DateList, [User] WHERE User_Has_DateList.userID = [User].userID";
         private const string SQL_INSERT_DATELIST = "INSERT INTO DateList (dateListTypeID, parentDateListID, dateListName, ownerUserID, backColor, foreColor, laenderRegionCode) VALUES (@TYPE_ID, @PARENT_ID, @NAME, @OWNER_ID, @BACK, @FORE, @REGION_CODE);SELECT SCOPE_IDENTITY()";
         private const string SQL_UPDATE_DATELIST = "UPDATE DateList SET dateListTypeID = @TYPE_ID, parentDateListID = @PARENT_ID, dateListName = @NAME, ownerUserID = @OWNER_ID, backColor = @BACK, foreColor = @FORE, laenderRegionCode = @REGION_CODE WHERE dateListID = @LIST_ID";
@@ -34,8 +34,8 @@ namespace EvroLor.AbsenceManagement
         private const string SQL_DELETE_USERS_OF_LIST = "DELETE FROM User_Has_DateList WHERE dateListID = @LIST_ID";
         private const string SQL_DELETE_UNITS_OF_LIST = "DELETE FROM OrganisationalUnit_Has_DateList WHERE dateListID = @LIST_ID";
         private const string SQL_INSERT_USER_OF_LIST = "INSERT INTO User_Has_DateList (userID, dateListID) VALUES (@USER_ID, @LIST_ID)";
-        private const string SQL_INSERT_DATE = "INSERT INTO CalendarDate (dateListID, calendarDate, name, calendarDateType, vacationSubtractionValue) VALUES (@LIST_ID, @DATE, @NAME, @DATE_TYPE, @SUBTRACTION);SELECT SCOPE_IDENTITY()";
-        private const string SQL_UPDATE_DATE = "UPDATE CalendarDate SET dateListID = @LIST_ID, calendarDate = @DATE, name = @NAME, calendarDateType = @DATE_TYPE, vacationSubtractionValue = @SUBTRACTION WHERE calendarDateID = @DATE_ID";
+        private const string SQL_INSERT_DATE = "INSERT INTO CalendarDate (dateListID, calendarDate, name, calendarDateType, vacationSubtractionValue, relatedCalendarDateID, offsetDays, calendarWeekOffset, complexMonth, switchWeekDay1, switchWeekDay2, offsetDaysSWD1, offsetDaysSWD2) VALUES (@LIST_ID, @DATE, @NAME, @DATE_TYPE, @SUBTRACTION, @RELATED_ID, @OFFSET, @WEEK_OFFSET, @MONTH, @WEEKDAY1, @WEEKDAY2, @OFFSET1, @OFFSET2);SELECT SCOPE_IDENTITY()";
+        private const string SQL_UPDATE_DATE = "UPDATE CalendarDate SET dateListID = @LIST_ID, calendarDate = @DATE, name = @NAME, calendarDateType = @DATE_TYPE, vacationSubtractionValue = @SUBTRACTION, relatedCalendarDateID = @RELATED_ID, offsetDays = @OFFSET, calendarWeekOffset = @WEEK_OFFSET, complexMonth = @MONTH, switchWeekDay1 = @WEEKDAY1, switchWeekDay2 = @WEEKDAY2, offsetDaysSWD1 = @OFFSET1, offsetDaysSWD2 = @OFFSET2 WHERE calendarDateID = @DATE_ID";
         private const string SQL_DELETE_DATE = "DELETE FROM CalendarDate WHERE calendarDateID = @DATE_ID";
         private const string SQL_DELETE_HOLIDAY_LISTS_OF_USER = "DELETE FROM User_Has_DateList WHERE userID = @USER_ID AND dateListID IN (SELECT dateListID FROM DateList WHERE dateListTypeID = 1)";
         private const string SQL_SELECT_LISTS_OF_UNIT = "SELECT dateListID FROM OrganisationalUnit_Has_DateList WHERE organisationalUnitID = @UNIT_ID";
@@ -276,7 +276,15 @@ namespace EvroLor.AbsenceManagement
                 Param("@DATE", SqlDbType.DateTime, date.DateValue.Date),
                 Param("@NAME", SqlDbType.NVarChar, date.Name),
                 Param("@DATE_TYPE", SqlDbType.Int, (int)date.CalendarDateType),
-                Param("@SUBTRACTION", SqlDbType.Decimal, date.VacationSubtractionValue)
+                Param("@SUBTRACTION", SqlDbType.Decimal, date.VacationSubtractionValue),
+                Param("@RELATED_ID", SqlDbType.BigInt, date.RelatedCalendarDate != null ? (long)date.RelatedCalendarDate.ID : 0L),
+                Param("@OFFSET", SqlDbType.Int, date.OffsetDays),
+                Param("@WEEK_OFFSET", SqlDbType.Int, date.CalendarWeekOffset),
+                Param("@MONTH", SqlDbType.Int, date.ComplexMonth),
+                Param("@WEEKDAY1", SqlDbType.Int, (int)date.SwitchWeekDay1),
+                Param("@WEEKDAY2", SqlDbType.Int, (int)date.SwitchWeekDay2),
+                Param("@OFFSET1", SqlDbType.Int, date.OffsetDaysSWD1),
+                Param("@OFFSET2", SqlDbType.Int, date.OffsetDaysSWD2)
             };
             if (date.ID == 0)
             {
@@ -342,6 +350,9 @@ namespace EvroLor.AbsenceManagement
                 reader.Close();
                 if (withDates)
                 {
+                    // A rule refers to its holiday by ID; linked once all dates are read.
+                    Dictionary<ulong, CalendarDate> dates = new Dictionary<ulong, CalendarDate>();
+                    Dictionary<CalendarDate, ulong> relations = new Dictionary<CalendarDate, ulong>();
                     reader = NewCommand(SQL_SELECT_DATES, connection).ExecuteReader();
                     while (reader.Read())
                     {
@@ -355,10 +366,27 @@ namespace EvroLor.AbsenceManagement
                             date.Name = reader["name"] as string;
                             date.CalendarDateType = (DateListEntryType)(int)reader["calendarDateType"];
                             date.VacationSubtractionValue = Convert.ToDecimal(reader["vacationSubtractionValue"]);
+                            date.OffsetDays = (int)reader["offsetDays"];
+                            date.CalendarWeekOffset = (int)reader["calendarWeekOffset"];
+                            date.ComplexMonth = (int)reader["complexMonth"];
+                            date.SwitchWeekDay1 = (DayOfWeek)(int)reader["switchWeekDay1"];
+                            date.SwitchWeekDay2 = (DayOfWeek)(int)reader["switchWeekDay2"];
+                            date.OffsetDaysSWD1 = (int)reader["offsetDaysSWD1"];
+                            date.OffsetDaysSWD2 = (int)reader["offsetDaysSWD2"];
                             list.Dates.Add(date);
+                            dates[date.ID] = date;
+                            relations[date] = (ulong)(long)reader["relatedCalendarDateID"];
                         }
                     }
                     reader.Close();
+                    foreach (KeyValuePair<CalendarDate, ulong> relation in relations)
+                    {
+                        CalendarDate related;
+                        if (dates.TryGetValue(relation.Value, out related))
+                        {
+                            relation.Key.RelatedCalendarDate = related;
+                        }
+                    }
                 }
                 if (withUsers)
                 {

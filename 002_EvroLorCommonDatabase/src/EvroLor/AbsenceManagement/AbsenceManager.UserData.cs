@@ -30,7 +30,8 @@ namespace EvroLor.AbsenceManagement
         private const string SQL_DELETE_USER_ATTRIBUTES = "DELETE FROM User_Has_Attribute WHERE attributeID = @ATTRIBUTE_ID";
         private const string SQL_DELETE_ATTRIBUTE = "DELETE FROM Attribute WHERE attributeID = @ATTRIBUTE_ID AND locked = 0";
         private const string SQL_SELECT_CUSTOM_FIELDS = "SELECT * FROM CalendarEntryUserField WHERE calendarEntryTypeID = @TYPE_ID AND isDeleted = 0 ORDER BY position, calendarEntryUserFieldID";
-        private const string SQL_UPDATE_CUSTOM_FIELD = "UPDATE CalendarEntryUserField SET fieldName = @NAME, position = @POSITION WHERE calendarEntryUserFieldID = @FIELD_ID";
+        private const string SQL_INSERT_CUSTOM_FIELD = "INSERT INTO CalendarEntryUserField (calendarEntryTypeID, fieldName, position, description, isMandatory, listOfValues, udfClass) VALUES (@TYPE_ID, @NAME, @POSITION, @DESCRIPTION, @MANDATORY, @LIST_VALUES, @CLASS);SELECT SCOPE_IDENTITY()";
+        private const string SQL_UPDATE_CUSTOM_FIELD = "UPDATE CalendarEntryUserField SET calendarEntryTypeID = @TYPE_ID, fieldName = @NAME, position = @POSITION, description = @DESCRIPTION, isMandatory = @MANDATORY, listOfValues = @LIST_VALUES, udfClass = @CLASS WHERE calendarEntryUserFieldID = @FIELD_ID";
         private const string SQL_DELETE_CUSTOM_FIELD = "UPDATE CalendarEntryUserField SET isDeleted = 1 WHERE calendarEntryUserFieldID = @FIELD_ID";
         private const string SQL_SELECT_SKILL_CATEGORIES = "SELECT * FROM SkillCategory WHERE isDeleted = 0 ORDER BY [name]";
         private const string SQL_SELECT_SKILLS = "SELECT * FROM Skill WHERE isDeleted = 0 ORDER BY [name]";
@@ -208,7 +209,17 @@ namespace EvroLor.AbsenceManagement
                 SqlDataReader reader = command.ExecuteReader();
                 while (reader.Read())
                 {
-                    fields.Add(new CustomField { ID = (int)reader["calendarEntryUserFieldID"], Name = (string)reader["fieldName"], Position = (int)reader["position"] });
+                    fields.Add(new CustomField
+                    {
+                        ID = (int)reader["calendarEntryUserFieldID"],
+                        Name = (string)reader["fieldName"],
+                        Position = (int)reader["position"],
+                        CalendarEntryTypeID = (int)reader["calendarEntryTypeID"],
+                        Description = reader["description"] as string,
+                        IsMandatory = (bool)reader["isMandatory"],
+                        ListOfValues = reader["listOfValues"] as string ?? string.Empty,
+                        UDFClass = reader["udfClass"] as string
+                    });
                 }
             }
             finally
@@ -219,11 +230,27 @@ namespace EvroLor.AbsenceManagement
         }
 
         /// <summary>
-        /// Saves the name and position of a field.
+        /// Saves a field of its entry type (a new one for ID 0, which then gets its ID).
         /// </summary>
         public bool SetCustomField(CustomField field)
         {
-            return ExecuteNonQuery(SQL_UPDATE_CUSTOM_FIELD, Param("@FIELD_ID", SqlDbType.Int, field.ID), Param("@NAME", SqlDbType.NVarChar, field.Name), Param("@POSITION", SqlDbType.Int, field.Position)) > 0;
+            List<SqlParameter> values = new List<SqlParameter>
+            {
+                Param("@TYPE_ID", SqlDbType.Int, field.CalendarEntryTypeID),
+                Param("@NAME", SqlDbType.NVarChar, field.Name),
+                Param("@POSITION", SqlDbType.Int, field.Position),
+                Param("@DESCRIPTION", SqlDbType.NVarChar, field.Description),
+                Param("@MANDATORY", SqlDbType.Bit, field.IsMandatory),
+                Param("@LIST_VALUES", SqlDbType.NVarChar, field.ListOfValues ?? string.Empty),
+                Param("@CLASS", SqlDbType.VarChar, field.UDFClass)
+            };
+            if (field.ID <= 0)
+            {
+                field.ID = Convert.ToInt32(ExecuteScalar(SQL_INSERT_CUSTOM_FIELD, values.ToArray()));
+                return field.ID > 0;
+            }
+            values.Add(Param("@FIELD_ID", SqlDbType.Int, field.ID));
+            return ExecuteNonQuery(SQL_UPDATE_CUSTOM_FIELD, values.ToArray()) > 0;
         }
 
         /// <summary>

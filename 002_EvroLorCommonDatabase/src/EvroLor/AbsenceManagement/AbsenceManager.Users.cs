@@ -20,7 +20,7 @@ namespace EvroLor.AbsenceManagement
         private const string SQL_SELECT_USERS = "SELECT * FROM [User] ORDER BY surname, firstname";
         private const string SQL_SELECT_MEMBERSHIPS = "SELECT * FROM OrganisationalUnit_has_User ORDER BY unitUserLevelID, organisationalUnitID";
         private const string SQL_SELECT_MEMBERSHIPS_OF_USER = "SELECT * FROM OrganisationalUnit_has_User WHERE userID = @USER_ID ORDER BY unitUserLevelID, organisationalUnitID";
-        private const string SQL_UPDATE_USER = "UPDATE [User] SET surname = @SURNAME, firstname = @FIRSTNAME, loginName = @LOGIN_NAME, email = @EMAIL, personalNumber = @PERSONAL_NUMBER, position = @POSITION, gender = @GENDER, birthday = @BIRTHDAY, entryDate = @ENTRY_DATE, retirementDate = @RETIREMENT_DATE, visible = @VISIBLE, appVisible = @APP_VISIBLE, substitutionRequired = @SUBSTITUTION_REQUIRED, urlaubsTeilAbzugAktiv = @TEILABZUG, defaultDeputyID = @DEPUTY_ID WHERE userID = @USER_ID";
+        private const string SQL_UPDATE_USER = "UPDATE [User] SET surname = @SURNAME, firstname = @FIRSTNAME, loginName = @LOGIN_NAME, email = @EMAIL, personalNumber = @PERSONAL_NUMBER, position = @POSITION, gender = @GENDER, birthday = @BIRTHDAY, entryDate = @ENTRY_DATE, retirementDate = @RETIREMENT_DATE, visible = @VISIBLE, appVisible = @APP_VISIBLE, substitutionRequired = @SUBSTITUTION_REQUIRED, urlaubsTeilAbzugAktiv = @TEILABZUG, defaultDeputyID = @DEPUTY_ID, entryApprovalCount = @APPROVAL_COUNT, userDefinedApproval = @USER_DEFINED_APPROVAL WHERE userID = @USER_ID";
         private const string SQL_UPDATE_USER_SID = "UPDATE [User] SET ntsid = @SID WHERE userID = @USER_ID";
         private const string SQL_DELETE_USER = "UPDATE [User] SET visible = 0 WHERE userID = @USER_ID";
         private const string SQL_DELETE_USER_ALIAS = "DELETE FROM OrganisationalUnit_has_User WHERE userID = @USER_ID AND organisationalUnitID = @UNIT_ID AND unitUserTypeID = 'ALIAS'";
@@ -480,6 +480,8 @@ namespace EvroLor.AbsenceManagement
             user.SubstitutionRequired = (bool)reader["substitutionRequired"];
             user.ObligatorySubstitutionNumber = reader["obligatorySubstitutes"] as int? ?? 0;
             user.IstUrlaubsTeilAbzugAktiv = (bool)reader["urlaubsTeilAbzugAktiv"];
+            user.EntryApprovalCount = (int)reader["entryApprovalCount"];
+            user.UserDefinedApproval = (bool)reader["userDefinedApproval"];
             user.Memo = reader["memo"] as string ?? "";
             string password = reader["loginPassword"] as string;
             string ntsid = reader["ntsid"] as string;
@@ -505,7 +507,7 @@ namespace EvroLor.AbsenceManagement
                 EntryDate = user.EntryDate, RetirementDate = user.RetirementDate, Visible = user.Visible, AppVisible = user.AppVisible,
                 SubstitutionRequired = user.SubstitutionRequired, ObligatorySubstitutionNumber = user.ObligatorySubstitutionNumber,
                 IstUrlaubsTeilAbzugAktiv = user.IstUrlaubsTeilAbzugAktiv, HasPassword = user.HasPassword, IsActive = user.IsActive,
-                DefaultDeputy = user.DefaultDeputy
+                DefaultDeputy = user.DefaultDeputy, EntryApprovalCount = user.EntryApprovalCount, UserDefinedApproval = user.UserDefinedApproval
             };
         }
 
@@ -629,6 +631,8 @@ namespace EvroLor.AbsenceManagement
             command.Parameters.Add("@SUBSTITUTION_REQUIRED", SqlDbType.Bit).Value = user.SubstitutionRequired;
             command.Parameters.Add("@TEILABZUG", SqlDbType.Bit).Value = user.IstUrlaubsTeilAbzugAktiv;
             command.Parameters.Add("@DEPUTY_ID", SqlDbType.BigInt).Value = user.DefaultDeputy != null ? (object)(long)user.DefaultDeputy.ID : DBNull.Value;
+            command.Parameters.Add("@APPROVAL_COUNT", SqlDbType.Int).Value = user.EntryApprovalCount;
+            command.Parameters.Add("@USER_DEFINED_APPROVAL", SqlDbType.Bit).Value = user.UserDefinedApproval;
         }
 
         private bool UserExists(ulong userId)

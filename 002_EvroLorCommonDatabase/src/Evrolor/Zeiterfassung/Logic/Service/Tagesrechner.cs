@@ -175,7 +175,7 @@ namespace Evrolor.Zeiterfassung.Logic.Service
         }
 
         /// <summary>
-        /// The holiday of the user on the day, or null. A FIXED_DATE comes back every year.
+        /// The holiday of the user on the day (by its rule in the day's year), or null.
         /// </summary>
         public static CalendarDate Feiertag(List<CalendarDate> feiertage, DateTime tag)
         {
@@ -183,7 +183,7 @@ namespace Evrolor.Zeiterfassung.Logic.Service
             {
                 return null;
             }
-            return feiertage.FirstOrDefault(f => (f.CalendarDateType == DateListEntryType.FIXED_DATE ? f.GetHolidayValue(tag.Year) : f.DateValue.Date) == tag.Date);
+            return feiertage.FirstOrDefault(f => f.GetHolidayValue(tag.Year) == tag.Date);
         }
 
         /// <summary>
