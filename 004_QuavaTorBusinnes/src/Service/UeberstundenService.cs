@@ -170,8 +170,6 @@ namespace QuavaTor.Businnes.Service
 
         public static DateTimeOffset GetErsteNichtAbgeschlossenenMonat(ulong mitarbeiterId)
         {
-            // The cast throws if the logic layer returns null, for example when no open month
-            // exists.
             return (DateTimeOffset)Evrolor.Zeiterfassung.Logic.Service.UeberstundenService.GetErsteNichtAbgeschlossenenMonat(mitarbeiterId);
         }
 

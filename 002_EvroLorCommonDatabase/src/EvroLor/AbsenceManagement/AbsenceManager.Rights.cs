@@ -133,6 +133,13 @@ namespace EvroLor.AbsenceManagement
         private AuthorisationList ReadEffectiveAuthorisations(AbsenceUser user)
         {
             AuthorisationList rights = new AuthorisationList();
+            if (user.ID == 0)
+            {
+                // The administrator has every right (RechteDB.HatRecht answers true for user 0).
+                rights.AddRange(GetRightsList());
+                rights.ForEach(r => r.Allowed = true);
+                return rights;
+            }
             if (user.OrgUnit != null)
             {
                 bool inheritance = GetGlobalParameter(PERMISSION_INHERITANCE, true) == "1";

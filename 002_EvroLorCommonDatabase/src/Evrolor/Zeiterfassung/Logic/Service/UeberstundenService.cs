@@ -43,9 +43,10 @@ namespace Evrolor.Zeiterfassung.Logic.Service
 
         /// <summary>
         /// The first day of the first month not closed: the month after the last closed one, or
-        /// the month time tracking started for the employee; null when it never started.
+        /// the month time tracking started for the employee; without a start (no month ever
+        /// closed) the month the employee joined.
         /// </summary>
-        public static DateTimeOffset? GetErsteNichtAbgeschlossenenMonat(ulong mitarbeiterId)
+        public static DateTimeOffset GetErsteNichtAbgeschlossenenMonat(ulong mitarbeiterId)
         {
             MonatsabschlussDB.Kontostand letzter = MonatsabschlussDB.ErmittleKontostaende(mitarbeiterId).LastOrDefault(s => s.IstAbgeschlossen);
             if (letzter != null)
@@ -54,11 +55,8 @@ namespace Evrolor.Zeiterfassung.Logic.Service
             }
             Mitarbeiter ma = MitarbeiterDB.GetMitarbeiter(mitarbeiterId);
             MitarbeiterEinstellungen me = GlobalCache.Instance.GetMitarbeiterEinstellungen(ma.ID, ma.OrgUnit != null ? ma.OrgUnit.ID : 0);
-            if (!me.ZeiterfassungAktivSeit.HasValue)
-            {
-                return null;
-            }
-            return new DateTimeOffset(MonatsabschlussDB.Monatsanfang(me.ZeiterfassungAktivSeit.Value.Date));
+            DateTime beginn = me.ZeiterfassungAktivSeit.HasValue ? me.ZeiterfassungAktivSeit.Value.Date : (ma.EntryDate ?? DateTime.Today);
+            return new DateTimeOffset(MonatsabschlussDB.Monatsanfang(beginn));
         }
 
         /// <summary>
