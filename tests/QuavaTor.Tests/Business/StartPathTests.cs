@@ -384,6 +384,10 @@ namespace QuavaTor.Tests.Business
                 DateTimeOffset eigenesDatum = new DateTimeOffset(new DateTime(2023, 1, 1));
                 ulong aus = LoginUserMitEigenenEinstellungen("Ohne", false, null);
                 ulong eigen = LoginUserMitEigenenEinstellungen("Eigen", true, eigenesDatum);
+                AbsenceUser eigenUser = F.GetUser(eigen, false, false, false, false, true);
+                eigenUser.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Montag, 480) };
+                EvroLor.CommonDatabase.WorkDaysDB.SetUserWorkDays(eigenUser);
+                ulong abbau = QuavaTor.Tests.Absences.Staff.Book(eigen, "ZE_MOD_ABSENCE_DAYS", new DateTime(2024, 3, 4), new DateTime(2024, 3, 4), "APPROVAL");
 
                 // The global settings window switches time tracking on for the company.
                 DateTimeOffset seit = new DateTimeOffset(new DateTime(2024, 1, 1));
@@ -396,6 +400,7 @@ namespace QuavaTor.Tests.Business
 
                 // RunAfterLogin: FreizeitausgleichBugFix, once per database.
                 string bugFix = UM4GlobaleEinstellung.FreizeitausgleichBugFix.Description();
+                Assert.Equal(0, F.GetCalendarEntryByID(abbau).OverTimeMinutes);
                 Assert.NotEqual("1", F.GetGlobalParameter(bugFix, true));
                 DateTime start = new DateTime(2023, 1, 1);
                 foreach (AbsenceUser user in F.GetUserList())
@@ -418,6 +423,7 @@ namespace QuavaTor.Tests.Business
                     }
                 }
                 F.SetGlobalParameter(bugFix, "1");
+                Assert.Equal(480, F.GetCalendarEntryByID(abbau).OverTimeMinutes);
 
                 // ZEAktivierungInit: users whose own settings have no active time tracking get the
                 // company's; the others keep theirs.

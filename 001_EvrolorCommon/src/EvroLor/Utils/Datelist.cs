@@ -21,7 +21,7 @@ namespace EvroLor.Utils
 
         public List<Datelist> Children { get; set; } = new List<Datelist>();
 
-        public List<User> UserList { get; set; }
+        public List<User> UserList { get; set; } = new List<User>();
 
         public User Owner { get; set; }
 
