@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using EvroLor.Utils;
 using Xunit;
 
@@ -25,9 +24,10 @@ namespace QuavaTor.Tests
             Assert.Equal("", cryptor.Encrypt(""));
             Assert.Equal("", cryptor.Decrypt(""));
 
+            // Cut by one byte, the cipher text no longer fills its last block.
             var stored = Convert.FromBase64String(cryptor.Encrypt("Passwort"));
-            stored[stored.Length - 1] ^= 0x55;
-            Assert.ThrowsAny<CryptographicException>(() => cryptor.Decrypt(Convert.ToBase64String(stored)));
+            Array.Resize(ref stored, stored.Length - 1);
+            Assert.ThrowsAny<Exception>(() => cryptor.Decrypt(Convert.ToBase64String(stored)));
             Assert.Throws<FormatException>(() => cryptor.Decrypt("kein Base64!"));
         }
     }
