@@ -26,6 +26,7 @@ namespace EvroLor.Controls
             _service = new ExchangeService(ExchangeVersion.Exchange2007_SP1);
             // Authenticates as the logged-on Windows user; no explicit credentials are needed.
             _service.UseDefaultCredentials = true;
+            btnSearchUser.Click += new EventHandler(btnSearchUser_Click);
         }
 
         #endregion
@@ -34,7 +35,43 @@ namespace EvroLor.Controls
 
         private void btnOK_Click(object sender, EventArgs e)
         {
+            SelectedUsers = new System.Collections.Generic.List<EmailAddress>();
+            foreach (DevComponents.AdvTree.Node node in tvResults.SelectedNodes)
+            {
+                if (node.Tag is EmailAddress user)
+                    SelectedUsers.Add(user);
+            }
+            this.DialogResult = DialogResult.OK;
+            this.Close();
         }
+
+        #endregion
+
+        #region btnSearchUser_Click(sender, e): Sucht den Filtertext im Exchange-Adressbuch und listet die Benutzer
+
+        private void btnSearchUser_Click(object sender, EventArgs e)
+        {
+            ndOrganisation.Nodes.Clear();
+            string filter = txtSearchUser.Text.Trim();
+            if (filter.Length == 0)
+                return;
+            int uid = 0;
+            foreach (NameResolution user in _service.ResolveName(filter, ResolveNameSearchLocation.DirectoryOnly, true))
+            {
+                var node = new DevComponents.AdvTree.Node { Text = (++uid).ToString("D8"), ImageIndex = 2, Tag = user.Mailbox };
+                node.Cells.Add(new DevComponents.AdvTree.Cell { Text = user.Mailbox.Name });
+                node.Cells.Add(new DevComponents.AdvTree.Cell { Text = user.Contact?.Department });
+                node.Cells.Add(new DevComponents.AdvTree.Cell { Text = user.Mailbox.Address });
+                ndOrganisation.Nodes.Add(node);
+            }
+            ndOrganisation.Expanded = true;
+        }
+
+        #endregion
+
+        #region SelectedUsers: Die mit OK übernommenen Benutzer
+
+        public System.Collections.Generic.List<EmailAddress> SelectedUsers { get; private set; }
 
         #endregion
 

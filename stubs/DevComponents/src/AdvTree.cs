@@ -135,6 +135,12 @@ namespace DevComponents.AdvTree
         public string LicenseKey { get; set; }
 
         public bool MultiSelect { get; set; }
+
+        /// <summary>The selected node (a TreeView selects one at a time).</summary>
+        public List<Node> SelectedNodes
+        {
+            get { return SelectedNode is Node node ? new List<Node> { node } : new List<Node>(); }
+        }
         public Color AlternateRowColor { get; set; }
         public eSelectionStyle SelectionBoxStyle { get; set; }
         public ElementStyle BackgroundStyle { get; } = new ElementStyle();

@@ -74,7 +74,7 @@ namespace Microsoft.Exchange.WebServices.Data
         }
     }
 
-    public class ExchangeService
+    public partial class ExchangeService
     {
         public ExchangeService()
             : this(ExchangeVersion.Exchange2013_SP1)

@@ -66,6 +66,8 @@ namespace Microsoft.Exchange.WebServices.Data.Store
     internal class StoreMailbox
     {
         public string Address;
+        public string DisplayName;
+        public string Department;
         public StoreFolder Root;
         public StoreOof Oof = new StoreOof();
     }

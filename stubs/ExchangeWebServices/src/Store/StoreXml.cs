@@ -8,7 +8,7 @@ using System.Xml.Linq;
 namespace Microsoft.Exchange.WebServices.Data.Store
 {
     /// <summary>
-    /// The file: &lt;ExchangeStore&gt; with &lt;Mailbox Address&gt; (an &lt;Oof&gt; and a &lt;Folder&gt; tree)
+    /// The file: &lt;ExchangeStore&gt; with &lt;Mailbox Address DisplayName Department&gt; (an &lt;Oof&gt; and a &lt;Folder&gt; tree)
     /// and &lt;PublicFolders&gt; (a &lt;Folder&gt; tree). A folder has Id, DisplayName, FolderClass
     /// ("IPF.Appointment" for calendars), WellKnown, child folders and &lt;Appointment&gt; items. A
     /// folder written without Id gets one when the file is next saved, so public folders can be
@@ -24,7 +24,12 @@ namespace Microsoft.Exchange.WebServices.Data.Store
             data.Changed = root.Descendants().Any(e => (e.Name == "Folder" || e.Name == "Appointment") && e.Attribute("Id") == null);
             foreach (var mailboxElement in root.Elements("Mailbox"))
             {
-                var mailbox = new StoreMailbox { Address = (string)mailboxElement.Attribute("Address") };
+                var mailbox = new StoreMailbox
+                {
+                    Address = (string)mailboxElement.Attribute("Address"),
+                    DisplayName = (string)mailboxElement.Attribute("DisplayName"),
+                    Department = (string)mailboxElement.Attribute("Department")
+                };
                 var rootFolder = mailboxElement.Element("Folder");
                 if (rootFolder != null)
                     mailbox.Root = ReadFolder(rootFolder);
@@ -59,7 +64,9 @@ namespace Microsoft.Exchange.WebServices.Data.Store
             var root = new XElement("ExchangeStore");
             foreach (var mailbox in data.Mailboxes.Values)
             {
-                var element = new XElement("Mailbox", new XAttribute("Address", mailbox.Address));
+                var element = new XElement("Mailbox", new XAttribute("Address", mailbox.Address),
+                    mailbox.DisplayName != null ? new XAttribute("DisplayName", mailbox.DisplayName) : null,
+                    mailbox.Department != null ? new XAttribute("Department", mailbox.Department) : null);
                 var oof = mailbox.Oof;
                 element.Add(new XElement("Oof",
                     new XAttribute("State", oof.State),
