@@ -183,7 +183,7 @@ namespace EvroLor.CommonDatabase
                     wert.PropertyWerteId = Convert.ToInt32(id);
                 }
             }
-            foreach (SicherGruppe gruppe in SicherGruppe.AllSicherGruppen.Union(SicherGruppe.UserSicherGruppen).Where(g => g.Typ == SicherGruppeTyp.Gemeinsam).ToList())
+            foreach (SicherGruppe gruppe in SicherGruppe.AllSicherGruppen.Union(SicherGruppe.UserSicherGruppen ?? new List<SicherGruppe>()).Where(g => g.Typ == SicherGruppeTyp.Gemeinsam).ToList())
             {
                 GruppeSpeichern(gruppe);
             }

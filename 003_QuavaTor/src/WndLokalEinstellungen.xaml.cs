@@ -817,7 +817,7 @@ namespace QuavaTor
             if (IsThemeChanged)
             {
                 mainWindow.actualTheme = ((Theme)comboTheme.SelectedItem).theme;
-                Facade.Instance.SetUserSettings(LoggeUserId, UserSettingsEnum.UM4_Theme.ToString(), ((int)mainWindow.actualTheme).ToString());
+                Facade.Instance.SetUserSettings(LoggeUserId, UserSettingsEnum.ThemesEnum.ToString(), ((int)mainWindow.actualTheme).ToString());
 
                 // Loads the selected theme and resets the theme resources before the grid areas
                 // and controls below are refreshed.

@@ -1640,7 +1640,7 @@ namespace QuavaTor.Businnes.Service
                 int defaultTypeId;
                 // The type comes from the global setting. If it is missing, unparsable, zero or
                 // unknown, the sickness type with the lowest id that is not deleted is used.
-                if (!Int32.TryParse(Facade.Instance.GetGlobalParameter(EnumUtil.Description(UM4GlobaleEinstellung.ZeiterfassungAbsenceKrankheitImportAU), true), out defaultTypeId))
+                if (!Int32.TryParse(Facade.Instance.GetGlobalParameter(EnumUtil.Description(UM4GlobaleEinstellung.IMPORT_AU_KRANK), true), out defaultTypeId))
                 {
                     defaultTypeId = 0;
                 }

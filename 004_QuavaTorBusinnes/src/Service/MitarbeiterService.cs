@@ -2980,28 +2980,28 @@ namespace QuavaTor.Businnes.Service
         public static void SetGlobalSortBy()
         {
             bool outBool = false;
-            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.GlobalListSortByName), out outBool))
+            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.UM4_SortSurname), out outBool))
             {
                 if (outBool)
                 {
                     GlobalCache.Instance.GlobalSortBy = MitarbeiterSortEnum.Nachname;
                 }
             }
-            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.GlobalListSortByFN), out outBool))
+            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.UM4_SortLastName), out outBool))
             {
                 if (outBool)
                 {
                     GlobalCache.Instance.GlobalSortBy = MitarbeiterSortEnum.Name;
                 }
             }
-            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.GlobalListSortByPRS), out outBool))
+            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.UM4_SortPersNr), out outBool))
             {
                 if (outBool)
                 {
                     GlobalCache.Instance.GlobalSortBy = MitarbeiterSortEnum.PRS;
                 }
             }
-            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.GlobalListSortByUserType), out outBool))
+            if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.UM4_SortPosition), out outBool))
             {
                 if (outBool)
                 {

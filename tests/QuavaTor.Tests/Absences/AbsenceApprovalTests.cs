@@ -1,9 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
+using Evrolor.Common;
 using EvroLor.AbsenceManagement;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.Absences
@@ -184,6 +187,45 @@ namespace QuavaTor.Tests.Absences
             finally
             {
                 Staff.LoginAs(0);
+            }
+        }
+
+        [Fact]
+        public void AnEAUFileBooksTheSicknessTypeOfTheGlobalSettingsApproved()
+        {
+            // WndGlobaleEinstellungenPP.SaveImporteAuKrank stores the sickness type to import as;
+            // MainWindow.ImporteAU imports the chosen file (personnel number in column 3, from
+            // and to in columns 6 and 7).
+            Staff staff = Staff.NewDepartment("Versand");
+            AbsenceUser user = MitarbeiterDB.GetUser(staff.EmployeeId, false, false, false, false, true);
+            user.PersonalNumber = "eAU-4711";
+            MitarbeiterDB.SetUser(user, Staff.Password);
+            Facade.Instance.FillGlobalCache();
+            CalendarEntryType eau = new CalendarEntryType { AbsName = "Krank laut eAU", CalClass = "SICKNESS", VisibleInApp = true, IsAbsence = true, prioritaet = 5 };
+            eau.ID = Facade.Instance.SetCalendarEntryType(eau);
+            string einstellung = UM4GlobaleEinstellung.IMPORT_AU_KRANK.Description();
+            string vorher = Facade.Instance.GetGlobalParameter(einstellung, true);
+            string datei = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllLines(datei, new[]
+            {
+                "Kasse;Eingang;Name;Personalnummer;Vorname;Art;AU seit;AU bis",
+                "AOK;2032-03-01;Kraft;eAU-4711;Test;Erstbescheinigung;2032-03-01;2032-03-03"
+            });
+            try
+            {
+                Facade.Instance.SetGlobalParameter(einstellung, eau.ID + string.Empty);
+                StringHashMap result = Facade.Instance.ImporteAU(datei, "de-DE");
+
+                Assert.True(File.Exists((string)result.Value("excel")));
+                CalendarEntry krank = Facade.Instance.GetCalendarEntriesOfUser(staff.EmployeeId, new DateTime(2032, 3, 1), new DateTime(2032, 3, 3)).Single();
+                Assert.Equal(eau.ID, krank.Type.ID);
+                Assert.Equal("APPROVAL", krank.ActualStatus);
+            }
+            finally
+            {
+                Facade.Instance.SetGlobalParameter(einstellung, vorher ?? "");
+                Facade.Instance.DeleteCalendarEntryType(eau.ID);
+                File.Delete(datei);
             }
         }
     }

@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using EvroLor.AbsenceManagement;
 using EvroLor.Utils;
 using Evrolor.CommonDatabase;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.Absences
@@ -89,6 +91,26 @@ namespace QuavaTor.Tests.Absences
             MitarbeiterDB.RecalculateAllCarriedLeave(2035, true);
             Assert.Equal(20m, Account(staff.EmployeeId, 2035, AbsenceManagementUtil.EndOfYear(2035)).CarriedLeave);
             Assert.False(MitarbeiterDB.IstUebertragswertDesVorjahresManuelModifiziert(staff.EmployeeId, 2035));
+        }
+
+        [Fact]
+        public void TheAnnualLeaveWrittenToTheTextFileIsSetBackFromIt()
+        {
+            // MainWindow.Window_PreviewKeyDown: Shift+F8 writes the annual leave of every employee
+            // and year to a text file (CopyJahresUrlaubDatenToTxt), Shift+F9 sets it back from
+            // there and deletes the file (RestoreyJahresUrlaubDatenFromTxt).
+            Staff staff = Staff.NewDepartment("Sicherung");
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2036, 27m, true));
+            Facade.Instance.FillGlobalCache();
+            string datei = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", "UrlaubsDaten.txt");
+
+            Facade.Instance.CopyJahresUrlaubDatenToTxt();
+            Assert.Contains(staff.EmployeeId + ";2036;27", File.ReadAllText(datei));
+            Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2036, 5m, true));
+            Facade.Instance.RestoreyJahresUrlaubDatenFromTxt();
+
+            Assert.Equal(27m, Account(staff.EmployeeId, 2036, AbsenceManagementUtil.EndOfYear(2036)).AnnualLeave);
+            Assert.False(File.Exists(datei));
         }
     }
 }

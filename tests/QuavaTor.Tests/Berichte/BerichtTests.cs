@@ -173,6 +173,32 @@ namespace QuavaTor.Tests.Berichte
         }
 
         [Fact]
+        public void AReportKeptUnderMyReportsIsListedOpenedAndDeleted()
+        {
+            // BerichtOptionen.SaveReportToSQL after the PDF is rendered, then WndBerichte: the tab
+            // of my reports (GetLargeDataMetaDaten), a double click (GetLargeData), the delete button.
+            ulong ich = Facade.Instance.GetLoggedUser().ID;
+            byte[] pdf = System.Text.Encoding.ASCII.GetBytes("%PDF-1.7 Abwesenheitsverlauf");
+            LargeData data = new LargeData
+            {
+                BerichtTyp = (int)BerichtTyp.ABWESENHEITVERLAUFPDF,
+                name = "Abwesenheitsverlauf_2031_6_3_9_7_5.pdf",
+                data = pdf,
+                OwnerId = ich,
+                ContextTyp = BericteContextTyp.UmB,
+                FileTyp = BerichteFileTyp.PDF
+            };
+            data.dataId = Facade.Instance.LargeDataHinzufiagen(data);
+
+            LargeData gelistet = Facade.Instance.GetLargeDataMetaDaten(ich, BericteContextTyp.UmB).Single(d => d.dataId == data.dataId);
+            Assert.Equal("Abwesenheitsverlauf_2031_6_3_9_7_5.pdf", gelistet.name);
+            Assert.Equal(BerichteFileTyp.PDF, gelistet.FileTyp);
+            Assert.Equal(pdf, Facade.Instance.GetLargeData(gelistet.dataId));
+            Assert.True(Facade.Instance.DeleteLargeData(gelistet.dataId));
+            Assert.DoesNotContain(Facade.Instance.GetLargeDataMetaDaten(ich, BericteContextTyp.UmB), d => d.dataId == data.dataId);
+        }
+
+        [Fact]
         public void AReportKindWithoutAReportMethodGivesAnEmptyResult()
         {
             StringHashMap parameter = new StringHashMap();

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
 using EvroLor.Utils.Data.DAL;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests
@@ -29,6 +32,22 @@ namespace QuavaTor.Tests
             {
                 Contect.ConnectionString = saved;
             }
+        }
+
+        [Fact]
+        public void TheLogWindowShowsTheNewEntriesAndAllOfTheChosenJob()
+        {
+            // WndProtokoll.RefreshLogsInMonitoring: the entries since the last refresh of every
+            // kind (GetLogs), or all entries of the job chosen in the report planning (GetLogsFromJob).
+            DateTimeOffset seit = DateTimeOffset.Now.AddSeconds(-2);
+            string marker = "Protokoll " + Guid.NewGuid();
+            AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.SyncService, 1, 100, marker + " Dienst", "", 0);
+            AppLogManager.AddLog(LogErrorTyp.Warning, LogAppModul.SyncService, 1, 100, marker + " Auftrag", "", 4711);
+
+            List<LogData> neu = Facade.Instance.GetLogs(seit, errorShov: true, infoShov: true, important: true);
+            Assert.Contains(neu, l => l.Message == marker + " Dienst");
+            Assert.Contains(neu, l => l.Message == marker + " Auftrag" && l.JobId == 4711);
+            Assert.Equal(new[] { marker + " Auftrag" }, Facade.Instance.GetLogsFromJob(4711).Select(l => l.Message).Where(m => m.StartsWith(marker)));
         }
     }
 }

@@ -44,5 +44,24 @@ namespace QuavaTor.Tests.SyncService
             Assert.True(stamp.IstStart);
             Assert.False(ServiceHost.Queued(SyncServiceJobs.FingerPeriod, "FingerJob"));
         }
+
+        [Fact]
+        public void EmployeesAddedToAFingerReaderAreKeptForItUntilRemoved()
+        {
+            // TabSyncServicesEinstellungen, the employees of the chosen reader: those added are
+            // saved for it (SaveFingerPersonToSQL), the list is read again
+            // (GetUsersOfDeficeFromSQL), one taken off is deleted (DeleteFingerPersonToSQL).
+            Facade.Instance.ConnectFingerReader(new FingerReader { IPAddress = "terminal-buero", MachineId = 9, Name = "Buero" });
+            ulong erste = Staff.NewUser("Fingerbuero", 0, 0);
+            ulong zweite = Staff.NewUser("Fingerempfang", 0, 0);
+            foreach (ulong id in new[] { erste, zweite })
+            {
+                Facade.Instance.SaveFingerPersonToSQL(9, new FingerPerson(id) { mitarbeiter = Facade.Instance.GetMitarbeiter(id, false) });
+            }
+            Assert.Equal(new[] { erste, zweite }, Facade.Instance.GetFingerPersonOfDevice(9).Select(p => (ulong)BitConverter.ToInt64(p.EmployeeId, 0)).OrderBy(i => i));
+
+            Facade.Instance.DeleteFingerPersonToSQL(9, erste);
+            Assert.Equal(new[] { zweite }, Facade.Instance.GetFingerPersonOfDevice(9).Select(p => (ulong)BitConverter.ToInt64(p.EmployeeId, 0)));
+        }
     }
 }

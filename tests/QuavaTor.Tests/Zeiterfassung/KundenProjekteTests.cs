@@ -43,6 +43,28 @@ namespace QuavaTor.Tests.Zeiterfassung
         }
 
         [Fact]
+        public void AnActivityTypeMadeAndRenamedInItsDialogIsAssignedToAProjectAndAnEmployee()
+        {
+            // wndTypen.btnApply_Click (new, then edit), then ucSettingsZuweisung.CheckBox_Click
+            // (ProjekteType, MitarbeiterTyp): the assignments take bare ids.
+            Mitarbeiter ma = NeuerMitarbeiter("Typzuweisung");
+            int projektId = Ze.InsertTimeProject(new TimeTableProject { Name = "Messebau", IsEnabled = true, IsVisible = true, IsCustom = true });
+            TimeTableType typ = new TimeTableType { Name = "Montage", IsAbsence = false, IsOutOfOffice = true, IsEnabled = true, IsVisible = true, IsCustom = true, SendMail = false, SyncExchange = false };
+            int typId = Ze.InsertTimeType(typ);
+            Ze.UpdateTimeType(new TimeTableType { ID = typId, Name = "Endmontage", IsAbsence = false, IsOutOfOffice = true, IsEnabled = true, IsVisible = true, IsCustom = true, SendMail = false, SyncExchange = false });
+            Ze.UpdateTimeProject(new TimeTableProject { ID = projektId, Name = "Messebau Halle 5", IsEnabled = true, IsVisible = true, IsCustom = true });
+
+            Assert.True(Ze.TypenProjektZuordnen(new Projekt { Id = projektId }, new List<Artikel> { new Artikel { ID = typId } }));
+            Assert.True(Ze.TypenMitarbeiterZuordnen(new Mitarbeiter { ID = ma.ID }, new List<Artikel> { new Artikel { ID = typId } }));
+
+            Assert.Equal("Endmontage", Ze.GetTimeTypes().Single(t => t.ID == typId).Name);
+            Assert.Equal("Messebau Halle 5", Ze.GetTimeProjects().Single(p => p.ID == projektId).Name);
+            Assert.Equal(new[] { typId }, Ze.ErmittleProjekteZugeordneteType(new Projekt { Id = projektId }).Select(a => a.ID));
+            Assert.Contains(Ze.ErmittleMitarbeiterZugeordneteTypen(ma), a => a.ID == typId);
+            Assert.Equal(new[] { projektId }, Ze.ErmittleTypeZugeordneteProjekte(new Artikel { ID = typId }).Select(p => p.Id));
+        }
+
+        [Fact]
         public void AProjectTimeWasBookedOnIsNotDeleted()
         {
             Mitarbeiter ma = NeuerMitarbeiter("Loeschen");

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Evrolor.Zeiterfassung.Data;
 using EvroLor.Utils;
+using QuavaTor.Businnes;
 using Xunit;
 using static QuavaTor.Tests.Zeiterfassung.ZeTestDaten;
 
@@ -34,6 +36,32 @@ namespace QuavaTor.Tests.Zeiterfassung
             Assert.NotNull(werte.AbgeschlossenAm);
             Assert.Equal("April geprüft", werte.Kommentar);
             Assert.Throws<Evrolor.Zeiterfassung.Data.Exceptions.ApplicationException>(() => Ze.MonatsabschlussSpeichern(ma, april, null, "", null));
+        }
+
+        [Fact]
+        public void TheClosingWindowClosesTheFirstMonthOfAnEmployeeFromItsRow()
+        {
+            // wndMonatAbschluss: the unit's rows (GetMitarbeiterAbschluss), their values
+            // (Abschlusspdate), then lstUserList_Abschliessen_Click: KannSchliessen and
+            // MonatsabschlussSpeichern of the row.
+            // No target time, so the days without bookings are no booking errors.
+            Mitarbeiter ma = NeuerMitarbeiter("Abschlusszeile", 0);
+            DateTime januar = new DateTime(2023, 1, 1);
+            Buche(ma, new DateTime(2023, 1, 10, 8, 0, 0), true);
+            Buche(ma, new DateTime(2023, 1, 10, 16, 0, 0), false);
+            // The rows come from the employee cache the main window fills after the login.
+            Facade.Instance.FillGlobalCache();
+
+            MitarbeiterAbschluss zeile = Facade.Instance.GetMitarbeiterAbschluss(ma.OrgUnit.ID, januar, false).Single(m => m.ID == ma.ID);
+            Facade.Instance.Abschlusspdate(zeile, januar);
+            Assert.True(zeile.KanAbschlissen);
+            Assert.True(Facade.Instance.KannSchliessen(zeile, januar));
+            Assert.True(Facade.Instance.MonatsabschlussSpeichern(zeile));
+
+            Facade.Instance.Abschlusspdate(zeile, januar);
+            Assert.True(zeile.IstMonatAbgeschlossen);
+            Assert.False(zeile.KanAbschlissen);
+            Assert.True(Ze.IsMonatAbgeschlossen(ma.ID, januar));
         }
 
         [Fact]
