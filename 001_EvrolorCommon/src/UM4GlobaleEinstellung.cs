@@ -251,7 +251,9 @@ namespace Evrolor.Common
         UmEintrageAllDayZeitVon,
         UmEintrageMorningZeitBis,
         UmEintrageMorningZeitVon,
+        [Description("SCHICHT_FEIERTAGE_BACKGROUND_COLOR")]
         UmFeiertageFarbe,
+        [Description("SCHICHT_FEIERTAGE_KURZBEZEICHNUNG")]
         UmFeiertageKurzbezeichnung,
         UmFeiertageZeitBis,
         UmFeiertageZeitVon,

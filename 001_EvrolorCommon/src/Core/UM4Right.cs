@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Evrolor.Common.Core
 {
     /// <summary>
@@ -47,6 +49,7 @@ namespace Evrolor.Common.Core
         ZE_Edit_Overtime_Entrys_From_Organizations,
         ZE_Edit_Own_Overtime_Entrys,
         ZE_VIEW_ALLSTAFF_ADMINISTRATE_ORGUNIT,
+        [Description("UM_DATEBARS_ADMINISTRATION")]
         notvailableRights
     }
 }

@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using Evrolor.Common.Core.Serie;
 using EvroLor.AbsenceManagement;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
+using QuavaTor.Businnes;
+using QuavaTor.Businnes.Service;
 using Xunit;
 
 namespace QuavaTor.Tests.Absences
@@ -54,6 +59,122 @@ namespace QuavaTor.Tests.Absences
             }
             finally
             {
+                Staff.LoginAs(0);
+            }
+        }
+
+        [Fact]
+        public void TheEntryDialogWritesANewApplicationThroughTheFacade()
+        {
+            Staff staff = Staff.NewDepartment("Poststelle");
+            try
+            {
+                // WndCalendarEntry: LoadStatuses, createUsersCalendarEntryList, SaveCalendarEntry.
+                Staff.LoginAs(staff.EmployeeId);
+                AbsenceUser user = Facade.Instance.GetUser(staff.EmployeeId, false, false, false, false, true);
+                CalendarEntry ce = new CalendarEntry(new DateTime(2030, 11, 4), new DateTime(2030, 11, 6))
+                {
+                    User = user,
+                    UserID = user.ID,
+                    Type = Staff.TypeOfClass(Leave),
+                    EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY")
+                };
+                string message = "";
+                Assert.True(Facade.Instance.CheckCalendarEntryAction(ce, "APPLICATION", ref message, false), message);
+                Assert.Equal(EntryCreationWarningLevel.OK, Facade.Instance.TestForDeputyCollisions(ce, user));
+                ce.ID = Facade.Instance.SetCalendarEntry(ce, "CREATE", ref message, true, false, "", null, false);
+                Thread.Sleep(20);
+                Assert.Equal(ce.ID, Facade.Instance.SetCalendarEntry(ce, "APPLICATION", ref message, true, false, "", new Dictionary<CustomField, string>(), false));
+
+                CalendarEntry read = Facade.Instance.GetCalendarEntryByID(ce.ID);
+                Assert.Equal("APPLICATION", read.ActualStatus);
+                Assert.Equal(3m, read.TotalLengthInWorkDays);
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+        }
+
+        [Fact]
+        public void ASeriesFromTheSeriesDialogIsWrittenAsOneEntryPerDate()
+        {
+            Staff staff = Staff.NewDepartment("Schulung");
+            // WndSerialEntries.btnOK_Click: three Mondays from 7 January 2030.
+            CalendarEntrySeriaDefinition serial = new CalendarEntrySeriaDefinition
+            {
+                SerienMuster = SerienMusterEnum.WEEK,
+                EndDateTypCalculate = EndDateTypCalculateEnum.CountRepeats,
+                StartDate = new DateTime(2030, 1, 7),
+                Repeats = 3,
+                NumEveryXWeek = 1,
+                EntryLength = 1,
+                DayList = new List<DayOfWeek> { DayOfWeek.Monday }
+            };
+            Facade.Instance.CreateSerials(ref serial);
+            Assert.Equal(new[] { new DateTime(2030, 1, 7), new DateTime(2030, 1, 14), new DateTime(2030, 1, 21) }, serial.Dates.ToArray());
+
+            // WndCalendarEntry.SaveCalendarEntry, series branch.
+            AbsenceUser user = Facade.Instance.GetUser(staff.EmployeeId, false, false, false, false, true);
+            serial.ID = Facade.Instance.SetSerialCalendarEntry(serial);
+            foreach (DateTime day in serial.Dates)
+            {
+                CalendarEntry ce = new CalendarEntry(day, day.AddDays(serial.EntryLength - 1))
+                {
+                    User = user,
+                    UserID = user.ID,
+                    Type = Staff.TypeOfClass(Leave),
+                    EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY"),
+                    SerialID = serial.ID
+                };
+                string message = "";
+                ce.ID = Facade.Instance.SetCalendarEntry(ce, "CREATE", ref message, true, false, "", null, false);
+                Thread.Sleep(20);
+                Facade.Instance.SetCalendarEntry(ce, "APPROVAL", ref message, true, false, "", null, false);
+                Facade.Instance.SetCalendarEntrySerialID(ce, serial.ID);
+            }
+
+            List<CalendarEntry> series = Facade.Instance.GetCalendarEntrysInySerial(serial.ID);
+            Assert.Equal(serial.Dates, series.Select(e => e.EntryStart.Date).OrderBy(d => d));
+            Assert.All(series, e => Assert.Equal("APPROVAL", e.ActualStatus));
+        }
+
+        [Fact]
+        public void ALeaderApprovesByTheMailLinkAndRejectsTheLaterCancelRequest()
+        {
+            Staff staff = Staff.NewDepartment("Pforte");
+            try
+            {
+                Staff.LoginAs(staff.EmployeeId);
+                ulong id = Staff.Book(staff.EmployeeId, Leave, new DateTime(2030, 12, 2), new DateTime(2030, 12, 3), "APPLICATION");
+
+                // App.OnStartup with um://ENTRYID=..&ACTION=APPROVAL, then MainWindow.CheckRunningCmdParas.
+                Staff.LoginAs(staff.LeaderId);
+                CommandParameterService.Init(new[] { "um://entryid=" + id + "&action=approval" });
+                CommandParameterService.absenceManager = Facade.Instance.um.am;
+                Assert.Equal(ButtonTypeEnum.YESNO, CommandParameterService.CheckCalendarEntry().ButtonType);
+                Thread.Sleep(20);
+                Assert.True(CommandParameterService.SetCalendarEntry());
+                Assert.Equal("APPROVAL", Facade.Instance.GetCalendarEntryByID(id).ActualStatus);
+
+                // MasterTabUM.CancelEntry_2 by the employee, ToDisapproveEntry by the leader.
+                Staff.LoginAs(staff.EmployeeId);
+                string error = "";
+                Thread.Sleep(20);
+                Assert.Equal(id, Facade.Instance.SetCalendarEntry(Facade.Instance.GetCalendarEntryByID(id), CalendarEntryChangeTypes.CANCELAPPLICATION, ref error, isAlwaysAllowed: false, sendMails: true));
+                Staff.LoginAs(staff.LeaderId);
+                CalendarEntry entry = Facade.Instance.GetCalendarEntryByID(id);
+                Assert.Equal("CANCELAPPLICATION", entry.ActualStatus);
+                Thread.Sleep(20);
+                Assert.Equal(id, Facade.Instance.SetCalendarEntryToPreviousStatus(entry, ref error));
+
+                CalendarEntry read = Facade.Instance.GetCalendarEntryByID(id);
+                Assert.Equal("APPROVAL", read.ActualStatus);
+                Assert.False(read.IsDeleted);
+            }
+            finally
+            {
+                CommandParameterService.CalendarEntryId = 0;
                 Staff.LoginAs(0);
             }
         }

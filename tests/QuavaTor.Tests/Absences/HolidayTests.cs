@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Evrolor.Common.Core;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
@@ -73,6 +74,28 @@ namespace QuavaTor.Tests.Absences
 
             Assert.DoesNotContain(MitarbeiterDB.GetHolidays(), l => l.DateListID == country.DateListID || l.DateListID == region.DateListID);
             Assert.DoesNotContain(DateListDB.ErmittleAlleCalendarDate(), d => d.ID == holiday);
+        }
+
+        [Fact]
+        public void ADateBarIsSavedAssignedToAUnitAndDeleted()
+        {
+            Staff staff = Staff.NewDepartment("Messe");
+            // WndCalendarDateRange and WndTerminleistenBearbeiten.btnSpeichern_Click: two days.
+            Datelist messe = new Datelist(0, "Messe", DateListType.UserDefined);
+            messe.Dates.Add(new CalendarDate { Name = "Aufbau", DateValue = new DateTime(2030, 9, 16), CalendarDateType = DateListEntryType.FIXED_DATE });
+            messe.Dates.Add(new CalendarDate { Name = "Aufbau", DateValue = new DateTime(2030, 9, 17), CalendarDateType = DateListEntryType.FIXED_DATE });
+
+            // WndTerminLeisten.Save, which the logged user's date bar right lets through.
+            Assert.True(Facade.Instance.GetLoggedUser().HasAuthorisation(UM4Right.notvailableRights.Description()));
+            messe.DateListID = Facade.Instance.SetDateList(messe);
+            Facade.Instance.ClearOrganisationalUnitDateLists(staff.UnitId);
+            Facade.Instance.SetDateListToOrganisationalUnit(staff.UnitId, messe);
+
+            Assert.Equal(2, Facade.Instance.GetUserDefinedDateLists().Single(l => l.DateListID == messe.DateListID).Dates.Count);
+            Assert.Equal(new[] { messe.DateListID }, Facade.Instance.GetUserDefinedDateListsOfOrganisationalUnit(staff.UnitId).Select(l => l.DateListID).ToArray());
+
+            Assert.True(Facade.Instance.DeleteDateList(messe));
+            Assert.DoesNotContain(Facade.Instance.GetUserDefinedDateLists(), l => l.DateListID == messe.DateListID);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using EvroLor.AbsenceManagement;
 using EvroLor.Utils;
 using Evrolor.CommonDatabase;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.Absences
@@ -89,6 +90,35 @@ namespace QuavaTor.Tests.Absences
             MitarbeiterDB.RecalculateAllCarriedLeave(2035, true);
             Assert.Equal(20m, Account(staff.EmployeeId, 2035, AbsenceManagementUtil.EndOfYear(2035)).CarriedLeave);
             Assert.False(MitarbeiterDB.IstUebertragswertDesVorjahresManuelModifiziert(staff.EmployeeId, 2035));
+        }
+
+        [Fact]
+        public void TheVacationAccountWindowSavesCarriedLeaveExpiryAndExtraLeave()
+        {
+            Staff staff = Staff.NewDepartment("Lohnbuero");
+            ulong id = staff.EmployeeId;
+            Assert.True(Facade.Instance.SetAnnualLeave(id, 2039, 30m, true));
+            Assert.True(Facade.Instance.SetAnnualLeave(id, 2040, 30m, true));
+
+            // WndMitarbeiterInformationen: loaded, then btnSpeichern_Click with a carried leave of
+            // its own, an expiry date and extra leave.
+            Facade.Instance.EnsureVacationYearForUser(id, 2039);
+            VacationYearStatistics stats = Facade.Instance.GetVacationYearStatisticsForUserWithIDAddMissing(id, 2039);
+            stats.CarriedLeave = 4m;
+            stats.CarriedLeaveCache = 4m;
+            stats.CarriedLeaveIsModified = true;
+            stats.Zusatzurlaub = 2m;
+            Facade.Instance.SaveVacationYearStatistics(stats, true);
+            Assert.True(Facade.Instance.SetAnnualLeaveExpiration(id, 2040, new DateTime(2040, 3, 31)));
+            Facade.Instance.UpdateCarriedLeaveForUser(id, 2040);
+            Assert.True(Facade.Instance.SetZusatzurlaub(id, 2039, 2m));
+
+            VacationYearStatistics read = Account(id, 2039, AbsenceManagementUtil.EndOfYear(2039));
+            Assert.Equal(4m, read.CarriedLeave);
+            Assert.Equal(2m, read.Zusatzurlaub);
+            Assert.Equal(36m, read.LeaveRemaining);
+            Assert.Equal(36m, Account(id, 2040, AbsenceManagementUtil.EndOfYear(2040)).CarriedLeave);
+            Assert.True(MitarbeiterDB.IsManualVacationExpiryDate(id, 2040));
         }
     }
 }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Evrolor.Common;
 using Evrolor.Common.Core;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using Evrolor.Zeiterfassung.Data;
+using EvroLor.Utils;
 using QuavaTor.Businnes;
 using QuavaTor.Tests.UserManagement;
 using Xunit;
@@ -104,6 +106,18 @@ namespace QuavaTor.Tests.Schichten
             Assert.True(Facade.Instance.IstSchichtGueltigAmTag(schicht, new DateTime(2024, 3, 13)));
             Assert.False(Facade.Instance.IstSchichtGueltigAmTag(schicht, new DateTime(2024, 4, 20)));
             Assert.DoesNotContain(Facade.Instance.ErmittleNichtZugeordneteZeitprofile(gruppeId), z => z.ZeitprofilId == zp.ZeitprofilId);
+        }
+
+        [Fact]
+        public void TheHolidayColourAndLabelOfTheShiftSettingsTabAreReadBack()
+        {
+            // TabZEEinstellungen.SpeichernEeinstellungen, then TabZEEinstellungenLoaded.
+            Facade f = Facade.Instance;
+            Assert.True(f.SetGlobalParameter("SCHICHT_FEIERTAGE_BACKGROUND_COLOR", System.Drawing.Color.FromArgb(255, 255, 250, 146).ToArgb().ToString()));
+            Assert.True(f.SetGlobalParameter("SCHICHT_FEIERTAGE_KURZBEZEICHNUNG", "Fe"));
+
+            Assert.Equal("-1390", f.GetGlobalParameter(UM4GlobaleEinstellung.UmFeiertageFarbe.Description(), true));
+            Assert.Equal("Fe", f.GetGlobalParameter(UM4GlobaleEinstellung.UmFeiertageKurzbezeichnung.Description(), true));
         }
     }
 }

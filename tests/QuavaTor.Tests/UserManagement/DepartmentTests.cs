@@ -5,6 +5,7 @@ using EvroLor.AbsenceManagement;
 using EvroLor.CommonDatabase;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.UserManagement
@@ -89,6 +90,22 @@ namespace QuavaTor.Tests.UserManagement
 
             Assert.Equal(second, MitarbeiterDB.GetUser(user).OrgUnit.ID);
             Assert.Equal(new[] { second }, MitarbeiterDB.GetOrganisationalUnitListOfUser(user).Select(u => u.ID).ToArray());
+        }
+
+        [Fact]
+        public void ANotificationRuleSavedWithTheUnitIsListedWithTheOtherEventsOff()
+        {
+            int unitId = NewUnit("Empfang", 0);
+            ulong user = NewUser("Benachrichtigt");
+            CalendarEntryType leave = CalendarEntryDB.GetCalendarEntryTypes().First(t => t.CalClass == "LEAVESUB_ABSENCE" && !t.IsDeleted);
+
+            // WndAbteilung.SaveAbteilung writes each rule of WndExtendedNotificationRules.
+            Assert.True(Facade.Instance.SetExtendedNotification(user, unitId, leave, "APPLICATION", true));
+
+            // WndAbteilung loads the rules grouped per user, every type and status present.
+            var rules = Facade.Instance.GetExtendedNotificationList(unitId).Single(r => r.userID == user);
+            Assert.True(rules.notifications.Single(n => n.Type.ID == leave.ID && n.Status == "APPLICATION").SendMail);
+            Assert.False(rules.notifications.Single(n => n.Type.ID == leave.ID && n.Status == "APPROVAL").SendMail);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
+using Evrolor.Common;
 using Evrolor.CommonDatabase;
 using EvroLor.AbsenceManagement;
 using EvroLor.CommonDatabase;
@@ -56,6 +58,31 @@ namespace QuavaTor.Tests.UserManagement
         }
 
         [Fact]
+        public void ANewEmployeeIsSavedInTheDialogsUnitAndGetsAnAliasInAnother()
+        {
+            Facade f = Facade.Instance;
+            int unitId = f.SetOrganisationalUnit(new AbsenceOrganisationalUnit { ID = -1, Name = "Zentrale", Parent = f.GetAbteilung(0), ForeColor = System.Drawing.Color.Black, BackColor = System.Drawing.Color.White });
+            int other = f.SetOrganisationalUnit(new AbsenceOrganisationalUnit { ID = -1, Name = "Aussenstelle", Parent = f.GetAbteilung(0), ForeColor = System.Drawing.Color.Black, BackColor = System.Drawing.Color.White });
+
+            // WndMitarbeiter.Speichern for a new employee of the unit.
+            ulong id = f.AddEmtyUser("Neumann", "Nina");
+            Assert.True(f.SetUserOrganisationalUnit(id, unitId, EvroLor.UserManagement.UnitUserType.User, 0, 0, false));
+            AbsenceUser user = f.GetUser(id, false, false, false, false, true);
+            Assert.Equal(unitId, user.OrgUnit.ID);
+            user.LoginName = "nneumann";
+            Assert.Equal(id, f.SetUser(user, "pw"));
+            Assert.True(f.SaveISOCardId(id, 4711));
+            Assert.Equal(4711, f.GetISOCardId(id));
+
+            // MainWindow.toolsControlListUnit_IsSelectedUnit (the cache filled at login): the employee
+            // as an alias in another unit.
+            f.FillGlobalCache();
+            Assert.True(f.SetUserOrganisationalUnit(id, other, EvroLor.UserManagement.UnitUserType.Flexible, 0, 0, true));
+            Assert.Equal(unitId, f.GetUser(id, false, false, false, false, true).OrgUnit.ID);
+            Assert.Contains(f.GetUserListOnlyInOrgUnitWithAlias(f.GetAbteilung(other)), u => u.ID == id);
+        }
+
+        [Fact]
         public void SavingWithoutPasswordKeepsTheStoredOneAndAnUnknownUserIsNotSaved()
         {
             ulong id = Employees.Create("Keller", "alt");
@@ -95,6 +122,29 @@ namespace QuavaTor.Tests.UserManagement
             Assert.Equal(new[] { WorkWeekDay.Mittwoch }, days.Select(d => d.WeekDay).ToArray());
             Assert.Equal(240, days[0].WorkTime);
             Assert.False(Am.IstHistorischeArbeitszeitAktiv(id));
+        }
+
+        [Fact]
+        public void SwitchedToHistoricDefinitionsTheWeekIsKeptAndALaterDefinitionAdded()
+        {
+            Facade f = Facade.Instance;
+            ulong id = Employees.Create("Historie");
+            AbsenceUser user = f.GetUser(id, false, false, false, false, true);
+            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Montag, 480) };
+            Assert.True(f.SetUserWorkDays(user));
+
+            // TabBenutzerInformation.chkErwTagesdefinitionenAktiv_Click (the cache filled at login),
+            // then WndMitarbeiter.Speichern (SetUserWorkDays with historic definitions).
+            f.FillGlobalCache();
+            Assert.True(f.IsHistorischeArbeitszeitenModulAktiviert());
+            f.CloneWorkDaysToHistArbeitszeitDef(id);
+            ObservableCollection<ArbeitszeitDefinition> montag = f.GetPartTimesForOneDay(id, WorkWeekDay.Montag);
+            montag.Add(new ArbeitszeitDefinition { ValidFrom = new DateTime(2025, 1, 1), WorkTime = 4 });
+            f.SetUserSettings(id, UserSettingsEnum.HISTORISCHE_ARBEITSZEITDEFINITIONEN.ToString(), "1");
+            f.SaveUserPartWorkDays(montag, id, WorkWeekDay.Montag);
+
+            Assert.True(f.IstHistorischeArbeitszeitAktiv(id));
+            Assert.Equal(new double[] { 8, 4 }, f.GetPartTimesForOneDay(id, WorkWeekDay.Montag).OrderBy(d => d.ValidFrom).Select(d => d.WorkTime).ToArray());
         }
 
         [Fact]

@@ -596,12 +596,14 @@ namespace EvroLor.AbsenceManagement
         }
 
         /// <summary>
-        /// The type a membership is stored with (the same mapping as AbteilungDB).
+        /// The type a membership is stored with (the same mapping as AbteilungDB; the main
+        /// window adds an alias as Flexible).
         /// </summary>
         private static string ToUnitUserTypeId(UnitUserType type)
         {
             switch (type)
             {
+                case UnitUserType.Flexible:
                 case UnitUserType.ALIAS:
                     return "ALIAS";
                 case UnitUserType.CONTROL:
