@@ -1,5 +1,3 @@
-using System.ComponentModel;
-
 namespace Evrolor.Common.Core
 {
     /// <summary>
@@ -49,7 +47,6 @@ namespace Evrolor.Common.Core
         ZE_Edit_Overtime_Entrys_From_Organizations,
         ZE_Edit_Own_Overtime_Entrys,
         ZE_VIEW_ALLSTAFF_ADMINISTRATE_ORGUNIT,
-        [Description("UM_DATEBARS_ADMINISTRATION")]
         notvailableRights
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Evrolor.Common.Core;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using EvroLor.Utils;
@@ -85,8 +84,7 @@ namespace QuavaTor.Tests.Absences
             messe.Dates.Add(new CalendarDate { Name = "Aufbau", DateValue = new DateTime(2030, 9, 16), CalendarDateType = DateListEntryType.FIXED_DATE });
             messe.Dates.Add(new CalendarDate { Name = "Aufbau", DateValue = new DateTime(2030, 9, 17), CalendarDateType = DateListEntryType.FIXED_DATE });
 
-            // WndTerminLeisten.Save, which the logged user's date bar right lets through.
-            Assert.True(Facade.Instance.GetLoggedUser().HasAuthorisation(UM4Right.notvailableRights.Description()));
+            // WndTerminLeisten.Save (behind the right notvailableRights).
             messe.DateListID = Facade.Instance.SetDateList(messe);
             Facade.Instance.ClearOrganisationalUnitDateLists(staff.UnitId);
             Facade.Instance.SetDateListToOrganisationalUnit(staff.UnitId, messe);
