@@ -61,11 +61,16 @@ namespace QuavaTor.Tests.Absences
         /// </summary>
         public static ulong Book(ulong userId, string calClass, DateTime start, DateTime end, string status)
         {
+            return Book(userId, TypeOfClass(calClass), start, end, status);
+        }
+
+        public static ulong Book(ulong userId, CalendarEntryType type, DateTime start, DateTime end, string status)
+        {
             CalendarEntry entry = new CalendarEntry
             {
                 User = MitarbeiterDB.GetUser(userId),
                 UserID = userId,
-                Type = TypeOfClass(calClass),
+                Type = type,
                 EntryStart = start,
                 EntryEnd = end,
                 EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY")

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Evrolor.CommonDatabase;
-using EvroLor.CommonDatabase;
 using EvroLor.Utils;
 using EvroLor.Utils.SyncService;
 using Microsoft.Exchange.WebServices.Data;
@@ -45,23 +43,11 @@ namespace QuavaTor.Tests.SyncService
             try
             {
                 Staff.LoginAs(staff.EmployeeId);
-                CalendarEntry entry = new CalendarEntry
-                {
-                    User = MitarbeiterDB.GetUser(staff.EmployeeId),
-                    UserID = staff.EmployeeId,
-                    Type = type,
-                    EntryStart = start,
-                    EntryEnd = end,
-                    EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY")
-                };
+                ulong id = Staff.Book(staff.EmployeeId, type, start, end, "APPLICATION");
                 string message = "";
-                entry.ID = CalendarEntryDB.SetCalendarEntry(entry, "CREATE", ref message, true, false, "", null);
-                Assert.True(entry.ID > 0, message);
-                System.Threading.Thread.Sleep(20);
-                Assert.Equal(entry.ID, CalendarEntryDB.SetCalendarEntry(entry, "APPLICATION", ref message, true, false, "", null));
                 Staff.LoginAs(staff.LeaderId);
-                Assert.Equal(entry.ID, Staff.Decide(entry.ID, "APPROVAL", ref message));
-                return entry.ID;
+                Assert.Equal(id, Staff.Decide(id, "APPROVAL", ref message));
+                return id;
             }
             finally
             {
