@@ -555,7 +555,7 @@ namespace QuavaTor
         private void Calendar_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
             Calendar kalender = sender as Calendar;
-            if (kalender != null && kalender.DisplayDateStart.HasValue)
+            if (kalender != null)
             {
                 WochentageMarkieren(kalender);
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Security.Principal;
 using System.Windows;
 using System.Windows.Controls;
 using Evrolor.Common;
@@ -136,23 +135,6 @@ namespace QuavaTor
         {
             LoadUser(userId);
             SetTabsForSavedUser(true);
-        }
-
-        /// <summary>
-        /// The account name of a Windows SID ("DOMAIN\user"), or the SID itself when it cannot be
-        /// resolved.
-        /// </summary>
-        public string GetUserNameBySID(string sid)
-        {
-            try
-            {
-                return new SecurityIdentifier(sid).Translate(typeof(NTAccount)).Value;
-            }
-            catch (Exception ex)
-            {
-                AppLogManager.Error(ex);
-                return sid;
-            }
         }
 
         /// <summary>

@@ -290,7 +290,7 @@ namespace QuavaTor.MWTabs
             {
                 txtWindowsUser.Tag = QuavaTor.Businnes.Facade.Instance.GetUserNTSID(this.mitarbeiterWindow.SpeichernMitarbeiter.AbsUser.ID);
                 if (txtWindowsUser.Tag != null)
-                    txtWindowsUser.Text = mitarbeiterWindow.GetUserNameBySID(txtWindowsUser.Tag.ToString().Trim());
+                    txtWindowsUser.Text = GetUserNameBySID(txtWindowsUser.Tag.ToString().Trim());
 
             }
             else
