@@ -40,11 +40,6 @@ namespace Evrolor.Zeiterfassung.Database
 
         private const string SQL_UPDATE_SHADOW_SALDO = "UPDATE TimeShadowUeberstunden SET needRecalculation = 0, saldo = @SALDO, berechnetAm = @BERECHNET_AM WHERE userID = @USER_ID";
 
-
-
-
-
-
         /// <summary>
         /// The first day of the month of the date.
         /// </summary>

@@ -26,8 +26,6 @@ namespace EvroLor.Utils.Data.BL
 
         private const string SQL_SELECT_SYNC_OBJECTS = "SELECT syncTyp, subTyp, userId FROM SyncObject WHERE geaendertAm > @SEIT AND geaendertUserID <> @USER_ID";
 
-        private const string SQL_SELECT_CALENDAR_ENTRY_IDS = "SELECT calendarEntryID FROM CalendarEntry WHERE userID = @USER_ID AND entryTimeStamp > @SEIT";
-
         private const string SQL_INSERT_SYNC_JOB = "INSERT INTO SyncJobs (name, userID, status, jobTyp, contextTyp, interval, nextTermin, lastTermin, lastTerminIsOk, "
             + "fileTyp, lang, emailTemplateId, istNurEinaml, linkToJobId, erstelltUserID, erstelltAm) VALUES (@NAME, @USER_ID, @STATUS, @JOB_TYP, @CONTEXT_TYP, "
             + "@INTERVAL, @NEXT_TERMIN, @LAST_TERMIN, @LAST_TERMIN_IS_OK, @FILE_TYP, @LANG, @EMAIL_TEMPLATE_ID, @IST_NUR_EINMAL, @LINK_TO_JOB_ID, "
@@ -106,10 +104,8 @@ namespace EvroLor.Utils.Data.BL
         /// </summary>
         public static List<ulong> GetCalendarEntryId_AfterTime(ulong userId)
         {
-            SqlCommand cmd = DbBefehl.Command(SQL_SELECT_CALENDAR_ENTRY_IDS);
-            cmd.Parameters.Add("@USER_ID", SqlDbType.BigInt).Value = (long)userId;
-            cmd.Parameters.Add("@SEIT", SqlDbType.DateTime).Value = lastSyncTimeCalendarEntry.HasValue ? lastSyncTimeCalendarEntry.Value.DateTime : new DateTime(1753, 1, 1);
-            return DbBefehl.Read(cmd, "FehlerDbGetCalendarEntryId_AfterTime", r => (ulong)(long)r["calendarEntryID"]);
+            DateTime seit = lastSyncTimeCalendarEntry.HasValue ? lastSyncTimeCalendarEntry.Value.DateTime : new DateTime(1753, 1, 1);
+            return AnnualLeaveDB.GetNewCalendarEntry(userId, seit).ConvertAll(c => c.Id);
         }
 
         /// <summary>
