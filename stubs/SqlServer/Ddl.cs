@@ -54,6 +54,19 @@ namespace SqlServerStandIn
             return res;
         }
 
+        /// <summary>The position of the first top-level word of words in t[from..), or t.Count.</summary>
+        public static int FindTopLevel(List<Tok> t, int from, params string[] words)
+        {
+            int depth = 0;
+            for (int i = from; i < t.Count; i++)
+            {
+                if (t[i].K == TK.Open) depth++;
+                else if (t[i].K == TK.Close) depth--;
+                else if (depth == 0 && t[i].IsAny(words)) return i;
+            }
+            return t.Count;
+        }
+
         /// <summary>The last part of a (dotted) object name at t[i]; i moves past it.</summary>
         public static string ObjectName(List<Tok> t, ref int i)
         {

@@ -360,13 +360,7 @@ namespace SqlServerStandIn
                 if (k == 0) return null;
                 end = new[] { "VALUES", "SELECT", "DEFAULT", "WHERE", "FROM" };
             }
-            int stop = k, depth = 0;
-            for (; stop < t.Count; stop++)
-            {
-                if (t[stop].K == TK.Open) depth++;
-                else if (t[stop].K == TK.Close) depth--;
-                else if (depth == 0 && t[stop].IsAny(end)) break;
-            }
+            int stop = Ddl.FindTopLevel(t, k, end);
             var items = new List<Item>();
             foreach (var part in Ddl.Split(t, k, stop))
             {
@@ -515,14 +509,9 @@ namespace SqlServerStandIn
 
         private void AssignSelect(List<Tok> t, Scope scope)
         {
-            int k = 1, stop = 1, depth = 0;
+            int k = 1;
             if (t[k].Is("TOP")) k += t[k + 1].K == TK.Open ? Ddl.CloseOf(t, k + 1) - k + 1 : 2;
-            for (stop = k; stop < t.Count; stop++)
-            {
-                if (t[stop].K == TK.Open) depth++;
-                else if (t[stop].K == TK.Close) depth--;
-                else if (depth == 0 && t[stop].IsAny(SelectEnd)) break;
-            }
+            int stop = Ddl.FindTopLevel(t, k, SelectEnd);
             var targets = new List<Variable>();
             var select = t.GetRange(0, k);
             foreach (var item in Ddl.Split(t, k, stop))

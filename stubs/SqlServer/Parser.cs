@@ -121,13 +121,8 @@ namespace SqlServerStandIn
         private ProcDef Procedure(int k)
         {
             string name = Ddl.ObjectName(t, ref k);
-            int depth = 0, paramStart = k;
-            while (k < t.Count && !(depth == 0 && t[k].Is("AS")))
-            {
-                if (t[k].K == TK.Open) depth++;
-                else if (t[k].K == TK.Close) depth--;
-                k++;
-            }
+            int paramStart = k;
+            k = Ddl.FindTopLevel(t, k, "AS");
             if (k >= t.Count)
                 throw SqlError.Syntax("PROCEDURE");
             string pars = paramStart < k ? src.Substring(t[paramStart].Pos, t[k].Pos - t[paramStart].Pos) : "";

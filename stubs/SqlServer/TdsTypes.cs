@@ -25,7 +25,6 @@ namespace SqlServerStandIn
         }
 
         public bool IsText => Type == SqlType.NVarChar || Type == SqlType.VarChar;
-        public bool IsDate => Type == SqlType.DateTime || Type == SqlType.DateTime2 || Type == SqlType.Date;
 
         /// <summary>Parses "nvarchar(max)", "decimal(18, 2)", "bigint", ...; null for an unknown name.</summary>
         public static TypeSpec Parse(string text)

@@ -50,31 +50,6 @@ namespace SqlServerStandIn
             return Emit(t);
         }
 
-        private static int Close(List<Tok> t, int open)
-        {
-            int depth = 0;
-            for (int i = open; i < t.Count; i++)
-            {
-                if (t[i].K == TK.Open) depth++;
-                else if (t[i].K == TK.Close && --depth == 0) return i;
-            }
-            throw SqlError.Syntax("(");
-        }
-
-        /// <summary>Top-level comma positions between open and close.</summary>
-        private static List<int> Commas(List<Tok> t, int open, int close)
-        {
-            var res = new List<int>();
-            int depth = 0;
-            for (int i = open + 1; i < close; i++)
-            {
-                if (t[i].K == TK.Open) depth++;
-                else if (t[i].K == TK.Close) depth--;
-                else if (depth == 0 && t[i].K == TK.Comma) res.Add(i);
-            }
-            return res;
-        }
-
         public static string TypeText(IEnumerable<Tok> toks) => string.Concat(toks.Select(k => k.T)).ToLowerInvariant();
 
         private static void DropHints(List<Tok> t)
@@ -83,7 +58,7 @@ namespace SqlServerStandIn
             {
                 if (t[i].K != TK.Open || !(t[i + 1].K == TK.Word && Hints.Contains(t[i + 1].T)))
                     continue;
-                int c = Close(t, i);
+                int c = Ddl.CloseOf(t, i);
                 int from = i > 0 && t[i - 1].Is("WITH") ? i - 1 : i;
                 t.RemoveRange(from, c - from + 1);
                 i = from - 1;
@@ -98,7 +73,7 @@ namespace SqlServerStandIn
                 bool cast = t[i].IsAny("CAST", "TRY_CAST"), convert = t[i].IsAny("CONVERT", "TRY_CONVERT");
                 if (!(cast || convert) || t[i + 1].K != TK.Open)
                     continue;
-                int c = Close(t, i + 1);
+                int c = Ddl.CloseOf(t, i + 1);
                 List<Tok> expr, type;
                 if (cast)
                 {
@@ -115,11 +90,10 @@ namespace SqlServerStandIn
                 }
                 else
                 {
-                    var commas = Commas(t, i + 1, c);
-                    if (commas.Count == 0) throw SqlError.Syntax("CONVERT");
-                    type = t.GetRange(i + 2, commas[0] - i - 2);
-                    int end = commas.Count > 1 ? commas[1] : c;
-                    expr = t.GetRange(commas[0] + 1, end - commas[0] - 1);
+                    var parts = Ddl.Split(t, i + 2, c);
+                    if (parts.Count < 2) throw SqlError.Syntax("CONVERT");
+                    type = parts[0];
+                    expr = parts[1];
                 }
                 var repl = new List<Tok> { Word("tsql_cast"), new Tok(TK.Open, "(") };
                 repl.AddRange(expr);
@@ -146,7 +120,7 @@ namespace SqlServerStandIn
                 int end;
                 if (t[j + 1].K == TK.Open)
                 {
-                    end = Close(t, j + 1);
+                    end = Ddl.CloseOf(t, j + 1);
                     count = t.GetRange(j + 2, end - j - 2);
                 }
                 else
@@ -171,24 +145,12 @@ namespace SqlServerStandIn
         {
             if (t.Count == 0 || !t[0].IsAny("INSERT", "UPDATE", "DELETE"))
                 return;
-            int depth = 0, start = -1;
-            for (int i = 0; i < t.Count; i++)
-            {
-                if (t[i].K == TK.Open) depth++;
-                else if (t[i].K == TK.Close) depth--;
-                else if (depth == 0 && t[i].Is("OUTPUT")) { start = i; break; }
-            }
-            if (start < 0)
+            int start = Ddl.FindTopLevel(t, 0, "OUTPUT");
+            if (start == t.Count)
                 return;
-            int end = start + 1;
-            depth = 0;
-            for (; end < t.Count; end++)
-            {
-                if (t[end].K == TK.Open) depth++;
-                else if (t[end].K == TK.Close) depth--;
-                else if (depth == 0 && t[end].IsAny("VALUES", "SELECT", "DEFAULT", "WHERE", "FROM")) break;
-                else if (depth == 0 && t[end].Is("INTO")) throw new SqlError(50000, "OUTPUT ... INTO is not supported by the stand-in.");
-            }
+            int end = Ddl.FindTopLevel(t, start + 1, "VALUES", "SELECT", "DEFAULT", "WHERE", "FROM", "INTO");
+            if (end < t.Count && t[end].Is("INTO"))
+                throw new SqlError(50000, "OUTPUT ... INTO is not supported by the stand-in.");
             var items = t.GetRange(start + 1, end - start - 1);
             t.RemoveRange(start, end - start);
             var ret = new List<Tok> { Word("RETURNING") };

@@ -27,26 +27,22 @@ namespace Microsoft.Exchange.WebServices.Data
         {
         }
 
+        /// <summary>Only the user name counts: it names the service's mailbox; the store asks for no password.</summary>
         public WebCredentials(string userName, string password, string domain)
         {
             this.userName = userName;
-            Password = password;
-            Domain = domain;
         }
 
-        internal string Password { get; }
-        internal string Domain { get; }
         internal override string UserName => userName;
     }
 
+    /// <summary>A token names no user, so the service acts for its impersonated user or the Windows user.</summary>
     public class OAuthCredentials : ExchangeCredentials
     {
         public OAuthCredentials(string token)
         {
-            Token = token;
         }
 
-        internal string Token { get; }
         internal override string UserName => null;
     }
 
@@ -54,11 +50,9 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public ImpersonatedUserId(ConnectingIdType idType, string id)
         {
-            IdType = idType;
             Id = id;
         }
 
-        public ConnectingIdType IdType { get; }
         public string Id { get; }
     }
 

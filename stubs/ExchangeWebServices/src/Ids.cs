@@ -56,21 +56,6 @@ namespace Microsoft.Exchange.WebServices.Data
         }
 
         public string UniqueId { get; }
-
-        public override bool Equals(object obj)
-        {
-            return obj is ItemId other && other.UniqueId == UniqueId;
-        }
-
-        public override int GetHashCode()
-        {
-            return UniqueId?.GetHashCode() ?? 0;
-        }
-
-        public override string ToString()
-        {
-            return UniqueId;
-        }
     }
 
     public abstract class AlternateIdBase

@@ -21,7 +21,6 @@ namespace Microsoft.Exchange.WebServices.Data
     /// <summary>The directory details of a resolved mailbox.</summary>
     public class Contact
     {
-        public string DisplayName { get; internal set; }
         public string Department { get; internal set; }
     }
 
@@ -41,10 +40,6 @@ namespace Microsoft.Exchange.WebServices.Data
         {
             this.items = items;
         }
-
-        public int Count => items.Count;
-
-        public NameResolution this[int index] => items[index];
 
         public IEnumerator<NameResolution> GetEnumerator()
         {
@@ -73,7 +68,7 @@ namespace Microsoft.Exchange.WebServices.Data
                 .Select(m => new NameResolution
                 {
                     Mailbox = new EmailAddress { Name = m.DisplayName ?? m.Address, Address = m.Address },
-                    Contact = returnContactDetails ? new Contact { DisplayName = m.DisplayName ?? m.Address, Department = m.Department ?? "" } : null
+                    Contact = returnContactDetails ? new Contact { Department = m.Department ?? "" } : null
                 })
                 .OrderBy(r => r.Mailbox.Name, StringComparer.CurrentCultureIgnoreCase)
                 .ToList()));

@@ -92,8 +92,6 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         private readonly List<ExtendedProperty> properties = new List<ExtendedProperty>();
 
-        public int Count => properties.Count;
-
         internal void Set(ExtendedPropertyDefinition definition, object value)
         {
             var existing = properties.Find(p => p.PropertyDefinition == definition);

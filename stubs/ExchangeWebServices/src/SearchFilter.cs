@@ -13,12 +13,10 @@ namespace Microsoft.Exchange.WebServices.Data
         {
             private readonly List<SearchFilter> filters = new List<SearchFilter>();
 
+            /// <summary>The only operator is And: an item matches when every filter matches.</summary>
             public SearchFilterCollection(LogicalOperator logicalOperator)
             {
-                LogicalOperator = logicalOperator;
             }
-
-            public LogicalOperator LogicalOperator { get; }
 
             public void Add(SearchFilter searchFilter)
             {

@@ -1,10 +1,8 @@
 // Stand-in for Microsoft.Graph 4.x: the client, its authentication provider and the group requests the code builds; graph.microsoft.com can't be reached from here, so every request fails as an unreachable host does.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Azure.Core;
 
@@ -12,31 +10,16 @@ namespace Microsoft.Graph
 {
     public interface IAuthenticationProvider
     {
-        Task AuthenticateRequestAsync(HttpRequestMessage request);
     }
 
-    /// <summary>Puts a bearer token of the credential for the scopes on each request.</summary>
+    /// <summary>The provider of a token credential; no request is ever sent, so it never asks for a token.</summary>
     internal class TokenCredentialAuthProvider : IAuthenticationProvider
     {
-        private readonly TokenCredential credential;
-        private readonly string[] scopes;
-
-        public TokenCredentialAuthProvider(TokenCredential credential, IEnumerable<string> scopes)
-        {
-            this.credential = credential;
-            this.scopes = (scopes ?? Enumerable.Empty<string>()).ToArray();
-        }
-
-        public async Task AuthenticateRequestAsync(HttpRequestMessage request)
-        {
-            AccessToken token = await credential.GetTokenAsync(new TokenRequestContext(scopes), default).ConfigureAwait(false);
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token.Token);
-        }
     }
 
-    public class Option
+    public class QueryOption
     {
-        public Option(string name, string value)
+        public QueryOption(string name, string value)
         {
             Name = name;
             Value = value;
@@ -44,13 +27,6 @@ namespace Microsoft.Graph
 
         public string Name { get; }
         public string Value { get; }
-    }
-
-    public class QueryOption : Option
-    {
-        public QueryOption(string name, string value) : base(name, value)
-        {
-        }
     }
 
     /// <summary>A date and time with the name of its time zone, as Graph exchanges them.</summary>
@@ -80,7 +56,7 @@ namespace Microsoft.Graph
         }
 
         public GraphServiceClient(TokenCredential tokenCredential, IEnumerable<string> scopes = null)
-            : this(new TokenCredentialAuthProvider(tokenCredential, scopes))
+            : this(new TokenCredentialAuthProvider())
         {
         }
 
@@ -109,41 +85,35 @@ namespace Microsoft.Graph
 
         public GroupRequestBuilder this[string id] => new GroupRequestBuilder(url + "/" + id);
 
-        public GraphServiceGroupsCollectionRequest Request(IEnumerable<Option> options = null)
+        public GraphServiceGroupsCollectionRequest Request(IEnumerable<QueryOption> options = null)
         {
             return new GraphServiceGroupsCollectionRequest(url, options);
         }
     }
 
-    /// <summary>A request with its query options and headers; Filter and OrderBy add $filter and $orderby.</summary>
+    /// <summary>A request with its query options; Filter and OrderBy add $filter and $orderby.</summary>
     public abstract class BaseRequest
     {
-        internal BaseRequest(string url, IEnumerable<Option> options)
+        internal BaseRequest(string url, IEnumerable<QueryOption> options)
         {
             Url = url;
-            foreach (var option in options ?? Enumerable.Empty<Option>())
-            {
-                if (option is QueryOption)
-                    QueryOptions.Add(new KeyValuePair<string, string>(option.Name, option.Value));
-                else
-                    Headers.Add(new KeyValuePair<string, string>(option.Name, option.Value));
-            }
+            foreach (var option in options ?? Enumerable.Empty<QueryOption>())
+                QueryOptions.Add(new KeyValuePair<string, string>(option.Name, option.Value));
         }
 
         internal string Url { get; }
         internal List<KeyValuePair<string, string>> QueryOptions { get; } = new List<KeyValuePair<string, string>>();
-        internal List<KeyValuePair<string, string>> Headers { get; } = new List<KeyValuePair<string, string>>();
     }
 
     public class GraphServiceGroupsCollectionRequest : BaseRequest
     {
-        internal GraphServiceGroupsCollectionRequest(string url, IEnumerable<Option> options) : base(url, options)
+        internal GraphServiceGroupsCollectionRequest(string url, IEnumerable<QueryOption> options) : base(url, options)
         {
         }
 
+        /// <summary>A header changes nothing of a request that fails before it is sent, so it is not kept.</summary>
         public GraphServiceGroupsCollectionRequest Header(string headerName, string headerValue)
         {
-            Headers.Add(new KeyValuePair<string, string>(headerName, headerValue));
             return this;
         }
 
@@ -190,7 +160,7 @@ namespace Microsoft.Graph
             this.url = url;
         }
 
-        public GroupMembersCollectionWithReferencesRequest Request(IEnumerable<Option> options = null)
+        public GroupMembersCollectionWithReferencesRequest Request(IEnumerable<QueryOption> options = null)
         {
             return new GroupMembersCollectionWithReferencesRequest(url, options);
         }
@@ -198,7 +168,7 @@ namespace Microsoft.Graph
 
     public class GroupMembersCollectionWithReferencesRequest : BaseRequest
     {
-        internal GroupMembersCollectionWithReferencesRequest(string url, IEnumerable<Option> options) : base(url, options)
+        internal GroupMembersCollectionWithReferencesRequest(string url, IEnumerable<QueryOption> options) : base(url, options)
         {
         }
 

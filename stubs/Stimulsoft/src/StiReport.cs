@@ -104,7 +104,5 @@ namespace Stimulsoft.Report
         {
             Show();
         }
-
-        internal List<RenderedPage> RenderedPages => renderedPages;
     }
 }

@@ -17,7 +17,6 @@ namespace Stimulsoft.Report.Engine
         public static void Write(List<RenderedPage> pages, Stream stream, StiExcelExportSettings settings)
         {
             // The pages are stacked one below the other.
-            var items = new List<RenderedItem>();
             var placed = new List<Tuple<RenderedItem, double>>();
             double offset = 0;
             for (int i = 0; i < pages.Count; i++)

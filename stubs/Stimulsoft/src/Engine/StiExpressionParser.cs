@@ -85,11 +85,6 @@ namespace Stimulsoft.Report.Engine
                     continue;
                 }
                 string expression = segment.Text;
-                if (expression == "PageNumber" || expression == "TotalPageCount")
-                {
-                    result.Append("{" + expression + "}");
-                    continue;
-                }
                 if (expression == "Today")
                 {
                     result.Append(DateTime.Today.ToShortDateString());
