@@ -21,13 +21,13 @@ namespace Evrolor.Common
 
         public Color ForeColor
         {
-            get { return AusArgb(foreColorArgb); }
+            get { return ColorUtil.ArgbToColor(foreColorArgb); }
             set { foreColorArgb = value.A << 24 | value.R << 16 | value.G << 8 | value.B; }
         }
 
         public Color BackColor
         {
-            get { return AusArgb(backColorArgb); }
+            get { return ColorUtil.ArgbToColor(backColorArgb); }
             set { backColorArgb = value.A << 24 | value.R << 16 | value.G << 8 | value.B; }
         }
 
@@ -67,11 +67,6 @@ namespace Evrolor.Common
             Visible = typ.VisibleInApp;
             IsAbsence = typ.IsAbsence;
             IgnoreVisibleALTA = typ.IgnoreVisibleALTA;
-        }
-
-        private static Color AusArgb(int argb)
-        {
-            return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
         }
 
         public bool IsSickness

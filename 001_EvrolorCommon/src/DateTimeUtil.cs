@@ -71,9 +71,6 @@ namespace Evrolor.Common
         }
 
         /// <summary>
-        /// 1 January of the year, at 00:00.
-        /// </summary>
-        /// <summary>
         /// Easter Sunday of the year (Gregorian calendar).
         /// </summary>
         public static DateTime GetEasterOfYear(int year)
@@ -95,6 +92,9 @@ namespace Evrolor.Common
             return new DateTime(year, month, day);
         }
 
+        /// <summary>
+        /// 1 January of the year, at 00:00.
+        /// </summary>
         public static DateTime GetStartOfYear(int year)
         {
             return new DateTime(year, 1, 1);

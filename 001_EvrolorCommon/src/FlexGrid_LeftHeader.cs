@@ -78,8 +78,8 @@ namespace Evrolor.Common
             UnitParentId = unitId;
             DList = dList;
             Name = dList.DateListName;
-            Background = ColorFromArgb(dList.BackColor);
-            ForeColor = ColorFromArgb(dList.ForeColor);
+            Background = ColorUtil.ArgbToColor(dList.BackColor);
+            ForeColor = ColorUtil.ArgbToColor(dList.ForeColor);
         }
 
         public FlexGrid_LeftHeader(Mitarbeiter mitarbeiter)
@@ -107,14 +107,6 @@ namespace Evrolor.Common
         public bool IsDateList()
         {
             return RowTyp == LeftHeaderTyp.DateList;
-        }
-
-        /// <summary>
-        /// Colours are stored as ARGB ints (0xAARRGGBB).
-        /// </summary>
-        private static Color ColorFromArgb(int argb)
-        {
-            return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
         }
     }
 }

@@ -213,21 +213,13 @@ namespace EvroLor.Common
             get { return isCheckedValue; }
             set
             {
-                if (isCheckedValue != value)
+                if (ChangeChecked(value) && TypeNode == NodeType.Abteilung && AbtAuswahlHierarchisch == EnumAbtAuswahlHierarchisch.AlleAbteilungen)
                 {
-                    isCheckedValue = value;
-                    IsStatusChanged = true;
-                    OnPropertyChanged("isChecked");
-                    IsCheckedChanged?.Invoke(this, null);
-
-                    if (TypeNode == NodeType.Abteilung && AbtAuswahlHierarchisch == EnumAbtAuswahlHierarchisch.AlleAbteilungen)
+                    foreach (OrgUnitVM child in vmOrgUnits)
                     {
-                        foreach (OrgUnitVM child in vmOrgUnits)
-                        {
-                            child.SetCheckedDown(value);
-                        }
-                        HierarchicalCheckIsFinished?.Invoke(this, null);
+                        child.SetCheckedDown(value);
                     }
+                    HierarchicalCheckIsFinished?.Invoke(this, null);
                 }
             }
         }
@@ -370,15 +362,22 @@ namespace EvroLor.Common
             return node;
         }
 
+        private bool ChangeChecked(bool value)
+        {
+            if (isCheckedValue == value)
+            {
+                return false;
+            }
+            isCheckedValue = value;
+            IsStatusChanged = true;
+            OnPropertyChanged("isChecked");
+            IsCheckedChanged?.Invoke(this, null);
+            return true;
+        }
+
         private void SetCheckedDown(bool value)
         {
-            if (isCheckedValue != value)
-            {
-                isCheckedValue = value;
-                IsStatusChanged = true;
-                OnPropertyChanged("isChecked");
-                IsCheckedChanged?.Invoke(this, null);
-            }
+            ChangeChecked(value);
             foreach (OrgUnitVM child in vmOrgUnits)
             {
                 child.SetCheckedDown(value);

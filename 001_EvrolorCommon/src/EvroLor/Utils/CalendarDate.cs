@@ -72,10 +72,15 @@ namespace EvroLor.Utils
         }
 
         /// <summary>
-        /// Takes over the rule of another date, with the holiday it refers to.
+        /// Takes over another date: its values and its rule, with the holiday it refers to.
         /// </summary>
-        protected void CopyRule(CalendarDate date)
+        protected void CopyDate(CalendarDate date)
         {
+            ID = date.ID;
+            DateListID = date.DateListID;
+            Name = date.Name;
+            DateValue = date.DateValue;
+            VacationSubtractionValue = date.VacationSubtractionValue;
             CalendarDateType = date.CalendarDateType;
             RelatedCalendarDate = date.RelatedCalendarDate;
             OffsetDays = date.OffsetDays;

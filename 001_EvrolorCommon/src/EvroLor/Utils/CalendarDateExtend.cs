@@ -9,12 +9,7 @@ namespace EvroLor.Utils
 
         public CalendarDateExtend(CalendarDate date)
         {
-            ID = date.ID;
-            DateListID = date.DateListID;
-            Name = date.Name;
-            DateValue = date.DateValue;
-            VacationSubtractionValue = date.VacationSubtractionValue;
-            CopyRule(date);
+            CopyDate(date);
         }
 
         /// <summary>

@@ -20,12 +20,7 @@ namespace EvroLor.Utils
 
         public CalendarDateVM(CalendarDate date)
         {
-            ID = date.ID;
-            DateListID = date.DateListID;
-            Name = date.Name;
-            DateValue = date.DateValue;
-            VacationSubtractionValue = date.VacationSubtractionValue;
-            CopyRule(date);
+            CopyDate(date);
             // The editor tells a complex rule relative to a holiday (ID > 0) from one in a month
             // by RelatedCalendarDate.ID, so a stored date without a relation gets an empty one.
             RelatedCalendarDate = date.RelatedCalendarDate != null ? new CalendarDateVM(date.RelatedCalendarDate) : new CalendarDateVM();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Windows.Media;
 
 namespace EvroLor.Utils
 {
@@ -22,6 +23,14 @@ namespace EvroLor.Utils
                 argb.Add(byte.Parse(hex.Substring(i, 2), NumberStyles.HexNumber));
             }
             return argb;
+        }
+
+        /// <summary>
+        /// A colour stored as an ARGB int (0xAARRGGBB).
+        /// </summary>
+        internal static Color ArgbToColor(int argb)
+        {
+            return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
         }
     }
 }
