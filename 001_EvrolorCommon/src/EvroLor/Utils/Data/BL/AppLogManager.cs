@@ -192,8 +192,25 @@ namespace EvroLor.Utils.Data.BL
         /// </summary>
         public static int GetCountSyncServiceLogs()
         {
-            return Count(string.Format("SELECT COUNT(*) FROM AppLog WHERE appModul IN ({0}, {1}, {2}, {3})",
-                (int)LogAppModul.Service, (int)LogAppModul.SERVICE, (int)LogAppModul.SyncService, (int)LogAppModul.SyncServiceCmd), null);
+            try
+            {
+                using (SqlConnection connection = new SqlConnection(Contect.ConnectionString))
+                using (SqlCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "SELECT COUNT(*) FROM AppLog WHERE appModul IN (@M1, @M2, @M3, @M4)";
+                    command.Parameters.Add("@M1", SqlDbType.Int).Value = (int)LogAppModul.Service;
+                    command.Parameters.Add("@M2", SqlDbType.Int).Value = (int)LogAppModul.SERVICE;
+                    command.Parameters.Add("@M3", SqlDbType.Int).Value = (int)LogAppModul.SyncService;
+                    command.Parameters.Add("@M4", SqlDbType.Int).Value = (int)LogAppModul.SyncServiceCmd;
+                    connection.Open();
+                    return Convert.ToInt32(command.ExecuteScalar());
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteFile(LogErrorTyp.Error, LogAppModul.Undefined, "GetCountSyncServiceLogs: " + ex.Message, null);
+                return -1;
+            }
         }
 
         /// <summary>
