@@ -112,13 +112,13 @@ namespace Evrolor.Common
         {
             switch (tag)
             {
-                case DayOfWeek.Monday: return WorkWeekDay.Montag;
-                case DayOfWeek.Tuesday: return WorkWeekDay.Dienstag;
-                case DayOfWeek.Wednesday: return WorkWeekDay.Mittwoch;
-                case DayOfWeek.Thursday: return WorkWeekDay.Donnerstag;
-                case DayOfWeek.Friday: return WorkWeekDay.Freitag;
-                case DayOfWeek.Saturday: return WorkWeekDay.Samstag;
-                default: return WorkWeekDay.Sonntag;
+                case DayOfWeek.Monday: return WorkWeekDay.Monday;
+                case DayOfWeek.Tuesday: return WorkWeekDay.Tuesday;
+                case DayOfWeek.Wednesday: return WorkWeekDay.Wednesday;
+                case DayOfWeek.Thursday: return WorkWeekDay.Thursday;
+                case DayOfWeek.Friday: return WorkWeekDay.Friday;
+                case DayOfWeek.Saturday: return WorkWeekDay.Saturday;
+                default: return WorkWeekDay.Sunday;
             }
         }
     }

@@ -556,12 +556,12 @@ namespace EvroLor.CommonDatabase
                     {
                         if (item.IsMitarbeiter())
                         {
-                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Dienstag, connection, Transaction);
-                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Mittwoch, connection, Transaction);
-                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Donnerstag, connection, Transaction);
-                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Samstag, connection, Transaction);
-                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Sonntag, connection, Transaction);
-                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Montag, connection, Transaction);
+                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Tuesday, connection, Transaction);
+                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Wednesday, connection, Transaction);
+                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Thursday, connection, Transaction);
+                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Saturday, connection, Transaction);
+                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Sunday, connection, Transaction);
+                            ErmittleArbeitszeitFuerTagUndMitarbeiter((ulong)item.ContextId, WorkWeekDay.Monday, connection, Transaction);
                         }
                     }
                     Transaction.Commit();

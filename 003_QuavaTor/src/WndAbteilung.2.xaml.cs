@@ -66,7 +66,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Sonntag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Sonntag, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Sunday, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Montag.Value == true)
@@ -75,7 +75,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Montag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Montag, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Monday, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Dienstag.Value == true)
@@ -84,7 +84,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Dienstag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Dienstag, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Tuesday, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Mittwoch.Value == true)
@@ -93,7 +93,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Mittwoch.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Mittwoch, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Wednesday, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Donnerstag.Value == true)
@@ -102,7 +102,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Donnerstag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Donnerstag, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Thursday, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Freitag.Value == true)
@@ -111,7 +111,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Freitag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Freitag, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Friday, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             if (janain_Samstag.Value == true)
@@ -120,7 +120,7 @@ namespace QuavaTor
                 {
                     defaultArbeitszeit = ((decimal)ArbeitszeitSlider_Samstag.sliderValue) * 60; //ArbeitszeitSlider an x-ten Tag Arbeitszeit in Minuten angegeben !
                 }
-                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Samstag, Convert.ToInt32(defaultArbeitszeit));
+                EvroLor.Utils.WorkDay day = new EvroLor.Utils.WorkDay(EvroLor.Utils.WorkWeekDay.Saturday, Convert.ToInt32(defaultArbeitszeit));
                 list.Add(day);
             }
             return list;

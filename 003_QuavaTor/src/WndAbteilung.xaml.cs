@@ -466,7 +466,7 @@ namespace QuavaTor
       {
         switch (d.WeekDay)
         {
-          case EvroLor.Utils.WorkWeekDay.Montag:
+          case EvroLor.Utils.WorkWeekDay.Monday:
             chcArebetszeit.IsChecked = true;
             janain_Montag.Value = true;
             ArbeitszeitSlider_Montag.sliderValue = FormatToHour(d.WorkTime);
@@ -474,7 +474,7 @@ namespace QuavaTor
               janain_Montag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Dienstag:
+          case EvroLor.Utils.WorkWeekDay.Tuesday:
             chcArebetszeit.IsChecked = true;
             janain_Dienstag.Value = true;
             ArbeitszeitSlider_Dienstag.sliderValue = FormatToHour(d.WorkTime);
@@ -482,7 +482,7 @@ namespace QuavaTor
               janain_Dienstag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Mittwoch:
+          case EvroLor.Utils.WorkWeekDay.Wednesday:
             chcArebetszeit.IsChecked = true;
             janain_Mittwoch.Value = true;
             ArbeitszeitSlider_Mittwoch.sliderValue = FormatToHour(d.WorkTime);
@@ -490,7 +490,7 @@ namespace QuavaTor
               janain_Mittwoch.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Donnerstag:
+          case EvroLor.Utils.WorkWeekDay.Thursday:
             chcArebetszeit.IsChecked = true;
             janain_Donnerstag.Value = true;
             ArbeitszeitSlider_Donnerstag.sliderValue = FormatToHour(d.WorkTime);
@@ -498,7 +498,7 @@ namespace QuavaTor
               janain_Donnerstag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Freitag:
+          case EvroLor.Utils.WorkWeekDay.Friday:
             chcArebetszeit.IsChecked = true;
             janain_Freitag.Value = true;
             ArbeitszeitSlider_Freitag.sliderValue = FormatToHour(d.WorkTime);
@@ -506,7 +506,7 @@ namespace QuavaTor
               janain_Freitag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Samstag:
+          case EvroLor.Utils.WorkWeekDay.Saturday:
             chcArebetszeit.IsChecked = true;
             janain_Samstag.Value = true;
             ArbeitszeitSlider_Samstag.sliderValue = FormatToHour(d.WorkTime);
@@ -514,7 +514,7 @@ namespace QuavaTor
               janain_Samstag.IsWorkTimeNull = true;
             break;
 
-          case EvroLor.Utils.WorkWeekDay.Sonntag:
+          case EvroLor.Utils.WorkWeekDay.Sunday:
             chcArebetszeit.IsChecked = true;
             janain_Sonntag.Value = true;
             ArbeitszeitSlider_Sonntag.sliderValue = FormatToHour(d.WorkTime);

@@ -351,7 +351,7 @@ namespace QuavaTor
 
                 // Convert.ToInt32 rounds fractional minutes to the nearest whole minute, e.g. 7.99
                 // h gives 479.4 and then 479. Days are added in the order Sunday through Saturday.
-                WorkDay slIndex7 = new WorkDay(WorkWeekDay.Sonntag, Convert.ToInt32(dayTime));
+                WorkDay slIndex7 = new WorkDay(WorkWeekDay.Sunday, Convert.ToInt32(dayTime));
                 allDays.Add(slIndex7);
             }
             if (janain_Montag.Value)
@@ -359,7 +359,7 @@ namespace QuavaTor
                 if (chcArebetszeit.IsChecked == true)
                    dayTime = ArbeitszeitSlider_Montag.sliderValue * 60;
 
-                WorkDay slIndex1 = new WorkDay(WorkWeekDay.Montag, Convert.ToInt32(dayTime));
+                WorkDay slIndex1 = new WorkDay(WorkWeekDay.Monday, Convert.ToInt32(dayTime));
                 allDays.Add(slIndex1);
             }
             if (janain_Dienstag.Value)
@@ -367,7 +367,7 @@ namespace QuavaTor
                 if (chcArebetszeit.IsChecked == true)
                    dayTime = ArbeitszeitSlider_Dienstag.sliderValue * 60;
 
-                WorkDay slIndex2 = new WorkDay(WorkWeekDay.Dienstag, Convert.ToInt32(dayTime));
+                WorkDay slIndex2 = new WorkDay(WorkWeekDay.Tuesday, Convert.ToInt32(dayTime));
                 allDays.Add(slIndex2);
             }
             if (janain_Mittwoch.Value)
@@ -375,7 +375,7 @@ namespace QuavaTor
                 if (chcArebetszeit.IsChecked == true)
                    dayTime = ArbeitszeitSlider_Mittwoch.sliderValue * 60;
 
-                WorkDay slIndex3 = new WorkDay(WorkWeekDay.Mittwoch, Convert.ToInt32(dayTime));
+                WorkDay slIndex3 = new WorkDay(WorkWeekDay.Wednesday, Convert.ToInt32(dayTime));
                 allDays.Add(slIndex3);
             }
             if (janain_Donnerstag.Value)
@@ -383,7 +383,7 @@ namespace QuavaTor
                 if (chcArebetszeit.IsChecked == true)
                    dayTime = ArbeitszeitSlider_Donnerstag.sliderValue * 60;
 
-                WorkDay slIndex4 = new WorkDay(WorkWeekDay.Donnerstag, Convert.ToInt32(dayTime));
+                WorkDay slIndex4 = new WorkDay(WorkWeekDay.Thursday, Convert.ToInt32(dayTime));
                 allDays.Add(slIndex4);
             }
             if (janain_Freitag.Value)
@@ -391,7 +391,7 @@ namespace QuavaTor
                 if (chcArebetszeit.IsChecked == true)
                    dayTime = ArbeitszeitSlider_Freitag.sliderValue * 60;
 
-                WorkDay slIndex5 = new WorkDay(WorkWeekDay.Freitag, Convert.ToInt32(dayTime));
+                WorkDay slIndex5 = new WorkDay(WorkWeekDay.Friday, Convert.ToInt32(dayTime));
                 allDays.Add(slIndex5);
             }
             if (janain_Samstag.Value)
@@ -399,7 +399,7 @@ namespace QuavaTor
                 if (chcArebetszeit.IsChecked == true)
                    dayTime = ArbeitszeitSlider_Samstag.sliderValue * 60;
 
-                WorkDay slIndex6 = new WorkDay(WorkWeekDay.Samstag, Convert.ToInt32(dayTime));
+                WorkDay slIndex6 = new WorkDay(WorkWeekDay.Saturday, Convert.ToInt32(dayTime));
                 allDays.Add(slIndex6);
             }
             root.WorkDays = allDays;

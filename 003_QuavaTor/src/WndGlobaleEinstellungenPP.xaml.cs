@@ -839,7 +839,7 @@ namespace QuavaTor
             {
                 switch (workWeek.WeekDay)
                 {
-                    case WorkWeekDay.Montag:
+                    case WorkWeekDay.Monday:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Montag.Value = true;
@@ -853,7 +853,7 @@ namespace QuavaTor
                             janain_Montag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Dienstag:
+                    case WorkWeekDay.Tuesday:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Dienstag.Value = true;
@@ -863,7 +863,7 @@ namespace QuavaTor
                             janain_Dienstag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Mittwoch:
+                    case WorkWeekDay.Wednesday:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Mittwoch.Value = true;
@@ -873,7 +873,7 @@ namespace QuavaTor
                             janain_Mittwoch.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Donnerstag:
+                    case WorkWeekDay.Thursday:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Donnerstag.Value = true;
@@ -883,7 +883,7 @@ namespace QuavaTor
                             janain_Donnerstag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Freitag:
+                    case WorkWeekDay.Friday:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Freitag.Value = true;
@@ -893,7 +893,7 @@ namespace QuavaTor
                             janain_Freitag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Samstag:
+                    case WorkWeekDay.Saturday:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Samstag.Value = true;
@@ -903,7 +903,7 @@ namespace QuavaTor
                             janain_Samstag.IsWorkTimeNull = true;
                         }
                         break;
-                    case WorkWeekDay.Sonntag:
+                    case WorkWeekDay.Sunday:
                         chcArebetszeit.IsChecked = true;
                         numWorkTime.IsEnabled = false;
                         janain_Sonntag.Value = true;

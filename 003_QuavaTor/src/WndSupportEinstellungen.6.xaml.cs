@@ -128,13 +128,13 @@ namespace QuavaTor
 
                     // The new entry is added to the Saturday definitions already loaded instead of
                     // replacing them, and it takes effect from the start date.
-                    var workTimesNeu = Facade.Instance.GetPartTimesForOneDay(arItem.UserId, WorkWeekDay.Samstag, false);
+                    var workTimesNeu = Facade.Instance.GetPartTimesForOneDay(arItem.UserId, WorkWeekDay.Saturday, false);
                     // The cast drops any fraction, so 8.5 is stored as 8 while the report shows
                     // 8.5.
-                    workTimesNeu.Add(new ArbeitszeitDefinition() { WeekDay = WorkWeekDay.Samstag, WorkTime = (int)arItem.workTimeVonFreiteag, ValidFrom = startDateValid });
+                    workTimesNeu.Add(new ArbeitszeitDefinition() { WeekDay = WorkWeekDay.Saturday, WorkTime = (int)arItem.workTimeVonFreiteag, ValidFrom = startDateValid });
 
                     // Save and reload cache
-                    Facade.Instance.SaveUserPartWorkDays(workTimesNeu, arItem.UserId, WorkWeekDay.Samstag);
+                    Facade.Instance.SaveUserPartWorkDays(workTimesNeu, arItem.UserId, WorkWeekDay.Saturday);
 
                     Facade.Instance.GetMitarbeiter(arItem.UserId, true, false); // muss leider extra reloaded werden, ist nicht so elegant
 

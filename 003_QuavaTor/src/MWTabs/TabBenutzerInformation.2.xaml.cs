@@ -451,13 +451,13 @@ namespace QuavaTor.MWTabs
             else
                 QuavaTor.Businnes.Facade.Instance.SetUserSettings(userId, UserSettingsEnum.UserMaxWorkingTimeActive.ToString(), "0");
 
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Montag, timeMaxArbeitsZeitMO.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Dienstag, timeMaxArbeitsZeitDI.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Mittwoch, timeMaxArbeitsZeitMI.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Donnerstag, timeMaxArbeitsZeitDO.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Freitag, timeMaxArbeitsZeitFR.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Samstag, timeMaxArbeitsZeitSA.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Sonntag, timeMaxArbeitsZeitSO.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Monday, timeMaxArbeitsZeitMO.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Tuesday, timeMaxArbeitsZeitDI.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Wednesday, timeMaxArbeitsZeitMI.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Thursday, timeMaxArbeitsZeitDO.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Friday, timeMaxArbeitsZeitFR.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Saturday, timeMaxArbeitsZeitSA.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Sunday, timeMaxArbeitsZeitSO.Value);
 
             isChangedMaxArbeitsZeit = false;
         }
@@ -522,7 +522,7 @@ namespace QuavaTor.MWTabs
                 }
                 // Convert.ToInt32 on a decimal rounds half to even, so 7.5 h gives 450 and 7.51 h
                 // gives 450.6, which becomes 451. AbzugProzent is cut to an int.
-                userWorkDays.Add(new WorkDay(WorkWeekDay.Sonntag, Convert.ToInt32(dworking))
+                userWorkDays.Add(new WorkDay(WorkWeekDay.Sunday, Convert.ToInt32(dworking))
                 {
                     AbzugProzent = (int)numericTeilTageSO.Value
                 });
@@ -533,7 +533,7 @@ namespace QuavaTor.MWTabs
                 {
                     dworking = (decimal)(ArbeitszeitSlider_Montag.sliderValue *60);
                 }
-                userWorkDays.Add(new WorkDay(WorkWeekDay.Montag, Convert.ToInt32(dworking))
+                userWorkDays.Add(new WorkDay(WorkWeekDay.Monday, Convert.ToInt32(dworking))
                 {
                     AbzugProzent = (int)numericTeilTageMO.Value
                 });
@@ -544,7 +544,7 @@ namespace QuavaTor.MWTabs
                 {
                     dworking = (decimal)(ArbeitszeitSlider_Dienstag.sliderValue * 60);
                 }
-                userWorkDays.Add(new WorkDay(WorkWeekDay.Dienstag, Convert.ToInt32(dworking))
+                userWorkDays.Add(new WorkDay(WorkWeekDay.Tuesday, Convert.ToInt32(dworking))
                 {
                     AbzugProzent = (int)numericTeilTageDI.Value
                 });
@@ -555,7 +555,7 @@ namespace QuavaTor.MWTabs
                 {
                     dworking = (decimal)(ArbeitszeitSlider_Mittwoch.sliderValue * 60);
                 }
-                userWorkDays.Add(new WorkDay(WorkWeekDay.Mittwoch, Convert.ToInt32(dworking))
+                userWorkDays.Add(new WorkDay(WorkWeekDay.Wednesday, Convert.ToInt32(dworking))
                 {
                     AbzugProzent = (int)numericTeilTageMI.Value
                 });
@@ -566,7 +566,7 @@ namespace QuavaTor.MWTabs
                 {
                     dworking = (decimal)(ArbeitszeitSlider_Donnerstag.sliderValue * 60);
                 }
-                userWorkDays.Add(new WorkDay(WorkWeekDay.Donnerstag, Convert.ToInt32(dworking))
+                userWorkDays.Add(new WorkDay(WorkWeekDay.Thursday, Convert.ToInt32(dworking))
                 {
                     AbzugProzent = (int)numericTeilTageDO.Value
                 });
@@ -577,7 +577,7 @@ namespace QuavaTor.MWTabs
                 {
                     dworking = (decimal)(ArbeitszeitSlider_Freitag.sliderValue * 60);
                 }
-                userWorkDays.Add(new WorkDay(WorkWeekDay.Freitag, Convert.ToInt32(dworking))
+                userWorkDays.Add(new WorkDay(WorkWeekDay.Friday, Convert.ToInt32(dworking))
                 {
                     AbzugProzent = (int)numericTeilTageFR.Value
                 });
@@ -588,7 +588,7 @@ namespace QuavaTor.MWTabs
                 {
                     dworking = (decimal)(ArbeitszeitSlider_Samstag.sliderValue  * 60);
                 }
-                userWorkDays.Add(new WorkDay(WorkWeekDay.Samstag, Convert.ToInt32(dworking))
+                userWorkDays.Add(new WorkDay(WorkWeekDay.Saturday, Convert.ToInt32(dworking))
                 {
                     AbzugProzent = (int)numericTeilTageSA.Value
                 }); ;

@@ -147,13 +147,13 @@ namespace QuavaTor.MWTabs
                     // because List.Find returns default(KeyValuePair), whose Value is 0.0. The
                     // default is only used when the list is completely empty or the user is
                     // unsaved.
-                    timeMaxArbeitsZeitMO.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Montag; }).Value;
-                    timeMaxArbeitsZeitDI.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Dienstag; }).Value;
-                    timeMaxArbeitsZeitMI.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Mittwoch; }).Value;
-                    timeMaxArbeitsZeitDO.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Donnerstag; }).Value;
-                    timeMaxArbeitsZeitFR.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Freitag; }).Value;
-                    timeMaxArbeitsZeitSA.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Samstag; }).Value;
-                    timeMaxArbeitsZeitSO.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Sonntag; }).Value;
+                    timeMaxArbeitsZeitMO.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Monday; }).Value;
+                    timeMaxArbeitsZeitDI.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Tuesday; }).Value;
+                    timeMaxArbeitsZeitMI.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Wednesday; }).Value;
+                    timeMaxArbeitsZeitDO.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Thursday; }).Value;
+                    timeMaxArbeitsZeitFR.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Friday; }).Value;
+                    timeMaxArbeitsZeitSA.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Saturday; }).Value;
+                    timeMaxArbeitsZeitSO.Value = maxArbeitszeitList.Find(delegate (KeyValuePair<WorkWeekDay, double> m) { return m.Key == WorkWeekDay.Sunday; }).Value;
                 }
             }
             else
@@ -203,7 +203,7 @@ namespace QuavaTor.MWTabs
                 {
                    switch (item)
                     {
-                    case WorkWeekDay.Montag:
+                    case WorkWeekDay.Monday:
                         // chkArbeitszeit is set whenever any day has an entry. Nothing in this
                         // method clears it again.
                         chkArbeitszeit.IsChecked = true;
@@ -215,7 +215,7 @@ namespace QuavaTor.MWTabs
                             janain_Montag.IsWorkTimeNull = true; ;
                         janain_Montag.Value = true;
                         break;
-                    case WorkWeekDay.Dienstag:
+                    case WorkWeekDay.Tuesday:
                         chkArbeitszeit.IsChecked = true;
                         ArbeitszeitSlider_Dienstag.sliderValue = FormatToHour(workTime);
                                numericTeilTageDI.Value = (double)abzugProzent;
@@ -225,7 +225,7 @@ namespace QuavaTor.MWTabs
                             janain_Dienstag.IsWorkTimeNull = true; ;
                         janain_Dienstag.Value = true;
                         break;
-                    case WorkWeekDay.Mittwoch:
+                    case WorkWeekDay.Wednesday:
                         chkArbeitszeit.IsChecked = true;
                         ArbeitszeitSlider_Mittwoch.sliderValue = FormatToHour(workTime);
                                numericTeilTageMI.Value = (double)abzugProzent;
@@ -235,7 +235,7 @@ namespace QuavaTor.MWTabs
                             janain_Mittwoch.IsWorkTimeNull = true; ;
                         janain_Mittwoch.Value = true;
                         break;
-                    case WorkWeekDay.Donnerstag:
+                    case WorkWeekDay.Thursday:
                         chkArbeitszeit.IsChecked = true;
                         ArbeitszeitSlider_Donnerstag.sliderValue = FormatToHour(workTime);
                                numericTeilTageDO.Value = (double)abzugProzent;
@@ -245,7 +245,7 @@ namespace QuavaTor.MWTabs
                             janain_Donnerstag.IsWorkTimeNull = true;
                         janain_Donnerstag.Value = true;
                         break;
-                    case WorkWeekDay.Freitag:
+                    case WorkWeekDay.Friday:
                         chkArbeitszeit.IsChecked = true;
                         ArbeitszeitSlider_Freitag.sliderValue = FormatToHour(workTime);
                                numericTeilTageFR.Value = (double)abzugProzent;
@@ -255,7 +255,7 @@ namespace QuavaTor.MWTabs
                             janain_Freitag.IsWorkTimeNull = true; ;
                         janain_Freitag.Value = true;
                         break;
-                    case WorkWeekDay.Samstag:
+                    case WorkWeekDay.Saturday:
                         chkArbeitszeit.IsChecked = true;
                         ArbeitszeitSlider_Samstag.sliderValue = FormatToHour(workTime);
                                numericTeilTageSA.Value = (double)abzugProzent;
@@ -265,7 +265,7 @@ namespace QuavaTor.MWTabs
                             janain_Samstag.IsWorkTimeNull = true; ;
                         janain_Samstag.Value = true;
                         break;
-                    case WorkWeekDay.Sonntag:
+                    case WorkWeekDay.Sunday:
                         chkArbeitszeit.IsChecked = true;
                         ArbeitszeitSlider_Sonntag.sliderValue = FormatToHour(workTime);
                                numericTeilTageSO.Value = (double)abzugProzent;
@@ -284,31 +284,31 @@ namespace QuavaTor.MWTabs
                     // deduction field and chkArbeitszeit keep their previous values.
                     switch (item)
                     {
-                    case WorkWeekDay.Montag:
+                    case WorkWeekDay.Monday:
                         janain_Montag.Value = false;
                         ArbeitszeitSlider_Montag.sliderValue = 0;
                         break;
-                        case WorkWeekDay.Dienstag:
+                        case WorkWeekDay.Tuesday:
                         janain_Dienstag.Value = false;
                         ArbeitszeitSlider_Dienstag.sliderValue = 0;
                         break;
-                        case WorkWeekDay.Mittwoch:
+                        case WorkWeekDay.Wednesday:
                         janain_Mittwoch.Value = false;
                         ArbeitszeitSlider_Mittwoch.sliderValue = 0;
                         break;
-                        case WorkWeekDay.Donnerstag:
+                        case WorkWeekDay.Thursday:
                         janain_Donnerstag.Value = false;
                         ArbeitszeitSlider_Donnerstag.sliderValue = 0;
                         break;
-                        case WorkWeekDay.Freitag:
+                        case WorkWeekDay.Friday:
                         janain_Freitag.Value = false;
                         ArbeitszeitSlider_Freitag.sliderValue = 0;
                         break;
-                        case WorkWeekDay.Samstag:
+                        case WorkWeekDay.Saturday:
                         janain_Samstag.Value = false;
                         ArbeitszeitSlider_Samstag.sliderValue = 0;
                         break;
-                        case WorkWeekDay.Sonntag:
+                        case WorkWeekDay.Sunday:
                         janain_Sonntag.Value = false;
                         ArbeitszeitSlider_Sonntag.sliderValue = 0;
                         break;
@@ -348,24 +348,24 @@ namespace QuavaTor.MWTabs
             if (userId > 0)
             {
                 // dieser User ist in der Datenbank gespeichert
-                controlTeilZeitMO.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Montag, false);
-                controlTeilZeitDI.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Dienstag, false);
-                controlTeilZeitMI.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Mittwoch, false);
-                controlTeilZeitDO.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Donnerstag, false);
-                controlTeilZeitFR.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Freitag, false);
-                controlTeilZeitSA.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Samstag, false);
-                controlTeilZeitSO.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Sonntag, false);
+                controlTeilZeitMO.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Monday, false);
+                controlTeilZeitDI.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Tuesday, false);
+                controlTeilZeitMI.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Wednesday, false);
+                controlTeilZeitDO.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Thursday, false);
+                controlTeilZeitFR.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Friday, false);
+                controlTeilZeitSA.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Saturday, false);
+                controlTeilZeitSO.ListPartTime = QuavaTor.Businnes.Facade.Instance.GetPartTimesForOneDay(userId, WorkWeekDay.Sunday, false);
             }
             else
             {
                 //Für neue User in der noch nicht im DB gespeichert
-                controlTeilZeitMO.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Montag);
-                controlTeilZeitDI.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Dienstag);
-                controlTeilZeitMI.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Mittwoch);
-                controlTeilZeitDO.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Donnerstag);
-                controlTeilZeitFR.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Freitag);
-                controlTeilZeitSA.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Samstag);
-                controlTeilZeitSO.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Sonntag);
+                controlTeilZeitMO.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Monday);
+                controlTeilZeitDI.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Tuesday);
+                controlTeilZeitMI.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Wednesday);
+                controlTeilZeitDO.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Thursday);
+                controlTeilZeitFR.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Friday);
+                controlTeilZeitSA.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Saturday);
+                controlTeilZeitSO.ListPartTime = CreatePartWorkTimeForNewUser(WorkWeekDay.Sunday);
             }
         }
         /// <summary>
@@ -409,13 +409,13 @@ namespace QuavaTor.MWTabs
             ulong userId = ((User)mitarbeiterWindow.SpeichernMitarbeiter.AbsUser).ID;
             // One facade call per day, Monday to Sunday. An exception on one day stops the calls
             // for every later day.
-            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitMO.ListPartTime, userId, WorkWeekDay.Montag);
-            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitDI.ListPartTime, userId, WorkWeekDay.Dienstag);
-            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitMI.ListPartTime, userId, WorkWeekDay.Mittwoch);
-            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitDO.ListPartTime, userId, WorkWeekDay.Donnerstag);
-            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitFR.ListPartTime, userId, WorkWeekDay.Freitag);
-            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitSA.ListPartTime, userId, WorkWeekDay.Samstag);
-            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitSO.ListPartTime, userId, WorkWeekDay.Sonntag);
+            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitMO.ListPartTime, userId, WorkWeekDay.Monday);
+            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitDI.ListPartTime, userId, WorkWeekDay.Tuesday);
+            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitMI.ListPartTime, userId, WorkWeekDay.Wednesday);
+            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitDO.ListPartTime, userId, WorkWeekDay.Thursday);
+            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitFR.ListPartTime, userId, WorkWeekDay.Friday);
+            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitSA.ListPartTime, userId, WorkWeekDay.Saturday);
+            QuavaTor.Businnes.Facade.Instance.SaveUserPartWorkDays(controlTeilZeitSO.ListPartTime, userId, WorkWeekDay.Sunday);
             
             return workList;
         }
@@ -440,42 +440,42 @@ namespace QuavaTor.MWTabs
             // Monday … Saturday.
             if (IsWorksDay(controlTeilZeitSO.ListPartTime) == true)
             {
-                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Sonntag, Convert.ToInt32(workHourAll));
+                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Sunday, Convert.ToInt32(workHourAll));
                        workList.Add(workDayArray);
             }
             if (IsWorksDay(controlTeilZeitMO.ListPartTime) == true)
             {
-                WorkDay workDayArray = new WorkDay(WorkWeekDay.Montag, Convert.ToInt32(workHourAll));
+                WorkDay workDayArray = new WorkDay(WorkWeekDay.Monday, Convert.ToInt32(workHourAll));
                        workList.Add(workDayArray);
             }
 
             if (IsWorksDay(controlTeilZeitDI.ListPartTime) == true)
             {
-                WorkDay workDayArray = new WorkDay(WorkWeekDay.Dienstag, Convert.ToInt32(workHourAll));
+                WorkDay workDayArray = new WorkDay(WorkWeekDay.Tuesday, Convert.ToInt32(workHourAll));
                        workList.Add(workDayArray);
             }
 
             if (IsWorksDay(controlTeilZeitMI.ListPartTime) == true)
             {
-                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Mittwoch, Convert.ToInt32(workHourAll));
+                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Wednesday, Convert.ToInt32(workHourAll));
                        workList.Add(workDayArray);
             }
 
             if (IsWorksDay(controlTeilZeitDO.ListPartTime) == true)
             {
-                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Donnerstag, Convert.ToInt32(workHourAll));
+                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Thursday, Convert.ToInt32(workHourAll));
                        workList.Add(workDayArray);
             }
 
             if (IsWorksDay(controlTeilZeitFR.ListPartTime) == true)
             {
-                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Freitag, Convert.ToInt32(workHourAll));
+                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Friday, Convert.ToInt32(workHourAll));
                        workList.Add(workDayArray);
             }
 
             if (IsWorksDay(controlTeilZeitSA.ListPartTime) == true)
             {
-                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Samstag, Convert.ToInt32(workHourAll));
+                        WorkDay workDayArray = new WorkDay(WorkWeekDay.Saturday, Convert.ToInt32(workHourAll));
                        workList.Add(workDayArray);
             }
             return workList;
@@ -539,13 +539,13 @@ namespace QuavaTor.MWTabs
         public void DeletePartWorkDays()
         {
             ulong userId = ((User)mitarbeiterWindow.SpeichernMitarbeiter.AbsUser).ID;
-            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitMO.PartForDeleteList, userId, WorkWeekDay.Montag);
-            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitDI.PartForDeleteList, userId, WorkWeekDay.Dienstag);
-            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitMI.PartForDeleteList, userId, WorkWeekDay.Mittwoch);
-            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitDO.PartForDeleteList, userId, WorkWeekDay.Donnerstag);
-            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitFR.PartForDeleteList, userId, WorkWeekDay.Freitag);
-            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitSA.PartForDeleteList, userId, WorkWeekDay.Samstag);
-            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitSO.PartForDeleteList, userId, WorkWeekDay.Sonntag);
+            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitMO.PartForDeleteList, userId, WorkWeekDay.Monday);
+            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitDI.PartForDeleteList, userId, WorkWeekDay.Tuesday);
+            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitMI.PartForDeleteList, userId, WorkWeekDay.Wednesday);
+            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitDO.PartForDeleteList, userId, WorkWeekDay.Thursday);
+            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitFR.PartForDeleteList, userId, WorkWeekDay.Friday);
+            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitSA.PartForDeleteList, userId, WorkWeekDay.Saturday);
+            QuavaTor.Businnes.Facade.Instance.DeletePartWorkDays(controlTeilZeitSO.PartForDeleteList, userId, WorkWeekDay.Sunday);
             // The delete lists are emptied only after all seven facade calls have returned. If one
             // call throws, every list keeps its entries, including those for days already passed
             // to the facade.

@@ -149,31 +149,31 @@ namespace QuavaTor.Businnes.Service
                 double arbeitszeit = 0;
                 foreach (WorkDay day in ma.AbsUser.WorkDays)
                 {
-                    if (day.WeekDay == WorkWeekDay.Montag)
+                    if (day.WeekDay == WorkWeekDay.Monday)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.Dienstag)
+                    else if (day.WeekDay == WorkWeekDay.Tuesday)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.Mittwoch)
+                    else if (day.WeekDay == WorkWeekDay.Wednesday)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.Donnerstag)
+                    else if (day.WeekDay == WorkWeekDay.Thursday)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.Freitag)
+                    else if (day.WeekDay == WorkWeekDay.Friday)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.Samstag)
+                    else if (day.WeekDay == WorkWeekDay.Saturday)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
-                    else if (day.WeekDay == WorkWeekDay.Sonntag)
+                    else if (day.WeekDay == WorkWeekDay.Sunday)
                     {
                         arbeitszeit += day.WorkTime / 60d;
                     }
@@ -454,38 +454,38 @@ namespace QuavaTor.Businnes.Service
 
             foreach (WorkDay day in selectedMitarbeiter.AbsUser.WorkDays)
             {
-                if (day.WeekDay == WorkWeekDay.Montag)
+                if (day.WeekDay == WorkWeekDay.Monday)
                 {
                     useArbeite18WochenTag = day.WorkTime > 0;
                     // WorkTime is in minutes. For example, 450 becomes a TimeSpan of 7:30.
                     arbeitstagMontag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.Dienstag)
+                else if (day.WeekDay == WorkWeekDay.Tuesday)
                 {
                     useArbeite18DienstTag = day.WorkTime > 0;
                     arbeitstagDienstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.Mittwoch)
+                else if (day.WeekDay == WorkWeekDay.Wednesday)
                 {
                     useArbeite18MittwochTag = day.WorkTime > 0;
                     arbeitstagMittwoch = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.Donnerstag)
+                else if (day.WeekDay == WorkWeekDay.Thursday)
                 {
                     useArbeite18DonnerstagTag = day.WorkTime > 0;
                     arbeitstagDonnerstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.Freitag)
+                else if (day.WeekDay == WorkWeekDay.Friday)
                 {
                     useArbeite18FreitagTag = day.WorkTime > 0;
                     arbeitstagFreitag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.Samstag)
+                else if (day.WeekDay == WorkWeekDay.Saturday)
                 {
                     useArbeite18SamstagTag = day.WorkTime > 0;
                     arbeitstagSzmstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
-                else if (day.WeekDay == WorkWeekDay.Sonntag)
+                else if (day.WeekDay == WorkWeekDay.Sunday)
                 {
                     useArbeite18SonntagTag = day.WorkTime > 0;
                     arbeitstagSonntag = TimeSpan.FromMinutes(day.WorkTime);

@@ -18,17 +18,17 @@ namespace QuavaTor.Tests.Arbeitszeiten
             ArbeitszeitDefinition montag = new ArbeitszeitDefinition
             {
                 userID = userId,
-                WeekDay = WorkWeekDay.Montag,
+                WeekDay = WorkWeekDay.Monday,
                 WorkTime = 4,
                 ValidFrom = new DateTime(2024, 1, 1),
                 Prozentual = 50
             };
             WorkDaysDB.PartWorkDaysErstellen(montag);
 
-            WorkDaysDB.UrlaubsTeilabzugErstellen(userId, new UrlaubsTeilAbzug { WeekDay = WorkWeekDay.Montag, AbzugProzent = 50, IsWorkingDay = true });
+            WorkDaysDB.UrlaubsTeilabzugErstellen(userId, new UrlaubsTeilAbzug { WeekDay = WorkWeekDay.Monday, AbzugProzent = 50, IsWorkingDay = true });
 
-            Assert.Equal(50, WorkDaysDB.ErmittleArbeitszeitDefinitionen(userId, WorkWeekDay.Montag).Single().AbzugProzent);
-            Assert.Empty(WorkDaysDB.ErmittleArbeitszeitDefinitionen(userId, WorkWeekDay.Dienstag));
+            Assert.Equal(50, WorkDaysDB.ErmittleArbeitszeitDefinitionen(userId, WorkWeekDay.Monday).Single().AbzugProzent);
+            Assert.Empty(WorkDaysDB.ErmittleArbeitszeitDefinitionen(userId, WorkWeekDay.Tuesday));
         }
     }
 }

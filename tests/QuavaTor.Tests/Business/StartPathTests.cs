@@ -385,7 +385,7 @@ namespace QuavaTor.Tests.Business
                 ulong aus = LoginUserMitEigenenEinstellungen("Ohne", false, null);
                 ulong eigen = LoginUserMitEigenenEinstellungen("Eigen", true, eigenesDatum);
                 AbsenceUser eigenUser = F.GetUser(eigen, false, false, false, false, true);
-                eigenUser.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Montag, 480) };
+                eigenUser.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Monday, 480) };
                 EvroLor.CommonDatabase.WorkDaysDB.SetUserWorkDays(eigenUser);
                 ulong abbau = QuavaTor.Tests.Absences.Staff.Book(eigen, "ZE_MOD_ABSENCE_DAYS", new DateTime(2024, 3, 4), new DateTime(2024, 3, 4), "APPROVAL");
 

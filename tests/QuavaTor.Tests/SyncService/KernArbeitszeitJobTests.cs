@@ -36,7 +36,7 @@ namespace QuavaTor.Tests.SyncService
             // Core time the whole day on every day of the week, so that it holds now.
             AbsenceUser user = MitarbeiterDB.GetUser(staff.EmployeeId, false, false, false, false, true);
             user.WorkDays = new WorkDayList();
-            foreach (WorkWeekDay tag in new[] { WorkWeekDay.Montag, WorkWeekDay.Dienstag, WorkWeekDay.Mittwoch, WorkWeekDay.Donnerstag, WorkWeekDay.Freitag, WorkWeekDay.Samstag, WorkWeekDay.Sonntag })
+            foreach (WorkWeekDay tag in new[] { WorkWeekDay.Monday, WorkWeekDay.Tuesday, WorkWeekDay.Wednesday, WorkWeekDay.Thursday, WorkWeekDay.Friday, WorkWeekDay.Saturday, WorkWeekDay.Sunday })
             {
                 user.WorkDays.Add(new WorkDay(tag, 480));
             }

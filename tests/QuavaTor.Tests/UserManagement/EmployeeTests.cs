@@ -113,13 +113,13 @@ namespace QuavaTor.Tests.UserManagement
         {
             ulong id = Employees.Create("Teilzeit");
             AbsenceUser user = MitarbeiterDB.GetUser(id);
-            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Montag, 480), new WorkDay(WorkWeekDay.Dienstag, 480) };
+            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Monday, 480), new WorkDay(WorkWeekDay.Tuesday, 480) };
             Assert.True(Am.SetUserWorkDays(user));
-            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Mittwoch, 240) };
+            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Wednesday, 240) };
             Assert.True(Am.SetUserWorkDays(user));
 
             WorkDayList days = Am.GetUserWorkDays(user);
-            Assert.Equal(new[] { WorkWeekDay.Mittwoch }, days.Select(d => d.WeekDay).ToArray());
+            Assert.Equal(new[] { WorkWeekDay.Wednesday }, days.Select(d => d.WeekDay).ToArray());
             Assert.Equal(240, days[0].WorkTime);
             Assert.False(Am.IstHistorischeArbeitszeitAktiv(id));
         }
@@ -130,7 +130,7 @@ namespace QuavaTor.Tests.UserManagement
             Facade f = Facade.Instance;
             ulong id = Employees.Create("Historie");
             AbsenceUser user = f.GetUser(id, false, false, false, false, true);
-            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Montag, 480) };
+            user.WorkDays = new WorkDayList { new WorkDay(WorkWeekDay.Monday, 480) };
             Assert.True(f.SetUserWorkDays(user));
 
             // TabBenutzerInformation.chkErwTagesdefinitionenAktiv_Click (the cache filled at login),
@@ -138,13 +138,13 @@ namespace QuavaTor.Tests.UserManagement
             f.FillGlobalCache();
             Assert.True(f.IsHistorischeArbeitszeitenModulAktiviert());
             f.CloneWorkDaysToHistArbeitszeitDef(id);
-            ObservableCollection<ArbeitszeitDefinition> montag = f.GetPartTimesForOneDay(id, WorkWeekDay.Montag);
+            ObservableCollection<ArbeitszeitDefinition> montag = f.GetPartTimesForOneDay(id, WorkWeekDay.Monday);
             montag.Add(new ArbeitszeitDefinition { ValidFrom = new DateTime(2025, 1, 1), WorkTime = 4 });
             f.SetUserSettings(id, UserSettingsEnum.HISTORISCHE_ARBEITSZEITDEFINITIONEN.ToString(), "1");
-            f.SaveUserPartWorkDays(montag, id, WorkWeekDay.Montag);
+            f.SaveUserPartWorkDays(montag, id, WorkWeekDay.Monday);
 
             Assert.True(f.IstHistorischeArbeitszeitAktiv(id));
-            Assert.Equal(new double[] { 8, 4 }, f.GetPartTimesForOneDay(id, WorkWeekDay.Montag).OrderBy(d => d.ValidFrom).Select(d => d.WorkTime).ToArray());
+            Assert.Equal(new double[] { 8, 4 }, f.GetPartTimesForOneDay(id, WorkWeekDay.Monday).OrderBy(d => d.ValidFrom).Select(d => d.WorkTime).ToArray());
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace QuavaTor.Tests.Zeiterfassung
                 new EvroLor.UserManagement.OrganisationalUnit { ID = abteilungId });
             AbsenceUser user = MitarbeiterDB.GetUser(id, false, false, false, false, true);
             user.WorkDays = new WorkDayList();
-            foreach (WorkWeekDay tag in new[] { WorkWeekDay.Montag, WorkWeekDay.Dienstag, WorkWeekDay.Mittwoch, WorkWeekDay.Donnerstag, WorkWeekDay.Freitag })
+            foreach (WorkWeekDay tag in new[] { WorkWeekDay.Monday, WorkWeekDay.Tuesday, WorkWeekDay.Wednesday, WorkWeekDay.Thursday, WorkWeekDay.Friday })
             {
                 user.WorkDays.Add(new WorkDay(tag, minutenProTag));
             }

@@ -68,7 +68,7 @@ namespace QuavaTor.Tests.Zeiterfassung
         public void StartsAndEndsArePairedAndWorkBeyondTheMaximumIsFlagged()
         {
             Mitarbeiter ma = NeuerMitarbeiter("Paare");
-            WorkDaysDB.SaveMaxArbeitsZeit(ma.ID, WorkWeekDay.Montag, 10);
+            WorkDaysDB.SaveMaxArbeitsZeit(ma.ID, WorkWeekDay.Monday, 10);
             DateTime montag = new DateTime(2023, 10, 9);
             Buche(ma, montag.AddHours(6), true);
             Buche(ma, montag.AddHours(17), false);
@@ -85,7 +85,7 @@ namespace QuavaTor.Tests.Zeiterfassung
             bool offen = false;
             Assert.Null(Ze.GetMatchingEndTimeStampID(stempel[2].Entry, null, stempel, ref offen));
             Assert.False(offen);
-            Assert.Equal(new KeyValuePair<WorkWeekDay, double>(WorkWeekDay.Montag, 10), Ze.GetMaxArbeitsZeit(ma.ID).Single());
+            Assert.Equal(new KeyValuePair<WorkWeekDay, double>(WorkWeekDay.Monday, 10), Ze.GetMaxArbeitsZeit(ma.ID).Single());
         }
     }
 }

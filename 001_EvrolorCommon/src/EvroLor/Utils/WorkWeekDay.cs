@@ -1,17 +1,16 @@
 namespace EvroLor.Utils
 {
     /// <summary>
-    /// A day of the working week, stored as weekDayID (Monday 1 .. Sunday 7); the code
-    /// names the days in more than one spelling.
+    /// A day of the working week, stored as weekDayID (Monday 1 .. Sunday 7).
     /// </summary>
     public enum WorkWeekDay
     {
-        Montag = 1,
-        Dienstag = 2,
-        Mittwoch = 3,
-        Donnerstag = 4,
-        Freitag = 5,
-        Samstag = 6,
-        Sonntag = 7
+        Monday = 1,
+        Tuesday = 2,
+        Wednesday = 3,
+        Thursday = 4,
+        Friday = 5,
+        Saturday = 6,
+        Sunday = 7
     }
 }
