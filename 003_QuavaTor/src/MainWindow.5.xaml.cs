@@ -7,6 +7,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Ribbon;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -43,6 +44,8 @@ namespace QuavaTor
         internal RibbonButton BtnTabQuavaTorSyncDienste;
         internal RibbonGroup RGroupLogs;
         internal RibbonButton BtnDialogLogs;
+        internal RibbonButton BtnSend10DaysOfLogs;
+        internal RibbonButton BtnSendAllLogs;
         internal RibbonGroup RGroupSuitAdministration;
         internal RibbonButton BtnTabQuavaTorAdministration;
         internal RibbonGroup RGroupSuitInformationen;
@@ -61,6 +64,7 @@ namespace QuavaTor
         internal RibbonTab RTabUrlaubsManager;
         internal RibbonGroup RGroupUM;
         internal RibbonButton BtnTabUM;
+        internal RibbonButton RibbonBtnMessages;
         internal RibbonButton RibbonBtnEintragNeu;
         internal RibbonTextBox ribbonTextUMSearch;
         internal Border ribbonBorderUMSearch;
@@ -85,6 +89,7 @@ namespace QuavaTor
         internal RibbonTab RTabZeiterfassung;
         internal RibbonGroup RBroupStarten;
         internal RibbonButton BtnRunInfoBoard;
+        internal RibbonButton BtnRunZeiterfassung;
         internal RibbonGroup RBroupZEEinstellungen;
         internal RibbonButton RibbonBtnZEEinstellungenZE;
         internal RibbonButton RibbonBtnAllgemeinEinstellungenZE;
@@ -290,6 +295,8 @@ namespace QuavaTor
             RcomboStartDialog.Items.Add(galleryStartDialogs);
             galleryCategoryStartDialogs = new RibbonGalleryCategory();
             galleryStartDialogs.Items.Add(galleryCategoryStartDialogs);
+            galleryStartDialogs.DisplayMemberPath = galleryCategoryStartDialogs.DisplayMemberPath = "name";
+            RcomboStartDialog.IsVisibleChanged += (sender, e) => BindStartDialogs();
 
             RGroupSuitSyncServices = new RibbonGroup();
             RTabQuavaTor.Items.Add(RGroupSuitSyncServices);
@@ -301,10 +308,14 @@ namespace QuavaTor
             RTabQuavaTor.Items.Add(RGroupLogs);
             BtnDialogLogs = new RibbonButton { Command = RibbonCommands.DialogLogsShow };
             RGroupLogs.Items.Add(BtnDialogLogs);
+            BtnSend10DaysOfLogs = new RibbonButton { Command = RibbonCommands.Send10DaysOfLogs };
+            RGroupLogs.Items.Add(BtnSend10DaysOfLogs);
+            BtnSendAllLogs = new RibbonButton { Command = RibbonCommands.SendAllLogs };
+            RGroupLogs.Items.Add(BtnSendAllLogs);
 
             RGroupSuitAdministration = new RibbonGroup();
             RTabQuavaTor.Items.Add(RGroupSuitAdministration);
-            BtnTabQuavaTorAdministration = new RibbonButton();
+            BtnTabQuavaTorAdministration = new RibbonButton { Command = RibbonCommands.UpdateRibbon };
             RGroupSuitAdministration.Items.Add(BtnTabQuavaTorAdministration);
 
             RGroupSuitInformationen = new RibbonGroup();
@@ -349,6 +360,8 @@ namespace QuavaTor
             RTabUrlaubsManager.Items.Add(RGroupUM);
             BtnTabUM = new RibbonButton { Command = RibbonCommands.RibbonBtnShowUMTab };
             RGroupUM.Items.Add(BtnTabUM);
+            RibbonBtnMessages = new RibbonButton { Command = RibbonCommands.RibbonBtnMessages };
+            RGroupUM.Items.Add(RibbonBtnMessages);
             RibbonBtnEintragNeu = new RibbonButton { Command = RibbonCommands.AntragNeuRibbon };
             RGroupUM.Items.Add(RibbonBtnEintragNeu);
             ribbonTextUMSearch = new RibbonTextBox();
@@ -414,6 +427,8 @@ namespace QuavaTor
             RTabZeiterfassung.Items.Add(RBroupStarten);
             BtnRunInfoBoard = new RibbonButton { Command = RibbonCommands.InfoBoardRibbonCommand };
             RBroupStarten.Items.Add(BtnRunInfoBoard);
+            BtnRunZeiterfassung = new RibbonButton { Command = RibbonCommands.ZeiterfassungRibbon };
+            RBroupStarten.Items.Add(BtnRunZeiterfassung);
 
             RBroupZEEinstellungen = new RibbonGroup();
             RTabZeiterfassung.Items.Add(RBroupZEEinstellungen);
@@ -656,6 +671,20 @@ namespace QuavaTor
             btnWAWIKaufen = new Button();
             btnWAWIKaufen.Click += btnWAWIKaufen_Click;
             warenwirtschaftPanel.Children.Add(btnWAWIKaufen);
+        }
+
+        /// <summary>
+        /// Fills the start-dialog gallery from ersteDialog and binds its selection to
+        /// SelectedErsteDialog, which galleryStartDialogs_SelectionChanged saves. UserIsLogged
+        /// replaces ersteDialog, so the box binds again when it is shown with another instance.
+        /// </summary>
+        private void BindStartDialogs()
+        {
+            if (BindingOperations.GetBinding(galleryStartDialogs, RibbonGallery.SelectedItemProperty)?.Source == ersteDialog)
+                return;
+            galleryCategoryStartDialogs.ItemsSource = ersteDialog.ErsteDialogList;
+            BindingOperations.SetBinding(galleryStartDialogs, RibbonGallery.SelectedItemProperty,
+                new Binding(nameof(Core.ErsteDialoge.SelectedErsteDialog)) { Source = ersteDialog, Mode = BindingMode.TwoWay });
         }
         #endregion  --> Ende Layout <--
 
