@@ -108,7 +108,6 @@ namespace Evrolor.Common
         SortUserByCreationDate,
         SortUserByName,
         SortUserByPersonalnummer,
-        StartDialog,
         StrichdickeGrid,
         Substitutions,
         Suite_QuickNewGroupEntryDialog,

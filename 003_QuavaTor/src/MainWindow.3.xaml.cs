@@ -504,8 +504,8 @@ namespace QuavaTor
         {
             // Unlike the other handlers, this has no try/catch. loggedUser and
             // ersteDialog.SelectedErsteDialog must both be set whenever the gallery selection
-            // changes. The dialog id is stored as a string under the StartDialog key.
-            Facade.Instance.SetUserSettings(loggedUser.ID, UserSettingsEnum.StartDialog.ToString(), ersteDialog.SelectedErsteDialog.id.ToString());
+            // changes. The dialog id is stored as a string under the ErsteDialog key, which UserIsLogged reads.
+            Facade.Instance.SetUserSettings(loggedUser.ID, UserSettingsEnum.ErsteDialog.ToString(), ersteDialog.SelectedErsteDialog.id.ToString());
         }
 
 
