@@ -320,6 +320,7 @@ namespace QuavaTor
             user.PersonalNumber = info.txtPersonalnummer.Text.Trim();
             user.LoginName = info.txtLoginname.Text.Trim();
             user.Email = info.txtEmail.Text.Trim();
+            user.EmailIstLeer = info.chcIsLeerEmail.IsChecked == true;
             if (info.dateGeburtstag.SelectedDate.HasValue)
                 user.Birthday = info.dateGeburtstag.SelectedDate.Value;
             if (info.cmbGeschlecht.SelectedItem is ComboBoxItem gender)

@@ -402,6 +402,14 @@ namespace QuavaTor.DataFlexGrid
 
                 switch (resultPrio)
                 {
+                    // The check's OK answers (every go_* but go_stop) approve like Prio_Split_Antrag.
+                    case EnumCheckCalenderEntryPrio.go_on:
+                    case EnumCheckCalenderEntryPrio.go_add:
+                    case EnumCheckCalenderEntryPrio.go_add_new:
+                    case EnumCheckCalenderEntryPrio.go_add_pending:
+                    case EnumCheckCalenderEntryPrio.go_change_pending:
+                    case EnumCheckCalenderEntryPrio.go_möte:
+                    case EnumCheckCalenderEntryPrio.go_mötte:
                     case EnumCheckCalenderEntryPrio.Prio_Split_Antrag:
                         QuavaTor.Businnes.Facade.Instance.SetCalendarEntry(entry, EvroLor.AbsenceManagement.CalendarEntryChangeTypes.APPROVAL, ref error);
                         break;

@@ -719,8 +719,8 @@ namespace QuavaTor.Businnes.Service
                                     auxDate = auxDate.AddDays((7 * (serialEntry.NumEveryXWeek - 1)) + 1);
                                     saveDow = auxDate.DayOfWeek;
                                     addWeek = true;
+                                    dayAdded = false;
                                 }
-                                dayAdded = false;
                                 if (!addWeek)
                                 {
                                     auxDate = auxDate.AddDays(1);
@@ -749,8 +749,8 @@ namespace QuavaTor.Businnes.Service
                                     auxDate = auxDate.AddDays((7 * (serialEntry.NumEveryXWeek - 1)) + 1);
                                     saveDow = auxDate.DayOfWeek;
                                     addWeek = true;
+                                    dayAdded = false;
                                 }
-                                dayAdded = false;
                                 if (!addWeek)
                                 {
                                     auxDate = auxDate.AddDays(1);

@@ -31,10 +31,11 @@ namespace EvroLor.UserManagement
         /// </summary>
         public bool AppVisible { get; set; }
 
-        public bool EmailIstLeer
-        {
-            get { return string.IsNullOrWhiteSpace(Email); }
-        }
+        /// <summary>
+        /// The user has no address on purpose (the employee window's "no e-mail" box); kept as
+        /// the address "null".
+        /// </summary>
+        public bool EmailIstLeer { get; set; }
 
         /// <summary>
         /// The unit the user belongs to, with its level there, its kind of membership and its

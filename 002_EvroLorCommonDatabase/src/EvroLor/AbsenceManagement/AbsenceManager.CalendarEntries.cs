@@ -527,7 +527,7 @@ namespace EvroLor.AbsenceManagement
                 if (withDeputies)
                 {
                     ulong?[] ids = deputyIds[i];
-                    entry.Deputy = ids[0].HasValue ? EntryUser(ids[0].Value, users) : null;
+                    entry.Deputy = ids[0].HasValue ? EntryUser(ids[0].Value, users) : new AbsenceUser();
                     entry.Deputy2 = ids[1].HasValue ? EntryUser(ids[1].Value, users) : null;
                     entry.Deputy3 = ids[2].HasValue ? EntryUser(ids[2].Value, users) : null;
                     entry.Deputy4 = ids[3].HasValue ? EntryUser(ids[3].Value, users) : null;
@@ -618,7 +618,7 @@ namespace EvroLor.AbsenceManagement
 
         private static object IdOrNull(User user)
         {
-            return user == null ? null : (object)(long)user.ID;
+            return user == null || user.ID == 0 ? null : (object)(long)user.ID;
         }
 
         private List<SqlParameter> EntryParameters(CalendarEntry entry)
@@ -660,7 +660,7 @@ namespace EvroLor.AbsenceManagement
             DeputyStatus[] states = { entry.deputyStatus1, entry.deputyStatus2, entry.deputyStatus3, entry.deputyStatus4, entry.deputyStatus5 };
             for (int i = 0; i < deputies.Length; i++)
             {
-                if (deputies[i] == null)
+                if (deputies[i] == null || deputies[i].ID == 0)
                 {
                     states[i] = DeputyStatus.NONE;
                 }

@@ -125,7 +125,7 @@ namespace EvroLor.AbsenceManagement
                     {
                         return notAllowed;
                     }
-                    if (entry.Deputy == null && ApprovalSettingFor(owner.ID, entry.Type).DeputyNeeded)
+                    if ((entry.Deputy == null || entry.Deputy.ID == 0) && ApprovalSettingFor(owner.ID, entry.Type).DeputyNeeded)
                     {
                         return Text("Für diesen Eintrag ist eine Vertretung anzugeben.", "This entry needs a deputy.");
                     }
@@ -356,7 +356,7 @@ namespace EvroLor.AbsenceManagement
 
         private static IEnumerable<AbsenceUser> DeputiesOf(CalendarEntry entry)
         {
-            return new[] { entry.Deputy, entry.Deputy2, entry.Deputy3, entry.Deputy4, entry.Deputy5 }.Where(d => d != null && d.ID != entry.UserID);
+            return new[] { entry.Deputy, entry.Deputy2, entry.Deputy3, entry.Deputy4, entry.Deputy5 }.Where(d => d != null && d.ID != 0 && d.ID != entry.UserID);
         }
 
         /// <summary>

@@ -139,6 +139,12 @@ namespace EvroLor.AbsenceManagement
         /// </summary>
         public bool SetUserAttributeByName(ulong userId, string attributeName, string value)
         {
+            // The predefined attribute "mail" is the address of the user's record.
+            if (attributeName == PredefinedUserAttribute.mail.Description())
+            {
+                AbsenceUserManagerStatic.RemoveItem(userId);
+                return ExecuteNonQuery(string.Format(SQL_UPDATE_USER_FLAG, "email"), Param("@USER_ID", SqlDbType.BigInt, (long)userId), Param("@VALUE", SqlDbType.NVarChar, value)) > 0;
+            }
             object id = ExecuteScalar(SQL_SELECT_ATTRIBUTE_ID_BY_NAME, Param("@NAME", SqlDbType.NVarChar, attributeName));
             if (id == null)
             {

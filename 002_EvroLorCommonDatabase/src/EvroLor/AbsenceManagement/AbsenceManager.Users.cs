@@ -467,6 +467,8 @@ namespace EvroLor.AbsenceManagement
             user.FirstName = reader["firstname"] as string ?? "";
             user.LoginName = reader["loginName"] as string;
             user.Email = reader["email"] as string ?? "";
+            user.EmailIstLeer = user.Email == "null";
+            user.Email = user.EmailIstLeer ? "" : user.Email;
             user.PersonalNumber = reader["personalNumber"] as string;
             user.Position = reader["position"] as string;
             user.Gender = (Gender)(int)reader["gender"];
@@ -502,7 +504,7 @@ namespace EvroLor.AbsenceManagement
         {
             return new AbsenceUser
             {
-                ID = user.ID, SurName = user.SurName, FirstName = user.FirstName, LoginName = user.LoginName, Email = user.Email,
+                ID = user.ID, SurName = user.SurName, FirstName = user.FirstName, LoginName = user.LoginName, Email = user.Email, EmailIstLeer = user.EmailIstLeer,
                 PersonalNumber = user.PersonalNumber, Position = user.Position, Gender = user.Gender, Birthday = user.Birthday,
                 EntryDate = user.EntryDate, RetirementDate = user.RetirementDate, Visible = user.Visible, AppVisible = user.AppVisible,
                 SubstitutionRequired = user.SubstitutionRequired, ObligatorySubstitutionNumber = user.ObligatorySubstitutionNumber,
@@ -621,7 +623,7 @@ namespace EvroLor.AbsenceManagement
             command.Parameters.Add("@SURNAME", SqlDbType.NVarChar).Value = (object)user.SurName ?? DBNull.Value;
             command.Parameters.Add("@FIRSTNAME", SqlDbType.NVarChar).Value = (object)user.FirstName ?? DBNull.Value;
             command.Parameters.Add("@LOGIN_NAME", SqlDbType.NVarChar).Value = (object)user.LoginName ?? DBNull.Value;
-            command.Parameters.Add("@EMAIL", SqlDbType.NVarChar).Value = (object)user.Email ?? DBNull.Value;
+            command.Parameters.Add("@EMAIL", SqlDbType.NVarChar).Value = user.EmailIstLeer ? "null" : (object)user.Email ?? DBNull.Value;
             command.Parameters.Add("@PERSONAL_NUMBER", SqlDbType.NVarChar).Value = (object)user.PersonalNumber ?? DBNull.Value;
             command.Parameters.Add("@POSITION", SqlDbType.NVarChar).Value = (object)user.Position ?? DBNull.Value;
             command.Parameters.Add("@GENDER", SqlDbType.Int).Value = (int)user.Gender;
