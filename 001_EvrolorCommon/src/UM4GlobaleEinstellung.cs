@@ -65,6 +65,7 @@ namespace Evrolor.Common
         DISPLAY_BIRTHDAYS,
         DISPLAY_REMAINING_ANNUAL_LEAVE,
         DOES_NOT_FULFILL_QUALIFICATIONS_ACTION,
+        [Description("HOLYDAY_LIST")]
         DefaultHolidayDateList,
         DemoModulValidityLimit,
         [Description("IMPORT_AU_KRANK")]

@@ -759,6 +759,7 @@ namespace QuavaTor
                 WndFeiertage tmpWndFeiertage = new WndFeiertage();
                 tmpWndFeiertage.Owner = Window.GetWindow(this);
                 tmpWndFeiertage.ShowDialog();
+                GridReloadDispatcher.ReloadFlexGridControl(masterTabUM, ReloadTyp.ExterneEventRefresh, new List<ExterneChangedVariant> { ExterneChangedVariant.FeiertageChanged });
             }
             catch (Exception ex)
             {

@@ -223,6 +223,8 @@ namespace QuavaTor
                     tabBenutzerInformation.SetUserWorkDays(user, userIsNew);
                     tabBenutzerInformation.SaveMaxArbeitsZeit();
                     tabBenutzerInformation.SaveISOCardID();
+                    if (tabBenutzerInformation.cboHolidayList.SelectedItem is Datelist holidayList)
+                        Facade.Instance.SetUserHolidayList(user.ID, holidayList);
                     if (mitarbeiterOne != null)
                         tabBenutzerInformation.SaveUserBild();
                     Facade.Instance.SetUserSettings(user.ID, UserSettingsEnum.HISTORISCHE_ARBEITSZEITDEFINITIONEN.ToString(), IstUserHistorisceArbeitZeitAktiv ? "1" : "0");

@@ -2058,8 +2058,13 @@ namespace QuavaTor.Businnes.Service
             return MitarbeiterDB.SetUserAuthorisation(userID, auth, allowed);
         }
 
+        /// <summary>
+        /// The holiday caches (GetHolidays, GetHolidaysOfUser) are dropped, so the user's new list applies.
+        /// </summary>
         public static bool SetUserHolidayList(UInt64 userID, EvroLor.Utils.Datelist dl)
         {
+            GlobalCache.Instance.FeiertageDerBenutzer.Clear();
+            GlobalCache.Instance.HolidaysCache = null;
             return MitarbeiterDB.SetUserHolidayList(userID, dl);
         }
 

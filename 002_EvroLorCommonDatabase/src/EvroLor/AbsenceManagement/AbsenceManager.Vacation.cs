@@ -90,10 +90,15 @@ namespace EvroLor.AbsenceManagement
         /// <summary>
         /// Writes what the leave dialog edits (annual, carried, special and additional leave, leave
         /// paid, the note) into the account of stats.User and stats.YearNumber;
-        /// recalculateCarriedLeave then carries the new rest into the following years.
+        /// recalculateCarriedLeave then carries the new rest into the following years. A locked year
+        /// is refused with the message the leave dialog shows.
         /// </summary>
         public void SaveVacationYearStatistics(VacationYearStatistics stats, bool recalculateCarriedLeave)
         {
+            if (IsLockedYear(stats.YearNumber))
+            {
+                throw new InvalidOperationException(Text("Jahr ist gesperrt!", "Year is locked!"));
+            }
             bool isCancel = false;
             EnsureVacationYearForUser(EntryUser(stats.User.ID, null), stats.YearNumber, ref isCancel, null);
             ExecuteNonQuery(SQL_SAVE_STATISTICS, Param("@LEAVE", SqlDbType.Float, (double)stats.AnnualLeave), Param("@CARRIED", SqlDbType.Float, (double)stats.CarriedLeave),
