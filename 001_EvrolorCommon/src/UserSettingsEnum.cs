@@ -1,7 +1,10 @@
+using System.ComponentModel;
+
 namespace Evrolor.Common
 {
     /// <summary>
-    /// The per-user settings. The name is the setting's key in the database.
+    /// The per-user settings. The name (or its Description, where two names are one setting) is
+    /// the setting's key in the database.
     /// </summary>
     public enum UserSettingsEnum
     {
@@ -9,8 +12,12 @@ namespace Evrolor.Common
         ANZEIGE_ARBEITSZEITDEFINITION_VON,
         AbteilungsAuswahlHierarchish,
         AlleAnzeigen,
+        // The annual leave and the days/hours per week that the vacation tab saves.
+        [Description("VactionLeave")]
         AnnualHolidayToCalculate,
+        [Description("VactionLeaveAnzahlTag")]
         AnnualHolidayToCalculate_1,
+        [Description("VactionLeaveAnzahlStd")]
         AnnualHolidayToCalculate_2,
         AnzahlAnzeigeMonate,
         BerichteMonthDisplayOrgUnits,

@@ -1942,7 +1942,7 @@ namespace Evrolor.CommonDatabase
 
         public static string GetUserSettings(ulong userID, UserSettingsEnum setting)
         {
-            string key = setting.ToString();
+            string key = setting.Description();
             return SingletoneUM.Instance.am.GetUserSettings(userID, key);
         }
 
@@ -1951,7 +1951,7 @@ namespace Evrolor.CommonDatabase
         /// </summary>
         public static string GetUserSettings(UserSettingsEnum setting)
         {
-            string key = setting.ToString();
+            string key = setting.Description();
             ulong userID = SingletoneUM.Instance.am.LoggedUser.ID;
             return SingletoneUM.Instance.am.GetUserSettings(userID, key);
         }

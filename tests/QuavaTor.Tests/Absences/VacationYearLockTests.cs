@@ -29,6 +29,7 @@ namespace QuavaTor.Tests.Absences
         public void TheVacationAccountWindowsSaveIntoALockedYearIsRefused()
         {
             ulong id = QuavaTor.Tests.UserManagement.Employees.Create("Sperrjahr", "pw");
+            Facade.Instance.FillGlobalCache();
             Assert.True(Facade.Instance.SetAnnualLeave(id, 2046, 30m, true));
             Assert.True(Facade.Instance.SetYearLock(2046, true));
             try
@@ -97,6 +98,19 @@ namespace QuavaTor.Tests.Absences
 
             Assert.True(Facade.Instance.IsYearExist(id, jahr));
             Assert.Equal(30m, MitarbeiterDB.GetVacationYearStatisticsForUserWithID(id, jahr, AbsenceManagementUtil.EndOfYear(jahr)).AnnualLeave);
+        }
+
+        [Fact]
+        public void TheNewYearLeaveIsTheEntitlementTheVacationTabSaved()
+        {
+            ulong id = QuavaTor.Tests.UserManagement.Employees.Create("Eigenanspruch", "pw");
+            // TabBenutzerUrlaubsdaten.SaveUrlaubsDaten, fixed entitlement changed to 27 days.
+            Facade.Instance.SetUserSettings(id, UserSettingsEnum.VactionLeave.ToString(), "27");
+            Facade.Instance.SetUserSettings(id, UserSettingsEnum.VactionLeaveAnzahlTag.ToString(), "");
+            Facade.Instance.SetUserSettings(id, UserSettingsEnum.VactionLeaveAnzahlStd.ToString(), "");
+
+            // WndProgress.NeuesJahrErstellen computes the new year's leave with it.
+            Assert.Equal(27m, Facade.Instance.GetCalculatedAnnualLeave(id, DateTime.Today.Year + 1));
         }
     }
 }
