@@ -15,8 +15,13 @@ namespace EvroLor.Utils
         {
         }
 
+        /// <summary>
+        /// A user picked by ID, with an empty unit for the caller to fill in (the department
+        /// window sets its name and ID).
+        /// </summary>
         public AbsenceUser(ulong id, string surName, string firstName) : base(id, surName, firstName)
         {
+            OrgUnit = new AbsenceOrganisationalUnit();
         }
 
         public string PersonalNumber { get; set; }

@@ -307,10 +307,14 @@ namespace EvroLor.Utils
         ERSTER_HEADER
     }
 
+    /// <summary>
+    /// The level of a membership in OrganisationalUnit_has_User (a leader's is 2, as the
+    /// department window writes it and the leader lists read it).
+    /// </summary>
     public enum UnitLevelType
     {
         None = 0,
-        Leader = 1
+        Leader = 2
     }
 
     public enum PausenabzugArt
