@@ -278,7 +278,6 @@ namespace Evrolor.Common
         ZeitKalenderDarfNichtGelöschtWerden,
         ZeiterfCardReaderFormat,
         ZeiterfCardReaderStorageFormatIsBigEndian,
-        ZeiterfassungAbsenceKrankheitImportAU,
         [Description("TA_CAN_EDIT_EMPLOYEE_PROPERTIES")]
         ZeiterfassungsManagerKannAnwenderBearbeiten,
         Zeitwirtschaft_GenehmigteRequests__Siehe_auch_Abwesenheiten,

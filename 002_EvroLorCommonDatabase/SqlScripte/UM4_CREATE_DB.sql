@@ -729,6 +729,18 @@ INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_D
 VALUES (N'Overtime made', N'Überstunden gemacht', N'Ü+', -3358502, 'OVERTIME_MADE', 0, 8)
 INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_DE], [shortName], [backColor], [calendarEntryClassID], [isAbsence], [prioritaet])
 VALUES (N'Overtime taken', N'Überstunden genommen', N'Ü-', -3358502, 'OVERTIME_TAKEN', 1, 9)
+INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_DE], [shortName], [backColor], [calendarEntryClassID], [isAbsence], [prioritaet])
+VALUES (N'Overtime credit', N'Überstundengutschrift', N'ÜG', -740989, 'ZE_GUT_SCHRIFT', 0, 10)
+INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_DE], [shortName], [backColor], [calendarEntryClassID], [isAbsence], [prioritaet])
+VALUES (N'Overtime reduction', N'Überstundenreduzierung', N'ÜR', -740989, 'ZE_REDUZIERUNG', 0, 11)
+INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_DE], [shortName], [backColor], [calendarEntryClassID], [isAbsence], [prioritaet])
+VALUES (N'Surcharge payout (taxed)', N'Zuschlagsauszahlung (steuerpflichtig)', N'ZA', -740989, 'ZUSCHLAGE_TAX_AUS', 0, 12)
+INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_DE], [shortName], [backColor], [calendarEntryClassID], [isAbsence], [prioritaet])
+VALUES (N'Surcharge payout (tax-free)', N'Zuschlagsauszahlung (steuerfrei)', N'ZAF', -740989, 'ZUSCHLAGE_FREE_AUS', 0, 13)
+INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_DE], [shortName], [backColor], [calendarEntryClassID], [isAbsence], [prioritaet])
+VALUES (N'Surcharge to balance (taxed)', N'Zuschlag ins Zeitsaldo (steuerpflichtig)', N'ZS', -740989, 'ZUSCHLAGE_TAX_CONV', 0, 14)
+INSERT INTO [dbo].[CalendarEntryType] ([calendarEntryType], [calendarEntryType_DE], [shortName], [backColor], [calendarEntryClassID], [isAbsence], [prioritaet])
+VALUES (N'Surcharge to balance (tax-free)', N'Zuschlag ins Zeitsaldo (steuerfrei)', N'ZSF', -740989, 'ZUSCHLAGE_FREE_CONV', 0, 15)
 GO
 
 -- The document property (a list) whose values are the document types.

@@ -348,9 +348,11 @@ namespace Evrolor.CommonDatabase
                 {
                     EinstellungSpeichern(kontextId, kontextTyp, "UeberstundenMax", "");
                 }
-                // UeberstundenVerfall is cast without a null check, unlike the two limits above.
-                var valVerfall = Math.Round((double)einstellungen.UeberstundenVerfall, 2);
-                EinstellungSpeichern(kontextId, kontextTyp, "UeberstundenVerfall", valVerfall.ToString());
+                if (einstellungen.UeberstundenVerfall != null)
+                {
+                    var valVerfall = Math.Round((double)einstellungen.UeberstundenVerfall, 2);
+                    EinstellungSpeichern(kontextId, kontextTyp, "UeberstundenVerfall", valVerfall.ToString());
+                }
 
                 EinstellungSpeichern(kontextId, kontextTyp, "MinusstundenVerrechnen", einstellungen.MinusstundenVerrechnen.ToString());
                 EinstellungSpeichern(kontextId, kontextTyp, "UeberstundenAuszahlen", einstellungen.UeberstundenAuszahlen.ToString());

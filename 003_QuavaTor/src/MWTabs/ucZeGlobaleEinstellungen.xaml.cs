@@ -88,6 +88,8 @@ namespace QuavaTor.MWTabs
                 {
                     AppLogManager.Info("ucZeGlobaleEinstellungen: global settings not saved");
                 }
+                // The program's caches of the settings are read again.
+                Facade.Instance.CacheUpdate_Globale();
             }
             catch (Exception ex)
             {

@@ -21,8 +21,6 @@ namespace Evrolor.Zeiterfassung.Database
 
         private const string SQL_SELECT_ZEITSTEMPEL_VON_BIS_AUCH_GELOESCHTE = "SELECT * FROM TimeTable WHERE userID = @USER_ID AND timeStamp >= @VON AND timeStamp <= @BIS ORDER BY timeStamp";
 
-        private const string SQL_SELECT_LETZTER_ZEITSTEMPEL = "SELECT TOP 1 * FROM TimeTable WHERE userID = @USER_ID AND timeStamp <= @BIS AND isDeleted = 0 AND isPending = 0 ORDER BY timeStamp DESC";
-
         private const string SQL_SELECT_PENDING_VON_BIS = "SELECT * FROM TimeTable WHERE userID = @USER_ID AND timeStamp >= @VON AND timeStamp <= @BIS AND isDeleted = 0 AND isPending = 1 ORDER BY timeStamp";
 
         private const string SQL_SELECT_ZEITSTEMPEL = "SELECT * FROM TimeTable WHERE timestampID = @ID";
@@ -87,18 +85,6 @@ namespace Evrolor.Zeiterfassung.Database
             cmd.Parameters.Add("@VON", SqlDbType.DateTimeOffset).Value = von;
             cmd.Parameters.Add("@BIS", SqlDbType.DateTimeOffset).Value = bis;
             return DbBefehl.Read(cmd, "FehlerDbGetZeitstempel", LeseZeitstempel);
-        }
-
-        /// <summary>
-        /// The user's last booked (not pending, not deleted) time stamp up to bis, or null.
-        /// </summary>
-        public static TimeTableEntry ErmittleLetztenZeitstempel(ulong userId, DateTimeOffset bis)
-        {
-            SqlCommand cmd = DbBefehl.Command(SQL_SELECT_LETZTER_ZEITSTEMPEL);
-            cmd.Parameters.Add("@USER_ID", SqlDbType.BigInt).Value = (long)userId;
-            cmd.Parameters.Add("@BIS", SqlDbType.DateTimeOffset).Value = bis;
-            List<TimeTableEntry> liste = DbBefehl.Read(cmd, "FehlerDbGetZeitstempel", LeseZeitstempel);
-            return liste.Count > 0 ? liste[0] : null;
         }
 
         public static TimeTableEntry ErmittleZeitstempel(long id)

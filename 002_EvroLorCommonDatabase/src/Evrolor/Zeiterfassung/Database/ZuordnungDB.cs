@@ -31,8 +31,6 @@ namespace Evrolor.Zeiterfassung.Database
         private const string SQL_TYPEN_DES_PROJEKTS = "SELECT typeId AS wert FROM Time_Projekt_Type WHERE projektId = @ID AND deleted = 0";
         private const string SQL_PROJEKTE_DES_TYPS = "SELECT projektId AS wert FROM Time_Projekt_Type WHERE typeId = @ID AND deleted = 0";
 
-        private const string SQL_PROJEKTE_DES_USERS = "SELECT projektId AS wert FROM Time_Projekt_User WHERE userId = @ID AND deleted = 0";
-
         public static bool MitarbeiterKundeZuordnen(long kundeId, IEnumerable<ulong> userIds)
         {
             return Schreiben(SQL_KUNDE_USER_ZUORDNEN, kundeId, Ids(userIds), true, "FehlerDbInsertKundenzuordnung");
@@ -51,11 +49,6 @@ namespace Evrolor.Zeiterfassung.Database
         public static List<long> KundenDesMitarbeiters(ulong userId)
         {
             return Lesen(SQL_KUNDEN_DES_USERS, (long)userId);
-        }
-
-        public static List<int> ProjekteDesMitarbeiters(ulong userId)
-        {
-            return Lesen(SQL_PROJEKTE_DES_USERS, (long)userId).ConvertAll(w => (int)w);
         }
 
         public static bool TypenKundeZuordnen(long kundeId, IEnumerable<int> typIds)

@@ -47,6 +47,11 @@ namespace Evrolor.Zeiterfassung.Logic
         /// </summary>
         public ulong CreateOvertimeEntryInUM4(CalendarEntry calEntry, Dictionary<string, string> resDict, ref string errormsg)
         {
+            if (calEntry.Type != null && calEntry.Type.ID == 0)
+            {
+                // The overtime window names the type by its class only.
+                calEntry.Type = CalendarEntryDB.GetCalendarEntrysOfClass(calEntry.Type.CalClass) ?? calEntry.Type;
+            }
             ulong userId = calEntry.UserID != 0 ? calEntry.UserID : calEntry.User.ID;
             List<CalendarEntry> vorhanden = CalendarEntryDB.GetCalendarEntriesOfUser(userId, calEntry.EntryStart.Date, calEntry.EntryEnd.Date, true, false)
                 .Where(e => e.Type != null && !e.IsDeleted && e.ID != calEntry.ID && e.EntryStart <= calEntry.EntryEnd && e.EntryEnd >= calEntry.EntryStart)

@@ -143,18 +143,8 @@ namespace Evrolor.Zeiterfassung.Logic.Service
         {
             if (mitSchaltern)
             {
-                if (werte.ContainsKey("UebergeordnetAlgemein") || werte.ContainsKey("UebergeordnetUberstunden"))
-                {
-                    e.SwitchAlgemeinEinstellungen = NullBool(werte, "UebergeordnetAlgemein");
-                    e.SwitchUberstundenEinstellungen = NullBool(werte, "UebergeordnetUberstunden");
-                }
-                else
-                {
-                    // The older key covers both groups: true inherits, false keeps the own values.
-                    bool? beide = NullBool(werte, "UebergeordnetVerwenden");
-                    e.SwitchAlgemeinEinstellungen = beide == false ? false : (bool?)null;
-                    e.SwitchUberstundenEinstellungen = e.SwitchAlgemeinEinstellungen;
-                }
+                e.SwitchAlgemeinEinstellungen = Schalter(werte, "UebergeordnetAlgemein");
+                e.SwitchUberstundenEinstellungen = Schalter(werte, "UebergeordnetUberstunden");
             }
             e.ZeiterfassungAktiv = Bool(werte, "ZeiterfassungAktiv", false);
             e.ZeiterfassungAktivSeit = Datum(werte, "ZeiterfassungAktivSeit");
@@ -172,6 +162,19 @@ namespace Evrolor.Zeiterfassung.Logic.Service
             e.UeberstundenAuszahlen = Bool(werte, "UeberstundenAuszahlen", false);
             double? verfahren = Zahl(werte, "BerechnungsverfAutomPausenabzug");
             e.BerechnungsverfAutomPausenabzug = verfahren.HasValue ? (int?)(int)verfahren.Value : null;
+        }
+
+        /// <summary>
+        /// A switch from its own key; without it, from the older key that covers both groups
+        /// (true inherits, false keeps the own values).
+        /// </summary>
+        private static bool? Schalter(StringHashMap werte, string key)
+        {
+            if (werte.ContainsKey(key))
+            {
+                return NullBool(werte, key);
+            }
+            return NullBool(werte, "UebergeordnetVerwenden") == false ? false : (bool?)null;
         }
 
         private static string Text(StringHashMap werte, string key)
