@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
+using System.Windows.Input;
 using System.Windows.Threading;
 using Evrolor.WPF.Controls;
 using EvroLor.Utils;
@@ -291,13 +292,51 @@ namespace QuavaTor.MWTabs
         }
 
         /// <summary>
-        /// The status sub-tab shows the sync services and their tasks.
+        /// The status sub-tab shows the sync services and their tasks, and the switches that let
+        /// the service send the scheduled reports, in the groups the service reads them from.
         /// </summary>
         private void TabStatusLoad()
         {
             lstvSyncServic.ItemsSource = listSyncServices;
             lstvSyncJobs.ItemsSource = listSyncTasks;
+            chkUMBerichte.IsChecked = Facade.Instance.GetSyncServiceSettings(SyncSettingsTyp.EmailService).ToBool(SyncSettingsEnum.OhneSMSVersand);
+            chkZEBerichte.IsChecked = Facade.Instance.GetSyncServiceSettings(SyncSettingsTyp.ZEBerichtBearbeitung).ToBool(SyncSettingsEnum.OhneZEBearbeitungVersand);
             isLoadedTabStatus = true;
+        }
+
+        private void SyncService_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = lstvSyncServic.SelectedItem is SyncService;
+        }
+
+        private void SyncServiceStart_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            SetSyncServiceActivity(SyncServiceActivity.Start);
+        }
+
+        private void SyncServiceStop_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            SetSyncServiceActivity(SyncServiceActivity.Stop);
+        }
+
+        /// <summary>
+        /// Starts or stops the chosen sync service: it runs its jobs only while its Activity is
+        /// Start. The list then shows the stored state.
+        /// </summary>
+        private void SetSyncServiceActivity(SyncServiceActivity activity)
+        {
+            try
+            {
+                SyncService service = (SyncService)lstvSyncServic.SelectedItem;
+                service.Activity = activity;
+                Facade.Instance.UpdateSyncService(service);
+                SyncServicesRefreshLis();
+                lstvSyncServic.Items.Refresh();
+            }
+            catch (Exception ex)
+            {
+                EvroLor.Utils.Data.BL.AppLogManager.Error(ex);
+            }
         }
 
         /// <summary>
@@ -421,6 +460,16 @@ namespace QuavaTor.MWTabs
         private void settingFinger_Changed(object sender, RoutedEventArgs e)
         {
             SaveSetting(sender, SyncSettingsTyp.FingerTypes);
+        }
+
+        private void settingUMBericht_Changed(object sender, RoutedEventArgs e)
+        {
+            SaveSetting(sender, SyncSettingsTyp.EmailService);
+        }
+
+        private void settingZEBericht_Changed(object sender, RoutedEventArgs e)
+        {
+            SaveSetting(sender, SyncSettingsTyp.ZEBerichtBearbeitung);
         }
 
         private void SaveSetting(object sender, SyncSettingsTyp settingsTyp)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using EvroLor.Utils;
@@ -15,24 +16,18 @@ namespace QuavaTor.Tests.SyncService
     /// The sync service as Program.Main starts it, on the test database: SyncServiceInstanceManager
     /// .AppStart, ServiceCycler.loginInfo; its cycles are run one at a time (StartTimer runs one
     /// at once, StopTimer keeps the timer from running more). The SMTP host is a netDumbster server
-    /// on a free loopback port, which the SMTP settings of the service point at.
+    /// on a free loopback port, which the SMTP settings of the service point at. The Exchange
+    /// stand-in keeps its servers' store files in a folder of the host's own (EWS_STANDIN_DATA).
     /// </summary>
     internal sealed class ServiceHost : IDisposable
     {
         private static SimpleSmtpServer smtp;
         private readonly ProduktList previousApplication;
 
-        public ServiceHost(DatabaseFixture db)
-        {
-            previousApplication = LizenzService.GetActiveAplication();
-            SyncServiceInstanceManager.AppStart(db.ConnectionString);
-            ServiceCycler.loginInfo = new Evrolor.Zeiterfassung.Data.LoginInfo();
-            if (smtp == null)
-            {
-                smtp = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build();
-            }
-            smtp.ClearReceivedEmail();
+        public readonly string ExchangeFolder = Path.Combine(Path.GetTempPath(), "QuavaTorEws-" + Guid.NewGuid().ToString("N"));
 
+        public ServiceHost(DatabaseFixture db) : this(db.ConnectionString)
+        {
             Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_ISANYSMTPENABLED, "True");
             Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_ISSMTPENABLED_1, "True");
             Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_SMTPSERVER_1, IPAddress.Loopback.ToString());
@@ -48,6 +43,25 @@ namespace QuavaTor.Tests.SyncService
                 me.Activity = SyncServiceActivity.Start;
                 Facade.Instance.UpdateSyncService(me);
             }
+        }
+
+        /// <summary>The service on the database as it starts: nothing set, not switched on.</summary>
+        public ServiceHost(string connectionString)
+        {
+            previousApplication = LizenzService.GetActiveAplication();
+            SyncServiceInstanceManager.AppStart(connectionString);
+            ServiceCycler.loginInfo = new Evrolor.Zeiterfassung.Data.LoginInfo();
+            Environment.SetEnvironmentVariable("EWS_STANDIN_DATA", ExchangeFolder);
+            if (smtp == null)
+            {
+                smtp = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build();
+            }
+            smtp.ClearReceivedEmail();
+        }
+
+        public int SmtpPort
+        {
+            get { return smtp.Configuration.Port; }
         }
 
         public static void Setting(SyncSettingsTyp typ, SyncSettingsEnum name, string value, int contextId = 0)
@@ -81,6 +95,14 @@ namespace QuavaTor.Tests.SyncService
         public void Dispose()
         {
             LizenzService.SetActiveApplication(previousApplication);
+            Environment.SetEnvironmentVariable("EWS_STANDIN_DATA", null);
+            try
+            {
+                Directory.Delete(ExchangeFolder, true);
+            }
+            catch (IOException)
+            {
+            }
         }
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for the Exchange server: finds the mailbox store a service's Url names (an XML file for a file: URL, else one kept in this process) and runs each call against it.
+// Stand-in for the Exchange server: finds the mailbox store a service's Url names (the XML file of a file: URL, else the file of the Url's host in the data folder) and runs each call against it.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 
@@ -9,7 +8,19 @@ namespace Microsoft.Exchange.WebServices.Data.Store
     internal static class MailboxStore
     {
         private static readonly object Sync = new object();
-        private static readonly Dictionary<string, StoreData> InMemory = new Dictionary<string, StoreData>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// The folder of the servers' store files, one &lt;host&gt;.xml per server host: the
+        /// environment variable EWS_STANDIN_DATA, else &lt;temp&gt;/ExchangeStandIn.
+        /// </summary>
+        private static string DataFolder
+        {
+            get
+            {
+                string folder = Environment.GetEnvironmentVariable("EWS_STANDIN_DATA");
+                return string.IsNullOrEmpty(folder) ? Path.Combine(Path.GetTempPath(), "ExchangeStandIn") : folder;
+            }
+        }
 
         /// <summary>
         /// Runs one call against the store of the service's Url. A file store is read before the
@@ -20,19 +31,10 @@ namespace Microsoft.Exchange.WebServices.Data.Store
             Uri url = service.Url;
             if (url == null)
                 throw new ServiceLocalException("The Url property on the ExchangeService object must be set.");
+            string path = url.IsFile ? url.LocalPath : Path.Combine(DataFolder, url.Host.ToLowerInvariant() + ".xml");
             lock (Sync)
             {
-                if (!url.IsFile)
-                {
-                    string key = url.GetLeftPart(UriPartial.Path).TrimEnd('/');
-                    if (!InMemory.TryGetValue(key, out StoreData data))
-                    {
-                        data = new StoreData();
-                        InMemory[key] = data;
-                    }
-                    return call(data);
-                }
-                using (var file = OpenLocked(url.LocalPath))
+                using (var file = OpenLocked(path))
                 {
                     StoreData data = file.Length > 0 ? StoreXml.Read(file) : new StoreData();
                     T result = call(data);

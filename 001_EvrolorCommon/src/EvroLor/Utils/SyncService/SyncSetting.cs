@@ -83,10 +83,18 @@ namespace EvroLor.Utils.SyncService
             return defaultValue;
         }
 
+        /// <summary>
+        /// A plain number is hours (as the tab's time pickers write it, e.g. 8.5), else a time
+        /// span text such as 08:30.
+        /// </summary>
         internal TimeSpan? ToTimeSpan(TimeSpan? defaultValue = null)
         {
+            string text = (Value ?? "").Trim();
+            double hours;
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out hours))
+                return TimeSpan.FromHours(hours);
             TimeSpan result;
-            if (TimeSpan.TryParse((Value ?? "").Trim(), CultureInfo.InvariantCulture, out result))
+            if (TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out result))
                 return result;
             return defaultValue;
         }

@@ -5,15 +5,16 @@ using System.Linq;
 namespace EvroLor.Utils.SyncService
 {
     /// <summary>
-    /// Settings as loaded for one group (and context). The To... methods read the first setting of
-    /// the given name, with the conversions of SyncSetting.
+    /// Settings as loaded for one group (and context). The To... methods read the first setting
+    /// stored under the given name or under another name of the same value, with the conversions
+    /// of SyncSetting.
     /// </summary>
     public class SyncSettingsList : List<SyncSetting>
     {
         private SyncSetting Find(SyncSettingsEnum setting)
         {
-            string name = setting.ToString();
-            return this.FirstOrDefault(s => s.Setting == name);
+            SyncSettingsEnum stored;
+            return this.FirstOrDefault(s => Enum.TryParse(s.Setting, out stored) && stored == setting);
         }
 
         public bool ToBool(SyncSettingsEnum setting, bool defaultValue = false)
