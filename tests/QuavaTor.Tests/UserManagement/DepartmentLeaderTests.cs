@@ -94,6 +94,10 @@ namespace QuavaTor.Tests.UserManagement
             Assert.Equal(new[] { staff.LeaderId }, Facade.Instance.GetLeadersForUser(staff.EmployeeId).Select(u => u.ID).ToArray());
             // The leader stays a member of its own unit.
             Assert.Equal(0, Facade.Instance.GetMitarbeiter(staff.LeaderId, true, true).OrgUnit.ID);
+            // The program's next start runs the suite update again; the leader stays.
+            SuiteInstanceManager.AppStart(db.ConnectionString);
+            Staff.LoginAs(0);
+            Assert.Equal(new[] { staff.LeaderId }, Facade.Instance.GetLeadersForUser(staff.EmployeeId).Select(u => u.ID).ToArray());
 
             try
             {
