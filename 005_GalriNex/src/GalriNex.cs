@@ -392,10 +392,14 @@ namespace GalriNex
 
         private void LoadMonitoring()
         {
+            SMTPClient.AddReminderJob();
+            FingerClient.AddFingerDeleteRecordsJob();
+            FingerClient.AddFingerRebootJob();
         }
 
         private void LoadCalendarEntrySynchronizer()
         {
+            EWSClient.AddOutOfOfficeDayJob();
         }
 
         private void LoadSMTPMailer()

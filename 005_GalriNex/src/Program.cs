@@ -6,8 +6,8 @@ namespace GalriNex
 {
     /// <summary>
     /// Starts the sync service: GalriNex.exe "&lt;connection string&gt;". It connects to the
-    /// database, runs the first cycle at once and then one every JobManager.CycleTime until
-    /// Ctrl+C.
+    /// database, queues its daily jobs (SetServicePath), runs the first cycle at once and then
+    /// one every JobManager.CycleTime until Ctrl+C.
     /// </summary>
     public static class Program
     {
@@ -17,6 +17,7 @@ namespace GalriNex
             ServiceCycler.loginInfo = new Evrolor.Zeiterfassung.Data.LoginInfo();
 
             var cycler = new ServiceCycler();
+            cycler.SetServicePath(AppDomain.CurrentDomain.BaseDirectory);
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
 

@@ -74,13 +74,14 @@ namespace QuavaTor.Tests.SyncService
             employee.Birthday = DateTime.Today.AddYears(-28);
             MitarbeiterDB.SetUser(employee, null);
 
-            Assert.True(Facade.Instance.AddReminderJob());
+            // WndProtokoll's reminder button: a run by hand (context 1) also runs on a day when
+            // the daily reminder queued at the service's start has run already.
+            Facade.Instance.AddReminder_Sofort();
             host.Cycle();
 
             MimeMessage mail = Assert.Single(host.MailsTo("empfang.leitung@firma.test"));
             Assert.Contains("Test EmpfangKraft (Empfang) hat am " + DateTime.Today.ToString("M") + " Geburtstag", mail.HtmlBody);
-            SyncServiceJob job = Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.SMSErinnern).Single();
-            Assert.True(job.NextTermin > DateTimeOffset.Now);
+            Assert.DoesNotContain(Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.SMSErinnern), j => j.ContextTyp == 1);
         }
     }
 }

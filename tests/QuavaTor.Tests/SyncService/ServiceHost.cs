@@ -14,9 +14,10 @@ namespace QuavaTor.Tests.SyncService
 {
     /// <summary>
     /// The sync service as Program.Main starts it, on the test database: SyncServiceInstanceManager
-    /// .AppStart, ServiceCycler.loginInfo; its cycles are run one at a time (StartTimer runs one
-    /// at once, StopTimer keeps the timer from running more). The SMTP host is a netDumbster server
-    /// on a free loopback port, which the SMTP settings of the service point at. The Exchange
+    /// .AppStart, ServiceCycler.loginInfo, SetServicePath (which queues the daily jobs); its cycles
+    /// are run one at a time (StartTimer runs one at once, StopTimer keeps the timer from running
+    /// more). The SMTP host is a netDumbster server on a free loopback port, which the SMTP settings
+    /// of the service point at. The Exchange
     /// stand-in keeps its servers' store files in a folder of the host's own (EWS_STANDIN_DATA).
     /// </summary>
     internal sealed class ServiceHost : IDisposable
@@ -51,6 +52,7 @@ namespace QuavaTor.Tests.SyncService
             previousApplication = LizenzService.GetActiveAplication();
             SyncServiceInstanceManager.AppStart(connectionString);
             ServiceCycler.loginInfo = new Evrolor.Zeiterfassung.Data.LoginInfo();
+            new ServiceCycler().SetServicePath(AppDomain.CurrentDomain.BaseDirectory);
             Environment.SetEnvironmentVariable("EWS_STANDIN_DATA", ExchangeFolder);
             if (smtp == null)
             {

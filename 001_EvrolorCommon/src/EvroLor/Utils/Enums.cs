@@ -186,9 +186,14 @@ namespace EvroLor.Utils
         Gestern = 8
     }
 
+    /// <summary>
+    /// The context that 004 queues sync service jobs with (SyncJobs.contextTyp): 1, which the job
+    /// runners take as a run by hand (reminder, core time: deleted after the run) and, for
+    /// OutOfOfficeDay, as the daily pass that AddOutOfOfficeDayJob keeps.
+    /// </summary>
     public enum BerichtzeitraumTyp
     {
-        Zeitraum_Vom_Bis = 0
+        Zeitraum_Vom_Bis = 1
     }
 
     public enum AnforderungContextTyp
