@@ -6,7 +6,6 @@ using ClosedXML.Excel;
 using Evrolor.Common.Core;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
-using EvroLor.Common.Core;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
 using Xunit;
@@ -34,20 +33,11 @@ namespace QuavaTor.Tests.Berichte
         public void TheWorkbookShowsARowWithTargetActualAndBalanceForEachEmployee()
         {
             // On a database of its own: the settings window saves all global settings.
-            Facade f = Facade.Instance;
-            Assert.True(f.NeueDatenbankErstellen(db.Server, "QuavaTorMappe", DatabaseFixture.User, DatabaseFixture.Password, false));
-            SuiteInstanceManager.NewConnectionString(f.BuildConnectionString(db.Server, "QuavaTorMappe", DatabaseFixture.User, DatabaseFixture.Password, false));
-            try
+            db.OnFreshDatabase("QuavaTorMappe", conn =>
             {
-                f.LoginDirect(new DirektLoginAkkreditiv { ID = 0, Passwort = "" });
-                f.FillGlobalCache();
+                Facade.Instance.FillGlobalCache();
                 Mappe();
-            }
-            finally
-            {
-                SuiteInstanceManager.NewConnectionString(db.ConnectionString);
-                f.LoginDirect(new DirektLoginAkkreditiv { ID = 0, Passwort = "" });
-            }
+            });
         }
 
         private static void Mappe()

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using Evrolor.CommonDatabase;
-using EvroLor.Common.Core;
 using EvroLor.Utils;
 using EvroLor.Utils.SyncService;
 using Microsoft.Exchange.WebServices.Data;
@@ -32,28 +31,6 @@ namespace QuavaTor.Tests.SyncService
             this.db = db;
         }
 
-        private static void LoginAdmin()
-        {
-            Facade.Instance.LoginDirect(new DirektLoginAkkreditiv { ID = 0, Passwort = "" });
-        }
-
-        private void OnFreshDatabase(string name, Action<string> action)
-        {
-            Assert.True(Facade.Instance.NeueDatenbankErstellen(db.Server, name, DatabaseFixture.User, DatabaseFixture.Password, false));
-            string conn = Facade.Instance.BuildConnectionString(db.Server, name, DatabaseFixture.User, DatabaseFixture.Password);
-            try
-            {
-                SuiteInstanceManager.NewConnectionString(conn);
-                LoginAdmin();
-                action(conn);
-            }
-            finally
-            {
-                SuiteInstanceManager.NewConnectionString(db.ConnectionString);
-                LoginAdmin();
-            }
-        }
-
         /// <summary>What the tab's SaveSyncServiceSetting stores for a control.</summary>
         private static void Tab(SyncSettingsTyp group, string tag, string value)
         {
@@ -73,7 +50,7 @@ namespace QuavaTor.Tests.SyncService
         [Fact]
         public void TheMailServerOfTheTabIsTheOneTheServiceSendsThrough()
         {
-            OnFreshDatabase("SyncTabSmtp", conn =>
+            db.OnFreshDatabase("SyncTabSmtp", conn =>
             {
                 Tab(SyncSettingsTyp.SMTP, "PasswordMailServiceSmtpServer", "smtp.firma.test");
                 Tab(SyncSettingsTyp.SMTP, "PasswordMailServiceSmtpSSL", "True");
@@ -99,7 +76,7 @@ namespace QuavaTor.Tests.SyncService
         [Fact]
         public void TheRemindersOfTheTabAreTheOnesTheServiceSends()
         {
-            OnFreshDatabase("SyncTabReminder", conn =>
+            db.OnFreshDatabase("SyncTabReminder", conn =>
             {
                 Tab(SyncSettingsTyp.BIRTHDAY, "MonitoringBirthday", "True");
                 Tab(SyncSettingsTyp.Reminder, "MonitoringBirthdayDaysBefore", "3");
@@ -122,7 +99,7 @@ namespace QuavaTor.Tests.SyncService
         [Fact]
         public void TheExchangeSettingsOfTheTabAreTheOnesTheServiceSyncsWith()
         {
-            OnFreshDatabase("SyncTabExchange", conn =>
+            db.OnFreshDatabase("SyncTabExchange", conn =>
             {
                 Tab(SyncSettingsTyp.EWS, "Exchange1IsEnabled", "True");
                 Tab(SyncSettingsTyp.EWS, "Exchange1Server", EwsServer);
@@ -149,7 +126,7 @@ namespace QuavaTor.Tests.SyncService
         [Fact]
         public void TheFingerSwitchAndCycleOfTheTabAreTheServices()
         {
-            OnFreshDatabase("SyncTabFinger", conn =>
+            db.OnFreshDatabase("SyncTabFinger", conn =>
             {
                 Tab(SyncSettingsTyp.FingerTypes, "Finger_SyncActive", "True");
                 Tab(SyncSettingsTyp.FingerTypes, "Finger_SyncTime", "45");
@@ -163,7 +140,7 @@ namespace QuavaTor.Tests.SyncService
         [Fact]
         public void TheCoreTimeSwitchAndTheTemplatesOfTheTabAreWhereTheServiceLooks()
         {
-            OnFreshDatabase("SyncTabTemplates", conn =>
+            db.OnFreshDatabase("SyncTabTemplates", conn =>
             {
                 Tab(SyncSettingsTyp.CORE, "KernArbeitszeitSyncAus", "True");
                 // btnSaveEmailTemplate_Click; the tab lists the templates from EmailVorlage
@@ -178,7 +155,7 @@ namespace QuavaTor.Tests.SyncService
         [Fact]
         public void OnAFreshDatabaseTheTabAloneMakesTheServiceMailRemindAndFillTheCalendar()
         {
-            OnFreshDatabase("SyncTabStart", conn =>
+            db.OnFreshDatabase("SyncTabStart", conn =>
             {
                 using (ServiceHost host = new ServiceHost(conn))
                 {
@@ -222,14 +199,15 @@ namespace QuavaTor.Tests.SyncService
                         Staff.LoginAs(0);
                     }
 
-                    // WndProtokoll's reminder and Exchange buttons
-                    Facade.Instance.AddReminder_Sofort();
+                    // WndProtokoll's Exchange button; the birthday reminder is the daily job the
+                    // service queued at its start.
                     Facade.Instance.AddEWSSofortJob_Sofort("de-DE");
                     host.Cycle();
 
                     MimeMessage[] mails = host.MailsTo("vertrieb.leitung@vertrieb.test");
                     Assert.Contains(mails, m => m.Subject.Contains("VertriebKraft") && m.Subject.Contains("06.05.2030 - 08.05.2030"));
                     Assert.Contains(mails, m => m.HtmlBody.Contains("Test VertriebKraft (Vertrieb) hat am " + DateTime.Today.ToString("M") + " Geburtstag"));
+                    Assert.True(Assert.Single(Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.SMSErinnern)).NextTermin > DateTimeOffset.Now);
 
                     ExchangeService store = new ExchangeService(ExchangeVersion.Exchange2010_SP2) { Url = new Uri(Path.Combine(host.ExchangeFolder, EwsServer + ".xml")) };
                     CalendarFolder calendar = CalendarFolder.Bind(store, new FolderId(WellKnownFolderName.Calendar, "vertrieb.kraft@vertrieb.test"));
@@ -245,6 +223,27 @@ namespace QuavaTor.Tests.SyncService
                     host.Cycle();
                     Assert.True(ServiceHost.Queued(SyncServiceJobs.SendMessages, "SendMessages"));
                 }
+            });
+        }
+
+        /// <summary>
+        /// The daily jobs that the service queues when it starts (Program.Main → SetServicePath →
+        /// its loaders): the reminder, the out-of-office pass and the two finger terminal jobs.
+        /// </summary>
+        [Fact]
+        public void EachStartOfTheServiceQueuesItsDailyJobsOnce()
+        {
+            db.OnFreshDatabase("DailyJobsQueued", conn =>
+            {
+                Assert.Empty(Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.SMSErinnern));
+                new ServiceHost(conn).Dispose();
+                new ServiceHost(conn).Dispose();
+
+                Assert.Equal(Interval.Täglich, Assert.Single(Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.SMSErinnern)).IntervalDaten.Interval);
+                // Context 1: the daily pass over all employees (EWSClient.OutOfOfficeStart).
+                Assert.Equal(1, Assert.Single(Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.OutOfOfficeDay)).ContextTyp);
+                Assert.Equal(new[] { FingerSyncJobKontextTyp.DeleteRecords, FingerSyncJobKontextTyp.Reboot },
+                    Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.FingerPeriod).Select(j => j.ContextTyp).OrderBy(c => c));
             });
         }
     }

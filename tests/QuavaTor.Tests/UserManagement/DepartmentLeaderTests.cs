@@ -1,16 +1,12 @@
 using System;
 using System.Linq;
 using Evrolor.Common;
-using Evrolor.CommonDatabase;
 using Evrolor.Zeiterfassung.Data;
-using Evrolor.Zeiterfassung.Data.Einstellungen;
-using EvroLor.CommonDatabase;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
 using QuavaTor.Tests.Absences;
 using QuavaTor.Tests.SyncService;
-using QuavaTor.Tests.Zeiterfassung;
 using Xunit;
 
 namespace QuavaTor.Tests.UserManagement
@@ -131,31 +127,9 @@ namespace QuavaTor.Tests.UserManagement
         {
             Staff staff = NewDepartment("Druckerei");
             MailJobTests.SetEmail(staff.LeaderId, "druckerei.leitung@firma.test");
-            // Core time all day on every day, time tracking on, no time stamp yet.
-            AbsenceUser user = MitarbeiterDB.GetUser(staff.EmployeeId, false, false, false, false, true);
-            user.WorkDays = new WorkDayList();
-            foreach (WorkWeekDay tag in Enum.GetValues(typeof(WorkWeekDay)).Cast<WorkWeekDay>().Distinct())
-            {
-                user.WorkDays.Add(new WorkDay(tag, 480));
-            }
-            WorkDaysDB.SetUserWorkDays(user);
-            EinstellungenDB.MitarbeiterEinstellungenSpeichern(new MitarbeiterEinstellungen
-            {
-                SwitchAlgemeinEinstellungen = false,
-                SwitchUberstundenEinstellungen = false,
-                ZeiterfassungAktiv = true,
-                ZeiterfassungAktivSeit = new DateTimeOffset(ZeTestDaten.AktivSeit),
-                Kernarbeitszeit1Von = 0,
-                Kernarbeitszeit1Bis = 24,
-                KernArbeitszeit_MailSenden = true,
-                UeberstundenVerfall = 0
-            }, MitarbeiterDB.GetMitarbeiter(staff.EmployeeId, true));
+            KernArbeitszeitJobTests.CoreTimeAllDay(staff.EmployeeId);
             AddLeaderInTheDepartmentWindow(staff.UnitId, staff.LeaderId);
-            GlobaleEinstellungen global = Facade.Instance.ErmittleGlobaleEinstellungen();
-            bool zeAktiv = global.ZeiterfassungAktiv;
-            global.ZeiterfassungAktiv = true;
-            global.UeberstundenVerfall = global.UeberstundenVerfall ?? 0;
-            Assert.True(Facade.Instance.GlobaleEinstellungenSpeichern(global));
+            bool zeAktiv = KernArbeitszeitJobTests.SetTimeTracking(true);
             try
             {
                 using (ServiceHost host = new ServiceHost(db))
@@ -167,8 +141,7 @@ namespace QuavaTor.Tests.UserManagement
             }
             finally
             {
-                global.ZeiterfassungAktiv = zeAktiv;
-                Facade.Instance.GlobaleEinstellungenSpeichern(global);
+                KernArbeitszeitJobTests.SetTimeTracking(zeAktiv);
             }
         }
     }

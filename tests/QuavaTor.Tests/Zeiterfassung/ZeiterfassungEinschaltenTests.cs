@@ -4,7 +4,6 @@ using Evrolor.Common;
 using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Data.Einstellungen;
 using Evrolor.Zeiterfassung.Logic;
-using EvroLor.Common.Core;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
 using QuavaTor.Tests.Absences;
@@ -37,11 +36,8 @@ namespace QuavaTor.Tests.Zeiterfassung
         [Fact]
         public void TheSettingsWindowSwitchesTimeTrackingOnForEveryEmployeeThroughTheUnitAndGlobalSettings()
         {
-            Assert.True(F.NeueDatenbankErstellen(db.Server, "QuavaTorZeEin", DatabaseFixture.User, DatabaseFixture.Password, false));
-            SuiteInstanceManager.NewConnectionString(F.BuildConnectionString(db.Server, "QuavaTorZeEin", DatabaseFixture.User, DatabaseFixture.Password, false));
-            try
+            db.OnFreshDatabase("QuavaTorZeEin", conn =>
             {
-                F.LoginDirect(new DirektLoginAkkreditiv { ID = 0, Passwort = "" });
                 F.FillGlobalCache();
                 // Three employees: one in the top unit, two in a department of their own.
                 Staff versand = Staff.NewDepartment("Versand");
@@ -83,12 +79,7 @@ namespace QuavaTor.Tests.Zeiterfassung
                     Assert.Equal(seit, wirksam.ZeiterfassungAktivSeit);
                 }
                 Assert.Subset(SingletonBusinessFacade.Instance.GetLoginUsersForZE().Select(u => u.UserId).ToHashSet(), ids.ToHashSet());
-            }
-            finally
-            {
-                SuiteInstanceManager.NewConnectionString(db.ConnectionString);
-                F.LoginDirect(new DirektLoginAkkreditiv { ID = 0, Passwort = "" });
-            }
+            });
         }
     }
 }
