@@ -3240,6 +3240,14 @@ namespace QuavaTor
 
                     switch (evalCalenderEntry)
                     {
+                        // The check's OK answers (every go_* but go_stop) save as DirectSave.
+                        case EnumCheckCalenderEntryPrio.go_on:
+                        case EnumCheckCalenderEntryPrio.go_add:
+                        case EnumCheckCalenderEntryPrio.go_add_new:
+                        case EnumCheckCalenderEntryPrio.go_add_pending:
+                        case EnumCheckCalenderEntryPrio.go_change_pending:
+                        case EnumCheckCalenderEntryPrio.go_möte:
+                        case EnumCheckCalenderEntryPrio.go_mötte:
                         case EnumCheckCalenderEntryPrio.DirectSave:
                         {
                             allSaved = SaveCalendarEntry(ce, false, true, ignoreReason);

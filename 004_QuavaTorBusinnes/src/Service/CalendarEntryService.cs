@@ -691,14 +691,12 @@ namespace QuavaTor.Businnes.Service
                     }
                     bool dayAdded;
                     bool addWeek;
-                    DayOfWeek saveDow;
                     switch (serialEntry.EndDateTypCalculate)
                     {
                         #region CountRepeats
                         case EndDateTypCalculateEnum.CountRepeats:
                             dayAdded = false;
                             addWeek = false;
-                            saveDow = auxDate.DayOfWeek;
                             while (repetitions < (serialEntry.Repeats))
                             {
                                 if (serialEntry.DayList.Contains(auxDate.DayOfWeek))
@@ -710,14 +708,12 @@ namespace QuavaTor.Businnes.Service
                                 // After the last selected day on or before Sunday has been added,
                                 // the date jumps past the skipped weeks. Example: every 2nd week,
                                 // Sunday + 7*(2-1) + 1 = 8 days, which is the Monday of the week
-                                // after next. saveDow keeps a series that starts on a Sunday from
-                                // jumping at once.
-                                if (dayAdded && DayOfWeek.Sunday == auxDate.DayOfWeek && saveDow != auxDate.DayOfWeek)
+                                // after next. A series that starts on a Sunday jumps there too.
+                                if (dayAdded && DayOfWeek.Sunday == auxDate.DayOfWeek)
                                 {
                                     // With NumEveryXWeek set to 1 this adds one day, which is the
                                     // plain step to Monday.
                                     auxDate = auxDate.AddDays((7 * (serialEntry.NumEveryXWeek - 1)) + 1);
-                                    saveDow = auxDate.DayOfWeek;
                                     addWeek = true;
                                     dayAdded = false;
                                 }
@@ -736,7 +732,6 @@ namespace QuavaTor.Businnes.Service
                         case EndDateTypCalculateEnum.EndDate:
                             dayAdded = false;
                             addWeek = false;
-                            saveDow = auxDate.DayOfWeek;
                             while (auxDate <= serialEntry.EndDate)
                             {
                                 if (serialEntry.DayList.Contains(auxDate.DayOfWeek))
@@ -744,10 +739,9 @@ namespace QuavaTor.Businnes.Service
                                     serials.Add(auxDate);
                                     dayAdded = true;
                                 }
-                                if (dayAdded && DayOfWeek.Sunday == auxDate.DayOfWeek && saveDow != auxDate.DayOfWeek)
+                                if (dayAdded && DayOfWeek.Sunday == auxDate.DayOfWeek)
                                 {
                                     auxDate = auxDate.AddDays((7 * (serialEntry.NumEveryXWeek - 1)) + 1);
-                                    saveDow = auxDate.DayOfWeek;
                                     addWeek = true;
                                     dayAdded = false;
                                 }

@@ -58,21 +58,22 @@ namespace QuavaTor.Tests.Absences
         [Fact]
         public void AWeeklySeriesEveryTwoWeeksSkipsTheWeekBetween()
         {
-            // WndSerialEntries.btnOK_Click: every 2 weeks, Monday, from Monday 6 September 2027,
-            // three times and up to 4 October.
-            DateTime[] expected = { new DateTime(2027, 9, 6), new DateTime(2027, 9, 20), new DateTime(2027, 10, 4) };
+            // WndSerialEntries.btnOK_Click: every 2 weeks, three times and up to the third date,
+            // on Mondays from Monday 6 September 2027 and on Sundays from Sunday 5 September.
+            foreach (DateTime start in new[] { new DateTime(2027, 9, 6), new DateTime(2027, 9, 5) })
             foreach (EndDateTypCalculateEnum end in new[] { EndDateTypCalculateEnum.CountRepeats, EndDateTypCalculateEnum.EndDate })
             {
+                DateTime[] expected = { start, start.AddDays(14), start.AddDays(28) };
                 CalendarEntrySeriaDefinition serial = new CalendarEntrySeriaDefinition
                 {
                     SerienMuster = SerienMusterEnum.WEEK,
                     EndDateTypCalculate = end,
-                    StartDate = new DateTime(2027, 9, 6),
-                    EndDate = new DateTime(2027, 10, 4),
+                    StartDate = start,
+                    EndDate = start.AddDays(28),
                     Repeats = 3,
                     NumEveryXWeek = 2,
                     EntryLength = 1,
-                    DayList = new List<DayOfWeek> { DayOfWeek.Monday }
+                    DayList = new List<DayOfWeek> { start.DayOfWeek }
                 };
                 Facade.Instance.CreateSerials(ref serial);
                 Assert.Equal(expected, serial.Dates.ToArray());

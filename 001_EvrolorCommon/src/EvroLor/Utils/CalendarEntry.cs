@@ -115,12 +115,13 @@ namespace EvroLor.Utils
         }
 
         /// <summary>
-        /// A new entry for the user with the data of the template (period, type, part of the
-        /// day, comment, overtime, deputies); it has no ID and no history yet.
+        /// An entry for the user with the data of the template (ID, period, type, part of the
+        /// day, comment, overtime, deputies); it has no history yet.
         /// </summary>
         public CalendarEntry(CalendarEntry template, AbsenceUser user)
             : this(template.EntryStart, template.EntryEnd)
         {
+            ID = template.ID;
             User = user;
             UserID = user.ID;
             Type = template.Type;
