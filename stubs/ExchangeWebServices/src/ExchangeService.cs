@@ -1,4 +1,4 @@
-// Stand-in for the EWS Managed API: an ExchangeService whose mailboxes live in a store named by Url (a file: URL is an XML file on disk, any other URL a store in this process); no network.
+// Stand-in for the EWS Managed API: an ExchangeService whose mailboxes live in a store named by Url (a file: URL is that XML file, any other URL the file <host>.xml in EWS_STANDIN_DATA or <temp>/ExchangeStandIn); no network.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -82,7 +82,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
         public ExchangeVersion RequestedServerVersion { get; }
 
-        /// <summary>Names the store: a file: URL is an XML file on disk, any other URL a store kept in this process.</summary>
+        /// <summary>Names the store: a file: URL is that XML file, any other URL the file &lt;host&gt;.xml in the data folder (MailboxStore).</summary>
         public Uri Url { get; set; }
 
         public ExchangeCredentials Credentials { get; set; }

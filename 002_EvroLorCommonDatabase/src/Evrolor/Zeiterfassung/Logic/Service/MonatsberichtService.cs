@@ -134,6 +134,10 @@ namespace Evrolor.Zeiterfassung.Logic.Service
                 w.UeberstundenAusbezahlt += e.UeAusbezahlt;
                 w.UberstundenGutSchrift += e.UeGutschrift;
                 w.UeberstundenReduzierung += e.UeReduzierung;
+                w.ZuschlageZahlungTax += e.ZuschlagAusTax;
+                w.ZuschlageZahlungTaxFree += e.ZuschlagAusTaxFree;
+                w.UeberstundenAusZuschlageTax += e.ZuschlagUmgewandeltTax;
+                w.UeberstundenAusZuschlageTaxFree += e.ZuschlagUmgewandeltTaxFree;
                 zuschlaege.Werte.AddRange(e.Zuschlaege);
                 if (arbeitszeitProTag != null)
                 {
@@ -145,20 +149,13 @@ namespace Evrolor.Zeiterfassung.Logic.Service
             w.DiffArbeitszeit = ist - soll;
             w.UeberstundenUebertrag = uebertrag;
 
-            double zuschlagTax = zuschlaege.GetSumOfMonatOfProzent(anfang, false).TotalHours;
-            double zuschlagTaxFree = zuschlaege.GetSumOfMonatOfProzent(anfang, true).TotalHours;
-            double zuschlagImKonto = 0;
             if (Umwandlung())
             {
-                w.UeberstundenAusZuschlageTax = zuschlagTax;
-                w.UeberstundenAusZuschlageTaxFree = zuschlagTaxFree;
-                zuschlagImKonto = zuschlagTax + zuschlagTaxFree;
+                // Converted automatically: all the surcharges earned go into the time account.
+                w.UeberstundenAusZuschlageTax = zuschlaege.GetSumOfMonatOfProzent(anfang, false).TotalHours;
+                w.UeberstundenAusZuschlageTaxFree = zuschlaege.GetSumOfMonatOfProzent(anfang, true).TotalHours;
             }
-            else
-            {
-                w.ZuschlageZahlungTax = zuschlagTax;
-                w.ZuschlageZahlungTaxFree = zuschlagTaxFree;
-            }
+            double zuschlagImKonto = w.UeberstundenAusZuschlageTax + w.UeberstundenAusZuschlageTaxFree;
             // The surcharges of the month are handed on whether or not the caller asked for them:
             // the department report reads them every time.
             w.ZuschlagWerte = zuschlaege;

@@ -35,6 +35,11 @@ namespace Evrolor.Zeiterfassung.Logic.Service
         public double UeAusbezahlt;
         public double UeGutschrift;
         public double UeReduzierung;
+        /// <summary>Surcharge hours booked as paid out or converted into the time account, taxed and tax-free.</summary>
+        public double ZuschlagAusTax;
+        public double ZuschlagAusTaxFree;
+        public double ZuschlagUmgewandeltTax;
+        public double ZuschlagUmgewandeltTaxFree;
         public List<TimeTableEntry> Stempel = new List<TimeTableEntry>();
         public List<Zeitbuchung> Buchungen = new List<Zeitbuchung>();
         public List<KeyValuePair<string, TimeSpan>> Abwesenheiten = new List<KeyValuePair<string, TimeSpan>>();
@@ -324,7 +329,8 @@ namespace Evrolor.Zeiterfassung.Logic.Service
         /// <summary>
         /// Adds what the approved calendar entries of the day count for: a leave, sickness or a
         /// whole-day absence the day's target (half of it for half a day), an absence by time its
-        /// hours on the day; overtime entries are booked as taken, paid out, credited or reduced.
+        /// hours on the day; overtime entries are booked as taken, paid out, credited or reduced,
+        /// surcharge bookings as surcharges paid out or converted.
         /// </summary>
         private static void Abwesenheiten(TagesErgebnis e, DateTime tag, IEnumerable<CalendarEntry> eintraege)
         {
@@ -365,6 +371,14 @@ namespace Evrolor.Zeiterfassung.Logic.Service
                 if (klasse == "ZE_REDUZIERUNG")
                 {
                     e.UeReduzierung += stunden;
+                    continue;
+                }
+                if (ce.Type.IstZuschlageEntry)
+                {
+                    e.ZuschlagAusTax += ce.Type.IstZuschlageTaxAuszahlung ? stunden : 0;
+                    e.ZuschlagAusTaxFree += ce.Type.IstZuschlageTaxFreeAuszahlung ? stunden : 0;
+                    e.ZuschlagUmgewandeltTax += ce.Type.IstZuschlageTaxConvert ? stunden : 0;
+                    e.ZuschlagUmgewandeltTaxFree += ce.Type.IstZuschlageTaxFreeConvert ? stunden : 0;
                     continue;
                 }
                 TimeSpan anteil;
