@@ -818,4 +818,6 @@ GO
 
 -- Version of this schema; the absence manager's update raises it.
 INSERT INTO [dbo].[GlobalParameter] ([name], [value]) VALUES (N'DB_VERSION', N'1')
+-- No default holiday list (the global settings window writes 0 for none).
+INSERT INTO [dbo].[GlobalParameter] ([name], [value]) VALUES (N'HOLYDAY_LIST', N'0')
 GO

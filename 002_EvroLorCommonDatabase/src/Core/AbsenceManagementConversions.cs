@@ -28,7 +28,7 @@ namespace Evrolor.CommonDatabase.Core
             result.PersonnelNumber = umUser.PersonalNumber;
             result.Email = umUser.Email;
             result.EntryDate = umUser.EntryDate;
-            result.RetirementDate = umUser.RetirementDate == DateTime.MinValue ? (DateTime?)null : umUser.RetirementDate;
+            result.RetirementDate = umUser.RetirementDate;
             // Visibility flags are inverted: Visible false means deleted and AppVisible false
             // means hidden.
             result.IsDeleted = !umUser.Visible;

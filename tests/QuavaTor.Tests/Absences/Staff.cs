@@ -5,6 +5,7 @@ using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
 using EvroLor.UserManagement;
 using EvroLor.Utils;
+using QuavaTor.Businnes;
 using Xunit;
 
 namespace QuavaTor.Tests.Absences
@@ -37,9 +38,21 @@ namespace QuavaTor.Tests.Absences
             return staff;
         }
 
+        /// <summary>
+        /// WndMitarbeiter(unitId).Speichern: a new employee (entry today, no leaving date) made in
+        /// its unit and saved with its password; then put at the level in the unit.
+        /// </summary>
         public static ulong NewUser(string surname, int unitId, int level)
         {
-            ulong id = QuavaTor.Tests.UserManagement.Employees.Create(surname, Password);
+            AbsenceUser user = new AbsenceUser { OrgUnit = Facade.Instance.GetAbteilung(unitId), EntryDate = DateTime.Today, Visible = true, AppVisible = true };
+            user.SurName = surname;
+            user.FirstName = "Test";
+            user.LoginName = surname.ToLower();
+            ulong id = Facade.Instance.AddEmtyUser(user.SurName, user.FirstName);
+            Facade.Instance.SetUserOrganisationalUnit(id, unitId, UnitUserType.User, 0, 0, false);
+            user.ID = id;
+            user.OrgUnit = Facade.Instance.GetUser(id, false, false, false, false, true).OrgUnit;
+            Assert.NotEqual(0UL, Facade.Instance.SetUser(user, Password));
             Assert.True(MitarbeiterDB.SetUserOrganisationalUnit(new User { ID = id, OrgUnitLevel = level, UserType = UnitUserType.None }, new OrganisationalUnit { ID = unitId }));
             return id;
         }

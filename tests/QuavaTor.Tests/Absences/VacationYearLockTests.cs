@@ -55,62 +55,61 @@ namespace QuavaTor.Tests.Absences
         }
 
         [Fact]
-        public void TheNewYearCheckCreatesTheYearWithItsLeaveForAnEmployeeWithoutRetirementDate()
+        public void TheNewYearCheckAfterTheEmployeeWindowCreatesTheYearWithTheLeaveTheVacationTabSaved()
         {
             int jahr = DateTime.Today.Year + 1;
-            Staff staff = Staff.NewDepartment("Neujahr");
-            // WndMitarbeiter(unitId).Speichern: a new employee, no retirement date set.
-            AbsenceUser user = new AbsenceUser { OrgUnit = Facade.Instance.GetAbteilung(staff.UnitId), EntryDate = DateTime.Today, Visible = true, AppVisible = true };
-            user.SurName = "Neujahrskraft";
-            user.FirstName = "Nina";
-            ulong id = Facade.Instance.AddEmtyUser(user.SurName, user.FirstName);
-            Facade.Instance.SetUserOrganisationalUnit(id, staff.UnitId, UnitUserType.User, 0, 0, false);
-            user.ID = Facade.Instance.GetUser(id, false, false, false, false, true).ID;
-            Assert.NotEqual(0UL, Facade.Instance.SetUser(user, "pw"));
-            // Its vacation tab: btnApplyAnnualLeaveToAllYears_Click with 30 days.
-            Assert.True(Facade.Instance.SetAnnualLeave(id, 0, 30m, false));
-            Facade.Instance.FillGlobalCache();
-
-            // Support window: NeueJahrPruefen(jahr, needStart: true), its backup, then WndProgress
-            // NeuesJahrErstellen.
-            int alteJahr;
-            if (!int.TryParse(Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.GS_ErstellungNeuesJahr.Description(), true), out alteJahr))
+            db.OnFreshDatabase("QuavaTorNeujahr", conn =>
             {
-                alteJahr = 0;
-            }
-            Assert.True(Facade.Instance.CreateAnnualLeaveBackup("Backup vor der Erstellung des neuen Jahres (" + jahr + ")"));
-            foreach (Mitarbeiter ma in Facade.Instance.GetAllMitarbeiters().FindAll(m => m.AbsUser.AppVisible))
-            {
-                if (alteJahr == 0)
+                // Two employees saved by the employee window (no leaving date).
+                Staff staff = Staff.NewDepartment("Neujahr");
+                Facade.Instance.FillGlobalCache();
+                ulong[] ids = { staff.EmployeeId, staff.LeaderId };
+                decimal[] urlaub = { 27m, 24.5m };
+                for (int i = 0; i < ids.Length; i++)
                 {
-                    Facade.Instance.SetAnnualLeave(ma.ID, 0, Facade.Instance.GetCalculatedAnnualLeave(ma.ID, jahr), false);
+                    // WndMitarbeiter(id, false): LoadUser; the information tab reads the default
+                    // holiday list; Speichern, with the vacation tab's fixed entitlement changed
+                    // (SaveUrlaubsDaten).
+                    AbsenceUser user = Facade.Instance.GetUser(ids[i], true, true, true, true, true);
+                    Facade.Instance.GetMitarbeiter(ids[i], true);
+                    Assert.Equal(0, int.Parse(Facade.Instance.GetGlobalParameter(EnumUtil.Description(UM4GlobaleEinstellung.DefaultHolidayDateList), true)));
+                    Assert.NotEqual(0UL, Facade.Instance.SetUser(user, null));
+                    Facade.Instance.SetUserSettings(ids[i], UserSettingsEnum.VactionLeave.ToString(), urlaub[i].ToString());
+                    Facade.Instance.SetUserSettings(ids[i], UserSettingsEnum.VactionLeaveAnzahlTag.ToString(), "");
+                    Facade.Instance.SetUserSettings(ids[i], UserSettingsEnum.VactionLeaveAnzahlStd.ToString(), "");
                 }
-                if ((ma.EntryDate.HasValue && ma.EntryDate.Value.Year > jahr) || (ma.RetirementDate.HasValue && ma.RetirementDate.Value.Year < jahr))
+
+                // Support window: NeueJahrPruefen(jahr, needStart: true), its backup, then WndProgress
+                // NeuesJahrErstellen.
+                int alteJahr;
+                if (!int.TryParse(Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.GS_ErstellungNeuesJahr.Description(), true), out alteJahr))
                 {
-                    continue;
+                    alteJahr = 0;
                 }
-                if (!Facade.Instance.IsYearExist(ma.ID, jahr))
+                Assert.True(Facade.Instance.CreateAnnualLeaveBackup("Backup vor der Erstellung des neuen Jahres (" + jahr + ")"));
+                foreach (Mitarbeiter ma in Facade.Instance.GetAllMitarbeiters().FindAll(m => m.AbsUser.AppVisible))
                 {
-                    Facade.Instance.SetAnnualLeave(ma.ID, jahr, Facade.Instance.GetCalculatedAnnualLeave(ma.ID, jahr), false);
-                    Facade.Instance.UpdateCarriedLeaveForUser(ma.ID, jahr);
+                    if (alteJahr == 0)
+                    {
+                        Facade.Instance.SetAnnualLeave(ma.ID, 0, Facade.Instance.GetCalculatedAnnualLeave(ma.ID, jahr), false);
+                    }
+                    if ((ma.EntryDate.HasValue && ma.EntryDate.Value.Year > jahr) || (ma.RetirementDate.HasValue && ma.RetirementDate.Value.Year < jahr))
+                    {
+                        continue;
+                    }
+                    if (!Facade.Instance.IsYearExist(ma.ID, jahr))
+                    {
+                        Facade.Instance.SetAnnualLeave(ma.ID, jahr, Facade.Instance.GetCalculatedAnnualLeave(ma.ID, jahr), false);
+                        Facade.Instance.UpdateCarriedLeaveForUser(ma.ID, jahr);
+                    }
                 }
-            }
 
-            Assert.True(Facade.Instance.IsYearExist(id, jahr));
-            Assert.Equal(30m, MitarbeiterDB.GetVacationYearStatisticsForUserWithID(id, jahr, AbsenceManagementUtil.EndOfYear(jahr)).AnnualLeave);
-        }
-
-        [Fact]
-        public void TheNewYearLeaveIsTheEntitlementTheVacationTabSaved()
-        {
-            ulong id = QuavaTor.Tests.UserManagement.Employees.Create("Eigenanspruch", "pw");
-            // TabBenutzerUrlaubsdaten.SaveUrlaubsDaten, fixed entitlement changed to 27 days.
-            Facade.Instance.SetUserSettings(id, UserSettingsEnum.VactionLeave.ToString(), "27");
-            Facade.Instance.SetUserSettings(id, UserSettingsEnum.VactionLeaveAnzahlTag.ToString(), "");
-            Facade.Instance.SetUserSettings(id, UserSettingsEnum.VactionLeaveAnzahlStd.ToString(), "");
-
-            // WndProgress.NeuesJahrErstellen computes the new year's leave with it.
-            Assert.Equal(27m, Facade.Instance.GetCalculatedAnnualLeave(id, DateTime.Today.Year + 1));
+                for (int i = 0; i < ids.Length; i++)
+                {
+                    Assert.True(Facade.Instance.IsYearExist(ids[i], jahr));
+                    Assert.Equal(urlaub[i], MitarbeiterDB.GetVacationYearStatisticsForUserWithID(ids[i], jahr, AbsenceManagementUtil.EndOfYear(jahr)).AnnualLeave);
+                }
+            });
         }
     }
 }

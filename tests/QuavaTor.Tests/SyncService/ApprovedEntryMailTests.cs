@@ -48,6 +48,12 @@ namespace QuavaTor.Tests.SyncService
             Staff staff = Staff.NewDepartment("Versand");
             MailJobTests.SetEmail(staff.LeaderId, "versand.leitung@firma.test");
             MailJobTests.SetEmail(staff.EmployeeId, "versand.kraft@firma.test");
+            // The planner's new entry for both selected (WndCalendarEntry(listUserid, start, end)) takes them.
+            foreach (ulong userId in new[] { staff.EmployeeId, staff.LeaderId })
+            {
+                AbsenceUser user = Facade.Instance.GetUser(userId, false, false, false, false, false);
+                Assert.True(new DateTime(2031, 5, 5) >= user.EntryDate.Date && new DateTime(2031, 5, 9) <= user.RetirementDate.Date);
+            }
             ulong id = ApplyAndApprove(staff, new DateTime(2031, 5, 5), new DateTime(2031, 5, 9));
             Assert.Equal(0UL, Facade.Instance.GetCalendarEntryByID(id).Deputy.ID);
 

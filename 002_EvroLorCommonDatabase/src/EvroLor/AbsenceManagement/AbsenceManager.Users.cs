@@ -475,8 +475,8 @@ namespace EvroLor.AbsenceManagement
             user.Birthday = reader["birthday"] as DateTime? ?? DateTime.MinValue;
             user.EntryDate = (DateTime)reader["entryDate"];
             DateTime retirement = (DateTime)reader["retirementDate"];
-            // 1900-01-01 stands for "no retirement date".
-            user.RetirementDate = retirement.Year <= 1900 ? DateTime.MinValue : retirement;
+            // No retirement date is the open-ended 2200-01-01; a stored 1900-01-01 means that too.
+            user.RetirementDate = retirement.Year <= 1900 ? new DateTime(2200, 1, 1) : retirement;
             user.Visible = (bool)reader["visible"];
             user.AppVisible = (bool)reader["appVisible"];
             user.SubstitutionRequired = (bool)reader["substitutionRequired"];
@@ -629,7 +629,7 @@ namespace EvroLor.AbsenceManagement
             command.Parameters.Add("@GENDER", SqlDbType.Int).Value = (int)user.Gender;
             command.Parameters.Add("@BIRTHDAY", SqlDbType.DateTime).Value = user.Birthday == DateTime.MinValue ? (object)DBNull.Value : user.Birthday;
             command.Parameters.Add("@ENTRY_DATE", SqlDbType.DateTime).Value = user.EntryDate.Year > 1900 ? user.EntryDate : new DateTime(1900, 1, 1);
-            command.Parameters.Add("@RETIREMENT_DATE", SqlDbType.DateTime).Value = user.RetirementDate.Year > 1900 ? user.RetirementDate : new DateTime(1900, 1, 1);
+            command.Parameters.Add("@RETIREMENT_DATE", SqlDbType.DateTime).Value = user.RetirementDate.Year > 1900 ? user.RetirementDate : new DateTime(2200, 1, 1);
             command.Parameters.Add("@VISIBLE", SqlDbType.Bit).Value = user.Visible;
             command.Parameters.Add("@APP_VISIBLE", SqlDbType.Bit).Value = user.AppVisible;
             command.Parameters.Add("@SUBSTITUTION_REQUIRED", SqlDbType.Bit).Value = user.SubstitutionRequired;
