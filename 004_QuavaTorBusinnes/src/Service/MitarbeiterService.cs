@@ -607,7 +607,8 @@ namespace QuavaTor.Businnes.Service
         }
 
         /// <summary>
-        /// Returns the settings of an employee, using the per-user cache under me_lock. Settings
+        /// Returns the settings of an employee with the values it inherits merged in (time
+        /// recording, fuerVerwaltung false), using the per-user cache under me_lock. Settings
         /// loaded on a cache miss are only cached when needCacheFill is set or no background
         /// settings worker exists. This keeps them from clashing with an entry the worker adds
         /// later, since Dictionary.Add throws on a duplicate key.
@@ -619,7 +620,7 @@ namespace QuavaTor.Businnes.Service
                 MitarbeiterEinstellungen erg = null;
                 if (!GlobalCache.Instance.EinstellungenDesMitarbeiters.TryGetValue(mitarbeiterId, out erg))
                 {
-                    erg = (MitarbeiterEinstellungen)EinstellungenService.ErmittleEinstellungen(mitarbeiterId, KontextTyp.Mitarbeiter);
+                    erg = (MitarbeiterEinstellungen)EinstellungenService.ErmittleEinstellungen(mitarbeiterId, KontextTyp.Mitarbeiter, false);
                     if (needCacheFill || GlobalCache.Instance.globalWorkers.workerMitarbeiterEinstellungen == null)
                     {
                         GlobalCache.Instance.EinstellungenDesMitarbeiters.Add(mitarbeiterId, erg);

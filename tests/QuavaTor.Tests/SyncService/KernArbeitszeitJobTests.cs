@@ -33,7 +33,7 @@ namespace QuavaTor.Tests.SyncService
         {
             Staff staff = Staff.NewDepartment("Werkstatt");
             MailJobTests.SetEmail(staff.LeaderId, "werkstatt.leitung@firma.test");
-            Mitarbeiter ma = CoreTimeAllDay(staff.EmployeeId);
+            Mitarbeiter ma = CoreTimeAllDay(staff.UnitId, staff.EmployeeId);
             bool zeAktiv = SetTimeTracking(true);
             try
             {
@@ -58,10 +58,12 @@ namespace QuavaTor.Tests.SyncService
         }
 
         /// <summary>
-        /// The employee has core time the whole day on every day of the week, so that it holds
-        /// now, and time tracking on (own settings), with no time stamp yet.
+        /// The employee works on every day of the week and its department has time tracking on
+        /// and core time the whole day (as far as the window's time pickers reach: 00:01 to
+        /// 23:59), so that it holds now; the employee's own settings are left as the employee
+        /// window leaves them; no time stamp yet.
         /// </summary>
-        internal static Mitarbeiter CoreTimeAllDay(ulong employeeId)
+        internal static Mitarbeiter CoreTimeAllDay(int unitId, ulong employeeId)
         {
             AbsenceUser user = MitarbeiterDB.GetUser(employeeId, false, false, false, false, true);
             user.WorkDays = new WorkDayList();
@@ -70,32 +72,37 @@ namespace QuavaTor.Tests.SyncService
                 user.WorkDays.Add(new WorkDay(tag, 480));
             }
             WorkDaysDB.SetUserWorkDays(user);
-            Mitarbeiter ma = MitarbeiterDB.GetMitarbeiter(employeeId, true);
-            EinstellungenDB.MitarbeiterEinstellungenSpeichern(new MitarbeiterEinstellungen
-            {
-                SwitchAlgemeinEinstellungen = false,
-                SwitchUberstundenEinstellungen = false,
-                ZeiterfassungAktiv = true,
-                ZeiterfassungAktivSeit = new DateTimeOffset(ZeTestDaten.AktivSeit),
-                Kernarbeitszeit1Von = 0,
-                Kernarbeitszeit1Bis = 24,
-                KernArbeitszeit_MailSenden = true,
-                UeberstundenVerfall = 0
-            }, ma);
-            return ma;
+            DepartmentTimeTracking(unitId, ZeTestDaten.AktivSeit, 1 / 60.0, 23 + 59 / 60.0);
+            return MitarbeiterDB.GetMitarbeiter(employeeId, true);
         }
 
         /// <summary>
-        /// Switches time tracking on or off in the global settings; returns how it was.
+        /// WndAbteilung: its settings loaded (Aktualisieren(true)), the general switch unticked
+        /// (Aktualisieren(false) shows the unit's own values), time tracking ticked with its start
+        /// and the core time entered, saved (saveZE).
+        /// </summary>
+        internal static void DepartmentTimeTracking(int unitId, DateTime since, double? coreFrom = null, double? coreTo = null)
+        {
+            AbteilungEinstellungen geladen = Facade.Instance.ErmittleAbteilungsEinstellungenHierarchisch((ulong)unitId);
+            AbteilungEinstellungen einstellungen = Facade.Instance.GetAbteilungEinstellungenForTemp((ulong)unitId, false, geladen.SwitchUberstundenEinstellungen);
+            einstellungen.ZeiterfassungAktiv = true;
+            einstellungen.ZeiterfassungAktivSeit = new DateTimeOffset(since);
+            einstellungen.Kernarbeitszeit1Von = coreFrom;
+            einstellungen.Kernarbeitszeit1Bis = coreTo;
+            Assert.True(Facade.Instance.AbteilungEinstellungenSpeichern(einstellungen, new Abteilung(unitId, "")));
+        }
+
+        /// <summary>
+        /// ucZeGlobaleEinstellungen: time tracking switched on or off, saved, the caches read
+        /// again; returns how it was.
         /// </summary>
         internal static bool SetTimeTracking(bool on)
         {
             GlobaleEinstellungen global = Facade.Instance.ErmittleGlobaleEinstellungen();
             bool before = global.ZeiterfassungAktiv;
             global.ZeiterfassungAktiv = on;
-            // The settings dialog always stores an expiry; a new database has none yet.
-            global.UeberstundenVerfall = global.UeberstundenVerfall ?? 0;
             Assert.True(Facade.Instance.GlobaleEinstellungenSpeichern(global));
+            Facade.Instance.CacheUpdate_Globale();
             return before;
         }
     }

@@ -127,7 +127,7 @@ namespace QuavaTor.Tests.UserManagement
         {
             Staff staff = NewDepartment("Druckerei");
             MailJobTests.SetEmail(staff.LeaderId, "druckerei.leitung@firma.test");
-            KernArbeitszeitJobTests.CoreTimeAllDay(staff.EmployeeId);
+            KernArbeitszeitJobTests.CoreTimeAllDay(staff.UnitId, staff.EmployeeId);
             AddLeaderInTheDepartmentWindow(staff.UnitId, staff.LeaderId);
             bool zeAktiv = KernArbeitszeitJobTests.SetTimeTracking(true);
             try
@@ -136,7 +136,8 @@ namespace QuavaTor.Tests.UserManagement
                 {
                     Facade.Instance.AddKernArbeitsZeit_Sofort();
                     host.Cycle();
-                    Assert.Equal("Kernarbeitszeit: Test DruckereiKraft", Assert.Single(host.MailsTo("druckerei.leitung@firma.test")).Subject);
+                    // The department's core time holds for its other employee too, on its work days.
+                    Assert.Contains("Kernarbeitszeit: Test DruckereiKraft", host.MailsTo("druckerei.leitung@firma.test").Select(m => m.Subject));
                 }
             }
             finally

@@ -2,8 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evrolor.Zeiterfassung.Data;
+using Evrolor.CommonDatabase;
 using EvroLor.Utils;
 using QuavaTor.Businnes;
+using QuavaTor.Tests.Absences;
+using QuavaTor.Tests.SyncService;
+using QuavaTor.Tests.UserManagement;
 using Xunit;
 using static QuavaTor.Tests.Zeiterfassung.ZeTestDaten;
 
@@ -12,8 +16,11 @@ namespace QuavaTor.Tests.Zeiterfassung
     [Collection("Database")]
     public class MonatsabschlussTests
     {
+        private readonly DatabaseFixture db;
+
         public MonatsabschlussTests(DatabaseFixture db)
         {
+            this.db = db;
         }
 
         [Fact]
@@ -39,29 +46,38 @@ namespace QuavaTor.Tests.Zeiterfassung
         }
 
         [Fact]
-        public void TheClosingWindowClosesTheFirstMonthOfAnEmployeeFromItsRow()
+        public void TheClosingWindowListsTheUnitsEmployeesAndClosesFebruaryWithItsCarryOver()
         {
-            // wndMonatAbschluss: the unit's rows (GetMitarbeiterAbschluss), their values
-            // (Abschlusspdate), then lstUserList_Abschliessen_Click: KannSchliessen and
-            // MonatsabschlussSpeichern of the row.
-            // No target time, so the days without bookings are no booking errors.
-            Mitarbeiter ma = NeuerMitarbeiter("Abschlusszeile", 0);
-            DateTime januar = new DateTime(2023, 1, 1);
-            Buche(ma, new DateTime(2023, 1, 10, 8, 0, 0), true);
-            Buche(ma, new DateTime(2023, 1, 10, 16, 0, 0), false);
-            // The rows come from the employee cache the main window fills after the login.
-            Facade.Instance.FillGlobalCache();
+            // A new database: time tracking switched on in the global settings and the
+            // department window only; the employees as the employee window puts them there.
+            db.OnFreshDatabase("QuavaTorAbschluss", conn =>
+            {
+                DateTime februar = new DateTime(2024, 2, 1);
+                KernArbeitszeitJobTests.SetTimeTracking(true);
+                Staff staff = DepartmentLeaderTests.NewDepartment("Abschluss");
+                KernArbeitszeitJobTests.DepartmentTimeTracking(staff.UnitId, februar);
+                Mitarbeiter ma = MitarbeiterDB.GetMitarbeiter(staff.EmployeeId, true);
+                Buche(ma, new DateTime(2024, 2, 6, 8, 0, 0), true);
+                Buche(ma, new DateTime(2024, 2, 6, 14, 30, 0), false);
+                // The rows come from the employee cache the main window fills after the login.
+                Facade.Instance.FillGlobalCache();
 
-            MitarbeiterAbschluss zeile = Facade.Instance.GetMitarbeiterAbschluss(ma.OrgUnit.ID, januar, false).Single(m => m.ID == ma.ID);
-            Facade.Instance.Abschlusspdate(zeile, januar);
-            Assert.True(zeile.KanAbschlissen);
-            Assert.True(Facade.Instance.KannSchliessen(zeile, januar));
-            Assert.True(Facade.Instance.MonatsabschlussSpeichern(zeile));
+                // wndMonatAbschluss: the unit's rows (GetMitarbeiterAbschluss), their values
+                // (Abschlusspdate), then lstUserList_Abschliessen_Click: KannSchliessen and
+                // MonatsabschlussSpeichern of the row.
+                List<MitarbeiterAbschluss> zeilen = Facade.Instance.GetMitarbeiterAbschluss(staff.UnitId, februar, false);
+                Assert.Equal(2, zeilen.Count);
+                MitarbeiterAbschluss zeile = zeilen.Single(m => m.ID == ma.ID);
+                Facade.Instance.Abschlusspdate(zeile, februar);
+                Assert.True(zeile.KanAbschlissen);
+                Assert.True(Facade.Instance.KannSchliessen(zeile, februar));
+                Assert.True(Facade.Instance.MonatsabschlussSpeichern(zeile));
 
-            Facade.Instance.Abschlusspdate(zeile, januar);
-            Assert.True(zeile.IstMonatAbgeschlossen);
-            Assert.False(zeile.KanAbschlissen);
-            Assert.True(Ze.IsMonatAbgeschlossen(ma.ID, januar));
+                Facade.Instance.Abschlusspdate(zeile, februar);
+                Assert.True(zeile.IstMonatAbgeschlossen);
+                Assert.False(zeile.KanAbschlissen);
+                Assert.Equal(6.5, Ze.GetData4Monatsbericht(ma, new DateTime(2024, 3, 1), false).UeberstundenUebertrag, 6);
+            });
         }
 
         [Fact]
