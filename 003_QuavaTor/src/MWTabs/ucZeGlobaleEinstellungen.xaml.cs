@@ -26,6 +26,7 @@ namespace QuavaTor.MWTabs
         public ucZeGlobaleEinstellungen()
         {
             InitializeComponent();
+            Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentUICulture.IetfLanguageTag);
         }
 
         /// <summary>
