@@ -207,6 +207,13 @@ namespace QuavaTor
                 {
                     this.UsersIsEmpty = true;
                 }
+                else
+                {
+                    // The entry is the first shown user's, as LoadStatuses makes it; Window_Loaded
+                    // reads it before that.
+                    this.calEntry.User = this.Users[0];
+                    this.calEntry.UserID = this.Users[0].ID;
+                }
             }
 
             if (userIDs.Length > 0)

@@ -56,6 +56,79 @@ namespace QuavaTor.Tests.Absences
             return Facade.Instance.SetCalendarEntry(request, "CHANGE", ref message, true, false, "", null, true);
         }
 
+        /// <summary>
+        /// What WndCalendarEntry's Window_Loaded reads first of the entry, and LoadStatuses'
+        /// three checks: the statuses offered, and the first text a check gave (shown in a message
+        /// box, and Save disabled).
+        /// </summary>
+        private static List<string> LoadStatuses(CalendarEntry calEntry, ref string crit)
+        {
+            Assert.NotNull(Facade.Instance.GetAbteilung(calEntry.User.OrgUnit.ID));
+            if (calEntry.Deputy.ID == 0 && calEntry.ID == 0)
+            {
+                Facade.Instance.GetMitarbeiter(Facade.Instance.GetMitarbeiter(calEntry.User.ID, false, false, false).AbsUser.DefaultDeputy.ID, false, true, true);
+            }
+            List<string> offered = new List<string>();
+            string errorText = string.Empty;
+            foreach (string status in new[] { "PLAN", "APPLICATION", "APPROVAL" })
+            {
+                if (Facade.Instance.CheckCalendarEntryAction(calEntry, status, ref errorText, false) || calEntry.ActualStatus == status)
+                {
+                    offered.Add(status);
+                }
+                if (!string.IsNullOrWhiteSpace(errorText) && string.IsNullOrWhiteSpace(crit))
+                {
+                    crit = errorText;
+                }
+            }
+            return offered;
+        }
+
+        [Fact]
+        public void TheEntryWindowLoadsNewAndPendingEntriesWithTheStatusesTheRulesAllowAndSaves()
+        {
+            Staff staff = Staff.NewDepartment("Einkauf");
+            try
+            {
+                CalendarEntryType withTime = Staff.TypeOfClass("ABSENCE_MIT_SOLLZEIT");
+                string crit = string.Empty;
+
+                // The planner's new entry (WndCalendarEntry(listUserid, start, end)) for the
+                // employee, by the employee: APPROVAL is not theirs and is only left out.
+                Staff.LoginAs(staff.EmployeeId);
+                CalendarEntry own = new CalendarEntry(new DateTime(2031, 6, 2), new DateTime(2031, 6, 4));
+                own.User = Facade.Instance.GetUser(staff.EmployeeId, false, false, false, false, false);
+                own.UserID = own.User.ID;
+                own.Type = withTime;
+                Assert.Equal(new[] { "PLAN", "APPLICATION" }, LoadStatuses(own, ref crit));
+                Assert.Equal(string.Empty, crit);
+                own.EntryDayTime = new CalendarEntryDayTime("ALL_DAY", "ALL_DAY");
+                ulong ownId = Save(own, "APPLICATION");
+                Assert.True(ownId > 0);
+
+                // The leader's new entry for the employee offers all three.
+                Staff.LoginAs(staff.LeaderId);
+                CalendarEntry byLeader = new CalendarEntry(new DateTime(2031, 6, 9), new DateTime(2031, 6, 9));
+                byLeader.User = Facade.Instance.GetUser(staff.EmployeeId, false, false, false, false, false);
+                byLeader.UserID = byLeader.User.ID;
+                byLeader.Type = withTime;
+                Assert.Equal(new[] { "PLAN", "APPLICATION", "APPROVAL" }, LoadStatuses(byLeader, ref crit));
+                Assert.Equal(string.Empty, crit);
+
+                // The leader opens the employee's pending entry: PLAN is past and left out.
+                CalendarEntry pending = Facade.Instance.GetCalendarEntryByID(ownId);
+                pending.BeatragtStatus = "CHANGE";
+                Assert.Equal(new[] { "APPLICATION", "APPROVAL" }, LoadStatuses(pending, ref crit));
+                Assert.Equal(string.Empty, crit);
+                Assert.Equal(ownId, Save(pending, "APPROVAL"));
+                Assert.Equal("APPROVAL", Facade.Instance.GetCalendarEntryByID(ownId).ActualStatus);
+            }
+            finally
+            {
+                Staff.LoginAs(0);
+            }
+        }
+
         [Fact]
         public void TheEntryWindowSavesOnTheChecksOkAnswersAndNothingOnGoStop()
         {

@@ -70,7 +70,10 @@ namespace EvroLor.Utils
         /// </summary>
         public List<CalendarEntryDay> EntryDays { get; set; } = new List<CalendarEntryDay>();
 
-        public AbsenceUser Deputy { get; set; }
+        /// <summary>
+        /// The first deputy; an empty user (ID 0) when there is none, as a stored entry reads it.
+        /// </summary>
+        public AbsenceUser Deputy { get; set; } = new AbsenceUser();
         public AbsenceUser Deputy2 { get; set; }
         public AbsenceUser Deputy3 { get; set; }
         public AbsenceUser Deputy4 { get; set; }

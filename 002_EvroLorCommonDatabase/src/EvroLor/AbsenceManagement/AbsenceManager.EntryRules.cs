@@ -32,9 +32,10 @@ namespace EvroLor.AbsenceManagement
 
         /// <summary>
         /// Whether the logged-in user may make the change on the entry in its stored status. A
-        /// refusal puts its reason into message ("LockedYearErr" for a locked year) and, with
-        /// withMsg, into the action messages. test only checks; this check changes nothing either
-        /// way.
+        /// refusal puts "LockedYearErr" into message for a locked year; any other reason goes into
+        /// message only with withMsg (then also into the action messages) or when not test, as
+        /// for a save. A test without withMsg only asks, e.g. which statuses the entry dialog
+        /// offers. This check changes nothing either way.
         /// </summary>
         public bool CheckCalendarEntryAction(CalendarEntry calEntry, string calEntryChange, bool withMsg, ref string message, bool test)
         {
@@ -43,7 +44,10 @@ namespace EvroLor.AbsenceManagement
             {
                 return true;
             }
-            message = reason;
+            if (withMsg || !test || reason == LOCKED_YEAR_ERROR)
+            {
+                message = reason;
+            }
             if (withMsg && reason != LOCKED_YEAR_ERROR)
             {
                 InsertActionInfo(new ActionMessageEX { ActionType = AType.INFORMATION, ShortText = reason, LongText = reason, AssociatedUser = calEntry.User });

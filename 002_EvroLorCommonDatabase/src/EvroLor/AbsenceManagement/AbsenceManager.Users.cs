@@ -489,11 +489,9 @@ namespace EvroLor.AbsenceManagement
             string ntsid = reader["ntsid"] as string;
             user.HasPassword = !string.IsNullOrEmpty(password);
             user.IsActive = user.HasPassword || !string.IsNullOrEmpty(ntsid) || (long)reader["isoCardId"] > 0;
+            // No default deputy reads as an empty user (ID 0), as an entry's first deputy does.
             object deputy = reader["defaultDeputyID"];
-            if (deputy != DBNull.Value)
-            {
-                user.DefaultDeputy = new AbsenceUser { ID = (ulong)(long)deputy };
-            }
+            user.DefaultDeputy = new AbsenceUser { ID = deputy != DBNull.Value ? (ulong)(long)deputy : 0 };
             return user;
         }
 
@@ -634,7 +632,7 @@ namespace EvroLor.AbsenceManagement
             command.Parameters.Add("@APP_VISIBLE", SqlDbType.Bit).Value = user.AppVisible;
             command.Parameters.Add("@SUBSTITUTION_REQUIRED", SqlDbType.Bit).Value = user.SubstitutionRequired;
             command.Parameters.Add("@TEILABZUG", SqlDbType.Bit).Value = user.IstUrlaubsTeilAbzugAktiv;
-            command.Parameters.Add("@DEPUTY_ID", SqlDbType.BigInt).Value = user.DefaultDeputy != null ? (object)(long)user.DefaultDeputy.ID : DBNull.Value;
+            command.Parameters.Add("@DEPUTY_ID", SqlDbType.BigInt).Value = user.DefaultDeputy != null && user.DefaultDeputy.ID > 0 ? (object)(long)user.DefaultDeputy.ID : DBNull.Value;
             command.Parameters.Add("@APPROVAL_COUNT", SqlDbType.Int).Value = user.EntryApprovalCount;
             command.Parameters.Add("@USER_DEFINED_APPROVAL", SqlDbType.Bit).Value = user.UserDefinedApproval;
         }
@@ -682,7 +680,7 @@ namespace EvroLor.AbsenceManagement
                 connection.Close();
             }
             AbsenceUser[] deputies = ids.Select(id => id.HasValue ? GetUser((ulong)id.Value, false, false, false, false, false, 1) : null).ToArray();
-            user.DefaultDeputy = deputies[0];
+            user.DefaultDeputy = deputies[0] ?? new AbsenceUser();
             user.DefaultDeputy2 = deputies[1];
             user.DefaultDeputy3 = deputies[2];
             user.DefaultDeputy4 = deputies[3];
