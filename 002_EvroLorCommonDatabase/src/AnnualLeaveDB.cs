@@ -245,7 +245,7 @@ namespace EvroLor.CommonDatabase
                 cmd.Parameters.Add("@imported", SqlDbType.Bit).Value = backup.imported.ToObjectOrDBNull();
                 cmd.Parameters.Add("@extraLeaveComment", SqlDbType.NText).Value = backup.extraLeaveComment.ToObjectOrDBNull();
                 cmd.Parameters.Add("@notes", SqlDbType.NVarChar).Value = backup.notes.ToObjectOrDBNull();
-                cmd.Parameters.Add("@manuallySet", SqlDbType.Int).Value = backup.manuallySet;
+                cmd.Parameters.Add("@manuallySet", SqlDbType.Int).Value = backup.manuallySet.ToObjectOrDBNull();
                 cmd.Parameters.Add("@setByUserID", SqlDbType.BigInt).Value = backup.setByUserID.ToObjectOrDBNull();
                 cmd.Parameters.Add("@leavePaidBeforeExpiry", SqlDbType.Float).Value = backup.leavePaidBeforeExpiry.ToObjectOrDBNull();
                 cmd.Parameters.Add("@carriedLeaveIsModified", SqlDbType.BigInt).Value = backup.carriedLeaveIsModified;
@@ -528,7 +528,7 @@ namespace EvroLor.CommonDatabase
                 cmd.Parameters.Add("@imported", SqlDbType.Bit).Value = annualLeave.imported.ToObjectOrDBNull();
                 cmd.Parameters.Add("@extraLeaveComment", SqlDbType.NText).Value = annualLeave.extraLeaveComment.ToObjectOrDBNull();
                 cmd.Parameters.Add("@notes", SqlDbType.NVarChar).Value = annualLeave.notes.ToObjectOrDBNull();
-                cmd.Parameters.Add("@manuallySet", SqlDbType.Int).Value = annualLeave.manuallySet;
+                cmd.Parameters.Add("@manuallySet", SqlDbType.Int).Value = annualLeave.manuallySet.ToObjectOrDBNull();
                 cmd.Parameters.Add("@setByUserID", SqlDbType.BigInt).Value = annualLeave.setByUserID.ToObjectOrDBNull();
                 cmd.Parameters.Add("@leavePaidBeforeExpiry", SqlDbType.Float).Value = annualLeave.leavePaidBeforeExpiry.ToObjectOrDBNull();
                 cmd.Parameters.Add("@carriedLeaveIsModified", SqlDbType.BigInt).Value = annualLeave.carriedLeaveIsModified;

@@ -22,6 +22,8 @@ namespace SqlServerStandIn
         public object Value;
         public TypeSpec Spec;
         public bool Output;
+        /// <summary>Sent without a value (status bit 0x02: the client's value was null, not DBNull).</summary>
+        public bool Default;
         public Action<object> SetOutput;
     }
 
@@ -652,6 +654,8 @@ namespace SqlServerStandIn
                         {
                             if (a.Name == null)
                                 throw new SqlError(8178, "The parameterized query expects a parameter which was not supplied.");
+                            if (a.Default)
+                                throw new SqlError(8178, "The parameterized query expects the parameter '" + a.Name + "', which was not supplied.");
                             if (!inner.Vars.TryGetValue(a.Name, out var v))
                                 inner.Vars[a.Name] = v = new Variable { Spec = a.Spec };
                             Assign(v, a.Value);

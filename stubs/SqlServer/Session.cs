@@ -210,7 +210,7 @@ namespace SqlServerStandIn
                 while (r.More && d[r.Pos] != 0xFF && d[r.Pos] != 0x80)
                 {
                     var p = TdsTypes.ReadParam(r);
-                    var a = new CallArg { Name = p.Name.Length > 0 ? Translator.VarName(p.Name) : null, Value = TdsTypes.ToSqlite(p.Value), Spec = p.Spec, Output = (p.Status & 1) != 0 };
+                    var a = new CallArg { Name = p.Name.Length > 0 ? Translator.VarName(p.Name) : null, Value = TdsTypes.ToSqlite(p.Value), Spec = p.Spec, Output = (p.Status & 1) != 0, Default = (p.Status & 2) != 0 };
                     ushort ordinal = (ushort)args.Count;
                     a.SetOutput = v => outputs.Add((ordinal, p, v));
                     args.Add(a);
