@@ -258,9 +258,9 @@ namespace Evrolor.CommonDatabase
             //datenbank erstellen            
             if (!Contect.CreateDataBase(sqlServer, datenbank, userName, userPasswort))
             {
-                // A failed CREATE is only logged, and the scripts below still run against the
-                // target database.
+                // A failed CREATE is logged, and the scripts below are not run.
                 AppLogManager.Info("Die Datenbank " + datenbank + " konnte nicht erstellt werden (Server: " + sqlServer, LogAppModul.CommonDatabase);
+                return false;
             }
 
             // The order matters: the base schema script runs first, then the time-tracking tables,
@@ -275,8 +275,7 @@ namespace Evrolor.CommonDatabase
             }
 
 
-            // True is returned whenever the database did not exist before, even if creation was
-            // only logged as failed.
+            // True is returned once the database did not exist before and was created.
             return true;
         }
 
