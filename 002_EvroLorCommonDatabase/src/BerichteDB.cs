@@ -308,26 +308,28 @@ namespace EvroLor.CommonDatabase
             try
             {
                 var mySql = new SqlCommand() { CommandTimeout = 300 };
-                // This connection is opened but never closed in this method.
-                var connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
-                mySql.Connection = connection;
-                mySql.CommandText = SQL_BERICHTE_ERSTELLEN;
-                mySql.Parameters.Add("@TYP", System.Data.SqlDbType.Int).Value = largeData.BerichtTyp;
-                mySql.Parameters.Add("@NAME", System.Data.SqlDbType.NVarChar).Value = largeData.name;
-                mySql.Parameters.Add("@DATA", System.Data.SqlDbType.VarBinary).Value = largeData.data;
-                mySql.Parameters.Add("@CONTEXT_TYP", System.Data.SqlDbType.TinyInt).Value = (int)largeData.ContextTyp;
-                mySql.Parameters.Add("@FORMAT_TYP", System.Data.SqlDbType.TinyInt).Value = (int)largeData.FileTyp;
-                mySql.Parameters.Add("@OWNER_ID", System.Data.SqlDbType.BigInt).Value = largeData.OwnerId;
-                AddTrackingDataInsertOnly(mySql);
-
-
-                connection.Open();
-                var retVal = mySql.ExecuteScalar();
-                if (retVal != DBNull.Value)
+                // This connection is closed when the using block ends.
+                using (var connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString))
                 {
-                    // SCOPE_IDENTITY() yields decimal, so Convert is needed before the cast to
-                    // ulong.
-                    ret = (ulong)Convert.ToInt64(retVal);
+                    mySql.Connection = connection;
+                    mySql.CommandText = SQL_BERICHTE_ERSTELLEN;
+                    mySql.Parameters.Add("@TYP", System.Data.SqlDbType.Int).Value = largeData.BerichtTyp;
+                    mySql.Parameters.Add("@NAME", System.Data.SqlDbType.NVarChar).Value = largeData.name;
+                    mySql.Parameters.Add("@DATA", System.Data.SqlDbType.VarBinary).Value = largeData.data;
+                    mySql.Parameters.Add("@CONTEXT_TYP", System.Data.SqlDbType.TinyInt).Value = (int)largeData.ContextTyp;
+                    mySql.Parameters.Add("@FORMAT_TYP", System.Data.SqlDbType.TinyInt).Value = (int)largeData.FileTyp;
+                    mySql.Parameters.Add("@OWNER_ID", System.Data.SqlDbType.BigInt).Value = largeData.OwnerId;
+                    AddTrackingDataInsertOnly(mySql);
+
+
+                    connection.Open();
+                    var retVal = mySql.ExecuteScalar();
+                    if (retVal != DBNull.Value)
+                    {
+                        // SCOPE_IDENTITY() yields decimal, so Convert is needed before the cast to
+                        // ulong.
+                        ret = (ulong)Convert.ToInt64(retVal);
+                    }
                 }
             }
             catch (Exception ex)
