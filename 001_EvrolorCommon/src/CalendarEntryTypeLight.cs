@@ -47,6 +47,8 @@ namespace Evrolor.Common
 
         public decimal? workdayRate { get; set; }
 
+        public decimal? noWorkdayRate { get; set; }
+
         public CalendarEntryTypeLight()
         {
         }

@@ -33,17 +33,18 @@ namespace EvroLor.CommonDatabase
 
         /// <summary>
         /// This matches entries that start inside [start, end) or end inside [start, end). An entry
-        /// that begins before the range and ends after it matches neither test and is not counted.
+        /// that begins before the range and ends at or after its end is counted too.
         /// </summary>
         public const string SQL_COUNT_SELECT_CALENDAR_ENTRIES = "SELECT COUNT(*) FROM CalendarEntry, CalendarEntryType" +
                                                     " WHERE CalendarEntry.calendarEntryTypeID = CalendarEntryType.calendarEntryTypeID" +
                                                     " AND CalendarEntry.userID = @USER_ID AND CalendarEntry.visible = 1" +
                                                     " AND ((CalendarEntry.entryStart >= @ENTRY_START AND CalendarEntry.entryStart < @ENTRY_END)" +
-                                                    " OR (CalendarEntry.entryEnd < @ENTRY_END AND CalendarEntry.entryEnd >= @ENTRY_START))";
+                                                    " OR (CalendarEntry.entryEnd < @ENTRY_END AND CalendarEntry.entryEnd >= @ENTRY_START)" +
+                                                    " OR (CalendarEntry.entryStart < @ENTRY_START AND CalendarEntry.entryEnd >= @ENTRY_END))";
 
         /// <summary>
         /// The overlap test is the same as for the count query, so an entry spanning the whole
-        /// range is also left out here. The type columns come from the join, so entries whose type
+        /// range is also included here. The type columns come from the join, so entries whose type
         /// row is missing are not returned.
         /// </summary>
         public const string SQL_SELECT_CALENDARENTRY_LIGHT = "SELECT calendarEntryID, entryStart, entryEnd, " +
@@ -52,7 +53,7 @@ namespace EvroLor.CommonDatabase
                                         "calendarEntryClassID, prioritaet, deputyActivation " +
                                         "FROM CalendarEntry, CalendarEntryType " +
                                         "WHERE CalendarEntry.calendarEntryTypeID = CalendarEntryType.calendarEntryTypeID AND userID = @USER_ID AND CalendarEntry.visible = @VISIBLE " +
-                                        "AND ((entryStart >= @ENTRY_START AND entryStart < @ENTRY_END) OR (entryEnd < @ENTRY_END AND entryEnd >= @ENTRY_START))";
+                                        "AND ((entryStart >= @ENTRY_START AND entryStart < @ENTRY_END) OR (entryEnd < @ENTRY_END AND entryEnd >= @ENTRY_START) OR (entryStart < @ENTRY_START AND entryEnd >= @ENTRY_END))";
 
         public const string SQL_SELECT_LAST_ENTRY_CHANGE = "SELECT TOP 1 changerUserID, changeDateTime, CalendarEntryChange.calendarEntryChangeTypeID AS calendarEntryChangeTypeID, changeGuid" +
                                                            " FROM CalendarEntryChange, CalendarEntryChangeType" +
@@ -86,7 +87,7 @@ namespace EvroLor.CommonDatabase
 
         /// <summary>
         /// This overlap test is inclusive on both sides and catches entries spanning the range,
-        /// unlike the single-user query. Callers pass dates cut to midnight, so end-day entries
+        /// as the single-user query does. Callers pass dates cut to midnight, so end-day entries
         /// starting after 00:00 fall outside it.
         /// </summary>
         public const string SQL_SELECT_CALENDARENTRY_LIGHT_ALL_USERS = "SELECT userID, calendarEntryID, calendarEntryTypeID, entryStart, entryEnd, " +
@@ -506,9 +507,8 @@ namespace EvroLor.CommonDatabase
                         else
                         {
                             // The short name falls back to the first two characters of the display
-                            // name. If there is neither a name nor a short name, AbsName is "!" at
-                            // this point and is shorter than two characters.
-                            type.ShortName = type.AbsName.Substring(0, 2);
+                            // name. A name shorter than two characters, such as "!", is used as is.
+                            type.ShortName = type.AbsName.Length > 1 ? type.AbsName.Substring(0, 2) : type.AbsName;
                         }
 
                         // The stored int is an ARGB value in System.Drawing layout. It is split
@@ -1524,8 +1524,7 @@ namespace EvroLor.CommonDatabase
                         type.DeputyActivation = (DeputyTypesOfActivation)(int)reader["deputyActivation"];
                         type.IsCommentVisible = (bool)reader["isCommentVisible"];
 
-                        // Both rate columns are read into workdayRate in turn, so its final value
-                        // comes from noWorkdayRate.
+                        // Each rate column is read into its own field; a null column gives null.
                         if (reader["workdayRate"] == System.DBNull.Value)
                         {
                             type.workdayRate = null;
@@ -1537,11 +1536,11 @@ namespace EvroLor.CommonDatabase
 
                         if (reader["noWorkdayRate"] == System.DBNull.Value)
                         {
-                            type.workdayRate = null;
+                            type.noWorkdayRate = null;
                         }
                         else
                         {
-                            type.workdayRate = (decimal?)reader["noWorkdayRate"];
+                            type.noWorkdayRate = (decimal?)reader["noWorkdayRate"];
                         }
                     }
                 }
