@@ -36,7 +36,7 @@ INNER JOIN [TimeTableProject] AS ttp ON [TimeTable].[projectID] = ttp.[timeTable
 ([TimeTable].[timeStamp] BETWEEN ((
     SELECT TOP (1) [fse].[timeStamp]
     FROM [TimeTable] AS [fse]
-    WHERE ([fse].[timeStamp] >= @startTime) AND ([fse].[isStart] = 1) AND ([fse].[timeTableTypeID] = 0) AND ([fse].[isDeleted] = 0)
+    WHERE ([fse].[timeStamp] >= @startTime) AND ([fse].[isStart] = 1) AND ([fse].[timeTableTypeID] = 0) AND ([fse].[isDeleted] = 0) AND ([fse].[userID] = [TimeTable].[userID])
     ORDER BY [fse].[timeStamp]
     )) AND ((
     SELECT TOP (1) [lee].[timeStamp]
@@ -44,9 +44,9 @@ INNER JOIN [TimeTableProject] AS ttp ON [TimeTable].[projectID] = ttp.[timeTable
     WHERE (((
         SELECT TOP (1) [cse].[timeStamp]
         FROM [TimeTable] AS [cse]
-        WHERE ([cse].[timeStamp] <= [lee].[timeStamp]) AND ([cse].[isStart] = 1) AND ([cse].[timeTableTypeID] = 0) AND ([cse].[isDeleted] = 0)
+        WHERE ([cse].[timeStamp] <= [lee].[timeStamp]) AND ([cse].[isStart] = 1) AND ([cse].[timeTableTypeID] = 0) AND ([cse].[isDeleted] = 0) AND ([cse].[userID] = [lee].[userID])
         ORDER BY [cse].[timeStamp] DESC
-        )) <= @endTime) AND ([lee].[isStart] = 0) AND ([lee].[timeTableTypeID] = 0) AND ([lee].[isDeleted] = 0)
+        )) <= @endTime) AND ([lee].[isStart] = 0) AND ([lee].[timeTableTypeID] = 0) AND ([lee].[isDeleted] = 0) AND ([lee].[userID] = [TimeTable].[userID])
     ORDER BY [lee].[timeStamp] DESC
     ))) AND ";
 
