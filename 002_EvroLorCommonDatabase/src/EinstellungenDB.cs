@@ -237,10 +237,9 @@ namespace Evrolor.CommonDatabase
             if (Einstellungen.ContainsKey("LetzteNachtpruefung"))
             {
                 LetzteNachtpruefung = DateTimeOffset.Parse((string)Einstellungen.Value("LetzteNachtpruefung"));
-                // Keeps the parsed wall-clock fields and replaces the offset with the server's
-                // current one. The stored "u" text is thus treated as local time, as the summary
-                // promises. Result is MinValue when the key was never saved.
-                LetzteNachtpruefung = new DateTimeOffset(LetzteNachtpruefung.Year, LetzteNachtpruefung.Month, LetzteNachtpruefung.Day, LetzteNachtpruefung.Hour, LetzteNachtpruefung.Minute, LetzteNachtpruefung.Second, DateTimeOffset.Now.Offset);
+                // Converts the parsed UTC instant to the server's local time, so the result is
+                // local time, as the summary promises. Result is MinValue when the key was never saved.
+                LetzteNachtpruefung = LetzteNachtpruefung.ToLocalTime();
             }
             return LetzteNachtpruefung;
         }
