@@ -32,12 +32,13 @@ namespace EvroLor.CommonDatabase
                         {
                             if (instance == null)
                             {
-                                instance = new SingletoneUM();
+                                SingletoneUM created = new SingletoneUM();
                                 // The manager is created with whatever connection string is set at
                                 // first access, and later changes to that string do not reach it.
-                                // If creation throws, the error is only written to the console,
-                                // and the getter can return an instance whose am is null.
-                                instance.am = new AbsenceManager(DbEngine.MSSQLServer,SingletoneDBConnection.Instance.connectionString);
+                                // If creation throws, the error is written to the console and
+                                // rethrown, and no instance is kept.
+                                created.am = new AbsenceManager(DbEngine.MSSQLServer,SingletoneDBConnection.Instance.connectionString);
+                                instance = created;
                             }
                         }
                     }
@@ -45,6 +46,7 @@ namespace EvroLor.CommonDatabase
                 } catch (Exception e)
                 {
                     Console.WriteLine("SingletoneUM.Instance(): "+ e.Message);
+                    throw;
                 }
                 return instance;
 
