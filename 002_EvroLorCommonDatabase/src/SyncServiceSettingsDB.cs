@@ -96,8 +96,8 @@ namespace EvroLor.CommonDatabase
                                     "IF EXISTS (SELECT* FROM SyncJobs WHERE  @NOW > nextTermin AND status = 3) " +
                                         "BEGIN "
                                         +"SELECT @id = syncId FROM SyncJobs WHERE(@NOW > nextTermin AND status = 3) " +
-                                        "UPDATE SyncJobs SET status = 4 WHERE syncId = @id " +
-                                        "SELECT * FROM SyncJobs WHERE  syncId = @id " +
+                                        "UPDATE SyncJobs SET status = 4 WHERE syncId = @id AND status = 3 " +
+                                        "IF @@ROWCOUNT > 0 SELECT * FROM SyncJobs WHERE  syncId = @id " +
                                         "END";
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace EvroLor.CommonDatabase
                 }
                 if (user.CardId.HasValue)
                 {
-                    mysqlCommand.Parameters.Add("@CARD_ID", SqlDbType.Int).Value = user.CardId.Value;
+                    mysqlCommand.Parameters.Add("@CARD_ID", SqlDbType.BigInt).Value = user.CardId.Value;
                 }
                 else
                 {
