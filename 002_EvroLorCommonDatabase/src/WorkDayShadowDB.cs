@@ -32,7 +32,8 @@ namespace EvroLor.CommonDatabase
         /// </summary>
         private const string SQL_WORKDAY_INSERT = "INSERT INTO WorkDaysShadowNew (userID, datum, isWorkDay, workTime,"
                                           + " schichtId, schichtName, schichtColor)"
-                                          + " VALUES (@USER_ID, @DATUM, @ISWORKDAY, @WORKTIME, @SCHICTID,  @SCHICTNAME, @SCHICHTCOLOR)";
+                                          + " VALUES (@USER_ID, @DATUM, @ISWORKDAY, @WORKTIME, @SCHICTID,  @SCHICTNAME, @SCHICHTCOLOR);"
+                                          + " SELECT SCOPE_IDENTITY()";
 
         /// <summary>
         /// SQL-Abfrage für das UPDATE auf der Tabelle WorkDaysShadowNew
@@ -252,9 +253,8 @@ namespace EvroLor.CommonDatabase
                 }
 
                 conn.Open();
-                // ExecuteScalar returns the first column of the first result set that the
-                // statement produces. The returned id depends on what the INSERT statement itself
-                // yields.
+                // The batch ends with SELECT SCOPE_IDENTITY(), so ExecuteScalar returns the new
+                // row's id.
                 object dbRueckgabe = cmd.ExecuteScalar();
 
                 // Only DBNull is filtered here. Any other value is passed through Convert.ToInt64
