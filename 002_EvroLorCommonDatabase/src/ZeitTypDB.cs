@@ -156,7 +156,7 @@ namespace Evrolor.CommonDatabase
                             }
                             else if (name_de != null)
                             {
-                                result.Bezeichnung = name_de;
+                                result.Bezeichnung = name;
                             }
                             else
                             {
