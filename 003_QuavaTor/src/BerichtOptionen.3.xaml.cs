@@ -636,7 +636,7 @@ namespace QuavaTor
                 // A fixed date must be picked whenever this panel is visible, because
                 // SelectedDate.Value throws on null.
                 berichtsparameter.Add("VerfallsFixDatum", dpFixDatum.SelectedDate.Value.Date);
-                berichtsparameter.Add("HideNegativeValues", !chkHideNegativeValues.IsChecked);
+                berichtsparameter.Add("HideNegativeValues", chkHideNegativeValues.IsChecked);
             }
             #endregion
             return berichtsparameter;
