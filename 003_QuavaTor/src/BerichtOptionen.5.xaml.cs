@@ -632,7 +632,7 @@ namespace QuavaTor
                     }
                 }
                 // If the current year has no entries, the latest listed year is selected instead.
-                if (needToSelectLast)
+                if (needToSelectLast && cboKalendarYear.Items.Count > 0)
                 {
                     cboKalendarYear.SelectedItem = cboKalendarYear.Items[cboKalendarYear.Items.Count - 1];
                 }
