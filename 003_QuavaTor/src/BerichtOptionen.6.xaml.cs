@@ -287,6 +287,10 @@ namespace QuavaTor
                             if (rcbDirectoBerichtUser.IsChecked == true)
                             {
                                 List<ulong> employeeList = new List<ulong>();
+                                foreach (Mitarbeiter item in Mitarbeiter)
+                                {
+                                    employeeList.Add(item.ID);
+                                }
 
                                 Facade.Instance.SaveBerichtSentList(employeeList, syncServiceJob.SyncJobId);
 
