@@ -28,14 +28,14 @@ namespace QuavaTor.DataFlexGrid
     {
       foreach (KeyValuePair<CalendarEntry, CalendarEntry> pairEntry in pairEntrys)
       {
-        // The list control is detached while the binding list changes and is reassigned at the
-        // end, so it re-reads the list.
-        mainWindow.masterTabUM.lstAllEntries.ItemsSource = null;
         CalendarEntry oldEntry = pairEntry.Key;
         CalendarEntry newEntry = pairEntry.Value;
 
         if (newEntry.ActualStatus != "CREATE")
         {
+          // The list control is detached while the binding list changes and is reassigned at the
+          // end, so it re-reads the list.
+          mainWindow.masterTabUM.lstAllEntries.ItemsSource = null;
 
           // Union of the old and new entry days, clamped to the visible period. For example, old
           // days 3–5, new days 4–8 and view days 1–6 give days 3–6.
@@ -290,12 +290,6 @@ namespace QuavaTor.DataFlexGrid
                 else if (entry.EntryEnd >= this.EntryEndDate)
                 {
                     width = cellWidth * (EntryEndDate - entry.EntryStart).TotalDays - FlexGridConstants.strokeThickness;
-                        // A start after EntryEndDate gives a negative width, and Rectangle.Width
-                        // rejects negative values.
-                        if (width < 0)
-                        {
-                            width = 0;
-                        }
                     left = FlexGridUtil.GetStartCoordinateX(entry.EntryStart, this.EntryStartDate) + FlexGridConstants.strokeThickness;
                     if (entry.StartNachmittag)
                     {
@@ -303,6 +297,12 @@ namespace QuavaTor.DataFlexGrid
                         left = left + (cellWidth / 2);
                         days = days + 0.5;
                     }
+                        // A start after EntryEndDate gives a negative width, and Rectangle.Width
+                        // rejects negative values.
+                        if (width < 0)
+                        {
+                            width = 0;
+                        }
                 }
                 if (entry.IsRestricted)
                 {
@@ -581,9 +581,9 @@ namespace QuavaTor.DataFlexGrid
 
                     startDate = EntryStartDate;
 
-                    // The gap alone exceeds the cap, so the whole old window is dropped and only
-                    // the visible period is fetched.
-                    if (DateTimeUtil.MonthDifference(cacheStart, cacheEnd) > maxCacheMonthCount)
+                    // The gap alone exceeds the cap, or the view also passes the old end, so the
+                    // whole old window is dropped and only the visible period is fetched.
+                    if (DateTimeUtil.MonthDifference(cacheStart, cacheEnd) > maxCacheMonthCount || EntryEndDate > CacheEndDate)
                     {
                         cacheEnd = EntryEndDate;
                         endDate = EntryEndDate;
@@ -703,7 +703,7 @@ namespace QuavaTor.DataFlexGrid
             List<CalendarEntryLight> lstStellvertreter = new List<CalendarEntryLight>();
             foreach (CalendarEntryLight entry in this.StellvertreterEntries)
             {
-                if (entry.EntryStart >= this.EntryStartDate || entry.EntryEnd < this.EntryEndDate)
+                if (entry.EntryEnd >= this.EntryStartDate && entry.EntryStart < this.EntryEndDate)
                 {
                     lstStellvertreter.Add(entry);
                 }
@@ -714,7 +714,7 @@ namespace QuavaTor.DataFlexGrid
             List<CommentControl> lstComment = new List<CommentControl>();
             foreach (CommentControl entry in this.CommentCells)
             {
-                if (entry.Date >= this.EntryStartDate || entry.Date < this.EntryEndDate)
+                if (entry.Date >= this.EntryStartDate && entry.Date < this.EntryEndDate)
                 {
                     lstComment.Add(entry);
                 }
