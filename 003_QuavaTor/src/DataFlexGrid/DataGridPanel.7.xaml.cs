@@ -211,9 +211,9 @@ namespace QuavaTor.DataFlexGrid
                     contextMenu.Items.Add(new Separator());
                     contextMenu.Items.Add(Add_TerminLeistenHinzufuegen());
                     contextMenu.Items.Add(this.Add_TerminLeistenBearbeiten(dateList2));
-                    // Here the header's No is passed where a leftHeader index is expected, and
+                    // The header's position in leftHeader is passed, and
                     // Add_TerminLeistenAusblenden indexes leftHeader with it.
-                    MenuItem menuItem1 = Add_TerminLeistenAusblenden(dateList2, calendarHeader.No);
+                    MenuItem menuItem1 = Add_TerminLeistenAusblenden(dateList2, leftHeader.ToList().IndexOf(calendarHeader));
                     if (menuItem1 != null)
                     {
                         contextMenu.Items.Add(menuItem1);
