@@ -382,6 +382,10 @@ namespace QuavaTor.DataFlexGrid
                     if (actions.Any())
                     {
                         WndActionMessages dlg = new WndActionMessages(actions);
+                        dlg.Owner = Window.GetWindow(this);
+                        dlg.SetShowSkipQuestions(ce);
+                        dlg.ShowDialog();
+                        UpdateDontAsk(dlg.newDontAsk);
                     }
                 }
             }
@@ -508,8 +512,6 @@ namespace QuavaTor.DataFlexGrid
 
                             AppLogManager.Info($"ToDisapproveEntry, EntryId:{ce.ID.ToString()}, EntryStatus:{ce.ActualStatus}");
                         }
-
-                        QuavaTor.Businnes.Facade.Instance.SetCalendarEntry(ce, CalendarEntryChangeTypes.APPROVAL, ref error);
                     }
                     var actions = QuavaTor.Businnes.Facade.Instance.GetLastActionInfo();
                     SkipDontAsk(actions);
