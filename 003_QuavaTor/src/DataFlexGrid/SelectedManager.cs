@@ -85,6 +85,7 @@ namespace QuavaTor.DataFlexGrid
                 SelectedTopCells = null;
                 AreaLinkTop = null;
                 EntryAreaLinkTop = null;
+                DinamicCreateSelectedEntrCells();
                 CreateAllSelection();
                 return;
             }
@@ -129,6 +130,7 @@ namespace QuavaTor.DataFlexGrid
                 SelectedLeftCells = null;
                 AreaLinkLeft = null;
                 EntryAreaLinkleft = null;
+                DinamicCreateSelectedEntrCells();
                 CreateAllSelection();
                 return;
             }
