@@ -545,6 +545,12 @@ namespace QuavaTor.MWTabs
                 DateTime entryDate = mitarbeiterWindow.SpeichernMitarbeiter.AbsUser.EntryDate;
                 if (entryDate > picker.SelectedDate)
                 {
+                    if (e.RemovedItems.Count > 0)
+                    {
+                        picker.SelectedDateChanged -= DatePicker_SelectedDateChanged;
+                        picker.SelectedDate = (DateTime?)e.RemovedItems[0];
+                        picker.SelectedDateChanged += DatePicker_SelectedDateChanged;
+                    }
                     MessageBox.Show(SuiteI18N.Res("DialogMitarbeiterTab1TeilArbeitZeitMsgBeforeEntryDate"), SuiteI18N.Res("UMTitleSuite"), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
