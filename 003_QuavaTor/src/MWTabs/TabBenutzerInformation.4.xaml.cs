@@ -516,6 +516,8 @@ namespace QuavaTor.MWTabs
             AddDaysOfWeekInOneMonth(cal, DayOfWeek.Saturday, janain_Samstag.Value);
             AddDaysOfWeekInOneMonth(cal, DayOfWeek.Sunday, janain_Sonntag.Value);
 
+        cal.SelectedDatesChanged += Calendar_SelectedDatesChanged;
+
       }
       catch (Exception ex)
       {
