@@ -397,7 +397,7 @@ namespace QuavaTor.MWTabs
                     if (isReversed)
                     {
                         var sLongResult = this.txtIsoCardId.Text.Trim().Split('-');
-                        var bBytes = new byte[sLongResult.Length];
+                        var bBytes = new byte[Math.Max(8, sLongResult.Length)];
                         for (var i = 0; i < sLongResult.Length; i++)
                             bBytes[i] = Convert.ToByte(sLongResult[i], 16);
 
@@ -406,7 +406,7 @@ namespace QuavaTor.MWTabs
                     }
 
                     var result = this.txtIsoCardId.Text.Trim().Split('-');
-                    var Bytes = new byte[result.Length];
+                    var Bytes = new byte[Math.Max(8, result.Length)];
                     for (var i = 0; i < result.Length; i++)
                         Bytes[i] = Convert.ToByte(result[i], 16);
 
