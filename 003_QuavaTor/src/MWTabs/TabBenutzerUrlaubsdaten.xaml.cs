@@ -445,11 +445,12 @@ namespace QuavaTor.MWTabs
             // The flag is set before the label refresh below. ShowUrlaubtageRealtivInfoLabel
             // returns early while it is false, so the relative label is computed once here and not
             // for each control value set during loading.
-            isUrlaubsDatenLoaded = true;
             // Setting the control values above raises ValueChanged, which marks the fixed
             // entitlement as changed. Resetting the flag here keeps a plain load from being
             // written back by SaveUrlaubsDaten.
-            numAnnualLeave_IsChanged = false;
+            if (!isUrlaubsDatenLoaded)
+                numAnnualLeave_IsChanged = false;
+            isUrlaubsDatenLoaded = true;
 
             ShowUrlaubtageRealtivInfoLabel();
         }
