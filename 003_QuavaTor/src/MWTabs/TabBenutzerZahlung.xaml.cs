@@ -513,7 +513,7 @@ namespace QuavaTor.MWTabs
         {
             try
             {
-                if (lstGezahltUndAbgefeiert.SelectedItem != null)
+                if (this.loggedUserMayEditUserZahlungs && lstGezahltUndAbgefeiert.SelectedItem != null)
                 {
                     CalendarEntry SelectedEntry = (CalendarEntry)lstGezahltUndAbgefeiert.SelectedItem;
 
