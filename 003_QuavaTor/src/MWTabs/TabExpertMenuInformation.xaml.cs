@@ -597,6 +597,7 @@ namespace QuavaTor.MWTabs
                         case "ewsSyncTeamLeader":
                             item.setting = Utils.SyncService.SyncSettingsEnum.EWSSyncTeamLeaders;
                             item.settingTyp = Utils.SyncService.SyncSettingsTyp.EWS;
+                            item.valueNew = item.value;
                             break;
                         case "ewsSyncFirstTeamLeader":
                             // The three legacy team-leader flags collapse into one
@@ -664,6 +665,7 @@ namespace QuavaTor.MWTabs
                         case "ewsReminderMinutes":
                             item.setting = Utils.SyncService.SyncSettingsEnum.EWSChortCareReminderMinutes;
                             item.settingTyp = Utils.SyncService.SyncSettingsTyp.EWS;
+                            item.valueNew = item.value;
                             break;
                         case "ewsImpersonationPrivateFolder":
                             item.setting = Utils.SyncService.SyncSettingsEnum.EWSImpersonationOnPrivateFolders;
