@@ -111,7 +111,8 @@ namespace QuavaTor.MWTabs
                 this.txtLocalPathUM.Text = netPath;
             if (!String.IsNullOrWhiteSpace(netSetupParam))
                 this.txtSetupParamUM.Text = netSetupParam;
-            this.txtSetupParamUM.Text = "/qb+!";
+            else
+                this.txtSetupParamUM.Text = "/qb+!";
             // An empty Version marks "no network version" and stays so when the path is blank; the
             // check below depends on that.
             Version networkVersion = new Version();
