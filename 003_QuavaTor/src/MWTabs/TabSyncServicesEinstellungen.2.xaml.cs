@@ -510,7 +510,7 @@ namespace QuavaTor.MWTabs
             // Internal template überprüfen
             EvroLor.Utils.SyncService.SyncSettingsList emailSyncSettings = Facade.Instance.GetSyncServiceSettings(EvroLor.Utils.SyncService.SyncSettingsTyp.EWS);
             string templateInternal = emailSyncSettings.ToMyString(SyncSettingsEnum.InternalMessageTemplate, "Internal template"); 
-            string templateExternal = emailSyncSettings.ToMyString(SyncSettingsEnum.InternalMessageTemplate, "External template");
+            string templateExternal = emailSyncSettings.ToMyString(SyncSettingsEnum.ExternalMessageTemplate, "External template");
 
             // Internal template
             if (!string.IsNullOrWhiteSpace(templateInternal))
@@ -610,6 +610,7 @@ namespace QuavaTor.MWTabs
                 // forces it with isForceReload.
                 if (mainWindow.TabQuavaTorSyncDienste.Visibility == Visibility.Collapsed && !isForceReload)
                 {
+                    settingsRuns = false;
                     return;
                 }
 
@@ -674,6 +675,7 @@ namespace QuavaTor.MWTabs
             }
             catch (Exception)
             {
+                settingsRuns = false;
                 throw;
             }
             settingsRuns = false;

@@ -113,6 +113,7 @@ namespace EvroLor.Utils.SyncService
         Exchange2UserName,
         exchangeService_1_Update,
         exchangeService_2_Update,
+        ExternalMessageTemplate,
         ExternalMessageTemplateId,
         ExternalMsgOption,
         ExternalOption,
