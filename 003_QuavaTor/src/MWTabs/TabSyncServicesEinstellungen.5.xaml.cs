@@ -271,7 +271,10 @@ namespace QuavaTor.MWTabs
                     {
                         using (new WaitCursor())
                         {
-                            service.AutodiscoverUrl(email, (AutodiscoverRedirectionUrlValidationCallback)RedirectionUrlValidationCallback);
+                            if (string.IsNullOrWhiteSpace(setting.ToMyString(SyncSettingsEnum.M_ECS_URL_C1, "")))
+                                service.AutodiscoverUrl(email, (AutodiscoverRedirectionUrlValidationCallback)RedirectionUrlValidationCallback);
+                            else
+                                CalendarFolder.Bind(service, new FolderId(WellKnownFolderName.Calendar));
                         }
                     }
                     catch (Exception exp)
@@ -390,7 +393,10 @@ namespace QuavaTor.MWTabs
                     {
                         using (new WaitCursor())
                         {
-                            service.AutodiscoverUrl(email, (AutodiscoverRedirectionUrlValidationCallback)RedirectionUrlValidationCallback);
+                            if (string.IsNullOrWhiteSpace(setting.ToMyString(SyncSettingsEnum.M_ECS_URL_C2, "")))
+                                service.AutodiscoverUrl(email, (AutodiscoverRedirectionUrlValidationCallback)RedirectionUrlValidationCallback);
+                            else
+                                CalendarFolder.Bind(service, new FolderId(WellKnownFolderName.Calendar));
                         }
                     }
                     catch (Exception exp)
