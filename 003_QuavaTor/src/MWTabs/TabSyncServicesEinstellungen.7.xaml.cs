@@ -146,10 +146,9 @@ namespace QuavaTor.MWTabs
                         {
                             foreach (var fpData in user.FingerDatas)
                             {
-                                // A user's fingerprint list is processed only up to the first
-                                // entry whose IsExists is false. Any entries after it are not sent
-                                // for that user.
-                                if (!fpData.IsExists) break;
+                                // Entries of a user's fingerprint list whose IsExists is false are
+                                // skipped. The remaining entries are still sent for that user.
+                                if (!fpData.IsExists) continue;
                                 // The flag is set before the task starts so the polling loop
                                 // cannot exit at once. Fingerprints are then sent strictly one
                                 // after another, and each send waits until the flag goes false
@@ -186,7 +185,7 @@ namespace QuavaTor.MWTabs
                         {
                             foreach (var fpData in user.FingerDatas)
                             {
-                                if (!fpData.IsExists) break;
+                                if (!fpData.IsExists) continue;
                                 this.isRuns_SaveFPToDevice = true;
                                 conectCount = 0;
                                 SetSpiningControl(true, string.Format(SuiteI18N.Res("SyncServiceTabFingerAdditionFingerDataProgressMsg")
@@ -210,7 +209,7 @@ namespace QuavaTor.MWTabs
                         {
                             foreach (var fpData in user.FingerDatas)
                             {
-                                if (!fpData.IsExists) break;
+                                if (!fpData.IsExists) continue;
                                 SetSpiningControl(true, string.Format(SuiteI18N.Res("SyncServiceTabFingerAdditionFingerDataProgressMsg")
                                         , ((User)user.mitarbeiter).FullName, fpData.Position));
                                 this.isRuns_SaveFPToDevice = true;
@@ -680,9 +679,9 @@ namespace QuavaTor.MWTabs
                 if (this.lstvEmailTemplates.SelectedItem == null) return;
                 EmailTemplate template = (EmailTemplate)this.lstvEmailTemplates.SelectedItem;
                 TextRange textRange = new TextRange(rtxEmailSubject.Document.ContentStart, rtxEmailSubject.Document.ContentEnd);
-                // TextRange.Text over a whole FlowDocument ends with a paragraph break, so the
-                // stored subject carries a trailing line break.
-                template.SubjectTemplate = textRange.Text;
+                // TextRange.Text over a whole FlowDocument ends with a paragraph break, which is
+                // removed before the subject is stored.
+                template.SubjectTemplate = textRange.Text.TrimEnd('\r', '\n');
                 // Leaving the editor marks the template as changed even when nothing was edited.
                 template.IsChanged = true;
             }
