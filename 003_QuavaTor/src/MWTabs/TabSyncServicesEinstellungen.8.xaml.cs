@@ -201,7 +201,7 @@ namespace QuavaTor.MWTabs
 			}
 		}
 
-		private void btnFingerDataFromSQLToDevice_Click(object sender, RoutedEventArgs e)
+		private async void btnFingerDataFromSQLToDevice_Click(object sender, RoutedEventArgs e)
 		{
 			try
 			{
@@ -211,12 +211,30 @@ namespace QuavaTor.MWTabs
 				}
 				SetControls_FinegerManager_Work();
 				FingerReader finger = (FingerReader)this.cboSelectedFingerReader.SelectedItem;
-				Facade.Instance.GetFingerPersonOfDevice((int)finger.MachineId);
-				FingerManagaer_init();			
+				GetUsersOfDeficeFromSQL();
+				// The persons loaded from SQL go to the reader; the FingerData branch of
+				// AddOrEditUsersCompletedAsync then sends their stored fingers.
+				if (listView_person.Count > 0)
+				{
+					SetControls_FinegerManager_Work();
+					isRuns_AddOrEditUsers = true;
+					conectCount = 0;
+					await Task.Run(() =>
+					{
+						finger.ContextId = FingerContext.FingerData;
+						manager.AddOrEditUsers(finger, listView_person.ToList());
+						while (isRuns_AddOrEditUsers)
+							Thread.Sleep(50);
+					});
+				}
 			}
 			catch (Exception ex)
 			{
 				AppLogManager.Error(ex);
+			}
+			finally
+			{
+				SetControls_FinegerManager_NotWork();
 			}
 		}
 
@@ -407,18 +425,17 @@ namespace QuavaTor.MWTabs
 					// at least eight bytes long here.
 					user.mitarbeiter = Facade.Instance.GetMitarbeiter((ulong)BitConverter.ToInt64(user.EmployeeId, 0));
 					byte[] fingerVal = null;
-					// Fingers are read from index 1 upward, at most through 10. The loop stops
-					// after the first index that returns null, and that null is still passed to
-					// SetFingerData. Example: a null at index 3 means indexes 4 to 10 are never
+					// Every finger position of FingerDatas (0 to 9, as saved) is read. An index that
+					// returns null is still passed to SetFingerData, and the remaining indexes are still
 					// queried.
-					int FinerIndex = 1;
+					int FinerIndex = 0;
 					do
 					{
 						fingerVal = Facade.Instance.GetOneFingerDataOfUser(user.mitarbeiter.ID, FinerIndex);
 						user.SetFingerData(fingerVal, FinerIndex);
 						FinerIndex++;
 					}
-					while (fingerVal != null && FinerIndex < 11);
+					while (FinerIndex < user.FingerDatas.Count);
 					listView_person.Add(user);
 				}
 
