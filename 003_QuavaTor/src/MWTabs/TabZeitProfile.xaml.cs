@@ -89,7 +89,7 @@ namespace QuavaTor.MWTabs
             ZeitprofilSuchkriterien suchkriterien = new ZeitprofilSuchkriterien();
 
             suchkriterien.Text = TxtSuchtext.Text;
-            suchkriterien.NurInBezeichnung = ChkInAllenEigenschaften.IsChecked == true;
+            suchkriterien.NurInBezeichnung = ChkInAllenEigenschaften.IsChecked != true;
 
             // Tag values come from the XAML items: 0 means all, 1 active, 2 inactive, and any
             // other number also falls back to all. This throws if nothing is selected or a Tag is
