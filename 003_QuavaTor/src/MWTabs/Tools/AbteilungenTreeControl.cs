@@ -1588,6 +1588,10 @@ namespace QuavaTor.MWTabs.Tools
         /// <param name="e"></param>
         public void AbteilungenTreeControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (!AllInstances.Contains(this))
+            {
+                AllInstances.Add(this);
+            }
             try
             {
                 if (isAnzeigenButtonsVisible)
