@@ -59,11 +59,18 @@ namespace QuavaTor.MWTabs.Tools
                     tvAbteilung.Items.Add(_authOrgUnitsVM);
                 }
             }
+            if (IsVisible)
+            {
+                // On each show, the choice and OK follow the unit highlighted in the tree, so OK
+                // is off while no unit is chosen, also after a cancel.
+                selectedUnitVM = tvAbteilung.SelectedItem as OrgUnitVM;
+                bntSprechenFloating.IsEnabled = selectedUnitVM != null;
+            }
         }
 
         private void closeControl()
         {
-            bntSprechenFloating.IsEnabled = true;
+            bntSprechenFloating.IsEnabled = selectedUnitVM != null;
             if (IsSelectedUnit != null)
             {
                 // Both OK and cancel raise this event with null arguments. The host tells them
