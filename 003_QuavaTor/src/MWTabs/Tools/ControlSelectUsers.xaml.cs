@@ -232,11 +232,11 @@ namespace QuavaTor.MWTabs.Tools
                             allListChecked = true;
                             chcTreeItemAvoidEvent = chcTreeItem;
 
-                            // This branch compares all sub-departments, including hidden ones. The
-                            // branches below compare only visible ones.
+                            // This branch, like the branches below, compares only visible
+                            // sub-departments.
                             foreach (OrgUnitVM vmOg in unit.vmOrgUnits)
                             {
-                                if (vmOg.TypeNode == NodeType.Abteilung)
+                                if (vmOg.TypeNode == NodeType.Abteilung && vmOg.Visibility == Visibility.Visible)
                                 {
                                     chcTreeItem = GUIServices.findChildInTreeView<CheckBox>(tvAbteilungUndUser, vmOg, "OrgUnit");
                                     if (chcTreeItem.IsChecked != clickIsTrue)
