@@ -152,6 +152,7 @@ namespace QuavaTor.MWTabs
                         default:
                             break;
                     }
+                    rule = new ExtendedNotificationRule();
                     // The first matching rule wins.
                     foreach (ExtendedNotificationRule item in ruleVM.notifications)
                     {
