@@ -654,7 +654,14 @@ namespace QuavaTor
 
         private void Send10DaysOfLogs_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            StartEmailClient(1);
+            try
+            {
+                StartEmailClient(1);
+            }
+            catch (Exception ex)
+            {
+                AppLogManager.Error(ex);
+            }
         }
 
         private void SendAllLogs_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -673,7 +680,14 @@ namespace QuavaTor
 
         private void SendAllLogs_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            StartEmailClient(2);
+            try
+            {
+                StartEmailClient(2);
+            }
+            catch (Exception ex)
+            {
+                AppLogManager.Error(ex);
+            }
         }
 
         string LogsessageEmlSave(int emalTyp, List<LogData> logs)
