@@ -727,6 +727,7 @@ namespace QuavaTor
             TabZEAllgemeinEinstellungen.Visibility = Visibility.Hidden;
             TabZEGlobaleEinstellungenLoaded.Visibility = Visibility.Hidden;
             TabZEProjectsTypes.Visibility = Visibility.Hidden;
+            TabWarenwirtschaft1.Visibility = Visibility.Hidden;
         }
 
         private void RibbonBtnTerminLeisten_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -824,6 +825,12 @@ namespace QuavaTor
             TabZEInformationen.Visibility = Visibility.Hidden;
             TabZEMeineEinstelung.Visibility = Visibility.Hidden;
             TabZeitProfile.Visibility = Visibility.Hidden;
+            TabZEEinstellungen.Visibility = Visibility.Hidden;
+            TabSchichten.Visibility = Visibility.Hidden;
+            TabZEAllgemeinEinstellungen.Visibility = Visibility.Hidden;
+            TabZEGlobaleEinstellungenLoaded.Visibility = Visibility.Hidden;
+            TabZEProjectsTypes.Visibility = Visibility.Hidden;
+            TabWarenwirtschaft1.Visibility = Visibility.Hidden;
         }
 
         private void GlobaleEinstellungenRibbon_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -978,8 +985,8 @@ namespace QuavaTor
             TabZEInformationen.Visibility = Visibility.Hidden;
             TabZEEinstellungen.Visibility = Visibility.Hidden;
             TabZeitProfile.Visibility = Visibility.Hidden;
-            TabZEAllgemeinEinstellungen.Visibility = Visibility.Hidden;
-            TabZEGlobaleEinstellungenLoaded.Visibility = Visibility.Visible;
+            TabZEAllgemeinEinstellungen.Visibility = Visibility.Visible;
+            TabZEGlobaleEinstellungenLoaded.Visibility = Visibility.Hidden;
             TabZEMeineEinstelung.Visibility = Visibility.Hidden;
             TabSchichten.Visibility = Visibility.Hidden;
             TabZEProjectsTypes.Visibility = Visibility.Hidden;
@@ -1067,6 +1074,7 @@ namespace QuavaTor
         {
             MonatsAbschluss monatsAbschlussWindow = new MonatsAbschluss();
             e.CanExecute = monatsAbschlussWindow.CheckUserPermissions();
+            monatsAbschlussWindow.Close();
         }
 
         private void ZEMonatAbschluss_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -1078,7 +1086,7 @@ namespace QuavaTor
 
         private void AdminPasswortRibbon_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = Global.PasswordDialog.IsPasswordDialogEnabled();
+            e.CanExecute = true;
             // The icon is also reassigned on every requery, so it follows the password state even
             // where Executed leaves it alone.
             RibbonBtnAdminPasswort.LargeImageSource = Global.PasswordDialog.GetPasswordImage();
