@@ -89,6 +89,10 @@ namespace QuavaTor.Progress
                 // map carrying the Facade and job-specific values).
                 worker.RunWorkerAsync(arguments);
             }
+            else
+            {
+                IsFinished = true;
+            }
         }
 
         /// <summary>
