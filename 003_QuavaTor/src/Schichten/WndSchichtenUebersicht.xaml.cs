@@ -1993,13 +1993,13 @@ namespace QuavaTor.Schichten
         {
             try
             {
-                //Nur wenn gleiches Jahr
-                if (dpFilterMonat.DisplayDate.Year == dtiRueckblikMonateOldYear)
+                //Nicht beim ersten Setzen des Datums
+                if (dtiRueckblikMonateOldYear != 0)
                 {
                     // Look-back is the number of whole months from the display month to today.
                     // Example: today in month 3 and display month 11 of the previous year give 12
-                    // + (3 - 11) = 4. This runs only when the year equals the one seen at the
-                    // previous change, and the value takes effect on the next refresh.
+                    // + (3 - 11) = 4. This is skipped only for the first date set in
+                    // FilterEinstellen, and the value takes effect on the next refresh.
                     ladezeitraumRueckblickMonate
                         = (DateTime.Now.Year - dpFilterMonat.DisplayDate.Year) * 12
                         + (DateTime.Now.Month - dpFilterMonat.DisplayDate.Month);
