@@ -76,13 +76,18 @@ namespace QuavaTor.Services.Converters {
 
     public Object ConvertBack(Object value, Type targetTypes, Object parameter, CultureInfo culture) {
       var dateString = (string)value;
+      IFormatProvider parseCulture = CultureInfo.CurrentCulture;
+      string[] dayFirstFormats = null;
       switch (((string)parameter)) {
         case ("DateAndMonthIsSet"):
           // "MMM dd" text has no year, so the current year is appended before parsing.
           dateString = dateString + " " + DateTime.Now.Year;
+          parseCulture = culture;
           break;
 
         case ("FullDateIsSet"):
+          // "dd.MM.yyyy" text is day first in every culture, so it is read with that pattern.
+          dayFirstFormats = new[] { "d.M.yyyy", "d.M.yy" };
           break;
 
         case ("Time24"):
@@ -95,10 +100,14 @@ namespace QuavaTor.Services.Converters {
           break;
 
         case ("FullDateTime"):
+          dayFirstFormats = new[] { "d.M.yyyy H:m:s", "d.M.yyyy H:m", "d.M.yyyy" };
           break;
       }
       // Unparseable text returns null rather than throwing.
-      if (!DateTime.TryParse(dateString, out DateTime date)) {
+      DateTime date;
+      if (dayFirstFormats != null
+          ? !DateTime.TryParseExact(dateString, dayFirstFormats, culture, DateTimeStyles.AllowWhiteSpaces, out date)
+          : !DateTime.TryParse(dateString, parseCulture, DateTimeStyles.None, out date)) {
         return null;
       }
 
