@@ -42,7 +42,7 @@ namespace QuavaTor.Services
                     throw new ArgumentException("Type must be an Enum.");
                 }
 
-                _enumType = value;
+                _enumType = enumType;
             }
         }
 
