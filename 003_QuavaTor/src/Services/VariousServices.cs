@@ -250,7 +250,7 @@ namespace QuavaTor.Services
             foreach (OrgUnitVM vmOrgUnit in authOrgUnitsVM.vmOrgUnits)
             {
                 if (vmOrgUnit.TypeNode == NodeType.Abteilung)
-                    FillWithUsers(vmOrgUnit, showDeactivated);
+                    FillWithUsers(vmOrgUnit, showDeactivated, nurZeUser, nurOhneZeUser);
             }
         }
 
