@@ -170,9 +170,9 @@ namespace QuavaTor
             }
 						
             result = Facade.Instance.SetOrganisationalUnit(abt);
-            this.abteilung.ID = result;
             if (result != -1)
             {
+                this.abteilung.ID = result;
                 abt.ID = result;
                 // Only an exact "0" writes the store ID. Any other value that is not "1" takes the
                 // MAPI branch above but skips this call.
@@ -425,11 +425,14 @@ namespace QuavaTor
             this.need_ZE_Pause_Berechnung = false;
             this.need_HistorischeShadowTable_Berechnung = false;
 
-            Facade.Instance.CacheUpdate_Unit(result);
+            if (result != -1)
+            {
+                Facade.Instance.CacheUpdate_Unit(result);
 
-            System.Windows.MessageBox.Show(SuiteI18N.Res("DialogEinstellungenMsgGespeichert"), SuiteI18N.Res("DialogEinstellungenMsgSpeicherungErfolgreich"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                System.Windows.MessageBox.Show(SuiteI18N.Res("DialogEinstellungenMsgGespeichert"), SuiteI18N.Res("DialogEinstellungenMsgSpeicherungErfolgreich"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
 
-            this.dataChanged = false;
+                this.dataChanged = false;
+            }
         }
 
         /// <summary>
