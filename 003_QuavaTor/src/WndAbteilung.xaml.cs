@@ -381,6 +381,7 @@ namespace QuavaTor
           else if (OutlookFolder.Parent == null)
           {
             outlookFolderPath = OutlookFolder.Store.Name + "\\" + outlookFolderPath;
+            return outlookFolderPath;
           }
 
           else
