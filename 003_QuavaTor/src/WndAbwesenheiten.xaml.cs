@@ -70,7 +70,7 @@ namespace QuavaTor
                     // the AdvancedMode global parameter is "1".
                     if (et.VisibleInApp || Facade.Instance.GetGlobalParameter(EnumUtil.Description(UM4GlobaleEinstellung.AdvancedMode), true) == "1")
                         listCalendarEntryTypes.Add(et);
-                    if (et.Visible == false || et.Visible == true)
+                    if (et.Visible == true)
                         listCalendarEntryTypesFiltered.Add(et);
                 }
             }
@@ -120,13 +120,13 @@ namespace QuavaTor
 
                 if (btnListFilter.Value == true)
                 {
-                    this.listCalendarEntryTypesFiltered = new ObservableCollection<CalendarEntryType>(this.listCalendarEntryTypesFiltered.Where(item => item.Visible == true || item.Visible == false));
+                    this.listCalendarEntryTypesFiltered = new ObservableCollection<CalendarEntryType>(this.listCalendarEntryTypesFiltered.Where(item => item.Visible == true));
 
                     this.lstvAbsences.ItemsSource = listCalendarEntryTypesFiltered;
                 }
                 else
                 {
-                    this.listCalendarEntryTypesFiltered = new ObservableCollection<CalendarEntryType>(this.listCalendarEntryTypes.Where(item => item.Visible == true || item.Visible == false));
+                    this.listCalendarEntryTypesFiltered = new ObservableCollection<CalendarEntryType>(this.listCalendarEntryTypesFiltered.Union(this.listCalendarEntryTypes).Where(item => item.Visible == true));
 
                     this.lstvAbsences.ItemsSource = this.listCalendarEntryTypes;
                 }
@@ -136,7 +136,7 @@ namespace QuavaTor
                 // A new type goes into the full list without the VisibleInApp or AdvancedMode
                 // check used when loading.
                 this.listCalendarEntryTypes.Add(nevCalType);
-                if (nevCalType.Visible == false || nevCalType.Visible == true)
+                if (nevCalType.Visible == true)
                     this.listCalendarEntryTypesFiltered.Add(nevCalType);
             }
         }
