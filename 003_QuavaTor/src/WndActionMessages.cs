@@ -71,8 +71,8 @@ namespace QuavaTor
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             btnOK.Visibility = (Buttons == ButtonLayout.OKCancel ? Visibility.Visible : Visibility.Collapsed);
-            btnNo.Visibility = (Buttons == ButtonLayout.YesNo ? Visibility.Visible : Visibility.Collapsed);
-            btnYes.Visibility = (Buttons == ButtonLayout.YesNo ? Visibility.Visible : Visibility.Collapsed);
+            btnNo.Visibility = (Buttons == ButtonLayout.YesNo || Buttons == ButtonLayout.YesNoCancel || Buttons == ButtonLayout.YesNoContinue ? Visibility.Visible : Visibility.Collapsed);
+            btnYes.Visibility = (Buttons == ButtonLayout.YesNo || Buttons == ButtonLayout.YesNoCancel || Buttons == ButtonLayout.YesNoContinue ? Visibility.Visible : Visibility.Collapsed);
             // Buttons and IsShowSkipQuestions are read only here, so they must be set before the
             // window loads. Cancel also appears for OKCancel or YesNo when the skip option is
             // shown.
