@@ -101,6 +101,8 @@ namespace QuavaTor
 		private void btnOK_Click(object sender, RoutedEventArgs e)
 		{
 			UserDomainVM valueItem = (UserDomainVM)listView1.SelectedItem;
+			if (valueItem == null)
+				return;
 			// SID is empty when the entry had no objectSid.
 			SelectedSID = valueItem.SID;
 			DialogResult = true;
@@ -228,8 +230,8 @@ namespace QuavaTor
 					// "*mei*". A term that has its own "*" is used exactly as typed.
 					if (!search.Contains("*"))
 						search = "*" + search + "*";
-					// Setting Filter replaces the person/user filter given to the constructor.
-					searcher.Filter = string.Format("(|(sn={0})(givenName={1})(samaccountname={2}))", search, search, search);
+					// Setting Filter replaces the filter given to the constructor, so the person/user constraint is repeated here.
+					searcher.Filter = string.Format("(&(objectCategory=Person)(objectClass=user)(|(sn={0})(givenName={1})(samaccountname={2})))", search, search, search);
 				}
 				collection = searcher.FindAll();
 				if (collection != null)
@@ -328,6 +330,8 @@ namespace QuavaTor
 		private void listView1_MouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
 			UserDomainVM valueItem = (UserDomainVM)listView1.SelectedItem;
+			if (valueItem == null)
+				return;
 			SelectedSID = valueItem.SID;
 			DialogResult = true;
 		}
