@@ -22,7 +22,7 @@ namespace QuavaTor
     public partial class WndDocPropertyAdd : Window
     {
         Property property;
-        List<PropertyWerte> propertyWerte;
+        List<PropertyWerte> propertyWerte = new List<PropertyWerte>();
 
         public WndDocPropertyAdd()
         {
@@ -353,7 +353,7 @@ namespace QuavaTor
                         {
                             // A shared value is kept when this dialog holds a value of the same
                             // name, compared case-insensitively, so "urlaub" keeps "Urlaub".
-                            if (!propertyWerte.Any(p => (p.Name.ToUpper() == werte.Name.ToUpper())))
+                            if (werte.PropertyId == property.PropertyId && !propertyWerte.Any(p => (p.Name.ToUpper() == werte.Name.ToUpper())))
                             {//Nicht mehr da -> Remove
                                 PropertyWerte.propertyWerte.Remove(werte);
                                 bStop = false;
@@ -365,11 +365,11 @@ namespace QuavaTor
                     //Hinzufügen
                     foreach (PropertyWerte werte in propertyWerte)
                     {
-                        if (werte.PropertyId == 0)
+                        if (werte.PropertyWerteId == 0)
                         {
                             // A value is only created when no shared value of the same name
-                            // exists, compared case-insensitively.
-                            if (!PropertyWerte.propertyWerte.Any(p => (p.Name.ToUpper() == werte.Name.ToUpper())))
+                            // exists for this property, compared case-insensitively.
+                            if (!PropertyWerte.propertyWerte.Any(p => (p.PropertyId == property.PropertyId && p.Name.ToUpper() == werte.Name.ToUpper())))
                             {
                                 new PropertyWerte(0, property.PropertyId, werte.Name, "");
                             }
