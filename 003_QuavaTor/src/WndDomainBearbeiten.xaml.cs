@@ -121,7 +121,10 @@ namespace QuavaTor
             {
                 // Any failure while reading the root entry or its properties lands in the catch,
                 // which leaves isResultOk false.
-                DirectoryEntry rootDSE = new DirectoryEntry("LDAP://RootDSE");
+                string rootPath = string.IsNullOrEmpty(cmbServers.Text) ? "LDAP://RootDSE" : "LDAP://" + cmbServers.Text + "/RootDSE";
+                DirectoryEntry rootDSE = string.IsNullOrEmpty(TextBox1.Text)
+                    ? new DirectoryEntry(rootPath)
+                    : new DirectoryEntry(rootPath, TextBox1.Text, pwdPasswordUser.Password);
 
                 // Each attribute is optional; a missing one leaves its field as an empty string
                 // rather than failing.
