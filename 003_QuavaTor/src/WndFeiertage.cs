@@ -133,6 +133,12 @@ namespace QuavaTor
                 // its DayOfWeek, and Enum.GetValues yields Sunday first, so index n holds the day
                 // with value n.
                 System.Globalization.CultureInfo newCulture = new System.Globalization.CultureInfo(mainWindow.LCID);
+                cboCase1.SelectionChanged -= new SelectionChangedEventHandler(cboCase1_SelectionChanged);
+                cboCase2.SelectionChanged -= new SelectionChangedEventHandler(cboCase2_SelectionChanged);
+                cboComplexWeekDay.SelectionChanged -= new SelectionChangedEventHandler(cboComplexWeekDay_SelectionChanged);
+                cboCase1.Items.Clear();
+                cboCase2.Items.Clear();
+                cboComplexWeekDay.Items.Clear();
                 foreach (System.DayOfWeek d in Enum.GetValues(typeof(System.DayOfWeek)))
                 {
                     ComboBoxItem cboItem = new ComboBoxItem();
@@ -800,12 +806,15 @@ namespace QuavaTor
         {
             try
             {
-                // Only the second rule's controls are disabled here.
+                // The second rule's controls are disabled and the first rule's offset is cleared.
                 this.chkCase2.IsEnabled = false;
                 this.cboCase2.IsEnabled = false;
                 this.sbtnCase2PlusMinus.IsEnabled = false;
                 this.numDaysCase2.IsEnabled = false;
                 this.lblDaysCase2.IsEnabled = false;
+                this.selectedDate.OffsetDaysSWD1 = 0;
+                this.selectedDate.isSomethingChanged = true;
+                this.selectedCountriesRegions.isSomethingChanged = true;
             }
             catch (Exception ex)
             {
@@ -822,6 +831,21 @@ namespace QuavaTor
                     this.selectedDate.OffsetDaysSWD2 = (int)this.numDaysCase2.Value.Value;
                 else
                     this.selectedDate.OffsetDaysSWD2 = -1 * (int)this.numDaysCase2.Value.Value;
+                this.selectedDate.isSomethingChanged = true;
+                this.selectedCountriesRegions.isSomethingChanged = true;
+            }
+            catch (Exception ex)
+            {
+                AppLogManager.Error(ex);
+            }
+        }
+
+        private void chkCase2_Unchecked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The second rule's offset is cleared, as for the first rule.
+                this.selectedDate.OffsetDaysSWD2 = 0;
                 this.selectedDate.isSomethingChanged = true;
                 this.selectedCountriesRegions.isSomethingChanged = true;
             }
@@ -958,6 +982,7 @@ namespace QuavaTor
                     var result = MessageBox.Show(Evrolor.Suite.Core.Services.SuiteI18N.Res("MsgAenderungenSpeichern"), Evrolor.Suite.Core.Services.SuiteI18N.Res("UMTitleSuite"), MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                     if (result == MessageBoxResult.Yes)
                     {
+                        e.Cancel = true;
                         SaveAll();
                         e.Cancel = false;
                     }
@@ -1025,7 +1050,7 @@ namespace QuavaTor
             // Re-selects, by ID, the holiday the current rule already refers to.
             foreach (ComboBoxItem item in cboHolidayList.Items)
             {
-                if (((CalendarDateVM)item.Tag).ID == this.selectedDate.RelatedCalendarDate.ID)
+                if (this.selectedDate.RelatedCalendarDate != null && ((CalendarDateVM)item.Tag).ID == this.selectedDate.RelatedCalendarDate.ID)
                 {
                     cboHolidayList.SelectedItem = item;
                     break;
@@ -1125,7 +1150,7 @@ namespace QuavaTor
                     // as filled from Enum.GetValues. Monday (value 1) is index 1.
                     this.cboComplexWeekDay.SelectedIndex = (int)calDate.SwitchWeekDay1;
                     this.cboComplexWeekDay.SelectionChanged += new SelectionChangedEventHandler(cboComplexWeekDay_SelectionChanged);
-                    if (calDate.RelatedCalendarDate.ID > 0)
+                    if (calDate.RelatedCalendarDate != null && calDate.RelatedCalendarDate.ID > 0)
                     {
                         // A negative CalendarWeekOffset means "vor". The number box shows the
                         // magnitude, so -2 opens as 2 with rbtnBefore checked.
@@ -1399,7 +1424,7 @@ namespace QuavaTor
                 }
                 else
                 {
-                    retVal = IsSomethingChanged(child);
+                    retVal = IsSomethingChanged(child) || retVal;
                 }
             }
 
@@ -1490,7 +1515,9 @@ namespace QuavaTor
 
             //Fall 1
             this.chkCase1.Checked -= new RoutedEventHandler(chkCase1_Checked);
+            this.chkCase1.Unchecked -= new RoutedEventHandler(chkCase1_Unchecked);
             this.chkCase1.IsChecked = false;
+            this.chkCase1.Unchecked += new RoutedEventHandler(chkCase1_Unchecked);
             this.chkCase1.Checked += new RoutedEventHandler(chkCase1_Checked);
             this.cboCase1.SelectionChanged -= new SelectionChangedEventHandler(cboCase1_SelectionChanged);
             this.cboCase1.SelectedIndex = 1;
@@ -1504,7 +1531,9 @@ namespace QuavaTor
 
             //Fall 2 / 2. Regel
             this.chkCase2.Checked -= new RoutedEventHandler(chkCase2_Checked);
+            this.chkCase2.Unchecked -= new RoutedEventHandler(chkCase2_Unchecked);
             this.chkCase2.IsChecked = false;
+            this.chkCase2.Unchecked += new RoutedEventHandler(chkCase2_Unchecked);
             this.chkCase2.Checked += new RoutedEventHandler(chkCase2_Checked);
             this.cboCase2.SelectionChanged -= new SelectionChangedEventHandler(cboCase2_SelectionChanged);
             this.cboCase2.SelectedIndex = 1;
