@@ -69,14 +69,14 @@ namespace QuavaTor
                         {
                             FillWorkDaysShadowTable();
                             // Recording the saved switch states means the next save no longer sees
-                            // a change. The pending flag is cleared only in this empty-table
-                            // branch.
+                            // a change. The pending flag is cleared once a rebuild has been
+                            // accepted.
                             isShadowTabelle_Alt = sbtnShadowTabelle.Value;
                             sbtnShiftModuleOldInformation = sbtnShiftModule.Value;
                             isNeedUpdateShadowTable = false;
                         }
                     }
-                    else if (isShdowTabelleIsNeedUpdate)
+                    else if (isShdowTabelleIsNeedUpdate || isNeedUpdateShadowTable)
                     {
                         if (MessageBox.Show(SuiteI18N.Res("DialogGlobaleEinstellungenTab2MsgForShadowTabele"), "Shadow Tabelle", MessageBoxButton.YesNo, MessageBoxImage.Question) ==
                             MessageBoxResult.Yes)
@@ -85,6 +85,8 @@ namespace QuavaTor
                             Facade.Instance.LoadShadovTableParameters();
                             FillWorkDaysShadowTable();
                             isShadowTabelle_Alt = sbtnShadowTabelle.Value;
+                            sbtnShiftModuleOldInformation = sbtnShiftModule.Value;
+                            isNeedUpdateShadowTable = false;
                         }
                     }
                 }
