@@ -36,10 +36,11 @@ namespace QuavaTor
                 Businnes.Facade.Instance.SaveGlobalSicherEinstellungen();
                 tabPersonalAkteSicherheit.Refresh(false);
             }
-            catch
+            catch (System.Exception ex)
             {
-                // A failed save is swallowed here; the tab is still refreshed and the section
+                // A failed save is reported to the user; the tab is still refreshed and the section
                 // reloaded.
+                MessageBox.Show(ex.Message);
                 tabPersonalAkteSicherheit.Refresh(true);
             }
 
