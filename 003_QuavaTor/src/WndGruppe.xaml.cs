@@ -480,8 +480,8 @@ namespace QuavaTor
                     {
                         using (WaitCursor waitCursor = new WaitCursor())
                         {
-                            // If the save throws, the exception is logged and e.Cancel keeps its
-                            // default, so the window closes anyway.
+                            // If the save throws, the exception is logged and the close is
+                            // cancelled, so the window stays open.
                             SaveGruppe();
                         }
                         e.Cancel = false;
@@ -499,6 +499,7 @@ namespace QuavaTor
             catch (Exception ex)
             {
                 AppLogManager.Error(ex);
+                e.Cancel = true;
             }
         }
 
@@ -598,6 +599,7 @@ namespace QuavaTor
 
             {
                 cboGruppenTypenSelectedIndex = cboGruppenTypen.SelectedIndex;
+                IsSomethingChanged = true;
             }
             catch (Exception ex)
             {
