@@ -162,6 +162,11 @@ namespace QuavaTor
             {
                 // DialogResult can only be set on a window opened with ShowDialog; otherwise the
                 // exception is logged and the window stays open.
+                if (lstvGruppen.SelectedItem == null)
+                {
+                    return;
+                }
+
                 DialogResult = true;
                 Close();
             }
