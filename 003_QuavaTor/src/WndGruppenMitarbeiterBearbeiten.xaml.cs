@@ -270,7 +270,7 @@ namespace QuavaTor
 
             this.toolsSelectMitarbeiter.Visibility = Visibility.Hidden;
 
-            this.btnUebernehmen.IsEnabled = true;
+            this.btnUebernehmen.IsEnabled = this.txtGruppenMitarbeiterName.Text != String.Empty;
             this.btnCancel.IsEnabled = true;
             }
             catch (Exception ex)
