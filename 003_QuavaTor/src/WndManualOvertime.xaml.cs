@@ -331,14 +331,24 @@ namespace QuavaTor
                     }
                     else
                     {
-                        // Any ValueChanged raised by the assignments below runs SetHoursValue with
-                        // the box already checked, so the hours follow the loaded span.
+                        // The time handlers are detached during the assignments below, so the
+                        // loaded hours and their sign are kept.
                         this.chkShowTime.IsChecked = true;
+
+                        this.numFromHour.ValueChanged -= this.numFromHour_ValueChanged;
+                        this.numFromMinute.ValueChanged -= this.numFromMinute_ValueChanged;
+                        this.numToHour.ValueChanged -= this.numToHour_ValueChanged;
+                        this.numToMinute.ValueChanged -= this.numToMinute_ValueChanged;
 
                         this.numFromHour.Value = this.entry.EntryStart.Hour;
                         this.numFromMinute.Value = this.entry.EntryStart.Minute;
                         this.numToHour.Value = this.entry.EntryEnd.Hour;
                         this.numToMinute.Value = this.entry.EntryEnd.Minute;
+
+                        this.numFromHour.ValueChanged += this.numFromHour_ValueChanged;
+                        this.numFromMinute.ValueChanged += this.numFromMinute_ValueChanged;
+                        this.numToHour.ValueChanged += this.numToHour_ValueChanged;
+                        this.numToMinute.ValueChanged += this.numToMinute_ValueChanged;
                     }
 
                     this.txtComment.Text = this.entry.Comment;
