@@ -111,7 +111,7 @@ namespace QuavaTor
             // inclusive and compared with the full MsgDate value.
             if (dpVon.SelectedDate != null) dtVon = dpVon.SelectedDate.Value;
             else dtVon = new DateTime(1900, 1, 1);
-            if (dpBis.SelectedDate != null) dtBis = dpBis.SelectedDate.Value;
+            if (dpBis.SelectedDate != null) dtBis = dpBis.SelectedDate.Value.Date.AddDays(1).AddTicks(-1);
             else dtBis = new DateTime(2200, 1, 1);
 
             foreach (UserMessage msg in messages)
