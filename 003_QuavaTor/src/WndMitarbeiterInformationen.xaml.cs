@@ -492,7 +492,6 @@ namespace QuavaTor
                     userVacationData.CarriedLeaveCache = userVacationData.CarriedLeave;
                     userVacationData.CarriedLeaveIsModified = (bool)chkCustomCarriedLeave.IsChecked;
 
-                    userVacationData.UserEntries.AddRange(userVacationData.UserEntries);
                     Facade.Instance.SaveVacationYearStatistics(userVacationData, true);
 
                     //Urlaubsverfallsdatum
