@@ -361,6 +361,7 @@ namespace QuavaTor
 
             if(isSaved)
             {
+                this.UpdateYearOverView();
                 this.FillLists();
             }
         }
@@ -373,6 +374,7 @@ namespace QuavaTor
             wndManOvertime.ShowDialog();
             if (wndManOvertime.isSaved)
             {
+                this.UpdateYearOverView();
                 this.FillLists();
                 // The main window's grid is reloaded as well, so it shows the new entry.
                 this.FlexGridRefresh();
@@ -392,6 +394,7 @@ namespace QuavaTor
                 // The entry is deleted in the data layer at once, and then the lists and the main
                 // window grid are reloaded.
                 Facade.Instance.DeleteCalendarEntry(entry.ID);
+                this.UpdateYearOverView();
                 this.FillLists();
                 this.FlexGridRefresh();
             }
