@@ -163,7 +163,7 @@ namespace QuavaTor
                     // This parses with the same call the validation used, so no FormatException
                     // occurs here. double.Parse also accepts group separators, as in text shown
                     // with "N".
-                    double ueberstunden = double.Parse(TxtNeuerKontostand.Text);
+                    double ueberstunden = double.Parse(TxtNeuerKontostand.Text, CultureInfo.CurrentUICulture.NumberFormat);
 
                     // "#.00" keeps two decimals and drops a leading zero. For example, 12.5 gives
                     // "*init.month*12.50*…*", and 0.5 gives ".50".
@@ -207,7 +207,7 @@ namespace QuavaTor
                 {
                     // Only FormatException marks the input invalid. An OverflowException reaches
                     // the catch in btnSave_Click.
-                    double val = double.Parse(TxtNeuerKontostand.Text);
+                    double val = double.Parse(TxtNeuerKontostand.Text, CultureInfo.CurrentUICulture.NumberFormat);
                 }
                 catch (FormatException e)
                 {
