@@ -755,7 +755,7 @@ namespace QuavaTor
                         if (rcbNach.IsChecked == true && dateFilterNach.SelectedDate.HasValue &&
                             dateFilterNach.SelectedDate.Value < DateTime.Now.Date)
                         {
-                            RefreshLogsInMonitoring();
+                            RefreshLogsInMonitoring(istSofort: true);
                             sbtnMonitoringSunc.Value = false;
                             sbtnMonitoringSunc.IsEnabled = false;
                         }
@@ -829,12 +829,12 @@ namespace QuavaTor
                 using (var _ = new WaitCursor())
                 {
                     isTimeFilterChanged = true;
-                    RefreshLogsInMonitoring();
+                    RefreshLogsInMonitoring(istSofort: true);
                 }
 
                 // Auto-sync is blocked only for dates before yesterday; today or yesterday keep it
-                // available. The refresh above runs before this check, with the toggle in its
-                // previous state.
+                // available. The refresh above runs before this check and loads whatever the
+                // toggle's previous state.
                 if (rcbNach.IsChecked == true && dateFilterNach.SelectedDate.HasValue &&
                             dateFilterNach.SelectedDate.Value < DateTime.Now.AddDays(-1).Date)
                 {
