@@ -110,9 +110,9 @@ namespace QuavaTor
                     }
                 }
             }
-            if (altZeitProfilId != Schicht.ZeitprofilId)
+            if (altZeitProfilId > 0 && altZeitProfilId != Schicht.ZeitprofilId)
             {
-                foreach (var m in Facade.Instance.MitarbeiterDesZeitprofilsErmitteln(Zeitprofil))
+                foreach (var m in Facade.Instance.MitarbeiterDesZeitprofilsErmitteln(Facade.Instance.ErmittleZeitprofil(altZeitProfilId)))
                 {
                     if (!(alleMitarbeiter.Exists(mitarbeiter => mitarbeiter.ID == m.ID)))
                     {
@@ -128,8 +128,8 @@ namespace QuavaTor
 
         /// <summary>
         /// Validates the inputs, writes them into Schicht, then updates or creates the record and
-        /// refreshes dependent views. Returns the shift id: for a new shift a failed check returns
-        /// 0, which the callers treat as "not saved".
+        /// refreshes dependent views. Returns the shift id; a failed check returns 0, which the
+        /// callers treat as "not saved".
         /// </summary>
         private UInt64 SchichtSpeichern()
         {
@@ -137,7 +137,7 @@ namespace QuavaTor
 
             /* Validieren */
             if (!SchichtValidieren())
-                return retval;
+                return 0;
 
             /* Parameter zuordnen */
             Schicht.GruppeId = this.Gruppe.Id;
@@ -445,8 +445,8 @@ namespace QuavaTor
         }
 
         /// <summary>
-        /// Yes saves and closes, No closes without saving, and Cancel keeps the dialog open.
-        /// Nothing is asked when nothing has changed.
+        /// Yes saves and closes (a failed check keeps the dialog open), No closes without saving,
+        /// and Cancel keeps the dialog open. Nothing is asked when nothing has changed.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
@@ -459,9 +459,15 @@ namespace QuavaTor
 
                     if (result == MessageBoxResult.Yes)
                     {
+                        UInt64 id = 0;
                         using (new WaitCursor())
                         {
-                            SchichtSpeichern();
+                            id = SchichtSpeichern();
+                        }
+                        if (id == 0)
+                        {
+                            e.Cancel = true;
+                            return;
                         }
                         this.DialogResult = true;
                         e.Cancel = false;
