@@ -77,7 +77,15 @@ namespace QuavaTor
             updateDownloadProgress.Visibility = System.Windows.Visibility.Hidden;
             if (e.Error == null)
             {
-                Process.Start(tmpDownloadFilename);
+                try
+                {
+                    Process.Start(tmpDownloadFilename);
+                }
+                catch (System.Exception ex)
+                {
+                    AppLogManager.Error(ex);
+                    MessageBox.Show(SuiteI18N.Res("TxtFernwartungFailedText"), SuiteI18N.Res("TxtFernwartungDownloadFailedTitle"));
+                }
             }
             else
             {
