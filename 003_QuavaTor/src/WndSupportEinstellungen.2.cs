@@ -259,12 +259,12 @@ namespace QuavaTor
 						// A user with a nonzero OrgUnitLevel is moved from Manager to Absence in
 						// the current unit, at the same level and priority, before the new unit is
 						// assigned as Manager at level 0.
-						if (((User)mitarbeiter2.AbsUser).OrgUnitLevel != 0)
+						int? organisationIDWithName = Facade.Instance.GetOrganisationIDWithName(item4.NeuValue);
+						if (((User)mitarbeiter2.AbsUser).OrgUnitLevel != 0 && organisationIDWithName.HasValue)
 						{
 							Facade.Instance.DeleteUserFromOrganisationalUnit(item4.UserId, ((User)mitarbeiter2.AbsUser).OrgUnit.ID, ((User)mitarbeiter2.AbsUser).OrgUnitLevel, UnitUserType.Manager);
 							Facade.Instance.SetUserOrganisationalUnit(item4.UserId, ((User)mitarbeiter2.AbsUser).OrgUnit.ID, UnitUserType.Absence, ((User)mitarbeiter2.AbsUser).OrgUnitLevel, ((User)mitarbeiter2.AbsUser).Priority, true);
 						}
-						int? organisationIDWithName = Facade.Instance.GetOrganisationIDWithName(item4.NeuValue);
 						if (organisationIDWithName.HasValue)
 						{
 							Facade.Instance.SetUserOrganisationalUnit(item4.UserId, organisationIDWithName.Value, UnitUserType.Manager, 0, 0, true);
