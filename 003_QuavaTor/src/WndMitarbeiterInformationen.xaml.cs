@@ -499,7 +499,7 @@ namespace QuavaTor
                     {
                         // Only month and day come from the picker; the year is always selectedYear
                         // + 1. Example: 31 Mar picked while editing 2024 stores 31 Mar 2025.
-                        Facade.Instance.SetAnnualLeaveExpiration(userVacationData.User.ID, selectedYear+1, new DateTime(selectedYear + 1, dayPicker.Value.Value.Month, dayPicker.Value.Value.Day));
+                        Facade.Instance.SetAnnualLeaveExpiration(userVacationData.User.ID, selectedYear+1, new DateTime(selectedYear + 1, dayPicker.Value.Value.Month, Math.Min(dayPicker.Value.Value.Day, DateTime.DaysInMonth(selectedYear + 1, dayPicker.Value.Value.Month))));
                     }
                     else
                     {

@@ -322,7 +322,7 @@ namespace QuavaTor
 					// The 1900 row keeps only the month and day of the chosen date. With no date
 					// picked, 31.12.2200 is written instead, and the same fallback is used for
 					// every later year below.
-					expiryDate = new DateTime(1900, verfallsdatum.Value.Month, verfallsdatum.Value.Day);
+					expiryDate = new DateTime(1900, verfallsdatum.Value.Month, Math.Min(verfallsdatum.Value.Day, DateTime.DaysInMonth(1900, verfallsdatum.Value.Month)));
 				}
 				else
 				{
@@ -365,7 +365,7 @@ namespace QuavaTor
 								{
 									if (verfallsdatum.HasValue)
 									{
-										expiryDate = new DateTime(year, verfallsdatum.Value.Month, verfallsdatum.Value.Day);
+										expiryDate = new DateTime(year, verfallsdatum.Value.Month, Math.Min(verfallsdatum.Value.Day, DateTime.DaysInMonth(year, verfallsdatum.Value.Month)));
 									}
 									else
 									{
@@ -399,7 +399,7 @@ namespace QuavaTor
 						int year = usersYearsList.Max() + 1;
 						if (verfallsdatum.HasValue)
 						{
-							expiryDate = new DateTime(year, verfallsdatum.Value.Month, verfallsdatum.Value.Day);
+							expiryDate = new DateTime(year, verfallsdatum.Value.Month, Math.Min(verfallsdatum.Value.Day, DateTime.DaysInMonth(year, verfallsdatum.Value.Month)));
 						}
 						else
 						{
@@ -434,7 +434,7 @@ namespace QuavaTor
 					}
 					if (verfallsdatum.HasValue)
 					{
-						expiryDate = new DateTime(year, verfallsdatum.Value.Month, verfallsdatum.Value.Day);
+						expiryDate = new DateTime(year, verfallsdatum.Value.Month, Math.Min(verfallsdatum.Value.Day, DateTime.DaysInMonth(year, verfallsdatum.Value.Month)));
 					}
 					else
 					{
@@ -449,9 +449,9 @@ namespace QuavaTor
 
 				}
 
-				// Min() needs at least one year in usersYearsList. With an empty list it throws
-				// InvalidOperationException.
-				int minYear = usersYearsList.Min();
+				// The earliest year in usersYearsList is used. With an empty list the year
+				// written above, abWanYear + 1, is used instead.
+				int minYear = usersYearsList.DefaultIfEmpty(abWanYear + 1).Min();
 				if (GlobalCache.Instance.GlobalStartDatum.HasValue)
 				{
 					// Carry-over is never recomputed from before the global start year. For
@@ -581,7 +581,7 @@ namespace QuavaTor
 			{
 				// Repair relies on a preceding check. After Close or a finished repair,
 				// historischeList is null.
-				foreach (HistorischeItem item in historischeList)
+				foreach (HistorischeItem item in historischeList ?? new List<HistorischeItem>())
 				{
 					if (item.Activ != item.ActivOld)
 					{

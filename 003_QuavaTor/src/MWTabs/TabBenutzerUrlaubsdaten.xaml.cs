@@ -1018,7 +1018,7 @@ namespace QuavaTor.MWTabs
                     }
                     else
                     {
-                        defaultExpiryDate = new DateTime(1900, dayPicker.Value.Value.Month, dayPicker.Value.Value.Day);
+                        defaultExpiryDate = new DateTime(1900, dayPicker.Value.Value.Month, Math.Min(dayPicker.Value.Value.Day, DateTime.DaysInMonth(1900, dayPicker.Value.Value.Month)));
                     }
 
                     // The default is stored under year 1900, apart from the real years.
@@ -1049,7 +1049,7 @@ namespace QuavaTor.MWTabs
                         {
                             // Leave of year Y expires in the following year. With 31 March picked,
                             // year Y gets 31 March of Y + 1, stored under Y + 1.
-                            expiryDate = new DateTime(year + 1, dayPicker.Value.Value.Month, dayPicker.Value.Value.Day);
+                            expiryDate = new DateTime(year + 1, dayPicker.Value.Value.Month, Math.Min(dayPicker.Value.Value.Day, DateTime.DaysInMonth(year + 1, dayPicker.Value.Value.Month)));
                         }
 
                         QuavaTor.Businnes.Facade.Instance.SetAnnualLeaveExpiration(mitarbeiterWindow.SpeichernMitarbeiter.AbsUser.ID, year + 1, expiryDate);
