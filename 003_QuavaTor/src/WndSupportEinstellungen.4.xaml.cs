@@ -135,7 +135,8 @@ namespace QuavaTor {
                 }
 
                 // Users are moved off doomed lists before any entry or list is deleted. Find
-                // returns the first list in the collection whose trimmed name matches.
+                // returns the first list in the collection whose trimmed name matches and that is
+                // not itself being deleted.
                 var dict = Facade.Instance.GetUser_has_DateList( ref dateListCollection );
                 var counter = 0;
                 foreach ( var userId in dict.Keys )
@@ -146,7 +147,7 @@ namespace QuavaTor {
                         var alteDateList = dateListCollection.Find( h => h.DateListID == datelisId );
                         if ( alteDateList != null )
                         {
-                            var gewählteTaB = dateListCollection.Find( h => h.DateListName.Trim() == alteDateList.DateListName.Trim() );
+                            var gewählteTaB = dateListCollection.Find( h => h.DateListName.Trim() == alteDateList.DateListName.Trim() && !not_to_delete_calendarEntry_ids.Exists( f => f == h.DateListID ) );
                             if ( gewählteTaB != null )
                             {
                                 Facade.Instance.SetUserHolidayList( userId, gewählteTaB );
