@@ -539,7 +539,7 @@ namespace QuavaTor
                             {
                                 user.ZeitModell.LoadZeiterfassung();
                                 user.ZeitModell.Calculate();
-                                if (user.ZeitModell.Summarys.SaldoBonusProTag != user.ZeitModell.Summarys.SaldoBonusProTag)
+                                if (lstFehlerList[0].ZeitModell.Summarys.SaldoBonusProTag != user.ZeitModell.Summarys.SaldoBonusProTag)
                                 {
                                     user.CorrectZECache();
                                     ++anzahlFehler;
@@ -644,8 +644,8 @@ namespace QuavaTor
                     // The export against the mandant database runs before the save dialog, so it
                     // happens even if the user then cancels.
                     runExport.ExportMalAktuel(mitarbeiterListe);
-                    // TypeDB "2" restores SQLITES and any other value restores SQLSERVER. This
-                    // runs only when SetMandantenconnection returned true.
+                    // TypeDB "2" restores SQLITES and any other value restores SQLSERVER. The
+                    // else below restores it the same way when no connection is made.
                     ApplicationContext.SetDatabseString(typeDB == "2" ? "SQLITES" : "SQLSERVER");
                     dlg.FileName = "Export";
                     dlg.DefaultExt = ".xlsx";
@@ -666,6 +666,10 @@ namespace QuavaTor
                         }
                     }
                 }//if (dh.SetMandantenconnection(mandant))
+                else
+                {
+                    ApplicationContext.SetDatabseString(typeDB == "2" ? "SQLITES" : "SQLSERVER");
+                }
             }//if (mandant != null)
         }
 #endif
