@@ -563,7 +563,7 @@ namespace QuavaTor
                 var einstellungenEx = Facade.Instance.ErmittleMitarbeiterEinstellungenHierarchisch(user.ID);
                 if (!einstellungenEx.ZeiterfassungAktiv && einstellungenEx.ZeiterfassungAktivSeit.HasValue && GlobalCache.Instance.zeAktiv)
                 {
-                    text = null;
+                    text = "Aus seit " + string.Format("{0:dd.MM.yyyy}", einstellungenEx.ZeiterfassungAktivSeit.Value);
                 }
 
 
