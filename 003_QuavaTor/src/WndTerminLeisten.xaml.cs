@@ -304,6 +304,7 @@ namespace QuavaTor
             try
             {
                 MoveFromLeftToRightt();
+                isSomethingChanged = true;
             }
             catch (Exception ex)
             {
@@ -316,6 +317,7 @@ namespace QuavaTor
             try
             {
                 MoveFromRighttToLeft();
+                isSomethingChanged = true;
             }
             catch (Exception ex)
             {
@@ -381,7 +383,7 @@ namespace QuavaTor
                         RefreshLeftAndRightLists();
                         dateListIsChanged.Add(dateListID);
 
-                        isSomethingChanged = wndEditDL.isSomethingChanged;
+                        isSomethingChanged = isSomethingChanged || wndEditDL.isSomethingChanged;
                     }
                 }
             }
