@@ -231,7 +231,10 @@ namespace QuavaTor
             c = this.cpTextColour.CurrentColor.Color;
             dc = System.Drawing.Color.FromArgb(c.A, c.R, c.G, c.B);
             this.editDateList.ForeColor = dc.ToArgb();
-            this.editDateList.LaenderRegionCode = ((Region)this.cboregionList.SelectedItem).RegionCode;
+            if (this.cboregionList.SelectedItem != null)
+            {
+                this.editDateList.LaenderRegionCode = ((Region)this.cboregionList.SelectedItem).RegionCode;
+            }
             if (this.hierSofortSpeichern == true)
             {
                 Facade.Instance.SetDateList(this.editDateList);
@@ -278,6 +281,10 @@ namespace QuavaTor
 
         private void lstDateBarItems_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            if (this.lstDateBarItems.SelectedItems.Count == 0)
+            {
+                return;
+            }
             CalendarDateRange selectedRange = (CalendarDateRange)this.lstDateBarItems.SelectedItems[0];
             WndCalendarDateRange rangeDialog = new WndCalendarDateRange(selectedRange, this.editDateList, false, false)
             {
