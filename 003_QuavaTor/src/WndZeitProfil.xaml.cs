@@ -100,6 +100,7 @@ namespace QuavaTor
             UI2Zeitprofil();
             var idVor = Zeitprofil.ZeitprofilId;
             Zeitprofil.ZeitprofilId = Facade.Instance.ZeitprofilErstellenAendern(Zeitprofil);
+            isKopiermodus = false;
 
 
             // Only an update of an existing profile keeps its id; editing id 42 returns 42. A new
@@ -435,6 +436,7 @@ namespace QuavaTor
 
         public WndZeitProfil(ulong zpId = 0) : this()
         {
+            this.Zeitprofil = Facade.Instance.ErmittleZeitprofil(zpId);
             this.Zeitprofil.ZeitprofilId = zpId;
             this.Zeitprofil.KtxId = zpId;
         }
@@ -492,6 +494,7 @@ namespace QuavaTor
             catch (Exception ex)
             {
                 AppLogManager.Error(ex, LogAppModul.Common);
+                e.Cancel = true;
             }
         }
 
