@@ -349,6 +349,7 @@ namespace QuavaTor.ZEDialoge
 
             var before = DateTime.Now.AddMonths(-1);
             Month = before.Month - 1;
+            Year = before.Year;
         }
 
         private void MonthIsChanged()
@@ -518,7 +519,7 @@ namespace QuavaTor.ZEDialoge
 
         public void bgDataLoad_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled && IsWorkerFinished_2)
             {
                 bgDataLoad.RunWorkerAsync();
             }
@@ -570,6 +571,10 @@ namespace QuavaTor.ZEDialoge
 
             NotifyPropertyChanged("IsWorkerFinished");
             NotifyPropertyChanged("IsWorkerFinished_2");
+            if (IsWorkerFinished_2)
+            {
+                StartDataLoad();
+            }
         }
 
         public void bgAbschlissen_DoWork(object sender, DoWorkEventArgs e)
@@ -620,6 +625,10 @@ namespace QuavaTor.ZEDialoge
 
             NotifyPropertyChanged("IsWorkerFinished");
             NotifyPropertyChanged("IsWorkerFinished_2");
+            if (IsWorkerFinished_2)
+            {
+                StartDataLoad();
+            }
         }
 
         public void bgFreigeben_DoWork(object sender, DoWorkEventArgs e)
