@@ -100,7 +100,7 @@ namespace QuavaTor {
                     UserSettings.LoginWithUserID = true;
                 }
                 else {
-                    UserSettings.LoginWithUserID = true;  // vorgabe Username und PW, für Windows User gelöst
+                    UserSettings.LoginWithUserID = false;  // vorgabe Username und PW, für Windows User gelöst
                 }
                 //Username
                 tempLogin = settings.GetElementsByTagName("LoginUserName")[0].InnerText;
