@@ -215,6 +215,7 @@ namespace QuavaTor
                 // The three lists are reread every 10 seconds while the window is open.
                 berichtRefresh.Interval = TimeSpan.FromSeconds(10);
                 berichtRefresh.Tick += new EventHandler(berichtRefresh_Tick);
+                Closed += (s, args) => { berichtRefresh.Stop(); berichtRefresh.Tick -= berichtRefresh_Tick; };
 
                 WpfScreen.SettingToSmallScreen(this);
                 this.berichtRefresh.Start();
