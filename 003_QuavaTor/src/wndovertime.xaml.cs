@@ -769,6 +769,7 @@ namespace QuavaTor
             catch(Exception ex)
             {
                 AppLogManager.Error(ex);
+                MessageBox.Show(SuiteI18N.Res("DialogUeberstundenErfassenBeantragtNichErstellen"), SuiteI18N.Res("TxtError"), MessageBoxButton.OK, MessageBoxImage.Error);
                 this.DialogResult = false;
             }
         }
@@ -960,6 +961,10 @@ namespace QuavaTor
                         {
                             enableRequest = DatenValidation(dtpBis.Value.Value - dtpVon.Value.Value);
                         }
+                    }
+                    else if (!tpStunden.Value.HasValue)
+                    {
+                        enableRequest = false;
                     }
                     else
                     {
