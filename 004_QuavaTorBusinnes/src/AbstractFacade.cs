@@ -110,7 +110,7 @@ namespace QuavaTor.Businnes
             }
             catch
             {
-                Debugger.Break();
+                throw;
             }
 
             AppLogManager.Info("LoginManual OUT", LogAppModul.SERVERFACADE);
