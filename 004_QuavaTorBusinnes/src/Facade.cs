@@ -2233,7 +2233,7 @@ namespace QuavaTor.Businnes
 
         public bool KannIch_Propertys_Loschen(int kontextId)
         {
-            return PersonalAkteService.KannIch_Propertys_Andern(kontextId);
+            return PersonalAkteService.KannIch_Propertys_Loschen(kontextId);
         }
 
         public bool KannIch_DokumentTyps_Lesen(int kontextId)
