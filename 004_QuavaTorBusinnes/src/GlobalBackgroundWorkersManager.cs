@@ -67,6 +67,7 @@ namespace QuavaTor.Businnes
         /// </summary>
         private void workerEnsureVacationYear_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null) EvroLor.Utils.Data.BL.AppLogManager.Error(e.Error);
             RaiseEventInfoLabelChanged(string.Empty);
             workerEnsureVacationYear = null;
         }
