@@ -122,9 +122,9 @@ namespace QuavaTor.Businnes.Service
             metadaten.Columns.Add("Produkt", typeof(string));
 
             // Rows are ordered by department name and then by FullName2, so the report groups
-            // people by department. Every employee must have an OrgUnit, because the sort key and
-            // the "Abteilung" column both read OrgUnit.Name without a null check.
-            ObservableCollection<Mitarbeiter> mitarbeiter = new ObservableCollection<Mitarbeiter>(((ObservableCollection<Mitarbeiter>)berichtParameter.Value("Mitarbeiter")).OrderBy(m1 => m1.OrgUnit.Name).ThenBy(m1 => m1.FullName2));
+            // people by department. An employee without an OrgUnit is sorted and shown with an
+            // empty department name.
+            ObservableCollection<Mitarbeiter> mitarbeiter = new ObservableCollection<Mitarbeiter>(((ObservableCollection<Mitarbeiter>)berichtParameter.Value("Mitarbeiter")).OrderBy(m1 => m1.OrgUnit != null ? m1.OrgUnit.Name : "").ThenBy(m1 => m1.FullName2));
 
             foreach (Mitarbeiter ma in mitarbeiter)
             {
@@ -261,7 +261,7 @@ namespace QuavaTor.Businnes.Service
                 DataRow row = table.NewRow();
                 row["Name"] = ma.FullName2;
                 row["Position"] = ma.AbsUser.Position;
-                row["Abteilung"] = ma.OrgUnit.Name;
+                row["Abteilung"] = ma.OrgUnit != null ? ma.OrgUnit.Name : "";
                 row["Personalnummer"] = ma.AbsUser.PersonalNumber;
                 row["Region"] = sRegion;
                 row["EMail"] = ma.AbsUser.Email;
