@@ -557,12 +557,12 @@ namespace QuavaTor.Businnes.Service
 							{
 								// A day counts as a working sick day only when its EntryDays
 								// record has a multiplier of exactly one, so half days count as
-								// zero here. FirstOrDefault returns null when no EntryDays record
-								// matches the date, and reading DayMultiplier then throws. The
+								// zero here. A date with no matching EntryDays record is not
+								// counted as a working sick day. The
 								// comparison also needs DayDate to match the loop date exactly,
 								// including its time part, because the loop steps from EntryStart
 								// in whole days.
-								if (date >= zeitVon && date <= zeitBis && krankEntry.EntryDays.FirstOrDefault(c => c.DayDate == date).DayMultiplier == decimal.One)
+								if (date >= zeitVon && date <= zeitBis && krankEntry.EntryDays.FirstOrDefault(c => c.DayDate == date)?.DayMultiplier == decimal.One)
 									krankArbeitsTageTemp++;
 
 								// Calendar days inside the period are counted whether or not they
