@@ -66,7 +66,7 @@ namespace QuavaTor.Businnes.Service
 
             foreach (var ma in mitarbeiterListe)
             {
-                if (zeigeAusgeblendeteMitarbeiterAn && ma.AbsUser.AppVisible == false)
+                if (!zeigeAusgeblendeteMitarbeiterAn && ma.AbsUser.AppVisible == false)
                     continue;
 
                 // A retirement year of 1900 is treated as having no retirement date. Only
@@ -177,6 +177,8 @@ namespace QuavaTor.Businnes.Service
 
                         foreach (var ereignis in ereignissesDerAbwesenheiten)
                         {
+                            if (ereignis.IsCompleted == false)
+                                continue;
                             var allDayMorningAfternoon = ereignis.GetEntryDayTime(tag);
 
                             switch (allDayMorningAfternoon)
@@ -301,6 +303,8 @@ namespace QuavaTor.Businnes.Service
             foreach (var ma in new ObservableCollection<Mitarbeiter>(mitarbeiterListe
                         .OrderBy(m => m.OrgUnit.Name).ThenBy(m => m.FullName2)))
             {
+                if (!zeigeAusgeblendeteMitarbeiterAn && ma.AbsUser.AppVisible == false)
+                    continue;
                 // Employees who retired before the evaluated year are left out. A retirement year
                 // of 1900 counts as no retirement date.
                 if (ma.RetirementDate != null && ma.RetirementDate.Value.Year != 1900 && ma.RetirementDate.Value.Year < VerfallsYear)
