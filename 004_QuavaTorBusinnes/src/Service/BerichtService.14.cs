@@ -57,7 +57,7 @@ namespace QuavaTor.Businnes.Service
             // Employees are copied and sorted by org unit, then by name, and this order becomes
             // the row order of the report.
             var mitarbeiterListe = new ObservableCollection<Mitarbeiter>((ObservableCollection<Mitarbeiter>)berichtParameter.Value("Mitarbeiter"))
-                                .OrderBy(m => m.OrgUnit.Name).ThenBy(m => m.FullName2);
+                                .OrderBy(m => m.OrgUnit != null ? m.OrgUnit.Name : "").ThenBy(m => m.FullName2);
             var von = ((DateTime)berichtParameter.Value("Von")).Date;
             var bis = ((DateTime)berichtParameter.Value("Bis")).Date;
             var zeigeAusgeblendeteMitarbeiterAn = (bool)berichtParameter.Value("MitarbeiterAusgeblendete");
@@ -301,7 +301,7 @@ namespace QuavaTor.Businnes.Service
             // The report rows follow the same ordering by org unit and then by name as the
             // shutdown report.
             foreach (var ma in new ObservableCollection<Mitarbeiter>(mitarbeiterListe
-                        .OrderBy(m => m.OrgUnit.Name).ThenBy(m => m.FullName2)))
+                        .OrderBy(m => m.OrgUnit != null ? m.OrgUnit.Name : "").ThenBy(m => m.FullName2)))
             {
                 if (!zeigeAusgeblendeteMitarbeiterAn && ma.AbsUser.AppVisible == false)
                     continue;

@@ -129,10 +129,9 @@ namespace QuavaTor.Businnes.Service
             DateTime startDate = (DateTime)berichtParameter.Value("Von");
             DateTime endDate = (DateTime)berichtParameter.Value("Bis");
 
-            // The sort reads OrgUnit.Name directly, so every employee in the list needs an OrgUnit
-            // here even though the rows below allow a null OrgUnit.
+            // The sort treats a missing OrgUnit as an empty department name, as the rows below do.
             var mList = new ObservableCollection<Mitarbeiter>(((ObservableCollection<Mitarbeiter>)berichtParameter.Value("Mitarbeiter"))
-                .OrderBy(m => m.OrgUnit.Name)
+                .OrderBy(m => m.OrgUnit != null ? m.OrgUnit.Name : "")
                 .ThenBy(m => m.FullName2));
 
             bool showMessage = false;
@@ -463,7 +462,7 @@ namespace QuavaTor.Businnes.Service
             var mList =
                 new ObservableCollection<Mitarbeiter>(((ObservableCollection<Mitarbeiter>)berichtParameter
                         .Value("Mitarbeiter"))
-                    .OrderBy(m => m.OrgUnit.Name).ThenBy(m => m.FullName2));
+                    .OrderBy(m => m.OrgUnit != null ? m.OrgUnit.Name : "").ThenBy(m => m.FullName2));
 
             foreach (Mitarbeiter m in mList)
             {
@@ -619,7 +618,7 @@ namespace QuavaTor.Businnes.Service
             // Sorting here uses FullName, not FullName2 as in the other two reports.
             var mList = new ObservableCollection<Mitarbeiter>(((ObservableCollection<Mitarbeiter>)berichtParameter
                     .Value("Mitarbeiter"))
-                .OrderBy(m => m.OrgUnit.Name).ThenBy(m => m.FullName));
+                .OrderBy(m => m.OrgUnit != null ? m.OrgUnit.Name : "").ThenBy(m => m.FullName));
 
             foreach (Mitarbeiter m in mList)
             {

@@ -100,7 +100,7 @@ namespace QuavaTor.Businnes.Service
 
             // Mitarbeiterliste sortiert nach Abteilung, nach Nachname, Vorname
             var mi = new ObservableCollection<Mitarbeiter>((from m in (ObservableCollection<Mitarbeiter>)berichtParameter.Value("Mitarbeiter")
-                                                            orderby m.OrgUnit.Name
+                                                            orderby m.OrgUnit != null ? m.OrgUnit.Name : ""
                                                             select m)
                                                             .ThenBy(m => m.FullName2));
 
