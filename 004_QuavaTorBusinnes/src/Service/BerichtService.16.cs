@@ -239,10 +239,10 @@ namespace QuavaTor.Businnes.Service
 
                 if (i < selectedEntries.Count - 1 && (_selEint.User.ID != selectedEntries[i + 1].User.ID || _selEint.Type.ID != selectedEntries[i + 1].Type.ID))
                 {
-                    // The group total adds TotalLengthInWorkDays even for overtime and payout
-                    // entries, whose displayed Arbeitstage come from DisplayLength, so those
-                    // totals may differ from the sum of the shown column.
-                    summeA = summeA + _selEint.TotalLengthInWorkDays;
+                    // The group total adds the shown Arbeitstage value, which for overtime and
+                    // payout entries comes from DisplayLength, so the totals match the sum of
+                    // the shown column.
+                    summeA = summeA + (decimal)dr["Arbeitstage"];
                     summeW = summeW + _selEint.TotalLengthInDays;
 
                     dr["ArbeitstageSumme"] = summeA;
@@ -258,7 +258,7 @@ namespace QuavaTor.Businnes.Service
                 {
                     // The final entry always closes its group, so its row gets the accumulated
                     // total without needing a comparison with a next entry.
-                    summeA = summeA + _selEint.TotalLengthInWorkDays;
+                    summeA = summeA + (decimal)dr["Arbeitstage"];
                     summeW = summeW + _selEint.TotalLengthInDays;
 
                     dr["ArbeitstageSumme"] = summeA;
@@ -266,7 +266,7 @@ namespace QuavaTor.Businnes.Service
                 }
                 else
                 {
-                    summeA = summeA + _selEint.TotalLengthInWorkDays;
+                    summeA = summeA + (decimal)dr["Arbeitstage"];
                     summeW = summeW + _selEint.TotalLengthInDays;
 
                     // A value of -1 marks a row that is not the last of its group, so the report
