@@ -35,10 +35,9 @@ namespace QuavaTor.Businnes.Service {
             int spaltenZahl = 0;
 
             if (data.Count > 0) {
-                // Column count comes from the second row's Names, not the first; the header loop
-                // uses data[0].Names, so both rows are expected to carry the same number of names.
-                // With exactly one row this index is out of range.
-                spaltenZahl = data[1].Names.Length + 1;
+                // Column count comes from the first row's Names, like the header loop, so all
+                // rows are expected to carry the same number of names.
+                spaltenZahl = data[0].Names.Length + 1;
             }
 
             var empBericht1 = new Evrolor.Zeiterfassung.Data.Bericht();
@@ -314,12 +313,12 @@ namespace QuavaTor.Businnes.Service {
                 // Fills the remaining Names.Length cells of the row. Month rows fill all of them
                 // in the inner loop and then break, so the outer z++ below is skipped for them;
                 // the other kinds advance z once per cell here.
-                for (int i = 0; i < data[1].Names.Length; i++) {
+                for (int i = 0; i < data[0].Names.Length; i++) {
 
 
                     if (d.IsMonat) {
 
-                        for (int q = 0; q < data[1].Names.Length; q++) {
+                        for (int q = 0; q < data[0].Names.Length; q++) {
 
                             StiTableCell monatColumn = (StiTableCell)dataTable.Components[z];
                             monatColumn.Brush = new StiSolidBrush(Color.FromArgb(230, 230, 230));
