@@ -393,7 +393,7 @@ namespace QuavaTor.Businnes.Service
                                 data.Types[count] = item.Type;
                                 // The note is loaded only when the year or the employee changes,
                                 // so employees in a row and months in one year reuse the cached
-                                // statistics. The note column does not advance count.
+                                // statistics. The note column advances count like the other columns.
                                 if (lastYear == 0 || lastYear != AktuellBis.Year || lastUserId != m.ID)
                                 {
                                     lastYear = AktuellBis.Year;
@@ -404,6 +404,7 @@ namespace QuavaTor.Businnes.Service
                                 {
                                     data.Values[count] = vacYearStat.VacationNote;
                                 }
+                                count++;
                             }
                         }
                     }
