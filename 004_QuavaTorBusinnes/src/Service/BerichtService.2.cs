@@ -504,9 +504,9 @@ namespace QuavaTor.Businnes.Service
                 if (maGlobalIsZuschlagAktiv)
                 {
 
-                    // Only enabled employees reach this point, and each of them has an entry from
-                    // the summing loop.
-                    tmpSummen = BerichtMitMonatsSumme[ma.ID];
+                    // Only enabled employees reach this point. They have an entry from the summing
+                    // loop unless the range held no month, in which case no row is written.
+                    if (!BerichtMitMonatsSumme.TryGetValue(ma.ID, out tmpSummen)) { continue; }
                     TimeSpan actSoll = tmpSummen["SollArbeitszeit"];
                     TimeSpan actIst = tmpSummen["Arbeitszeit"];
 
