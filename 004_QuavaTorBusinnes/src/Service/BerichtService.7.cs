@@ -409,7 +409,7 @@ namespace QuavaTor.Businnes.Service
                                             // drawn.
                                             if (tb.IsStellvertreterL)
                                             {
-                                                StiHatchBrush hatchBrush = new StiHatchBrush(HatchStyle.ForwardDiagonal, Color.Black, tb.BackgroundR);
+                                                StiHatchBrush hatchBrush = new StiHatchBrush(HatchStyle.ForwardDiagonal, Color.Black, tb.BackgroundL);
                                                 stiText_5.Brush = hatchBrush;
                                             }
                                             else
@@ -445,7 +445,7 @@ namespace QuavaTor.Businnes.Service
                                         );
                                         colName.HorAlignment = StiTextHorAlignment.Left;
                                         colName.VertAlignment = StiVertAlignment.Center;
-                                        StiHatchBrush hatchBrush = new StiHatchBrush(HatchStyle.ForwardDiagonal, Color.Black, tb.BackgroundR);
+                                        StiHatchBrush hatchBrush = new StiHatchBrush(HatchStyle.ForwardDiagonal, Color.Black, Color.Transparent);
                                         colName.Brush = hatchBrush;
                                         db.Components.Add(colName);
                                     }
