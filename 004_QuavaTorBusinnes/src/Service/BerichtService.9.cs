@@ -588,6 +588,10 @@ namespace QuavaTor.Businnes.Service
                             {
                                 cell1.IsWorkDay = mitarbeiter.AbsUser.IsWorkDay(day.DayOfWeek);
                             }
+                            else
+                            {
+                                cell1.IsWorkDay = true;
+                            }
                                
                         }
                         else
