@@ -36,14 +36,14 @@ namespace QuavaTor.Businnes.Service
                     {
                         if (work.start != null)
                         {
-                            if (work.start != null && retwork.start < work.start)
+                            if (work.start != null && work.start < retwork.start)
                             {
-                                work.start = retwork.start;
+                                retwork.start = work.start;
                             }
                         }
                         else
                         {
-                            work.start = null;
+                            retwork.start = null;
                         }
                         found = true;
                         break;
