@@ -286,8 +286,8 @@ namespace QuavaTor.Businnes.Service
                 dux.DateValue = ts.StartDate;
                 dux.CalendarDateType = DateListEntryType.FIXED_DATE.ToString();
 
-                // The do-while always adds the start day and then each day strictly before
-                // EndDate: start 1 Jan with EndDate 3 Jan adds 1 and 2 Jan. An EndDate at or
+                // The do-while always adds the start day and then each day up to and including
+                // EndDate: start 1 Jan with EndDate 3 Jan adds 1, 2 and 3 Jan. An EndDate at or
                 // before the start still gives the one start day.
                 do
                 {
@@ -296,7 +296,7 @@ namespace QuavaTor.Businnes.Service
                     AddDate(ref retVal, dux.Name, dux.DateValue);
                     dux.DateValue = dux.DateValue.AddDays(1);
                 }
-                while (dux.DateValue < ts.EndDate);
+                while (dux.DateValue <= ts.EndDate);
             }
 
             return retVal;
