@@ -530,7 +530,7 @@ namespace QuavaTor.Businnes.Service
                 }
                 else
                 {
-                    var myKeys = EvroLor.Utils.DBCache.Instance.AZDefinitionenDerTage.Keys.Where(c => c.Contains(m.ID + "_")).ToList();
+                    var myKeys = EvroLor.CommonDatabase.DBCache.Instance.AZDefinitionenDerWochentage.Keys.Where(c => c.Contains(m.ID + "_")).ToList();
                     foreach (var key in myKeys)
                     {
                         EvroLor.CommonDatabase.DBCache.Instance.AZDefinitionenDerWochentage.Remove(key);
