@@ -226,9 +226,9 @@ namespace QuavaTor.Businnes.Service
             }
             else
             {
-                // This is one month after the last closed date, not moved to the first of the
-                // month as in `Abschlusspdate`.
-                dayStart = letzenMonat.Value.AddMonths(1);
+                // The first open day is the first of the month after the last closed one, as in
+                // `Abschlusspdate`.
+                dayStart = Evrolor.Common.DateTimeUtil.GetFirstDayOfMonth(letzenMonat.Value.AddMonths(1).DateTime);
             }
 
             bool isVormonatGeschlossen = false;
@@ -603,9 +603,8 @@ namespace QuavaTor.Businnes.Service
                 else if (matching != null)
                 {
                     // The project of the partner booking must match, and so must the customer
-                    // below it. A partner with no project will throw here; the caller logs that
-                    // and treats it as no issue.
-                    if (matching.Projekt.ID != timestamp.Project.ID)
+                    // below it. A missing project on only one side counts as a mismatch.
+                    if (matching.Projekt?.ID != timestamp.Project?.ID)
                     {
                         issues.Add(TimeTableIssue.ProjectMismatchKommt);
                     }
@@ -627,7 +626,7 @@ namespace QuavaTor.Businnes.Service
                 {
                     // For an end booking, mismatches are reported with the same start-booking
                     // issue values.
-                    if (matching.Projekt.ID != timestamp.Project.ID)
+                    if (matching.Projekt?.ID != timestamp.Project?.ID)
                     {
                         issues.Add(TimeTableIssue.ProjectMismatchKommt);
                     }
