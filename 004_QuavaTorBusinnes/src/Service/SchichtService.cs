@@ -131,7 +131,7 @@ namespace QuavaTor.Businnes.Service
                 // The day is given the offset of GueltigVon so both sides of the difference share
                 // one offset. A GueltigVon with a time of day gives fractional days, which the
                 // cast to int truncates toward zero.
-                TimeSpan diff = new DateTimeOffset(tag, schicht.GueltigVon.Offset) - schicht.GueltigVon;
+                TimeSpan diff = new DateTimeOffset(DateTime.SpecifyKind(tag, DateTimeKind.Unspecified), schicht.GueltigVon.Offset) - schicht.GueltigVon;
                 int m = ((int)diff.TotalDays) % (schicht.VersatzAmEnde + 7);
                 // The remainder is always below VersatzAmEnde + 7, so the second condition can
                 // never be true.
