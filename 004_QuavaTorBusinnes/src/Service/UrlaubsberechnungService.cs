@@ -123,6 +123,12 @@ namespace QuavaTor.Businnes.Service
                 neuAustritt = new DateTime(jahr, 12, 31);
             }
 
+            // An exit before the year or an entry after it leaves no time worked in the year.
+            if (neuAustritt.Value.Year < jahr || neuEintritt.Value.Year > jahr)
+            {
+                return result;
+            }
+
             int anzahlVolleMonate = 0;
             // After the clamping above, both dates always have values, so only this first branch
             // runs.
