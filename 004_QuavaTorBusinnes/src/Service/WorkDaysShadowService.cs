@@ -89,9 +89,13 @@ namespace QuavaTor.Businnes.Service
 					// Pruefen ob abgebrochen werden soll
 					if( IsProgressCancel )
 					{
-						// After a cancel, the loop stops, but the range parameters below are still
-						// saved as if all employees had been filled.
-						break;
+						// After a cancel, the rows already added in this run are removed and the
+						// range parameters below are not saved.
+						for( int i = 0; i < prograssCount - 1; i++ )
+						{
+							RemoveFromWorkDaysShadowTable( alleMitarbeiter[i].ID, neueStartDatum, neueEndDatum2ndStep );
+						}
+						return;
 					}
 				}
 
@@ -170,7 +174,9 @@ namespace QuavaTor.Businnes.Service
 		            }
 
 		            // Regsitrierung
-		            result = new WorkDayShadow( mitarbeiter.ID, tag, (int)worktime, worktimeInfo.Schichten[0] );
+		            result = worktimeInfo.Schichten.Count > 0
+			            ? new WorkDayShadow( mitarbeiter.ID, tag, (int)worktime, worktimeInfo.Schichten[0] )
+			            : new WorkDayShadow( mitarbeiter.ID, tag, (int)worktime );
 
 		            // Markierung um Alternativ rechnungg auszuschliessen
 		            isWorktimefindCorrectly = true;
