@@ -336,7 +336,7 @@ namespace GalriNex
         }
         else
         {
-          personalSkills.Single(t => t.ID == id).isChecked = false;
+          personalSkills.Where(t => t.ID == id).ToList().ForEach(t => t.isChecked = false);
         }
         isAnyChecked = true;
       }
