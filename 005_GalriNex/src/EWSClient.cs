@@ -341,7 +341,7 @@ namespace GalriNex
 						}
 						catch (Exception ex)
 						{
-							logStr = "Deputy personal calendar for " + entry.Deputy.UserFullName + " sync error and skip.";
+							logStr = "Deputy public calendar for " + entry.User.UserFullName + " sync error and skip.";
 							AppLogManager.AddLog(LogErrorTyp.error, LogAppModul.SyncService, (ulong)service.syncServiceId, (int)EvroLorSyncJobs.service_start, service.HostName + ": " + logStr + ", Windows Message: " + ex.Message, ex.StackTrace, job.JobIdForLog, skipCheck);
 							leiterList = new List<AbsenceUser>();
 							succesfullySynchronized = false;
@@ -472,8 +472,17 @@ namespace GalriNex
 						// 4. Workers deputy to Public calendar
 						if (doSyncPublic)
 						{
-							if (!DeleteCalendarEntryDeputyToPublicFolder(service, entry, job, skipCheck))
+							try
+							{
+								if (!DeleteCalendarEntryDeputyToPublicFolder(service, entry, job, skipCheck))
+									succesfullySynchronized = false;
+							}
+							catch (Exception ex)
+							{
+								logStr = $"Delete CalendarEntry from Deputy PublicFolder error and skip: CalendarEntryId({entry.ID}); {entry.User.UserFullName}; {entry.Type.AbsName}; {entry.EntryStart.ToShortDateString()} - {entry.EntryEnd.ToShortDateString()}";
+								AppLogManager.AddLog(LogErrorTyp.error, LogAppModul.SyncService, (ulong)service.syncServiceId, (int)EvroLorSyncJobs.service_start, service.HostName + ": " + logStr + ", Windows Message: " + ex.Message, ex.StackTrace, job.JobIdForLog, skipCheck);
 								succesfullySynchronized = false;
+							}
 						}
 
 
@@ -713,6 +722,7 @@ namespace GalriNex
 			{
 				if (settings_changed || ewsService_1.isStopped)
 				{
+					ewsService_1.isStopped = false;
 					try
 					{
 						// With Graph selected, only the shared GraphHelper is configured. Service
@@ -777,7 +787,6 @@ namespace GalriNex
 
 					SyncSetting setting = new SyncSetting(SyncSettingsTyp.exchangeSettings, 0, SyncSettingsEnum.exchangeService_1_Update.ToString(), false.ToString());
 					Facade.Instance.SaveSyncServiceSetting(setting);
-					ewsService_1.isStopped = false;
 				}
 			}
 			else
@@ -797,6 +806,7 @@ namespace GalriNex
 			{
 				if (settings_changed || ewsService_2.isStopped)
 				{
+					ewsService_2.isStopped = false;
 					try
 					{
 						if (syncSettings_EWS.ToBool(SyncSettingsEnum.exchangeService_2_UseMicrosoftGraphApi, false))
@@ -851,7 +861,6 @@ namespace GalriNex
 
 					SyncSetting setting = new SyncSetting(SyncSettingsTyp.exchangeSettings, 0, SyncSettingsEnum.exchangeService_2_Update.ToString(), false.ToString());
 					Facade.Instance.SaveSyncServiceSetting(setting);
-					ewsService_2.isStopped = false;
 				}
 			}
 			else
