@@ -94,13 +94,13 @@ namespace GalriNex
                 // error for this device final.
                 if (finger.IsError && conectCount == 0)
                 {
-                    conectIsInOrder = false;
                     conectCount = 1;
                     // The error flag is reset before the retry so that its outcome is judged
                     // fresh.
                     finger.IsError = false;
                     manager.Reconect();
                     manager.GetCheckinout(finger);
+                    conectIsInOrder = false;
                     return;
                 }
                 if (finger.IsError)
@@ -153,11 +153,11 @@ namespace GalriNex
                 finger = (FingerReader)sender;
                 if (finger.IsError && conectCount == 0)
                 {                    
-                    conectIsInOrder = false;
                     conectCount = 1;
                     finger.IsError = false;
                     manager.Reconect();
                     manager.DeleteAllRecords(finger);
+                    conectIsInOrder = false;
                     return;
                 }
                 if (finger.IsError)
@@ -212,11 +212,11 @@ namespace GalriNex
                 finger = (FingerReader)sender;
                 if (finger.IsError && conectCount == 0)
                 {
-                    conectIsInOrder = false;
                     conectCount = 1;
                     finger.IsError = false;
                     manager.Reconect();
                     manager.FingerReboot(finger);
+                    conectIsInOrder = false;
                     return;
                 }
                 if (finger.IsError)
@@ -575,11 +575,14 @@ namespace GalriNex
                 AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, (ulong)service.syncServiceId, (int)SyncLogSource.FingerReader
                                              , $"{service.HostName}: Finger reader. Delete records. Start");
 
-                // Start returns null only when it ran but no write produced a result; for every
-                // other result the "Canceled" note is logged and the deletion still goes on.
-                if (Start(service, true) != null)
+                // Start returns null only when it ran but no write produced a result; when it
+                // returns false the "Canceled" note is logged and the deletion does not go on.
+                if (Start(service, true) == false)
+                {
                     AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, (ulong)service.syncServiceId, (int)SyncLogSource.FingerReader
                        , $"{service.HostName}: Finger reader. Delete records. Canceled");
+                    return;
+                }
 
                 SyncSettingsList syncSettings = Facade.Instance.GetSyncServiceSettings(SyncSettingsTyp.Finger);
 
