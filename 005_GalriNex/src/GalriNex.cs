@@ -7,9 +7,13 @@ namespace GalriNex
 {
     public class Token
     {
+        [Newtonsoft.Json.JsonProperty("token_type")]
         public string TokenType { get; set; }
+        [Newtonsoft.Json.JsonProperty("expires_in")]
         public int ExpiresIn { get; set; }
+        [Newtonsoft.Json.JsonProperty("ext_expires_in")]
         public int ExtExpiresIn { get; set; }
+        [Newtonsoft.Json.JsonProperty("access_token")]
         public string AccessToken { get; set; }
     }
 
@@ -267,6 +271,8 @@ namespace GalriNex
         private string servicePath;
         private bool isStart = true;
         private SyncServiceActivity actueleActivity;
+        private volatile bool isStopped;
+        private readonly object timerLock = new object();
 
 
         public ServiceCycler()
@@ -355,19 +361,28 @@ namespace GalriNex
             System.GC.Collect();
             // The restart is outside the try, so the cycle keeps running even after an exception
             // was logged.
-            cycleTimer.Start();
+            lock (timerLock)
+            {
+                if (!isStopped)
+                    cycleTimer.Start();
+            }
         }
 
         public void StartTimer()
         {
             // The first cycle runs synchronously on the caller's thread. It then starts the timer
             // for the ones that follow.
+            isStopped = false;
             CycleTimer_Elapsed(null, null);
         }
 
         public void StopTimer()
         {
-            cycleTimer.Stop();
+            lock (timerLock)
+            {
+                isStopped = true;
+                cycleTimer.Stop();
+            }
         }
 
         /// <summary>
