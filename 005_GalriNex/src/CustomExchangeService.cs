@@ -1550,13 +1550,13 @@ namespace GalriNex
 
 
                 // Maps the external-message setting onto the audience that receives the external
-                // reply. The "all" and "none" options both send to everyone.
+                // reply.
                 switch (externalMsgOptions)
                 {
                     case ExternalMsgOptions.Nichts:
-                        if (SettingOOF.ExternalAudience != OofExternalAudience.All)
+                        if (SettingOOF.ExternalAudience != OofExternalAudience.None)
                         {
-                            SettingOOF.ExternalAudience = OofExternalAudience.All;
+                            SettingOOF.ExternalAudience = OofExternalAudience.None;
                         }
                         break;
                     case ExternalMsgOptions.NurAlarm:

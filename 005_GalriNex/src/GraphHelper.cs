@@ -273,10 +273,10 @@ namespace GalriNex
             uri += "/calendar/events";
 
             uri += "?";
-            // afterTime goes in through its default string formatting, so the text that Graph
-            // receives depends on the process culture.
+            // afterTime goes in as a sortable ISO 8601 string, so the text that Graph
+            // receives does not depend on the process culture.
             uri += string.Format("$filter=end/dateTime ge '{0}' and SingleValueExtendedProperties/any(ep: ep/Id eq '{1}' and ep/Value eq '{2}')"
-                                              , afterTime, filterProperty, eventTyp);
+                                              , afterTime.ToString("s"), filterProperty, eventTyp);
 
             var httpClient = GetAuthHtttpClient();
             var response = httpClient.GetAsync(uri).Result;
@@ -458,7 +458,7 @@ namespace GalriNex
             if (createReminders && beforeHoursReminder>0)
             {
                 newEvent.IsReminderOn = true;
-                newEvent.ReminderMinutesBeforeStart = beforeHoursReminder;
+                newEvent.ReminderMinutesBeforeStart = beforeHoursReminder * 60;
             }
             else
             {
@@ -930,7 +930,7 @@ namespace GalriNex
             switch (externalMsgOption)
             {
                 case ExternalMsgOptions.ExceptExternal:
-                    automaticRepliesSetting.ExternalAudience = "All";
+                    automaticRepliesSetting.ExternalAudience = "None";
                     break;
                 case ExternalMsgOptions.OnlyContacts:
                     automaticRepliesSetting.ExternalAudience = "ContactsOnly";
@@ -1110,7 +1110,7 @@ namespace GalriNex
             var accessToken = GetAccessToken();
             using (var httpClient = new HttpClient())
             {
-                var requestUrl = $"https://graph.microsoft.com/v1.0/groups/" + "{" + userLoginData + "}/events";
+                var requestUrl = $"https://graph.microsoft.com/v1.0/groups/" + userLoginData + "/events";
                 var content = new StringContent(JsonConvert.SerializeObject(newEvent), Encoding.UTF8, "application/json");
                 var request = new HttpRequestMessage(HttpMethod.Post, requestUrl);
                 request.Content = content;
@@ -1132,7 +1132,7 @@ namespace GalriNex
                 var accessToken = GetAccessToken();
                 using (var httpClient = new HttpClient())
                 {
-                    var requestUrl = $"https://graph.microsoft.com/v1.0/groups/" + "{" + groupId + "}/events";
+                    var requestUrl = $"https://graph.microsoft.com/v1.0/groups/" + groupId + "/events";
                     var request = new HttpRequestMessage(HttpMethod.Get, requestUrl);
                     request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
                     var response = httpClient.SendAsync(request).Result;
