@@ -293,13 +293,10 @@ namespace GalriNex
                                             ersteJob = true;
                                             ok = smtpClient.SendTestMessage(service, job, ersteJob);
                                             AddError(job.JobTyp, ok);
-                                            // The job stays queued while errors are counted, up to
-                                            // 99 in a row. After that it is deleted even though it
-                                            // failed. In every case continue skips rescheduling.
-                                            if (IsErrorOk(job.JobTyp) == true)
-                                            {
-                                                Facade.Instance.DeleteSyncServiceJob(SyncSettingsTyp.FileImportExportService, job.SyncJobId);
-                                            }
+                                            // The test mail is sent once: the job is deleted whatever
+                                            // the result, because continue skips rescheduling and a
+                                            // job kept here would stay claimed and never run again.
+                                            Facade.Instance.DeleteSyncServiceJob(SyncSettingsTyp.FileImportExportService, job.SyncJobId);
                                             continue;
                                         case SyncServiceJobs.Maintenance:
 
