@@ -127,9 +127,9 @@ namespace GalriNex
 
         /// <summary>
         /// Returns true when the birthday's month and day, placed in the current year, are exactly
-        /// daysBefore days from today. Unlike ProofAnniversaries, there is no roll into next year.
-        /// Example: birthday 2 January, today 30 December, daysBefore 3. The birthday becomes 2
-        /// January of the current year, which is already past, so it does not match. A 29 February
+        /// daysBefore days from today. As in ProofAnniversaries, a birthday already passed this
+        /// year moves to next year. Example: birthday 2 January, today 30 December, daysBefore 3.
+        /// The birthday becomes 2 January of next year, so it matches. A 29 February
         /// birthday throws in non-leap years, and the caller catches it.
         /// </summary>
         private bool PrufenBirthDay(DateTime birthDay, int daysBefore)
@@ -142,6 +142,10 @@ namespace GalriNex
             }
 
             DateTime birthDayNeo = new System.DateTime(DateTime.Now.Year, birthDay.Month, birthDay.Day);
+            if (birthDayNeo < DateTime.Now.Date)
+            {
+                birthDayNeo = birthDayNeo.AddYears(1);
+            }
             if (DateTime.Now.Date.AddDays(daysBefore) == birthDayNeo)
             {
                 return true;
@@ -383,6 +387,7 @@ namespace GalriNex
                         // next.
                         emailsAdress.Clear();
                         emailsAdressForNotification.Clear();
+                        result = null;
 
                         // Testet ob Geburtstag
                         if (PrufenBirthDay(user.Birthday, reminderBirthdayDaysBefore))
@@ -1195,7 +1200,7 @@ namespace GalriNex
                                 // invate mail approval to Page EntryDetail
                                 sUMLink = "<a href=" + smtpSettings.ToMyString(SyncSettingsEnum.INPUT_LINK, "").Trim() + "/" + UserMessage.CalEntry.ID + ">" + SuiteI18N.Res("DialogEntryPropertiesLabelEntry", smtpLang) + "</a>";
                             }
-                            else if (UserMessage.ToUser.ID == UserMessage.CalEntry.Deputy.ID)
+                            else if (UserMessage.CalEntry.Deputy != null && UserMessage.ToUser.ID == UserMessage.CalEntry.Deputy.ID)
                             {
                                 sUMLink = "<a href=" + smtpSettings.ToMyString(SyncSettingsEnum.INPUT_LINK, "").Trim() + "/EntryProperties.aspx?EID=" +
                                     UserMessage.CalEntry.ID + "&deputyUserUID=" + UserMessage.CalEntry.Deputy.ID + ">" + SuiteI18N.Res("DialogEntryPropertiesLabelEntry", smtpLang) + "</a>";
@@ -1338,7 +1343,7 @@ namespace GalriNex
                                         }
                                     }
                                     else if (UserMessage.CalEntry.ID > 0 && UserMessage.CalEntry.ActualStatus == "APPROVAL" &&
-                                                    UserMessage.CalEntry.Deputy.ID == UserMessage.ToUser.ID)
+                                                    UserMessage.CalEntry.Deputy != null && UserMessage.CalEntry.Deputy.ID == UserMessage.ToUser.ID)
                                     {
                                         entryLink =
                                             "<a href=\"um://open=1&entryID={0}\">" + SuiteI18N.Res("AbwesenheitsverwaltungStartenLabel", smtpLang) + " & " + SuiteI18N.Res("DialogEntryOverviewTitle", smtpLang) + "</a><br>";
@@ -1740,6 +1745,7 @@ namespace GalriNex
 
                         string defaultBody = job.Name ?? "";
                         email.Body = GetEmailBody(service, job, mitarbeiter.AbsUser, emailTemplate, defaultBody, null, null, skipCheck);
+                        result = null;
                         int smtpServer = 0;
                         if (isSMTPEnabled_1)
                         {
@@ -1757,7 +1763,7 @@ namespace GalriNex
                             }
                         }
                         // The server 2 fallback also runs when server 1 is disabled, because
-                        // result is then still the value from before this recipient.
+                        // result is then still null for this recipient.
                         if (result != true && isSMTPEnabled_2)
                         {
                             smtpServer = 2;
@@ -1890,6 +1896,7 @@ namespace GalriNex
 
                             string defaultBody = job.Name ?? "";
                             email.Body = GetEmailBody(service, job, mitarbeiter.AbsUser, emailTemplate, defaultBody, null, null, skipCheck);
+                            result = null;
                             int smtpServer = 0;
                             if (isSMTPEnabled_1)
                             {
