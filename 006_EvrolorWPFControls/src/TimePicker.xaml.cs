@@ -18,14 +18,12 @@ namespace Evrolor.WPF.Controls
             get { return (double?)GetValue(ValueProperty); }
             set
             {
-                // Setting the value also redraws the text, resets the restore point, and raises
-                // ValueChanged with null args.
+                // Setting the value also redraws the text and resets the restore point; the
+                // callback raises ValueChanged with null args when the value changes.
                 SetValue(ValueProperty, value);
                 Display(value);
                 oldValue = value;
                 oldString = txtTime.Text;
-                if (ValueChanged != null)
-                    ValueChanged(this, null);
             }
         }
 
@@ -33,7 +31,11 @@ namespace Evrolor.WPF.Controls
           DependencyPropertyChangedEventArgs args)
         {
             var clndr = property as TimePicker;
-            clndr.Value = (double?)args.NewValue;
+            clndr.Display((double?)args.NewValue);
+            clndr.oldValue = (double?)args.NewValue;
+            clndr.oldString = clndr.txtTime.Text;
+            if (clndr.ValueChanged != null)
+                clndr.ValueChanged(clndr, null);
         }
 
         /// <summary>
@@ -111,12 +113,13 @@ namespace Evrolor.WPF.Controls
             {
                 int hours = (int)(time.Value);
                 int minutes = (int)(System.Math.Round((time.Value - hours) * 60));
+                string hoursText = (time.Value < 0 && hours == 0 ? "-" : "") + hours.ToString("00");
 
                 if (isDaysControl)
-                    txtTime.Text = hours.ToString("00") + ":" + System.Math.Abs(minutes).ToString("00");
+                    txtTime.Text = hoursText + ":" + System.Math.Abs(minutes).ToString("00");
                 else
                 {
-                    txtTime.Text = hours.ToString("00") + ":" + System.Math.Abs(minutes).ToString("00");
+                    txtTime.Text = hoursText + ":" + System.Math.Abs(minutes).ToString("00");
                 }
             }
             else
@@ -190,7 +193,7 @@ namespace Evrolor.WPF.Controls
                 // The sign lives only on the hours, so the magnitude is built first and negated
                 // after: "-2:15" gives 2 + 15/60 = 2.25, then -2.25.
                 double time = System.Math.Abs(hours) + (minutes) / 60.0;
-                if (hours < 0)
+                if (hours < 0 || str_hours.StartsWith("-"))
                 {
                     time = -1 * time;
                 }
