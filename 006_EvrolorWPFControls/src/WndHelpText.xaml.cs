@@ -34,6 +34,7 @@ namespace Evrolor.WPF.Controls
             // The popup closes itself five seconds after loading unless clicked first.
             timer.Interval = TimeSpan.FromSeconds(5);
             timer.Tick += Timer_Tick;
+            Closed += (s, args) => timer.Stop();
             timer.Start();
         }
 
