@@ -1,5 +1,8 @@
 using System;
+using System.Data;
+using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using EvroLor.AbsenceManagement;
 using EvroLor.Utils;
 using Evrolor.CommonDatabase;
@@ -140,6 +143,32 @@ namespace QuavaTor.Tests.Absences
             Assert.Equal(36m, read.LeaveRemaining);
             Assert.Equal(36m, Account(id, 2040, AbsenceManagementUtil.EndOfYear(2040)).CarriedLeave);
             Assert.True(MitarbeiterDB.IsManualVacationExpiryDate(id, 2040));
+        }
+
+        [Fact]
+        public void TheAnnualLeaveBackupIsTakenAndRestoredWithARowNotSetByHand()
+        {
+            db.OnFreshDatabase("QuavaTorUrlaubSicherung", conn =>
+            {
+                // A stored year whose manuallySet column is NULL.
+                Staff staff = Staff.NewDepartment("Sicherung2");
+                Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2037, 26m, false));
+                using (SqlConnection sql = new SqlConnection(conn))
+                using (SqlCommand cmd = new SqlCommand("UPDATE VacationLimit SET manuallySet = NULL WHERE userId = @USER_ID", sql))
+                {
+                    cmd.Parameters.Add("@USER_ID", SqlDbType.BigInt).Value = (long)staff.EmployeeId;
+                    sql.Open();
+                    cmd.ExecuteNonQuery();
+                }
+
+                // WndGlobaleEinstellungenPP: CreateBackup, then btnBackupSave_Click on that backup.
+                Assert.True(Facade.Instance.CreateAnnualLeaveBackup("Sicherung"));
+                int backupId = Facade.Instance.GetAllAnnualLeaveBackupItems().Single().backupId;
+                Assert.True(MitarbeiterDB.SetAnnualLeave(staff.EmployeeId, 2037, 5m, true));
+                Assert.True(Facade.Instance.AnnualLeaveRestorFromBackup(backupId));
+
+                Assert.Equal(26m, Account(staff.EmployeeId, 2037, AbsenceManagementUtil.EndOfYear(2037)).AnnualLeave);
+            });
         }
     }
 }
