@@ -91,6 +91,8 @@ namespace QuavaTor.Tests.Absences
                 CalendarEntry read = Facade.Instance.GetCalendarEntryByID(ce.ID);
                 Assert.Equal("APPLICATION", read.ActualStatus);
                 Assert.Equal(3m, read.TotalLengthInWorkDays);
+                // A range inside the entry counts it too.
+                Assert.Equal(1, Facade.Instance.CountCalendarEntriesOfUser(user.ID, new DateTime(2030, 11, 5), new DateTime(2030, 11, 6)));
             }
             finally
             {
