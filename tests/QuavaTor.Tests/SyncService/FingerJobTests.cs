@@ -60,6 +60,12 @@ namespace QuavaTor.Tests.SyncService
             }
             Assert.Equal(new[] { erste, zweite }, Facade.Instance.GetFingerPersonOfDevice(9).Select(p => (ulong)BitConverter.ToInt64(p.EmployeeId, 0)).OrderBy(i => i));
 
+            // Saved again with a card number beyond the 32-bit range.
+            FingerPerson mitKarte = new FingerPerson(zweite) { mitarbeiter = Facade.Instance.GetMitarbeiter(zweite, false) };
+            mitKarte.SetCardId(4000000000UL);
+            Facade.Instance.SaveFingerPersonToSQL(9, mitKarte);
+            Assert.Equal(4000000000UL, Facade.Instance.GetFingerPersonOfDevice(9).Single(p => BitConverter.ToInt64(p.EmployeeId, 0) == (long)zweite).CardId);
+
             Facade.Instance.DeleteFingerPersonToSQL(9, erste);
             Assert.Equal(new[] { zweite }, Facade.Instance.GetFingerPersonOfDevice(9).Select(p => (ulong)BitConverter.ToInt64(p.EmployeeId, 0)));
         }
