@@ -77,6 +77,13 @@ namespace QuavaTor.Tests.Zeiterfassung
                 Assert.True(zeile.IstMonatAbgeschlossen);
                 Assert.False(zeile.KanAbschlissen);
                 Assert.Equal(6.5, Ze.GetData4Monatsbericht(ma, new DateTime(2024, 3, 1), false).UeberstundenUebertrag, 6);
+
+                // The next month, after February is closed: a complete working day in March.
+                DateTime maerz = new DateTime(2024, 3, 1);
+                Buche(ma, new DateTime(2024, 3, 5, 8, 0, 0), true);
+                Buche(ma, new DateTime(2024, 3, 5, 14, 30, 0), false);
+                Facade.Instance.Abschlusspdate(zeile, maerz);
+                Assert.True(Facade.Instance.KannSchliessen(zeile, maerz));
             });
         }
 
