@@ -239,8 +239,17 @@ namespace QuavaTor.Tests.Business
                 F.FillGlobalCache();
                 Assert.True(F.GetLoggedUser().HasAuthorisation(UM4Right.ShadowTabelle_Edit.Description()));
 
-                // Answered Yes: FillLeerShadowMonate, WndProgress All_ShadowTableUpdate
-                bool abbrechen = false;
+                // Answered Yes: FillLeerShadowMonate, WndProgress All_ShadowTableUpdate; the
+                // progress window closed at once leaves the table empty and unfilled.
+                var worker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+                StringHashMap texte = new StringHashMap();
+                texte.Add("ProgressMsgHistorischeArbeitMitarbeiterWerdenBerechnet", "{0}");
+                bool abbrechen = true;
+                F.FillWorkDaysShadowTable(ref abbrechen, worker, texte);
+                Assert.False(GlobalCache.Instance.IsShadowTabelleAktiviert);
+                Assert.True(F.IsShadowTabelleLeer());
+
+                abbrechen = false;
                 F.FillWorkDaysShadowTable(ref abbrechen);
                 Assert.True(GlobalCache.Instance.IsShadowTabelleAktiviert);
                 Assert.False(F.IsShadowTabelleLeer());
