@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Evrolor.CommonDatabase;
 using EvroLor.CommonDatabase;
@@ -94,6 +95,28 @@ namespace QuavaTor.Tests.Absences
 
             Assert.True(Facade.Instance.DeleteDateList(messe));
             Assert.DoesNotContain(Facade.Instance.GetUserDefinedDateLists(), l => l.DateListID == messe.DateListID);
+        }
+
+        [Fact]
+        public void ADateBarImportedFromAnICalFileHoldsEveryDayOfItsEvent()
+        {
+            // WndTerminLeisten.btnImportiCal_Click: an all-day event of three days (DTEND is the
+            // day after its last day).
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(file, new[] { "BEGIN:VCALENDAR", "BEGIN:VEVENT", "DTSTART;VALUE=DATE:20300916",
+                    "DTEND;VALUE=DATE:20300919", "SUMMARY:Aufbau", "END:VEVENT", "END:VCALENDAR" });
+
+                Datelist messe = Facade.Instance.importUserDefinedICal(new FileInfo(file));
+
+                Assert.Equal(new[] { new DateTime(2030, 9, 16), new DateTime(2030, 9, 17), new DateTime(2030, 9, 18) },
+                    messe.Dates.Select(d => d.DateValue).OrderBy(d => d).ToArray());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }
