@@ -83,5 +83,41 @@ namespace QuavaTor.Tests.SyncService
             Assert.Contains("Test EmpfangKraft (Empfang) hat am " + DateTime.Today.ToString("M") + " Geburtstag", mail.HtmlBody);
             Assert.DoesNotContain(Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.SMSErinnern), j => j.ContextTyp == 1);
         }
+
+        [Fact]
+        public void WithOnlyTheSecondMailServerOnEachBirthdayIsMailed()
+        {
+            ServiceHost.Setting(SyncSettingsTyp.Reminder, SyncSettingsEnum.REMINDER_BIRTHDAY, "True");
+            ServiceHost.Setting(SyncSettingsTyp.Reminder, SyncSettingsEnum.INPUT_REMINDER_BIRTHDAY_DAYSBEFORE, "0");
+            ServiceHost.Setting(SyncSettingsTyp.Reminder, SyncSettingsEnum.OPTION_REMINDER_ADD_ADMIN, "True");
+            ServiceHost.Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_ISSMTPENABLED_1, "False");
+            ServiceHost.Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_ISSMTPENABLED_2, "True");
+            ServiceHost.Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_SMTPSERVER_2, System.Net.IPAddress.Loopback.ToString());
+            ServiceHost.Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_SMTPPORT_2, host.SmtpPort.ToString());
+            ServiceHost.Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_SMSTPDEFAULTSENDERMAIL_2, "dienst@firma.test");
+            try
+            {
+                Staff staff = Staff.NewDepartment("Pforte");
+                SetEmail(staff.LeaderId, "pforte.leitung@firma.test");
+                ulong aushilfe = Staff.NewUser("PforteAushilfe", staff.UnitId, 0);
+                foreach (ulong id in new[] { staff.EmployeeId, aushilfe })
+                {
+                    AbsenceUser employee = MitarbeiterDB.GetUser(id, false, false, false, false, true);
+                    employee.Birthday = DateTime.Today.AddYears(-40);
+                    MitarbeiterDB.SetUser(employee, null);
+                }
+
+                Facade.Instance.AddReminder_Sofort();
+                host.Cycle();
+
+                MimeMessage[] mails = host.MailsTo("pforte.leitung@firma.test");
+                Assert.Contains(mails, m => m.HtmlBody.Contains("Test PforteKraft (Pforte) hat am"));
+                Assert.Contains(mails, m => m.HtmlBody.Contains("Test PforteAushilfe (Pforte) hat am"));
+            }
+            finally
+            {
+                ServiceHost.Setting(SyncSettingsTyp.SMTP, SyncSettingsEnum.INPUT_ISSMTPENABLED_2, "False");
+            }
+        }
     }
 }
