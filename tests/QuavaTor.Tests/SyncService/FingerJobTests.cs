@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using EvroLor.Utils;
 using EvroLor.Utils.API.FP9200;
 using EvroLor.Utils.SyncService;
+using Evrolor.Zeiterfassung.Data;
 using Evrolor.Zeiterfassung.Logic;
 using QuavaTor.Businnes;
 using QuavaTor.Tests.Absences;
+using QuavaTor.Tests.Zeiterfassung;
 using Xunit;
 
 namespace QuavaTor.Tests.SyncService
@@ -43,6 +46,36 @@ namespace QuavaTor.Tests.SyncService
             Assert.Equal(punch, stamp.TimeStamp);
             Assert.True(stamp.IstStart);
             Assert.False(ServiceHost.Queued(SyncServiceJobs.FingerPeriod, "FingerJob"));
+        }
+
+        [Fact]
+        public void TheDailyDeleteLeavesThePunchesOnTheTerminalWhenOneCouldNotBeBooked()
+        {
+            ServiceHost.Setting(SyncSettingsTyp.Finger, SyncSettingsEnum.Enabled, "True");
+            FingerTerminal terminal = FingerTerminal.At("terminal-werkstatt");
+            terminal.MachineId = 8;
+            FingerReader reader = new FingerReader { IPAddress = "terminal-werkstatt", MachineId = 8, Name = "Werkstatt" };
+            Facade.Instance.ConnectFingerReader(reader);
+            // The last punch of May was still on the terminal when May was closed.
+            Mitarbeiter worker = ZeTestDaten.NeuerMitarbeiter("Werkstatt");
+            SingletonBusinessFacade.Instance.MonatsabschlussSpeichern(worker, new DateTime(2023, 5, 1), null, "Mai", new List<ZuschlagProTag>());
+            terminal.Punch(worker.ID, BuchungTyp.Logout, new DateTimeOffset(new DateTime(2023, 5, 31, 17, 0, 0)));
+            try
+            {
+                // The daily delete job queued at the service's start reaches its hour.
+                SyncServiceJob delete = Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.FingerPeriod).Single(j => j.ContextTyp == FingerSyncJobKontextTyp.DeleteRecords);
+                delete.NextTermin = DateTimeOffset.Now.AddMinutes(-1);
+                Facade.Instance.UpdateSyncJob(delete);
+                host.Cycle();
+
+                FingerManager manager = new FingerManager();
+                manager.GetCheckinout(reader);
+                Assert.Single(manager.buchungList, b => b.UserId == worker.ID);
+            }
+            finally
+            {
+                Facade.Instance.RemoveFingerReader(Facade.Instance.GetConnectedFingerReaders().Single(r => r.IPAddress == "terminal-werkstatt"));
+            }
         }
 
         [Fact]
