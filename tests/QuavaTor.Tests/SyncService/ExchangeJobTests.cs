@@ -100,6 +100,8 @@ namespace QuavaTor.Tests.SyncService
             Assert.Equal(today, oof.Duration.StartTime);
             Assert.True(oof.Duration.EndTime > today.AddDays(4));
             Assert.StartsWith("Test MesseKraft ist abwesend und ab ", oof.InternalReply.Message);
+            // The external option left at its first choice (no reply outside the company).
+            Assert.Equal(OofExternalAudience.None, oof.ExternalAudience);
             // The run by hand (context 3) is gone; the daily pass queued at the start stays.
             Assert.DoesNotContain(Facade.Instance.GetJobOfTyp_All(SyncServiceJobs.OutOfOfficeDay), j => j.ContextTyp == 3);
         }
