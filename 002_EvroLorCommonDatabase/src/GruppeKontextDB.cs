@@ -359,7 +359,7 @@ namespace EvroLor.CommonDatabase
                                 // The end offset is read only for time profiles. Employee links
                                 // ignore the stored versatzEnde.
                                 Int32 versatz = (Int32)reader["versatzEnde"];
-                                gktx.VersatzAmEnde = (Int32)versatz;                                
+                                gktx.VersatzAmEnde = versatz;                                
                                 ktx = gktx;
                             }
                         }                        
@@ -478,7 +478,7 @@ namespace EvroLor.CommonDatabase
                                 }
 
                                 Int32 versatz = (Int32)reader["versatzEnde"];
-                                ktx.VersatzAmEnde = (Int32)versatz;
+                                ktx.VersatzAmEnde = versatz;
 
                                 ktx.Prioritaet = prio;                                
                                 ktxColl.Add(ktx);
@@ -592,7 +592,7 @@ namespace EvroLor.CommonDatabase
                                     ktx.hFarbe = (Int32)hFarbe;
                                 }
                                 Int32 versatz = (Int32)reader["versatzEnde"];
-                                ktx.VersatzAmEnde = (Int32)versatz;                                
+                                ktx.VersatzAmEnde = versatz;                                
                                 ktx.Prioritaet = prio;                                
                                 ktxColl.Add(ktx);
                             }
@@ -973,7 +973,7 @@ namespace EvroLor.CommonDatabase
                         // versatzEnde is read for both context types here, so the column must not
                         // be NULL.
                         Int32 versatz = (Int32)reader["versatzEnde"];
-                        gktx.VersatzAmEnde = (Int32)versatz;
+                        gktx.VersatzAmEnde = versatz;
                         Int32 prioritaet = (Int32)reader["prioritaet"];
                         gktx.Prioritaet = prioritaet;
 

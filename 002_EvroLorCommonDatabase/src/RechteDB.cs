@@ -26,7 +26,7 @@ namespace EvroLor.CommonDatabase
                 else if (userId > 0)
                 {
                     // Loads the user from the database on every call, using the shown flag values.
-                    User user = (User)MitarbeiterDB.GetUser(userId.Value,false,false,false,false,false);
+                    User user = MitarbeiterDB.GetUser(userId.Value,false,false,false,false,false);
                     ret = user.HasAuthorisation(recht.Description());
                 }
             }
@@ -60,7 +60,7 @@ namespace EvroLor.CommonDatabase
                 }
                 else if (userId > 0)
                 {
-                    User user = (User)MitarbeiterDB.GetUser(userId.Value, false, false, false, false, false);
+                    User user = MitarbeiterDB.GetUser(userId.Value, false, false, false, false, false);
                     ret = user.HasAuthorisation(recht);
                 }
             }

@@ -93,12 +93,12 @@ namespace EvroLor.CommonDatabase
 
         public static bool SchichtLoeschen(Schicht schicht)
         {
-            return GruppenkontextLoeschen((ulong)schicht.Id);
+            return GruppenkontextLoeschen(schicht.Id);
         }
 
         public static bool SchichtAendern(Schicht schicht)
         {
-            return GruppenkontextAendern((Schicht)schicht);
+            return GruppenkontextAendern(schicht);
         }
 
         public static ObservableCollection<Schicht> SchichtenDesZeitprofilsErmitteln(Zeitprofil zp)

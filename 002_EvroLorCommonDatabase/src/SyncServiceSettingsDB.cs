@@ -665,7 +665,7 @@ namespace EvroLor.CommonDatabase
                 {
                     mysqlCommand.CommandText = SQL_SELECT_SYNC_SETTINGS_OF_CONTEXT;
                     mysqlCommand.Parameters.Add("@SETTINGTYP", SqlDbType.Int).Value = (int)settingsTyp;
-                    mysqlCommand.Parameters.Add("@CONTEXT_ID", SqlDbType.Int).Value = (int)contextId.Value;
+                    mysqlCommand.Parameters.Add("@CONTEXT_ID", SqlDbType.Int).Value = contextId.Value;
                 }
                 
                 connection.Open();
@@ -1085,7 +1085,7 @@ namespace EvroLor.CommonDatabase
                         job.IntervalDaten = new IntervalObject();
                         job.FileTyp = (BerichteFileTyp)(int)((byte)reader["fileTyp"]);
                         job.IntervalDaten.Interval = (Interval)(int)reader["interval"];
-                        job.NextTermin = (reader["nextTermin"] == DBNull.Value ? (DateTimeOffset?)null : (DateTimeOffset?)reader["nextTermin"]);
+                        job.NextTermin = (reader["nextTermin"] == DBNull.Value ? null : (DateTimeOffset?)reader["nextTermin"]);
                         job.IstNurEinaml = (bool)reader["istNurEinaml"];
                         job.EmailTemplateId = (int)reader["emailTemplateId"];
                         // linkToJobId is read only for one-off jobs. For repeating jobs
@@ -1285,7 +1285,7 @@ namespace EvroLor.CommonDatabase
                 mysqlCommand.Connection = connection;
                 mysqlCommand.CommandText = SQL_DELETE_SYNC_SETTINGS_OF_TYP;
                 mysqlCommand.Parameters.Add("@SETTINGTYP", SqlDbType.Int).Value = (int)settingTyp;
-                mysqlCommand.Parameters.Add("@CONTEXT_ID", SqlDbType.Int).Value = (int)contextId;
+                mysqlCommand.Parameters.Add("@CONTEXT_ID", SqlDbType.Int).Value = contextId;
 
                 AddTrackingDataUpdate(mysqlCommand);
                 connection.Open();
@@ -1382,7 +1382,7 @@ namespace EvroLor.CommonDatabase
                         }
                         else
                         {
-                            job.NextTermin = (DateTimeOffset?)null;
+                            job.NextTermin = null;
                         }
                         job.IstNurEinaml = (bool)reader["istNurEinaml"];
                         job.EmailTemplateId = (int)reader["emailTemplateId"];

@@ -510,7 +510,7 @@ namespace EvroLor.CommonDatabase
                 cmd.CommandText = SQL_SELECT_KONTEXT_MIT_ZUORDNUNGEN;
                 // Only assignments of the Zeitprofil context type are read. Other context types in
                 // Gruppe_Kontext share the same table.
-                cmd.Parameters.Add("@KTXTYP_ID", SqlDbType.Int).Value = (int)KontextTyp.Zeitprofil.id;
+                cmd.Parameters.Add("@KTXTYP_ID", SqlDbType.Int).Value = KontextTyp.Zeitprofil.id;
 
                 conn.Open();
 
@@ -560,8 +560,8 @@ namespace EvroLor.CommonDatabase
             zp.VorrangFeiertage = (bool)reader["vorrangFeiertage"];
             zp.VorrangSonntag = (bool)reader["vorrangSonntag"];
             // Verzeiterung Montag
-            object vonAZMo = (object)reader["vonArbeitZeitMo"];
-            object bisAZMo = (object)reader["bisArbeitZeitMo"];
+            object vonAZMo = reader["vonArbeitZeitMo"];
+            object bisAZMo = reader["bisArbeitZeitMo"];
             // An empty UhrzeitPaar is the default, so the weekday and break properties are never
             // null after loading. A NULL start or end in the database gives an empty pair.
             UhrzeitPaar zParAzMo = new UhrzeitPaar();
@@ -573,8 +573,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.AZMontag = zParAzMo;
             // Verzeiterung Dienstag
-            object vonAZDi = (object)reader["vonArbeitZeitDi"];
-            object bisAZDi = (object)reader["bisArbeitZeitDi"];
+            object vonAZDi = reader["vonArbeitZeitDi"];
+            object bisAZDi = reader["bisArbeitZeitDi"];
             UhrzeitPaar zParAzDi = new UhrzeitPaar();
             if (vonAZDi != DBNull.Value && bisAZDi != DBNull.Value)
             {
@@ -584,8 +584,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.AZDienstag = zParAzDi;
             // Verzeiterung Mittwoch
-            object vonAZMi = (object)reader["vonArbeitZeitMi"];
-            object bisAZMi = (object)reader["bisArbeitZeitMi"];
+            object vonAZMi = reader["vonArbeitZeitMi"];
+            object bisAZMi = reader["bisArbeitZeitMi"];
             UhrzeitPaar zParAzMi = new UhrzeitPaar();
             if (vonAZMi != DBNull.Value && bisAZMi != DBNull.Value)
             {
@@ -595,8 +595,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.AZMittwoch = zParAzMi;
             // Verzeiterung Donnerstag
-            object vonAZDo = (object)reader["vonArbeitZeitDo"];
-            object bisAZDo = (object)reader["bisArbeitZeitDo"];
+            object vonAZDo = reader["vonArbeitZeitDo"];
+            object bisAZDo = reader["bisArbeitZeitDo"];
             UhrzeitPaar zParAzDo = new UhrzeitPaar();
             if (vonAZDo != DBNull.Value && bisAZDo != DBNull.Value)
             {
@@ -606,8 +606,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.AZDonnerstag = zParAzDo;
             // Verzeiterung Freitag
-            object vonAZFr = (object)reader["vonArbeitZeitFr"];
-            object bisAZFr = (object)reader["bisArbeitZeitFr"];
+            object vonAZFr = reader["vonArbeitZeitFr"];
+            object bisAZFr = reader["bisArbeitZeitFr"];
             UhrzeitPaar zParAzFr = new UhrzeitPaar();
             if (vonAZFr != DBNull.Value && bisAZFr != DBNull.Value)
             {
@@ -617,8 +617,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.AZFreitag = zParAzFr;
             // Verzeiterung Samtag
-            object vonAZSa = (object)reader["vonArbeitZeitSa"];
-            object bisAZSa = (object)reader["bisArbeitZeitSa"];
+            object vonAZSa = reader["vonArbeitZeitSa"];
+            object bisAZSa = reader["bisArbeitZeitSa"];
             UhrzeitPaar zParAzSa = new UhrzeitPaar();
             if (vonAZSa != DBNull.Value && bisAZSa != DBNull.Value)
             {
@@ -628,8 +628,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.AZSamstag = zParAzSa;
             // Verzeiterung Sonntag
-            object vonAZSo = (object)reader["vonArbeitZeitSo"];
-            object bisAZSo = (object)reader["bisArbeitZeitSo"];
+            object vonAZSo = reader["vonArbeitZeitSo"];
+            object bisAZSo = reader["bisArbeitZeitSo"];
             UhrzeitPaar zParAzSo = new UhrzeitPaar();
             if (vonAZSo != DBNull.Value && bisAZSo != DBNull.Value)
             {
@@ -639,8 +639,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.AZSonntag = zParAzSo;
             // 1. Pause
-            object vonPause = (object)reader["vonPauseZeit"];
-            object bisPause = (object)reader["bisPauseZeit"];
+            object vonPause = reader["vonPauseZeit"];
+            object bisPause = reader["bisPauseZeit"];
             UhrzeitPaar piP = new UhrzeitPaar();
             if (vonPause != DBNull.Value && bisPause != DBNull.Value)
             {
@@ -650,8 +650,8 @@ namespace EvroLor.CommonDatabase
             }
             zp.Pause = piP;
             // 2. Pause
-            object vonPause2 = (object)reader["vonPause2Zeit"];
-            object bisPause2 = (object)reader["bisPause2Zeit"];
+            object vonPause2 = reader["vonPause2Zeit"];
+            object bisPause2 = reader["bisPause2Zeit"];
             UhrzeitPaar piP2 = new UhrzeitPaar();
             if (vonPause2 != DBNull.Value && bisPause2 != DBNull.Value)
             {
@@ -661,7 +661,7 @@ namespace EvroLor.CommonDatabase
             }
             zp.Pause2 = piP2;
             // Dauer
-            object dauer = (object)reader["dauer"];
+            object dauer = reader["dauer"];
             // When dauer is NULL, zp.Dauer keeps the value it already had. For a freshly created
             // Zeitprofil, that is its initial value.
             if (dauer != DBNull.Value)
