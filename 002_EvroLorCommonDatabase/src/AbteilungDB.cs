@@ -153,8 +153,7 @@ namespace Evrolor.CommonDatabase
 
         public static EvroLor.Utils.AbsenceOrganisationalUnit GetAbteilung(int id)
         {
-            EvroLor.Utils.AbsenceOrganisationalUnit oUnit = (EvroLor.Utils.AbsenceOrganisationalUnit)SingletoneUM.Instance.am.GetOrganisationalUnitByID(id);
-            return oUnit;
+            return (EvroLor.Utils.AbsenceOrganisationalUnit)SingletoneUM.Instance.am.GetOrganisationalUnitByID(id);
         }
 
         /// <summary>

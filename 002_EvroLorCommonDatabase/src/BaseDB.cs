@@ -441,8 +441,7 @@ namespace Evrolor.CommonDatabase
         /// <returns>True, wenn die Tabelle existiert</returns>
         public static bool ExistiertDbTabelle(string tabelle)
         {
-            var result = SingletoneUM.Instance.am.DatabaseTableExists(tabelle);
-            return result;
+            return SingletoneUM.Instance.am.DatabaseTableExists(tabelle);
         }
         /// <summary>
         /// Prüft, ob die angegebene Spalte in der angegebenen Tabelle existiert
@@ -450,8 +449,7 @@ namespace Evrolor.CommonDatabase
         /// <returns>True, wenn die Spalte existiert</returns>
         public static bool ExistiertDbSpalte(string tabelle, string spalte)
         {
-            var result = SingletoneUM.Instance.am.DatabaseColumnExists(tabelle, spalte);
-            return result;
+            return SingletoneUM.Instance.am.DatabaseColumnExists(tabelle, spalte);
         }
 
         /// <summary>

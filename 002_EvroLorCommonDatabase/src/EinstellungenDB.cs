@@ -747,8 +747,7 @@ namespace Evrolor.CommonDatabase
         /// <returns></returns>
         private static bool IsRelevant(string settingName)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         #endregion

@@ -887,9 +887,7 @@ namespace Evrolor.CommonDatabase
         {
             PrincipalContext principalContext = new PrincipalContext(ContextType.Domain);
             var objUserPrincipal = UserPrincipal.FindByIdentity(principalContext, User);
-            SecurityIdentifier objUserSID = objUserPrincipal.Sid;
-           
-            return objUserSID;
+            return objUserPrincipal.Sid;
         }
 		
         public static SecurityIdentifier GetSIDFromDomainAndUserName(string Domain, string User)
@@ -2146,8 +2144,7 @@ namespace Evrolor.CommonDatabase
 
         public static Datelist GetRegionOfUser(AbsenceUser usr)
         {
-            Datelist ret = SingletoneUM.Instance.am.GetRegionOfUser(usr, true);
-            return ret;
+            return SingletoneUM.Instance.am.GetRegionOfUser(usr, true);
         }
 
         public static bool SetUserSkill(ulong userId, Skill sk)

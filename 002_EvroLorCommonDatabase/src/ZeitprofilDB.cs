@@ -486,8 +486,7 @@ namespace EvroLor.CommonDatabase
         /// <returns></returns>
         public static Zeitprofil ErmittleZeitprofil(ulong zpId)
         {
-            var test = EvroLor.Utils.ArbeitszeitUtil.ErmittleZeitprofil(zpId, SingletoneDBConnection.Instance.connectionString);
-            return test;
+            return EvroLor.Utils.ArbeitszeitUtil.ErmittleZeitprofil(zpId, SingletoneDBConnection.Instance.connectionString);
         }
 
         /// <summary>
@@ -666,8 +665,7 @@ namespace EvroLor.CommonDatabase
             // Zeitprofil, that is its initial value.
             if (dauer != DBNull.Value)
             {
-                int tmpDuaer = (int)dauer;
-                zp.Dauer = tmpDuaer;
+                zp.Dauer = (int)dauer;
             }
             // Priorität ermitteln
             int prio = (int)reader["prioritaet"];

@@ -42,12 +42,11 @@ namespace Evrolor.CommonDatabase.Core
 
         public static OrganisationalUnit ToZeiterfassungOrganisationalUnit(this UMOrganisationalUnit umOrgUnit)
         {
-            var result = new OrganisationalUnit
+            return new OrganisationalUnit
             {
                 ID = umOrgUnit.ID,
                 Name = umOrgUnit.Name
             };
-            return result;
         }
 
         /// <summary>
