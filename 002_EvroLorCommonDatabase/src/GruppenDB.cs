@@ -341,13 +341,13 @@ namespace EvroLor.CommonDatabase
         /// <returns>Liste von Gruppenkontexte</returns>
         public static List<ICore.GruppenMitarbeiter> ErmittleGruppenDesMitarbeiters(Data.Mitarbeiter ma)
         {
-            List<ICore.GruppenMitarbeiter> mgrpl = new List<ICore.GruppenMitarbeiter>();
-            var lgkl = ErmittleGruppenkontexte(ma);
-            foreach (ICore.IGruppenKontext gk in lgkl)
+            List<ICore.GruppenMitarbeiter> gruppen = new List<ICore.GruppenMitarbeiter>();
+            var gruppenkontexte = ErmittleGruppenkontexte(ma);
+            foreach (ICore.IGruppenKontext gk in gruppenkontexte)
             {
-                mgrpl.Add((ICore.GruppenMitarbeiter)gk);
+                gruppen.Add((ICore.GruppenMitarbeiter)gk);
             }
-            return mgrpl;
+            return gruppen;
         }
         #endregion
 

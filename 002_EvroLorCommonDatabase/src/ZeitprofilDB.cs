@@ -640,25 +640,25 @@ namespace EvroLor.CommonDatabase
             // 1. Pause
             object vonPause = reader["vonPauseZeit"];
             object bisPause = reader["bisPauseZeit"];
-            UhrzeitPaar piP = new UhrzeitPaar();
+            UhrzeitPaar zParPause = new UhrzeitPaar();
             if (vonPause != DBNull.Value && bisPause != DBNull.Value)
             {
                 DateTime von = (DateTime)vonPause;
                 DateTime bis = (DateTime)bisPause;
-                piP = new UhrzeitPaar(von, bis);
+                zParPause = new UhrzeitPaar(von, bis);
             }
-            zp.Pause = piP;
+            zp.Pause = zParPause;
             // 2. Pause
             object vonPause2 = reader["vonPause2Zeit"];
             object bisPause2 = reader["bisPause2Zeit"];
-            UhrzeitPaar piP2 = new UhrzeitPaar();
+            UhrzeitPaar zParPause2 = new UhrzeitPaar();
             if (vonPause2 != DBNull.Value && bisPause2 != DBNull.Value)
             {
                 DateTime von = (DateTime)vonPause2;
                 DateTime bis = (DateTime)bisPause2;
-                piP2 = new UhrzeitPaar(von, bis);
+                zParPause2 = new UhrzeitPaar(von, bis);
             }
-            zp.Pause2 = piP2;
+            zp.Pause2 = zParPause2;
             // Dauer
             object dauer = reader["dauer"];
             // When dauer is NULL, zp.Dauer keeps the value it already had. For a freshly created
