@@ -37,18 +37,18 @@ namespace EvroLor.CommonDatabase
         /// </summary>
         public static void ClearAll()
         {
-            SqlCommand insertCommand = new SqlCommand();
+            SqlCommand deleteCommand = new SqlCommand();
             // 300 seconds, allowing a long delete on a large table before the command times out.
-            insertCommand.CommandTimeout = 300;
+            deleteCommand.CommandTimeout = 300;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
-                insertCommand.Connection = conn;
-                insertCommand.CommandText = SQL_DELETE_ALL;
+                deleteCommand.Connection = conn;
+                deleteCommand.CommandText = SQL_DELETE_ALL;
 
                 conn.Open();
-                insertCommand.ExecuteNonQuery();
+                deleteCommand.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -108,20 +108,20 @@ namespace EvroLor.CommonDatabase
         {
             var retVal = string.Empty;
 
-            SqlCommand insertCommand = new SqlCommand();
-            insertCommand.CommandTimeout = 300;
+            SqlCommand selectCommand = new SqlCommand();
+            selectCommand.CommandTimeout = 300;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
-                insertCommand.Connection = conn;
-                insertCommand.CommandText = SQL_SELECT_THEMECOLOR;
+                selectCommand.Connection = conn;
+                selectCommand.CommandText = SQL_SELECT_THEMECOLOR;
 
-                insertCommand.Parameters.Add("@THEME_ID", SqlDbType.Int).Value = themeId;
-                insertCommand.Parameters.Add("@KEY", SqlDbType.NVarChar).Value = key;
+                selectCommand.Parameters.Add("@THEME_ID", SqlDbType.Int).Value = themeId;
+                selectCommand.Parameters.Add("@KEY", SqlDbType.NVarChar).Value = key;
 
                 conn.Open();
-                SqlDataReader lDr = insertCommand.ExecuteReader();
+                SqlDataReader lDr = selectCommand.ExecuteReader();
 
                 // With no matching row the result stays string.Empty, so an unknown key is not
                 // distinguishable from a stored empty value.
