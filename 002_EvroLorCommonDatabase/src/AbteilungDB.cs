@@ -27,7 +27,7 @@ namespace Evrolor.CommonDatabase
         {
             int num = -1;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -73,7 +73,7 @@ namespace Evrolor.CommonDatabase
         {
             int returnValue = 0;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -247,7 +247,7 @@ namespace Evrolor.CommonDatabase
                     break;
             }
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -303,7 +303,7 @@ namespace Evrolor.CommonDatabase
                     break;
             }
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -353,7 +353,7 @@ namespace Evrolor.CommonDatabase
         {
             int returnValue = -1;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -407,7 +407,7 @@ namespace Evrolor.CommonDatabase
         {
             string name = "";
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -448,7 +448,7 @@ namespace Evrolor.CommonDatabase
         {
             int? orgUnitID = null;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

@@ -57,7 +57,7 @@ namespace EvroLor.CommonDatabase
             int iBackupId = 0;
             SqlCommand cmd = new SqlCommand();
             // Each command in this class waits up to 300 seconds before timing out.
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             // Each call opens its own connection and closes it in finally. Separate calls
             // therefore never share a transaction.
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
@@ -120,7 +120,7 @@ namespace EvroLor.CommonDatabase
         {
             bool setResult = false;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             bool iscompleted = true;
@@ -162,7 +162,7 @@ namespace EvroLor.CommonDatabase
         {
             List<AnnualLeaveBackup> resultList = new List<AnnualLeaveBackup>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -223,7 +223,7 @@ namespace EvroLor.CommonDatabase
         {
             int iReturn = 0;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -276,7 +276,7 @@ namespace EvroLor.CommonDatabase
         {
             List<AnnualLeaveBackupListItem> resultList = new List<AnnualLeaveBackupListItem>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -323,7 +323,7 @@ namespace EvroLor.CommonDatabase
         {
             bool setResult = false;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -358,7 +358,7 @@ namespace EvroLor.CommonDatabase
         {
             bool setResult = false;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -395,7 +395,7 @@ namespace EvroLor.CommonDatabase
         {
             List<AnnualLeaveBackup> resultList = new List<AnnualLeaveBackup>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -459,7 +459,7 @@ namespace EvroLor.CommonDatabase
         {
             AnnualLeaveBackupListItem oAnnualLeaveBackupListItem = new AnnualLeaveBackupListItem();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -509,7 +509,7 @@ namespace EvroLor.CommonDatabase
         {
             int iReturn = 0;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -561,7 +561,7 @@ namespace EvroLor.CommonDatabase
         {
             List<CalendarEntryLight> CalendarEntryLightList = new List<CalendarEntryLight>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -611,7 +611,7 @@ namespace EvroLor.CommonDatabase
         {
             CalendarEntryLight CalendarEntry = null;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -658,7 +658,7 @@ namespace EvroLor.CommonDatabase
         {
             List<CalendarEntryChange> result = new List<CalendarEntryChange>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try

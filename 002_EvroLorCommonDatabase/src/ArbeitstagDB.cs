@@ -34,7 +34,7 @@ namespace EvroLor.CommonDatabase
         {
             KernArbeitsZeitAction ret = null;
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -84,7 +84,7 @@ namespace EvroLor.CommonDatabase
         public static void SaveNewKernStatus(KernArbeitsZeitAction newStatus)
         {
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -127,7 +127,7 @@ namespace EvroLor.CommonDatabase
         {
             bool ret = false;
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

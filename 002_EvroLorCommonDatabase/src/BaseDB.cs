@@ -361,7 +361,7 @@ namespace Evrolor.CommonDatabase
                 // Running this procedure is only a probe: the result is discarded and only whether
                 // the call throws matters.
                 SqlCommand command = new SqlCommand("EXEC GetGlobalParameter 'MAX_CLIENT_VERSION'", testConnection);
-                command.CommandTimeout = 300;
+                command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 command.ExecuteNonQuery();
                 return success;
             }
@@ -405,7 +405,7 @@ namespace Evrolor.CommonDatabase
                 // This changes the owner of the database named in the connection string to the sa
                 // login; the login in the connection string needs the rights to do so.
                 SqlCommand command = new SqlCommand("EXEC dbo.sp_changedbowner @loginame = N'sa'", testConnection);
-                command.CommandTimeout = 300;
+                command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 command.ExecuteNonQuery();
 
                 return success;
@@ -466,7 +466,7 @@ namespace Evrolor.CommonDatabase
                 con.Open();
 
                 SqlCommand command = new SqlCommand(@"EXEC  master.dbo.xp_instance_regread N'HKEY_LOCAL_MACHINE', N'Software\Microsoft\MSSQLServer\MSSQLServer', N'BackupDirectory'", con);
-                command.CommandTimeout = 300;
+                command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 SqlDataReader reader = command.ExecuteReader();
 
                 if (reader.HasRows)
@@ -518,7 +518,7 @@ namespace Evrolor.CommonDatabase
                 using (SqlCommand command = new SqlCommand(string.Format("BACKUP DATABASE [{0}] TO DISK=@BACKUP_FILE", csb.InitialCatalog.Replace("]", "]]"))))
                 {
                     command.Parameters.Add("@BACKUP_FILE", SqlDbType.NVarChar).Value = backupFile;
-                    command.CommandTimeout = 300;
+                    command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                     command.Connection = connection;
                     connection.Open();
                     command.ExecuteNonQuery();

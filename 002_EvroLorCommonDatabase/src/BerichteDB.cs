@@ -53,7 +53,7 @@ namespace EvroLor.CommonDatabase
         {
             var ret = new List<LargeData>();
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             DateTimeOffset datum = DateTimeOffset.Now.AddDays(-days);
             try
@@ -95,7 +95,7 @@ namespace EvroLor.CommonDatabase
         {
             bool ret = true;
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -127,7 +127,7 @@ namespace EvroLor.CommonDatabase
         {
             bool ret = true;
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -159,7 +159,7 @@ namespace EvroLor.CommonDatabase
         {
             byte[] formatDaten = null;
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -201,7 +201,7 @@ namespace EvroLor.CommonDatabase
         {
             var ret = new List<LargeData>();
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -255,7 +255,7 @@ namespace EvroLor.CommonDatabase
         {
             LargeData ret = null;
             SqlCommand mySql = new SqlCommand();
-            mySql.CommandTimeout = 300;
+            mySql.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -307,7 +307,7 @@ namespace EvroLor.CommonDatabase
 
             try
             {
-                var mySql = new SqlCommand() { CommandTimeout = 300 };
+                var mySql = new SqlCommand() { CommandTimeout = SQL_COMMAND_TIME_OUT };
                 // This connection is closed when the using block ends.
                 using (var connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString))
                 {

@@ -222,7 +222,7 @@ namespace EvroLor.CommonDatabase
             SqlCommand cmd = new SqlCommand();
             // The 5-minute timeout is used on every command in this class. The connection is
             // closed in finally, and the reader closes with it.
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -279,7 +279,7 @@ namespace EvroLor.CommonDatabase
             EvroLor.Utils.CalendarEntryType firstTypeOfClass = null;
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -348,7 +348,7 @@ namespace EvroLor.CommonDatabase
             }
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -396,7 +396,7 @@ namespace EvroLor.CommonDatabase
             int res = 0;
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -432,7 +432,7 @@ namespace EvroLor.CommonDatabase
 
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -602,7 +602,7 @@ namespace EvroLor.CommonDatabase
         {
             CalendarEntryLight entry = null;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -757,7 +757,7 @@ namespace EvroLor.CommonDatabase
             List<EvroLor.Utils.CalendarEntryChange> calendarEntryChangeList = GetAllEntryChange();
             List<CalendarEntryLight> entryList = new List<CalendarEntryLight>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -944,7 +944,7 @@ namespace EvroLor.CommonDatabase
             EvroLor.Utils.CalendarEntryChange retVal = null;
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1000,7 +1000,7 @@ namespace EvroLor.CommonDatabase
             List<EvroLor.Utils.CalendarEntryChange> retVal = new List<EvroLor.Utils.CalendarEntryChange>();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1048,7 +1048,7 @@ namespace EvroLor.CommonDatabase
             List<EvroLor.Utils.CalendarEntryChange> retList = new List<EvroLor.Utils.CalendarEntryChange>();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1099,7 +1099,7 @@ namespace EvroLor.CommonDatabase
             EvroLor.Utils.CalendarEntryChange retVal = null;
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1174,7 +1174,7 @@ namespace EvroLor.CommonDatabase
         public static void SaveOtherDeputys(CalendarEntry calEntry)
         {
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1333,7 +1333,7 @@ namespace EvroLor.CommonDatabase
             EvroLor.Utils.CalendarEntry entry = new EvroLor.Utils.CalendarEntry();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -1377,7 +1377,7 @@ namespace EvroLor.CommonDatabase
             List<ulong> retVal = new List<ulong>();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1440,7 +1440,7 @@ namespace EvroLor.CommonDatabase
         {
             CalendarEntryTypeLight type = null;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -1576,7 +1576,7 @@ namespace EvroLor.CommonDatabase
         public static void SaveNewVisibleStatus(ulong entryId, bool newVisible)
         {
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1612,7 +1612,7 @@ namespace EvroLor.CommonDatabase
         public static void EntryDayTimeErrorCorectur(ulong entryId, string newEntryDayTimeId)
         {
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1641,7 +1641,7 @@ namespace EvroLor.CommonDatabase
         public static void SetOverTimeMinutes(ulong entryId, int overTimeMinutes)
         {
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300; //5 min.
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT; //5 min.
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

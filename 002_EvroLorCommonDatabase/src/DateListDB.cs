@@ -70,7 +70,7 @@ namespace EvroLor.CommonDatabase
             // Only the ID and the list ID are filled in for each calendar date.
             var liste = new List<CalendarDate>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connDB = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -107,7 +107,7 @@ namespace EvroLor.CommonDatabase
         {
             var liste = new List<Datelist>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connDB = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -150,7 +150,7 @@ namespace EvroLor.CommonDatabase
         {
             Dictionary<ulong, int> liste = new Dictionary<ulong, int>();
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connDB = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
+using EvroLor.Utils.Data.DAL;
 using SystemException = Evrolor.Zeiterfassung.Data.Exceptions.SystemException;
 
 namespace EvroLor.CommonDatabase
@@ -16,7 +17,7 @@ namespace EvroLor.CommonDatabase
     {
         public static SqlCommand Command(string sql)
         {
-            return new SqlCommand(sql) { CommandTimeout = 300 };
+            return new SqlCommand(sql) { CommandTimeout = GlobalFieldsDB.SQL_COMMAND_TIME_OUT };
         }
 
         /// <summary>

@@ -449,7 +449,7 @@ namespace Evrolor.CommonDatabase
         private static void InsertEinstellung(ulong kontextId, KontextTyp kontextTyp, string einstellung, string value, DateTimeOffset gueltigAm)
         {
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -479,7 +479,7 @@ namespace Evrolor.CommonDatabase
         private static void UpdateEinstellung(ulong kontextId, KontextTyp kontextTyp, string einstellung, string value)
         {
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -522,7 +522,7 @@ namespace Evrolor.CommonDatabase
             // Values are kept as the raw column object.
             var result = new StringHashMap();
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -589,7 +589,7 @@ namespace Evrolor.CommonDatabase
             List<PausenabzugDefinition> alleStufen = new List<PausenabzugDefinition>();
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -767,7 +767,7 @@ namespace Evrolor.CommonDatabase
             List<PausenabzugDefinition> pausenabzuege = new List<PausenabzugDefinition>();
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1016,7 +1016,7 @@ namespace Evrolor.CommonDatabase
                 try
                 {
                     var cmd = new SqlCommand();
-                    cmd.CommandTimeout = 300;
+                    cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
                     cmd.Connection = conn;
                     cmd.Transaction = transaction;
 
@@ -1218,7 +1218,7 @@ namespace Evrolor.CommonDatabase
             ObservableCollection<AutoWorktimeDefinition> awDefinitionen = new ObservableCollection<AutoWorktimeDefinition>();
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1330,7 +1330,7 @@ namespace Evrolor.CommonDatabase
                 try
                 {
                     var cmd = new SqlCommand();
-                    cmd.CommandTimeout = 300;
+                    cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
                     cmd.Connection = conn;
                     cmd.Transaction = transaction;
 

@@ -75,7 +75,7 @@ namespace EvroLor.CommonDatabase
             ObservableCollection <IKontext> ktxColl = new ObservableCollection<IKontext>();            
             SqlCommand command = new SqlCommand();
             // 300 seconds, used for every command in this class.
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -167,7 +167,7 @@ namespace EvroLor.CommonDatabase
             // first read.
             ObservableCollection<UInt64> gruppenColl = new ObservableCollection<UInt64>();
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -217,7 +217,7 @@ namespace EvroLor.CommonDatabase
             // Returns distinct pairs of group id and context type id for non-deleted links.
             List<KeyValuePair<UInt64, Int32>> gruppenTypColl = new List<KeyValuePair<UInt64, Int32>>();
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -272,7 +272,7 @@ namespace EvroLor.CommonDatabase
             IGruppenKontext ktx = null; 
 
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -387,7 +387,7 @@ namespace EvroLor.CommonDatabase
         {
             ObservableCollection<IGruppenKontext> ktxColl = new ObservableCollection<IGruppenKontext>();
             SqlCommand command = new SqlCommand();            
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -507,7 +507,7 @@ namespace EvroLor.CommonDatabase
         {
             ObservableCollection<IGruppenKontext> ktxColl = new ObservableCollection<IGruppenKontext>();
             SqlCommand command = new SqlCommand();            
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -629,7 +629,7 @@ namespace EvroLor.CommonDatabase
                 {
                     conn.Open();
                     SqlCommand command = new SqlCommand();
-                    command.CommandTimeout = 300;
+                    command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                     // The transaction covers every insert, so a failure part-way leaves no partial
                     // assignment.
                     SqlTransaction trans = conn.BeginTransaction("X");
@@ -738,7 +738,7 @@ namespace EvroLor.CommonDatabase
             {
                 conn.Open();
                 SqlCommand command = new SqlCommand();
-                command.CommandTimeout = 300;
+                command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 command.Connection = conn;
 
                 try
@@ -778,7 +778,7 @@ namespace EvroLor.CommonDatabase
             {
                 conn.Open();
                 SqlCommand command = new SqlCommand();
-                command.CommandTimeout = 300;
+                command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 SqlTransaction trans = conn.BeginTransaction("X");
                 command.Connection = conn;
                 command.Transaction = trans;
@@ -834,7 +834,7 @@ namespace EvroLor.CommonDatabase
             {
                 conn.Open();
                 SqlCommand command = new SqlCommand();
-                command.CommandTimeout = 300;
+                command.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 command.Connection = conn;
 
                 try
@@ -905,7 +905,7 @@ namespace EvroLor.CommonDatabase
         {
             ObservableCollection<IGruppenKontext> result = new ObservableCollection<IGruppenKontext>();
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -1014,7 +1014,7 @@ namespace EvroLor.CommonDatabase
             DateTimeOffset fromDateWithOffset = fromDate.Value == DateTime.MinValue ? DateTimeOffset.MinValue : new DateTimeOffset(fromDate.Value);
 
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try

@@ -40,7 +40,7 @@ namespace Evrolor.CommonDatabase
             List<Kunde> liKunden = new List<Kunde>();
             SqlCommand cmd = new SqlCommand();
             // 300 seconds, in place of the ADO.NET default of 30.
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -103,7 +103,7 @@ namespace Evrolor.CommonDatabase
         {
             Kunde kunde = null;
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 

@@ -110,7 +110,7 @@ namespace Evrolor.CommonDatabase
         public static void SetNeedRecalculation()
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -137,7 +137,7 @@ namespace Evrolor.CommonDatabase
         {
             List<SyncStatusOfUser> list = new List<SyncStatusOfUser>();
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -213,7 +213,7 @@ namespace Evrolor.CommonDatabase
         public static void FixErrorInOrganisationalUnit_has_User(long userId)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -268,7 +268,7 @@ namespace Evrolor.CommonDatabase
         {
             List<KeyValuePair<long, int>> ret = new List<KeyValuePair<long, int>>();
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -304,7 +304,7 @@ namespace Evrolor.CommonDatabase
 
             List<Evrolor.Zeiterfassung.Data.User> ret = new List<Evrolor.Zeiterfassung.Data.User>();
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -345,7 +345,7 @@ namespace Evrolor.CommonDatabase
         {
             bool ret = false;
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -384,7 +384,7 @@ namespace Evrolor.CommonDatabase
             int? ret = null;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -427,7 +427,7 @@ namespace Evrolor.CommonDatabase
                 {
                     SqlCommand sqlCommand = new SqlCommand()
                     {
-                        CommandTimeout = 300,
+                        CommandTimeout = SQL_COMMAND_TIME_OUT,
                         Connection = sqlConnection,
                         CommandText = SQL_INSERT_EMTY_USER,
                     };
@@ -528,7 +528,7 @@ namespace Evrolor.CommonDatabase
         {
             DateTime start = DateTime.Now;
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -560,7 +560,7 @@ namespace Evrolor.CommonDatabase
         {
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -596,7 +596,7 @@ namespace Evrolor.CommonDatabase
         {
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -623,7 +623,7 @@ namespace Evrolor.CommonDatabase
         {
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -649,7 +649,7 @@ namespace Evrolor.CommonDatabase
         {
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -676,7 +676,7 @@ namespace Evrolor.CommonDatabase
         {
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -711,7 +711,7 @@ namespace Evrolor.CommonDatabase
         public static void UpdateUserSid(ulong userId, string newSid)
          {
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             string sSid = new Cryptor().Encrypt(newSid);
 
@@ -941,7 +941,7 @@ namespace Evrolor.CommonDatabase
         {
             List<Artikel> ret = new List<Artikel>();
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -989,7 +989,7 @@ namespace Evrolor.CommonDatabase
                 try
                 {
                     SqlCommand sqlCommand = new SqlCommand();
-                    sqlCommand.CommandTimeout = 300;
+                    sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
                     sqlCommand.Connection = sqlConnection;
                     sqlCommand.Transaction = transaction;
                     foreach (Artikel typ in typenZuordnen)
@@ -1032,7 +1032,7 @@ namespace Evrolor.CommonDatabase
         {
             List<Artikel> ret = new List<Artikel>();
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1077,7 +1077,7 @@ namespace Evrolor.CommonDatabase
             {
                 sqlConnection.Open();
                 SqlCommand sqlCommand = new SqlCommand();
-                sqlCommand.CommandTimeout = 300;
+                sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 SqlTransaction transaction = sqlConnection.BeginTransaction("X");
                 sqlCommand.Connection = sqlConnection;
                 sqlCommand.Transaction = transaction;
@@ -1147,7 +1147,7 @@ namespace Evrolor.CommonDatabase
             List<Evrolor.Zeiterfassung.Data.User> ret = new List<Evrolor.Zeiterfassung.Data.User>();
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1271,7 +1271,7 @@ namespace Evrolor.CommonDatabase
             bool ret = false;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -1600,7 +1600,7 @@ namespace Evrolor.CommonDatabase
             string selectCommand = "SELECT * FROM VacationLimit WHERE userID = @userID AND vacationYear = @year";
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             SqlCommand cmd = new SqlCommand(selectCommand, conn);
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             try
             {
@@ -1637,7 +1637,7 @@ namespace Evrolor.CommonDatabase
         public static bool RemoveFalshDaten(int year)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1672,7 +1672,7 @@ namespace Evrolor.CommonDatabase
         {
             DateTime start = DateTime.Now;
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1741,7 +1741,7 @@ namespace Evrolor.CommonDatabase
         public static void RestorDeletedUser(ulong userId)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1832,7 +1832,7 @@ namespace Evrolor.CommonDatabase
             {
                 SqlCommand sqlCommand = new SqlCommand()
                 {
-                    CommandTimeout = 300,
+                    CommandTimeout = SQL_COMMAND_TIME_OUT,
                     Connection = sqlConnection,
                     CommandText = SQL_INSERT_DEFAULT_USER_ORGUNIT,
                 };
@@ -1858,7 +1858,7 @@ namespace Evrolor.CommonDatabase
         public static void DeleteOnlyPriority(int unitID)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1893,7 +1893,7 @@ namespace Evrolor.CommonDatabase
             string ret = string.Empty;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1979,7 +1979,7 @@ namespace Evrolor.CommonDatabase
             bool ret = true;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2119,7 +2119,7 @@ namespace Evrolor.CommonDatabase
         public static bool DeleteUserHolidayList(ulong userId)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2216,7 +2216,7 @@ namespace Evrolor.CommonDatabase
             List<TreeViewSettings> ret = new List<TreeViewSettings>();
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2268,7 +2268,7 @@ namespace Evrolor.CommonDatabase
                 try
                 {
                     SqlCommand sqlCommand = new SqlCommand();
-                    sqlCommand.CommandTimeout = 300;
+                    sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
                     sqlCommand.Connection = sqlConnection;
                     sqlCommand.Transaction = transaction;
                     foreach (TreeViewSettings ut in listTree)
@@ -2700,7 +2700,7 @@ namespace Evrolor.CommonDatabase
             Nullable<ulong> ret = null;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2743,7 +2743,7 @@ namespace Evrolor.CommonDatabase
             bool ret = false;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2795,7 +2795,7 @@ namespace Evrolor.CommonDatabase
         public static void SetUserEntryDate(ulong userId, DateTime EntryDate)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2822,7 +2822,7 @@ namespace Evrolor.CommonDatabase
         public static void SetUserRetirementDate(ulong userId, DateTime retirementDate)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2864,7 +2864,7 @@ namespace Evrolor.CommonDatabase
         public static void SaveObligatorySubstitutesNumber(ulong userId, int obligatorySubstitutesNumber)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2895,7 +2895,7 @@ namespace Evrolor.CommonDatabase
         public static void UpdateDefaultDeputy(ulong userId, int deputyNo, Nullable<ulong> deputyId)
         {
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2955,7 +2955,7 @@ namespace Evrolor.CommonDatabase
             bool ret = false;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -2993,7 +2993,7 @@ namespace Evrolor.CommonDatabase
             int ret = 0;
 
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -3075,7 +3075,7 @@ namespace Evrolor.CommonDatabase
         {
             long ret = 0;
             SqlCommand sqlCommand = new SqlCommand();
-            sqlCommand.CommandTimeout = 300;
+            sqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection sqlConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

@@ -118,7 +118,7 @@ namespace Evrolor.CommonDatabase
             SqlCommand cmdZugeordneteProjekte = new SqlCommand();
             // Every command in this class allows up to 300 seconds. A caller running on a UI
             // thread may block that long on a slow server.
-            cmdZugeordneteProjekte.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+            cmdZugeordneteProjekte.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -184,7 +184,7 @@ namespace Evrolor.CommonDatabase
             List<TimeTableProject> projekte = new List<TimeTableProject>();
 
             SqlCommand cmdZugeordneteProjekte = new SqlCommand();
-            cmdZugeordneteProjekte.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+            cmdZugeordneteProjekte.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -266,7 +266,7 @@ namespace Evrolor.CommonDatabase
             List<TimeTableProject> projekte = new List<TimeTableProject>();
 
             SqlCommand cmdZugeordneteProjekte = new SqlCommand();
-            cmdZugeordneteProjekte.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+            cmdZugeordneteProjekte.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -347,7 +347,7 @@ namespace Evrolor.CommonDatabase
                 con.Open();
 
                 SqlCommand cmdDbExec = new SqlCommand();
-                cmdDbExec.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+                cmdDbExec.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
                 // All changes in the list run in one transaction, so either every employee link is
                 // removed or none is. An empty list commits nothing and still returns true.
@@ -425,7 +425,7 @@ namespace Evrolor.CommonDatabase
                 con.Open();
 
                 SqlCommand cmdDbExec = new SqlCommand();
-                cmdDbExec.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+                cmdDbExec.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
                 // All inserts run in one transaction, so a failure on any employee undoes the
                 // links already inserted in this batch. An empty list commits nothing and returns
@@ -498,7 +498,7 @@ namespace Evrolor.CommonDatabase
             List<Mitarbeiter> mitarbeiter = new List<Mitarbeiter>();
 
             SqlCommand cmdZugeordneteMitarbeiter = new SqlCommand();
-            cmdZugeordneteMitarbeiter.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+            cmdZugeordneteMitarbeiter.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -560,7 +560,7 @@ namespace Evrolor.CommonDatabase
             List<Mitarbeiter> mitarbeiter = new List<Mitarbeiter>();
 
             SqlCommand cmdZugeordneteMitarbeiter = new SqlCommand();
-            cmdZugeordneteMitarbeiter.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+            cmdZugeordneteMitarbeiter.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -637,7 +637,7 @@ namespace Evrolor.CommonDatabase
                 try
                 {
                     SqlCommand cmdDbExec = new SqlCommand();
-                    cmdDbExec.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+                    cmdDbExec.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
                     cmdDbExec.Connection = con;
                     cmdDbExec.Transaction = tx;
@@ -711,7 +711,7 @@ namespace Evrolor.CommonDatabase
                 try
                 {
                     SqlCommand cmdDbExec = new SqlCommand();
-                    cmdDbExec.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+                    cmdDbExec.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
                     cmdDbExec.Connection = con;
                     cmdDbExec.Transaction = tx;
@@ -775,7 +775,7 @@ namespace Evrolor.CommonDatabase
             List<Projekt> projekte = new List<Projekt>();
 
             SqlCommand cmdZugeordneteProjekte = new SqlCommand();
-            cmdZugeordneteProjekte.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+            cmdZugeordneteProjekte.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -844,7 +844,7 @@ namespace Evrolor.CommonDatabase
             Projekt projekt = null;
 
             SqlCommand cmdGetProjekt = new SqlCommand();
-            cmdGetProjekt.CommandTimeout = 300;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
+            cmdGetProjekt.CommandTimeout = SQL_COMMAND_TIME_OUT;  /* Erhöhung des Timeout für Datenbankbefehl auf 300 Sekunden */
 
             SqlConnection con = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try

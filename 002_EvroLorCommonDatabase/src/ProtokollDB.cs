@@ -29,7 +29,7 @@ namespace EvroLor.CommonDatabase
             ObservableCollection<Protokoll> liste = new ObservableCollection<Protokoll>();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connDB = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -123,7 +123,7 @@ namespace EvroLor.CommonDatabase
             List<ChangeLog> liste = new List<ChangeLog>();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connDB = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

@@ -183,7 +183,7 @@ namespace EvroLor.CommonDatabase
             // Every command in this class allows 300 seconds before ADO.NET aborts it. Each method
             // opens its own connection and closes it in finally, even when an exception is
             // rethrown.
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -251,7 +251,7 @@ namespace EvroLor.CommonDatabase
         public static void SaveFingerPersonToSQL ( int machineId, FingerPerson user)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -328,7 +328,7 @@ namespace EvroLor.CommonDatabase
         public static void DeleteFingerPersonToSQL ( int machineId, ulong userId)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -360,7 +360,7 @@ namespace EvroLor.CommonDatabase
         public static void SaveFingerDataToSQL ( FingerData fingerData)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -422,7 +422,7 @@ namespace EvroLor.CommonDatabase
         public static void DeleteFingerData (ulong userId, int position)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -453,7 +453,7 @@ namespace EvroLor.CommonDatabase
         public static byte[] GetOneFingerDataOfUser ( ulong userId, int position)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -499,7 +499,7 @@ namespace EvroLor.CommonDatabase
         public static void AddSyncService ( SyncService service)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -537,7 +537,7 @@ namespace EvroLor.CommonDatabase
         public static void UpdateSyncService ( SyncService service)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -573,7 +573,7 @@ namespace EvroLor.CommonDatabase
         public static void DeleteSyncService ( int synncId)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -598,7 +598,7 @@ namespace EvroLor.CommonDatabase
         {
             List<SyncService> services = new List<SyncService>();
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -647,7 +647,7 @@ namespace EvroLor.CommonDatabase
         {
             SyncSettingsList syncSettingsList = new SyncSettingsList();
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -705,7 +705,7 @@ namespace EvroLor.CommonDatabase
         public static SyncSetting GetSyncServiceSetting ( SyncSetting setting)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {               
@@ -749,7 +749,7 @@ namespace EvroLor.CommonDatabase
         {
             
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {                
@@ -784,7 +784,7 @@ namespace EvroLor.CommonDatabase
         {
             List<SyncServiceJob> jobs = new List<SyncServiceJob>();
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -854,7 +854,7 @@ namespace EvroLor.CommonDatabase
         {
             List<SyncServiceJob> jobs = new List<SyncServiceJob>();
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -937,7 +937,7 @@ namespace EvroLor.CommonDatabase
         {
             int result = 0;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -978,7 +978,7 @@ namespace EvroLor.CommonDatabase
         {
             int result = 0;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1019,7 +1019,7 @@ namespace EvroLor.CommonDatabase
         public static void AddOneJobHasObject (int syncJobId, SyncJobHasObjectTyp objectTyp, UInt64 objectId, string stringId = null)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1060,7 +1060,7 @@ namespace EvroLor.CommonDatabase
         {
             SyncServiceJob job = null;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1137,7 +1137,7 @@ namespace EvroLor.CommonDatabase
         {
             SyncJobHasObjectList objects = new SyncJobHasObjectList();
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1189,7 +1189,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = true;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1217,7 +1217,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = true;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1245,7 +1245,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = true;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1278,7 +1278,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = false;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1313,7 +1313,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = false;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1348,7 +1348,7 @@ namespace EvroLor.CommonDatabase
         {
             SyncServiceJob job = null;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1463,7 +1463,7 @@ namespace EvroLor.CommonDatabase
         public static bool UpdateLastTermin ( int syncId, bool lastTerminIsOK)
         {
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1499,7 +1499,7 @@ namespace EvroLor.CommonDatabase
         {
             string name = "";
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1544,7 +1544,7 @@ namespace EvroLor.CommonDatabase
         {
             List<FingerReader> fingers = new List<FingerReader>();
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1601,7 +1601,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = false;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -1654,7 +1654,7 @@ namespace EvroLor.CommonDatabase
         {
             int result = 0;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1689,7 +1689,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = false;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1720,7 +1720,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = false;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -1755,7 +1755,7 @@ namespace EvroLor.CommonDatabase
         {
             bool result = false;
             SqlCommand mysqlCommand = new SqlCommand();
-            mysqlCommand.CommandTimeout = 300;
+            mysqlCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

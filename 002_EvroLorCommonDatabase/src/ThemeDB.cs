@@ -39,7 +39,7 @@ namespace EvroLor.CommonDatabase
         {
             SqlCommand deleteCommand = new SqlCommand();
             // 300 seconds, allowing a long delete on a large table before the command times out.
-            deleteCommand.CommandTimeout = 300;
+            deleteCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -76,7 +76,7 @@ namespace EvroLor.CommonDatabase
             var retVal = true;
 
             SqlCommand insertCommand = new SqlCommand();
-            insertCommand.CommandTimeout = 300;
+            insertCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -109,7 +109,7 @@ namespace EvroLor.CommonDatabase
             var retVal = string.Empty;
 
             SqlCommand selectCommand = new SqlCommand();
-            selectCommand.CommandTimeout = 300;
+            selectCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
@@ -156,7 +156,7 @@ namespace EvroLor.CommonDatabase
             int lCount = 0;
 
             SqlCommand selectCommand = new SqlCommand();
-            selectCommand.CommandTimeout = 300;
+            selectCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection lConn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try

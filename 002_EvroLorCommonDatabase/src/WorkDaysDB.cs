@@ -81,7 +81,7 @@ namespace EvroLor.CommonDatabase
         public static bool SaveMaxArbeitsZeit(ulong userId, WorkWeekDay weekDay, double? maxArbeitsZeit)
         {
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             SqlDataReader reader;
             bool isExist = false;
@@ -114,7 +114,7 @@ namespace EvroLor.CommonDatabase
                 // write statement.
                 var cmd2 = new SqlCommand();
                 cmd2.Connection = connection;
-                cmd2.CommandTimeout = 300;
+                cmd2.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
                 if (isExist)
                 {
@@ -175,7 +175,7 @@ namespace EvroLor.CommonDatabase
         {
             ulong newId = 0;
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -240,7 +240,7 @@ namespace EvroLor.CommonDatabase
             var partTimeLst = new ObservableCollection<ArbeitszeitDefinition>();
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -306,7 +306,7 @@ namespace EvroLor.CommonDatabase
             DBCache.Instance.AZDefinitionenDerWochentage.Remove(dictKey);
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -356,7 +356,7 @@ namespace EvroLor.CommonDatabase
             DBCache.Instance.AZDefinitionenDerWochentage.Remove(dictKey);
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             { 
@@ -401,7 +401,7 @@ namespace EvroLor.CommonDatabase
             bool istErfolgreich = false;
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -453,7 +453,7 @@ namespace EvroLor.CommonDatabase
                 arbeitszeitDefinitionsListe = new List<ArbeitszeitDefinition>();
                 
                 var cmd = new SqlCommand();
-                cmd.CommandTimeout = 300;
+                cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
                 if (connection == null)
                 {
                     connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
@@ -604,7 +604,7 @@ namespace EvroLor.CommonDatabase
             ArbeitszeitDefinition arbeitszeitDefinition = null;
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -661,7 +661,7 @@ namespace EvroLor.CommonDatabase
             bool isExist = false;
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -701,7 +701,7 @@ namespace EvroLor.CommonDatabase
             var partTimeLst = new List<ArbeitszeitDefinition>();
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try
@@ -801,7 +801,7 @@ namespace EvroLor.CommonDatabase
             var lstArbeitszeitDefinitions = new List<ArbeitszeitDefinition>();
 
             var cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
             try

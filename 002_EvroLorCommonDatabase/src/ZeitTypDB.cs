@@ -44,7 +44,7 @@ namespace Evrolor.CommonDatabase
             Artikel artikel = null;
 
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var sqlConn = SingletoneDBConnection.Instance.connectionString;
             using (var connection = new SqlConnection(sqlConn))
             {
@@ -123,7 +123,7 @@ namespace Evrolor.CommonDatabase
             ZeitTyp result = null;
 
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var sqlConn = SingletoneDBConnection.Instance.connectionString;
             using (var connection = new SqlConnection(sqlConn))
             {
@@ -197,7 +197,7 @@ namespace Evrolor.CommonDatabase
             var result = new List<TimeTableType>();
 
             SqlCommand command = new SqlCommand();
-            command.CommandTimeout = 300;
+            command.CommandTimeout = SQL_COMMAND_TIME_OUT;
             var sqlConn = SingletoneDBConnection.Instance.connectionString;
             using (var connection = new SqlConnection(sqlConn))
             {
@@ -256,7 +256,7 @@ namespace Evrolor.CommonDatabase
 			var result = new List<TimeTableType>();
 
 			SqlCommand command = new SqlCommand();
-			command.CommandTimeout = 300;
+			command.CommandTimeout = SQL_COMMAND_TIME_OUT;
 			var sqlConn = SingletoneDBConnection.Instance.connectionString;
 			using (var connection = new SqlConnection(sqlConn))
 			{

@@ -184,7 +184,7 @@ namespace EvroLor.CommonDatabase
             ulong retVal = 0;
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -385,7 +385,7 @@ namespace EvroLor.CommonDatabase
             ulong retVal = 0;
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -427,7 +427,7 @@ namespace EvroLor.CommonDatabase
             ObservableCollection<Zeitprofil> retVal = new ObservableCollection<Zeitprofil>();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 
@@ -498,7 +498,7 @@ namespace EvroLor.CommonDatabase
             ObservableCollection<ulong> retVal = new ObservableCollection<ulong>();
 
             SqlCommand cmd = new SqlCommand();
-            cmd.CommandTimeout = 300;
+            cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
 
             SqlConnection conn = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
 

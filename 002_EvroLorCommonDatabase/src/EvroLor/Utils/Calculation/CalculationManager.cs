@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using EvroLor.CommonDatabase;
+using EvroLor.Utils.Data.DAL;
 
 namespace EvroLor.Utils.Calculation
 {
@@ -21,7 +22,7 @@ namespace EvroLor.Utils.Calculation
         {
             List<CalculationWork> works = new List<CalculationWork>();
             SqlCommand cmdRead = new SqlCommand();
-            cmdRead.CommandTimeout = 300;
+            cmdRead.CommandTimeout = GlobalFieldsDB.SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -54,7 +55,7 @@ namespace EvroLor.Utils.Calculation
         public static void AllDelete()
         {
             SqlCommand cmdDel = new SqlCommand();
-            cmdDel.CommandTimeout = 300;
+            cmdDel.CommandTimeout = GlobalFieldsDB.SQL_COMMAND_TIME_OUT;
             SqlConnection connection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

@@ -120,7 +120,7 @@ namespace Evrolor.Zeiterfassung.Database
                 try
                 {
                     SqlCommand cmd = new SqlCommand();
-                    cmd.CommandTimeout = 300;
+                    cmd.CommandTimeout = SQL_COMMAND_TIME_OUT;
                     cmd.Connection = con;
                     cmd.Transaction = tx;
                     foreach (long b in ids)

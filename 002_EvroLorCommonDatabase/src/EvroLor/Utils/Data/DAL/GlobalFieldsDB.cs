@@ -6,7 +6,7 @@ namespace EvroLor.Utils.Data.DAL
     public abstract class GlobalFieldsDB
     {
         /// <summary>
-        /// Timeout of an SQL command in seconds (the value the *DB classes write inline as 300).
+        /// Timeout of an SQL command in seconds.
         /// </summary>
         public const int SQL_COMMAND_TIME_OUT = 300;
     }
