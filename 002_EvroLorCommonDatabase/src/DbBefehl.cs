@@ -9,9 +9,9 @@ using SystemException = Evrolor.Zeiterfassung.Data.Exceptions.SystemException;
 namespace EvroLor.CommonDatabase
 {
     /// <summary>
-    /// Runs one command of the data classes written beside the first commit the way its DB classes
-    /// do: own connection from SingletoneDBConnection, CommandTimeout 300, Close in finally, an
-    /// error logged and thrown as SystemException with the message key.
+    /// Runs one command of the data classes the way the DB classes do: own connection from
+    /// SingletoneDBConnection, CommandTimeout 300, Close in finally, an error logged and thrown
+    /// as SystemException with the message key.
     /// </summary>
     internal static class DbBefehl
     {
