@@ -27,7 +27,7 @@ namespace Evrolor.CommonDatabase
         {
             int num = -1;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -73,7 +73,7 @@ namespace Evrolor.CommonDatabase
         {
             int returnValue = 0;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -153,8 +153,7 @@ namespace Evrolor.CommonDatabase
 
         public static EvroLor.Utils.AbsenceOrganisationalUnit GetAbteilung(int id)
         {
-            EvroLor.Utils.AbsenceOrganisationalUnit oUnit = (EvroLor.Utils.AbsenceOrganisationalUnit)SingletoneUM.Instance.am.GetOrganisationalUnitByID(id);
-            return oUnit;
+            return (EvroLor.Utils.AbsenceOrganisationalUnit)SingletoneUM.Instance.am.GetOrganisationalUnitByID(id);
         }
 
         /// <summary>
@@ -248,7 +247,7 @@ namespace Evrolor.CommonDatabase
                     break;
             }
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -304,7 +303,7 @@ namespace Evrolor.CommonDatabase
                     break;
             }
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -354,7 +353,7 @@ namespace Evrolor.CommonDatabase
         {
             int returnValue = -1;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -408,7 +407,7 @@ namespace Evrolor.CommonDatabase
         {
             string name = "";
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {
@@ -449,7 +448,7 @@ namespace Evrolor.CommonDatabase
         {
             int? orgUnitID = null;
             SqlCommand myCommand = new SqlCommand();
-            myCommand.CommandTimeout = 300;
+            myCommand.CommandTimeout = SQL_COMMAND_TIME_OUT;
             SqlConnection myConnection = new SqlConnection(SingletoneDBConnection.Instance.connectionString);
             try
             {

@@ -3,20 +3,21 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using EvroLor.Utils;
 using EvroLor.Utils.Data.BL;
+using EvroLor.Utils.Data.DAL;
 using SystemException = Evrolor.Zeiterfassung.Data.Exceptions.SystemException;
 
 namespace EvroLor.CommonDatabase
 {
     /// <summary>
-    /// Runs one command of the data classes written beside the first commit the way its DB classes
-    /// do: own connection from SingletoneDBConnection, CommandTimeout 300, Close in finally, an
-    /// error logged and thrown as SystemException with the message key.
+    /// Runs one command of the data classes the way the DB classes do: own connection from
+    /// SingletoneDBConnection, CommandTimeout 300, Close in finally, an error logged and thrown
+    /// as SystemException with the message key.
     /// </summary>
     internal static class DbBefehl
     {
         public static SqlCommand Command(string sql)
         {
-            return new SqlCommand(sql) { CommandTimeout = 300 };
+            return new SqlCommand(sql) { CommandTimeout = GlobalFieldsDB.SQL_COMMAND_TIME_OUT };
         }
 
         /// <summary>
