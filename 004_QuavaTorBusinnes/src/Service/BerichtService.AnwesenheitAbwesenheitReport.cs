@@ -381,10 +381,10 @@ namespace QuavaTor.Businnes.Service {
             }
 
             // The built report is handed back under the key "report"; callers read it from there.
-            StringHashMap htr = new StringHashMap();
-            htr.Add("report", empBericht1.Report);
+            StringHashMap ergebnis = new StringHashMap();
+            ergebnis.Add("report", empBericht1.Report);
 
-            return htr;
+            return ergebnis;
 
         }
         /// <summary>

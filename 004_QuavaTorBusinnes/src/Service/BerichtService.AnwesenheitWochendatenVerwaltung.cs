@@ -314,10 +314,10 @@ namespace QuavaTor.Businnes.Service
                                     {
                                         Decimal countFullday = GetAbsenceCountByUser(temp, overtimeEntries, at.ID);
 
-                                        Decimal temp3; temp3 = 0.0m;
-                                        if (summeTeilnehmerAbwesenheit.TryGetValue(item.Name, out temp3))
+                                        Decimal bisherigeSumme; bisherigeSumme = 0.0m;
+                                        if (summeTeilnehmerAbwesenheit.TryGetValue(item.Name, out bisherigeSumme))
                                         {
-                                            currantSum = temp3;
+                                            currantSum = bisherigeSumme;
                                             data.Names[count] = at.AbsName;
                                             data.Types[count] = "System.Decimal";
                                             if (darfEintraegeAnsehen)

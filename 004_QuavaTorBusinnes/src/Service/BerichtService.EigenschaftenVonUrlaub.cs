@@ -380,7 +380,7 @@ namespace QuavaTor.Businnes.Service
             string StrArt = "";
             // Day units are the default. The overtime and payout branches replace this with an
             // hours string.
-            string StrWstr = SuiteI18N.Res("DialogEntryPropertiesLabelDayDays");
+            string StrWert = SuiteI18N.Res("DialogEntryPropertiesLabelDayDays");
             if (entry.Type.IsOvertime)
             {
                 // Any other overtime class leaves the label empty, but the hours row is still
@@ -395,20 +395,20 @@ namespace QuavaTor.Businnes.Service
                 }
                 // DisplayLength is taken as decimal hours. For example, 7.5 becomes a formatted
                 // 7:30 before the hours label is appended.
-                StrWstr = TimeSpanUtil.getTimespanFormatted(TimeSpanUtil.FromDoubleHours(entry.DisplayLength), false) + " " + SuiteI18N.Res("DialogEntryOverviewLabelHours");
+                StrWert = TimeSpanUtil.getTimespanFormatted(TimeSpanUtil.FromDoubleHours(entry.DisplayLength), false) + " " + SuiteI18N.Res("DialogEntryOverviewLabelHours");
                 DataRow DateBasisNew = Datenbasis.NewRow();
                 DateBasisNew["DateBasisLabel"] = StrArt;
-                DateBasisNew["DateBasisValue"] = StrWstr;
+                DateBasisNew["DateBasisValue"] = StrWert;
                 Datenbasis.Rows.Add(DateBasisNew);
             }
 
             else if (entry.Type.IstAusZahlung)
             {
                 StrArt = SuiteI18N.Res("UberstundenEintragArt." + nameof(UberstundenEintragArt.Auszahlen));
-                StrWstr = TimeSpanUtil.getTimespanFormatted(TimeSpanUtil.FromDoubleHours(entry.DisplayLength), false) + " " + SuiteI18N.Res("DialogEntryOverviewLabelHours");
+                StrWert = TimeSpanUtil.getTimespanFormatted(TimeSpanUtil.FromDoubleHours(entry.DisplayLength), false) + " " + SuiteI18N.Res("DialogEntryOverviewLabelHours");
                 DataRow DateBasisNew = Datenbasis.NewRow();
                 DateBasisNew["DateBasisLabel"] = StrArt;
-                DateBasisNew["DateBasisValue"] = StrWstr;
+                DateBasisNew["DateBasisValue"] = StrWert;
                 Datenbasis.Rows.Add(DateBasisNew);
             }
             else
@@ -417,7 +417,7 @@ namespace QuavaTor.Businnes.Service
                 // days, work days, deduction and remaining leave.
                 StrArt = SuiteI18N.Res("DialogEntryPropertiesLabelWochentage");
                 myMsgStr = entry.TotalLengthInDays.ToString() + " "
-                   + StrWstr;
+                   + StrWert;
                 DataRow DateBasisNew = Datenbasis.NewRow();
                 DateBasisNew["DateBasisLabel"] = StrArt;
                 DateBasisNew["DateBasisValue"] = myMsgStr;
@@ -425,7 +425,7 @@ namespace QuavaTor.Businnes.Service
 
                 StrArt = SuiteI18N.Res("DialogEntryPropertiesLabelWorkDays");
                 myMsgStr = entry.TotalLengthInWorkDays.ToString() + " "
-                   + StrWstr;
+                   + StrWert;
                 DateBasisNew = Datenbasis.NewRow();
                 DateBasisNew["DateBasisLabel"] = StrArt;
                 DateBasisNew["DateBasisValue"] = myMsgStr;
@@ -443,7 +443,7 @@ namespace QuavaTor.Businnes.Service
                 }
 
                 myMsgStr = entry.UrlaubsAbZug.ToString() + " "
-                   + StrWstr;
+                   + StrWert;
                 DateBasisNew = Datenbasis.NewRow();
                 DateBasisNew["DateBasisLabel"] = StrArt;
                 DateBasisNew["DateBasisValue"] = myMsgStr;
@@ -454,7 +454,7 @@ namespace QuavaTor.Businnes.Service
                 VacationYearStatisticsVM myVacationStat = Facade.Instance.GetVacationYearStatisticsForUserWithID(entry.User.ID, entry.EntryEnd.Year);
                 StrArt = SuiteI18N.Res("DialogBerichteResturlaub") + " (" + entry.EntryEnd.Year.ToString() + ")";
                 myMsgStr = myVacationStat.LeaveRemaining.ToString() + " "
-                   + StrWstr;
+                   + StrWert;
                 DateBasisNew = Datenbasis.NewRow();
                 DateBasisNew["DateBasisLabel"] = StrArt;
                 DateBasisNew["DateBasisValue"] = myMsgStr;

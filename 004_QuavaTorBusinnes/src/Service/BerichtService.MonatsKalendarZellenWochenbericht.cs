@@ -442,10 +442,10 @@ namespace QuavaTor.Businnes.Service
                             string newItem = entry.LightType.ShortName + " - " + entry.LightType.AbsName;
                             if (!legends.Exists(l => l.TextL == newItem))
                             {
-                                CellForBericht lend = new CellForBericht();
-                                lend.BackgroundL = typeColor;
-                                lend.TextL = newItem;
-                                legends.Add(lend);
+                                CellForBericht legende = new CellForBericht();
+                                legende.BackgroundL = typeColor;
+                                legende.TextL = newItem;
+                                legends.Add(legende);
                             }
                         }
                         // Substitute entries only set flags on the left and right halves, using
@@ -613,7 +613,7 @@ namespace QuavaTor.Businnes.Service
             Bericht bericht = new Bericht();
             string vorlagePfad = GetBerichtePfad("WochentlichKleinstarbeitnehmer.mrt");
             bericht.Report.Load(vorlagePfad);
-            bool otherMonthsHeading = true;
+            bool industrieZeit = true;
 
             System.Data.DataSet dataSet = new System.Data.DataSet("ZEData");
 
@@ -654,7 +654,7 @@ namespace QuavaTor.Businnes.Service
                 {
                     foreach (Zeitbuchung buchung in tag.zeitbuchungen)
                     {
-                        DataRow row = NeueZeile(dataTable, tag, darfAbteilung, otherMonthsHeading);
+                        DataRow row = NeueZeile(dataTable, tag, darfAbteilung, industrieZeit);
                         row["von"] = buchung.von.DateTime;
                         row["bis"] = buchung.bis.DateTime;
                         row["dauer"] = buchung.dauer;
@@ -669,7 +669,7 @@ namespace QuavaTor.Businnes.Service
                     // A day without bookings still gets a row so that it appears in the report.
                     // Its "von" holds the current time and "bis" is null, so the template must not
                     // read them as a booking.
-                    DataRow row = NeueZeile(dataTable, tag, darfAbteilung, otherMonthsHeading);
+                    DataRow row = NeueZeile(dataTable, tag, darfAbteilung, industrieZeit);
                     row["von"] = DateTime.Now;
                     row["bis"] = DBNull.Value;
                     dataTable.Rows.Add(row);

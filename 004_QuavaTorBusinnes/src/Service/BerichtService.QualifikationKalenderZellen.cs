@@ -462,7 +462,7 @@ namespace QuavaTor.Businnes.Service
             };
 
             // A half-day absence (morning or afternoon) adds this much to the sick-day total.
-            const double _0_5 = 0.5;
+            const double halberTag = 0.5;
             DateTime jahrVon = new DateTime(jahr, 1, 1);
             DateTime jahrBis = new DateTime(jahr, 12, 31);
             var EntryListe = Facade.Instance.GetCalendarEntrieLightFromUser(mitarbeiter.ID, jahrVon, jahrBis);
@@ -692,7 +692,7 @@ namespace QuavaTor.Businnes.Service
                                                     // For example, a Friday-to-Monday sickness with a
                                                     // free weekend counts 2.
                                                     if (calEntry.LightType.IsSickness && cell1.IsWorkDay)
-                                                    { sickDays += _0_5; }
+                                                    { sickDays += halberTag; }
                                                 }
                                                 //nachmittag
                                                 else if (calEntry.EntryDayTime.ID == "AFTERNOON" && calEntry.EntryStart == day)
@@ -703,7 +703,7 @@ namespace QuavaTor.Businnes.Service
                                                     cell2.IsAfternoon = true;
                                                     cell2.isGanzday = false;
                                                     if (calEntry.LightType.IsSickness && cell1.IsWorkDay)
-                                                    { sickDays += _0_5; }
+                                                    { sickDays += halberTag; }
                                                 }
                                                 //microurlaub
                                                 else
@@ -728,7 +728,7 @@ namespace QuavaTor.Businnes.Service
                                                     cell2.IsMorning = true;
                                                     cell2.isGanzday = false;
                                                     if (calEntry.LightType.IsSickness && cell1.IsWorkDay)
-                                                    { sickDays += _0_5; }
+                                                    { sickDays += halberTag; }
                                                 }
 
                                                 //GanzTag-Nachmittag
@@ -740,7 +740,7 @@ namespace QuavaTor.Businnes.Service
                                                     cell2.IsAfternoon = true;
                                                     cell2.isGanzday = false;
                                                     if (calEntry.LightType.IsSickness && cell1.IsWorkDay)
-                                                    { sickDays += _0_5; }
+                                                    { sickDays += halberTag; }
                                                 }
 
                                                 //GanzTage

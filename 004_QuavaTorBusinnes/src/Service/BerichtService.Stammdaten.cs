@@ -436,13 +436,13 @@ namespace QuavaTor.Businnes.Service
             // Each flag records whether that weekday has a positive working time. Days with zero
             // minutes, or with no entry at all, are shown as "-" instead of a formatted duration.
             // If a weekday appears more than once, the last entry wins.
-            bool useArbeite18WochenTag = false;
-            bool useArbeite18DienstTag = false;
-            bool useArbeite18MittwochTag = false;
-            bool useArbeite18DonnerstagTag = false;
-            bool useArbeite18FreitagTag = false;
-            bool useArbeite18SamstagTag = false;
-            bool useArbeite18SonntagTag = false;
+            bool arbeitetMontag = false;
+            bool arbeitetDienstag = false;
+            bool arbeitetMittwoch = false;
+            bool arbeitetDonnerstag = false;
+            bool arbeitetFreitag = false;
+            bool arbeitetSamstag = false;
+            bool arbeitetSonntag = false;
             TimeSpan arbeitstagMontag = new TimeSpan();
             TimeSpan arbeitstagDienstag = new TimeSpan();
             TimeSpan arbeitstagMittwoch = new TimeSpan();
@@ -456,51 +456,51 @@ namespace QuavaTor.Businnes.Service
             {
                 if (day.WeekDay == WorkWeekDay.Monday)
                 {
-                    useArbeite18WochenTag = day.WorkTime > 0;
+                    arbeitetMontag = day.WorkTime > 0;
                     // WorkTime is in minutes. For example, 450 becomes a TimeSpan of 7:30.
                     arbeitstagMontag = TimeSpan.FromMinutes(day.WorkTime);
                 }
                 else if (day.WeekDay == WorkWeekDay.Tuesday)
                 {
-                    useArbeite18DienstTag = day.WorkTime > 0;
+                    arbeitetDienstag = day.WorkTime > 0;
                     arbeitstagDienstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
                 else if (day.WeekDay == WorkWeekDay.Wednesday)
                 {
-                    useArbeite18MittwochTag = day.WorkTime > 0;
+                    arbeitetMittwoch = day.WorkTime > 0;
                     arbeitstagMittwoch = TimeSpan.FromMinutes(day.WorkTime);
                 }
                 else if (day.WeekDay == WorkWeekDay.Thursday)
                 {
-                    useArbeite18DonnerstagTag = day.WorkTime > 0;
+                    arbeitetDonnerstag = day.WorkTime > 0;
                     arbeitstagDonnerstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
                 else if (day.WeekDay == WorkWeekDay.Friday)
                 {
-                    useArbeite18FreitagTag = day.WorkTime > 0;
+                    arbeitetFreitag = day.WorkTime > 0;
                     arbeitstagFreitag = TimeSpan.FromMinutes(day.WorkTime);
                 }
                 else if (day.WeekDay == WorkWeekDay.Saturday)
                 {
-                    useArbeite18SamstagTag = day.WorkTime > 0;
+                    arbeitetSamstag = day.WorkTime > 0;
                     arbeitstagSzmstag = TimeSpan.FromMinutes(day.WorkTime);
                 }
                 else if (day.WeekDay == WorkWeekDay.Sunday)
                 {
-                    useArbeite18SonntagTag = day.WorkTime > 0;
+                    arbeitetSonntag = day.WorkTime > 0;
                     arbeitstagSonntag = TimeSpan.FromMinutes(day.WorkTime);
                 }
             }
 
             // bSelected is always false in this method and is passed through unchanged to the
             // formatter.
-            string arbeitszeitFormattedMontag = useArbeite18WochenTag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagMontag, bSelected) : "-";
-            string arbeitszeitFormattedDienstag = useArbeite18DienstTag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagDienstag, bSelected) : "-";
-            string arbeitszeitFormattedMittwoch = useArbeite18MittwochTag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagMittwoch, bSelected) : "-";
-            string arbeitszeitFormattedDonnerstag = useArbeite18DonnerstagTag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagDonnerstag, bSelected) : "-";
-            string arbeitszeitFormattedFreitag = useArbeite18FreitagTag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagFreitag, bSelected) : "-";
-            string arbeitszeitFormattedSamstag = useArbeite18SamstagTag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagSzmstag, bSelected) : "-";
-            string arbeitszeitFormattedSonntag = useArbeite18SonntagTag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagSonntag, bSelected) : "-";
+            string arbeitszeitFormattedMontag = arbeitetMontag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagMontag, bSelected) : "-";
+            string arbeitszeitFormattedDienstag = arbeitetDienstag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagDienstag, bSelected) : "-";
+            string arbeitszeitFormattedMittwoch = arbeitetMittwoch ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagMittwoch, bSelected) : "-";
+            string arbeitszeitFormattedDonnerstag = arbeitetDonnerstag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagDonnerstag, bSelected) : "-";
+            string arbeitszeitFormattedFreitag = arbeitetFreitag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagFreitag, bSelected) : "-";
+            string arbeitszeitFormattedSamstag = arbeitetSamstag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagSzmstag, bSelected) : "-";
+            string arbeitszeitFormattedSonntag = arbeitetSonntag ? Evrolor.Common.TimeSpanUtil.getTimespanFormatted(arbeitstagSonntag, bSelected) : "-";
 
             // Zeigt bei historischen Arbeitszeiten "*" anstatt 00:00 in Report Stammdaten bzw. Stammdaten detail 
             if (Utils.Facade.Instance.IstHistorischeArbeitszeitAktiv(selectedMitarbeiter.ID))

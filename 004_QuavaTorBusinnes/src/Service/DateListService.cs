@@ -162,11 +162,11 @@ namespace QuavaTor.Businnes.Service
 
             foreach (TaggedTimeSpan ts in timeSpanCollection)
             {
-                CalendarDateVM dux = new CalendarDateVM();
-                dux.Name = ts.Tag;
-                dux.DateValue = ts.StartDate;
-                dux.CalendarDateType = DateListEntryType.FIXED_DATE.ToString();
-                retVal.DatesVM.Add(dux);
+                CalendarDateVM datum = new CalendarDateVM();
+                datum.Name = ts.Tag;
+                datum.DateValue = ts.StartDate;
+                datum.CalendarDateType = DateListEntryType.FIXED_DATE.ToString();
+                retVal.DatesVM.Add(datum);
 
             }
 
@@ -281,10 +281,10 @@ namespace QuavaTor.Businnes.Service
 
             foreach (TaggedTimeSpan ts in timeSpanCollection)
             {
-                CalendarDateVM dux = new CalendarDateVM();
-                dux.Name = ts.Tag;
-                dux.DateValue = ts.StartDate;
-                dux.CalendarDateType = DateListEntryType.FIXED_DATE.ToString();
+                CalendarDateVM datum = new CalendarDateVM();
+                datum.Name = ts.Tag;
+                datum.DateValue = ts.StartDate;
+                datum.CalendarDateType = DateListEntryType.FIXED_DATE.ToString();
 
                 // The do-while always adds the start day and then each day up to and including
                 // EndDate: start 1 Jan with EndDate 3 Jan adds 1, 2 and 3 Jan. An EndDate at or
@@ -293,10 +293,10 @@ namespace QuavaTor.Businnes.Service
                 {
                     // AddDate replaces an existing entry for the same day, so overlapping events
                     // leave one entry per date, named after the later event.
-                    AddDate(ref retVal, dux.Name, dux.DateValue);
-                    dux.DateValue = dux.DateValue.AddDays(1);
+                    AddDate(ref retVal, datum.Name, datum.DateValue);
+                    datum.DateValue = datum.DateValue.AddDays(1);
                 }
-                while (dux.DateValue <= ts.EndDate);
+                while (datum.DateValue <= ts.EndDate);
             }
 
             return retVal;
