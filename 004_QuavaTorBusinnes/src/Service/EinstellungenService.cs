@@ -1524,8 +1524,7 @@ namespace QuavaTor.Businnes.Service
         {
             // Loaded for administration (unmerged) from context ID 0. The global level has no
             // parent to merge with.
-            GlobaleEinstellungen ge = (GlobaleEinstellungen)ErmittleEinstellungen(0, KontextTyp.Global, true, false);
-            return ge;
+            return (GlobaleEinstellungen)ErmittleEinstellungen(0, KontextTyp.Global, true, false);
         }
 
         public static MitarbeiterEinstellungen ErmittleMitarbeiterEinstellungen(ulong kontextid)

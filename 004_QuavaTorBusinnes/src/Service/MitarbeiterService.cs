@@ -1180,9 +1180,7 @@ namespace QuavaTor.Businnes.Service
         }
         public static List<KeyValuePair<EvroLor.UserManagement.User, int>> GetSkillDistribution(int skillId)
         {
-            List<KeyValuePair<EvroLor.UserManagement.User, int>> result = MitarbeiterDB.GetSkillDistribution(skillId);
-
-            return result;
+            return MitarbeiterDB.GetSkillDistribution(skillId);
         }
 
         /// <summary>
@@ -2276,25 +2274,21 @@ namespace QuavaTor.Businnes.Service
                 // right for positive IDs, otherwise level 2 or 1 depending on the right.
                 if (usr.ID > 0)
                 {
-                    List<AbsenceUser> tmp13 = AbteilungDB.GetUserListLight(ou, 1, false);
-                    ul.AddRange(tmp13);
+                    ul.AddRange(AbteilungDB.GetUserListLight(ou, 1, false));
                     if (usr.HasAuthorisation(UM4Right.MITARBEITER_ALLE_SEHEN.Description()))
                     {
-                        List<AbsenceUser> tmp13t = AbteilungDB.GetUserListLight(ou, 0, false);
-                        ul.AddRange(tmp13t);
+                        ul.AddRange(AbteilungDB.GetUserListLight(ou, 0, false));
                     }
                 }
                 else
                 {
                     if (usr.HasAuthorisation(UM4Right.MITARBEITER_ALLE_SEHEN.Description()))
                     {
-                        List<AbsenceUser> tmp13 = Evrolor.CommonDatabase.AbteilungDB.GetUserListLight(ou, 2, false);
-                        ul.AddRange(tmp13);
+                        ul.AddRange(Evrolor.CommonDatabase.AbteilungDB.GetUserListLight(ou, 2, false));
                     }
                     else
                     {
-                        List<AbsenceUser> tmp13 = Evrolor.CommonDatabase.AbteilungDB.GetUserListLight(ou, 1, false);
-                        ul.AddRange(tmp13);
+                        ul.AddRange(Evrolor.CommonDatabase.AbteilungDB.GetUserListLight(ou, 1, false));
                     }
                 }
                 var historicalModulEnabled = LizenzService.IsHistorischeArbeitszeitenModulAktiviert();
@@ -2385,9 +2379,6 @@ namespace QuavaTor.Businnes.Service
                     {
                         if (item.OrgUnit.ID == abteilungId && item.ID > 0)
                         {
-                            // Reads Gender without using it. Removing this line changes nothing
-                            // that this method shows.
-                            Gender xyz = item.Gender;
                             erg.Add(item);
                         }
                     }
@@ -2396,7 +2387,6 @@ namespace QuavaTor.Businnes.Service
                     {
                         if (item.OrgUnit.ID == abteilungId && item.ID > 0)
                         {
-                            Gender xyz = item.Gender;
                             erg.Add(item);
                         }
                     }
@@ -2410,13 +2400,11 @@ namespace QuavaTor.Businnes.Service
                     AbsenceUser usr = SingletoneUM.Instance.am.LoggedUser;
                     if (usr.ID > 0)
                     {
-                        List<AbsenceUser> tmp13 = AbteilungDB.GetUserListLight(ou, 1, false);
-                        ul.AddRange(tmp13);
+                        ul.AddRange(AbteilungDB.GetUserListLight(ou, 1, false));
                         var isLeader = usr.HasAuthorisation(UM4Right.MITARBEITER_ALLE_SEHEN.Description());
                         if (isLeader)
                         {
-                            List<AbsenceUser> tmp13t = AbteilungDB.GetUserListLight(ou, 0, false);
-                            ul.AddRange(tmp13t);
+                            ul.AddRange(AbteilungDB.GetUserListLight(ou, 0, false));
                         }
                         var aliases2 = SingletoneUM.Instance.am.GetUserListByType(ou, "ALIAS", 1);
                         ul.AddRange(aliases2);

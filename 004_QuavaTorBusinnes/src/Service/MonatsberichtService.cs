@@ -150,9 +150,7 @@ namespace QuavaTor.Businnes.Service
         /// <param name="monat">Monat des letzten Standes</param>
         public static StringHashMap getUeberstundenStand(UInt64 mitarbeiterId, DateTime monat)
         {
-            var getUndertimeBeforeMonth = UeberstundenDB.GetUeberstundenkontoStandDesMitarbeitersZumMonat(mitarbeiterId, monat, UeberstundenkontoTyp.Standardkonto, true);
-
-            return getUndertimeBeforeMonth;
+            return UeberstundenDB.GetUeberstundenkontoStandDesMitarbeitersZumMonat(mitarbeiterId, monat, UeberstundenkontoTyp.Standardkonto, true);
         }
 
 

@@ -553,10 +553,7 @@ namespace QuavaTor.Businnes.Service
 
         public static Boolean DeaktivierungVoraussetzungenErfuellt(Boolean geloescht = false, Boolean aktiv = true)
         {
-            bool result = true;
-
-
-            return result;
+            return true;
         }
 
         public static Boolean SetzenFilterAnfangswerteZurueck()
