@@ -176,10 +176,10 @@ namespace QuavaTor.Businnes
         {
             Console.WriteLine("FillGlobalCache  START");
             DateTime dt = DateTime.Now;
-            mitarbeiter = (List<Mitarbeiter>)MitarbeiterService.FillGlobalCacheNormalUser();
+            mitarbeiter = MitarbeiterService.FillGlobalCacheNormalUser();
             mitarbeiter = mitarbeiter.OrderBy(m => m.ID).ToList();
             AppLogManager.Info("FillGlobalCacheNormalUser END");
-            mitarbeiterAlias = (List<Mitarbeiter>)MitarbeiterService.FillGlobalCacheAliasUser();
+            mitarbeiterAlias = MitarbeiterService.FillGlobalCacheAliasUser();
             AppLogManager.Info("FillGlobalCacheAliasUser END");
 
             MitarbeiterService.GetHolidays();
@@ -252,7 +252,7 @@ namespace QuavaTor.Businnes
             {
                 Mitarbeiter ma = new Mitarbeiter(MitarbeiterService.GetMitarbeiter(userId, true, false, false));
                 ma.IsAlias = true;
-                Evrolor.Zeiterfassung.Data.OrganisationalUnit ou = Evrolor.CommonDatabase.Core.AbsenceManagementConversions.ToZeiterfassungOrganisationalUnit((EvroLor.UserManagement.OrganisationalUnit)AbteilungService.GetAbteilung(orgId));
+                Evrolor.Zeiterfassung.Data.OrganisationalUnit ou = Evrolor.CommonDatabase.Core.AbsenceManagementConversions.ToZeiterfassungOrganisationalUnit(AbteilungService.GetAbteilung(orgId));
                 ma.OrgUnit = ou;
                 mitarbeiterAlias.Add(ma);
             }

@@ -193,7 +193,7 @@ namespace QuavaTor.Businnes.Service {
             erstellerValue.Name = "ErstellerValue";
             erstellerValue.Left = 17.6;
             erstellerValue.Height = 0.34;
-            erstellerValue.Text.Value = ((Evrolor.Zeiterfassung.Data.User)MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter()).FullName;
+            erstellerValue.Text.Value = MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter().FullName;
             erstellerValue.TextBrush = new StiSolidBrush(Color.FromArgb(70, 130, 180));
             erstellerValue.Font = new Font("Arial", 8.25F);
             erstellerValue.Width = 5.2;

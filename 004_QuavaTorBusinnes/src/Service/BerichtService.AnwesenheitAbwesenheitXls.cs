@@ -97,12 +97,10 @@ namespace QuavaTor.Businnes.Service
                 " " +
                 bOpt.Bis.ToShortDateString()
                 ;
-            // The creator line casts the logged-in employee to User to read FullName, so the cast
-            // fails if that call returns another type.
             worksheet.Cell(4, 1).Value =
                 (string)I18N.Value("I18N.LblBerichtErstellerDP") +
                 " " +
-                ((User)MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter()).FullName;
+                MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter().FullName;
             // The print date and time come from the local clock in the current culture's formats,
             // so two exports run at different times or on different machines will differ here.
             worksheet.Cell(5, 1).Value =
@@ -298,7 +296,7 @@ namespace QuavaTor.Businnes.Service
                         // FormatValue gives the display text for the value. A result of exactly
                         // "0" leaves the cell blank, so empty days and zero times do not clutter
                         // the sheet.
-                        string value = FormatValue(((object[])item.Values)[i]);
+                        string value = FormatValue(item.Values[i]);
 
                         if (value != "0")
                         {
@@ -309,7 +307,7 @@ namespace QuavaTor.Businnes.Service
                             {
                                 worksheet.Cell(rowOffset, column).Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Center);
                                 worksheet.Cell(rowOffset, column).DataType = XLDataType.Number;
-                                worksheet.Cell(rowOffset, column).SetValue((decimal)((object[])item.Values)[i]);
+                                worksheet.Cell(rowOffset, column).SetValue((decimal)item.Values[i]);
                             }
                             else //Format to TimeFormat
                             {
@@ -342,11 +340,11 @@ namespace QuavaTor.Businnes.Service
                         // In total rows only numeric values other than "0" are written.
                         // Non-numeric totals and zeros stay as empty bold grey cells, and the same
                         // decimal unboxing rule applies as for employee rows.
-                        if (item.Types[i] != null && IsNummer(item.Types[i]) && ((object[])item.Values)[i].ToString() != "0")
+                        if (item.Types[i] != null && IsNummer(item.Types[i]) && item.Values[i].ToString() != "0")
                         {
                             worksheet.Cell(rowOffset, column).Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Center);
                             worksheet.Cell(rowOffset, column).DataType = XLDataType.Number;
-                            worksheet.Cell(rowOffset, column).SetValue((decimal)((object[])item.Values)[i]);
+                            worksheet.Cell(rowOffset, column).SetValue((decimal)item.Values[i]);
                         }
                     }
                     // Each of the value columns is advanced even when its cell stays empty, so

@@ -140,7 +140,7 @@ namespace QuavaTor.Businnes.Service
             List<LoginUser> lst = new List<LoginUser>();
             foreach (LoginUser u in SingletonBusinessFacade.Instance.GetLoginUsersForZE().FindAll(c => c.EntryDate <= DateTime.Now && c.retirementDate >= date))
             {
-                if (u.UserId > 0 && SingletonBusinessFacade.Instance.LoggedUserMayViewTimeStampsOfUser((ulong)u.UserId))
+                if (u.UserId > 0 && SingletonBusinessFacade.Instance.LoggedUserMayViewTimeStampsOfUser(u.UserId))
                 {
                     lst.Add(u);
                 }

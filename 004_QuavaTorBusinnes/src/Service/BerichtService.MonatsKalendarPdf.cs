@@ -91,7 +91,7 @@ namespace QuavaTor.Businnes.Service
 
             // The report always starts on the first of the selected month. Later months come from
             // AddMonths, so a range crossing December continues into the next year.
-            DateTime start = new DateTime((int)SelectYear, (int)SelectMonth, 1);
+            DateTime start = new DateTime(SelectYear, SelectMonth, 1);
 
             // The header cells are indexed as [month, day], and the body data as [month, employee,
             // slot].
@@ -281,7 +281,7 @@ namespace QuavaTor.Businnes.Service
                         // A unit heading is printed only before the first employee of that unit in
                         // this month. Employees appear under their own heading only when the data
                         // lists each unit's employees one after another.
-                        if (printOrganizationUnits && !OrgEinheiten.Contains((int)aData[month, aName, 2].orgUnitId))
+                        if (printOrganizationUnits && !OrgEinheiten.Contains(aData[month, aName, 2].orgUnitId))
                         {
                             StiText cell = new StiText(
                                 new RectangleD(0, yPos, colWidthRight, colWidthBottom)
@@ -296,7 +296,7 @@ namespace QuavaTor.Businnes.Service
                             cell.Border = new StiBorder(StiBorderSides.All, Color.Blue, 1, StiPenStyle.Solid);
                             db.Components.Add(cell);
                             yPos += colWidthBottom;
-                            OrgEinheiten.Add((int)aData[month, aName, 2].orgUnitId);
+                            OrgEinheiten.Add(aData[month, aName, 2].orgUnitId);
                         }
 
                         if (SpaltenUrlaub)
@@ -353,7 +353,7 @@ namespace QuavaTor.Businnes.Service
                             // Slots 0 to 3 of each employee row hold leave, personnel number,
                             // name/unit and remaining leave. Day data therefore starts at index 4,
                             // so day 1 is slot 4 and day 31 is slot 34.
-                            tag = (int)aDay + 4;
+                            tag = aDay + 4;
                             tb = aData[month, aName, tag];
                             if (tb != null)
                             {
@@ -562,7 +562,7 @@ namespace QuavaTor.Businnes.Service
                     StiText cell = new StiText(
                             new RectangleD(xPos, yPos + (aCount * divSize * 2) - (divSize / 2), page.Width / 8, colWidthBottom / 2)
                         );
-                    cell.Text = (string)SuiteI18N.Res("DialogMitarbeiterTab1BoxStellvertretungen");
+                    cell.Text = SuiteI18N.Res("DialogMitarbeiterTab1BoxStellvertretungen");
                     StiHatchBrush hatchBrush = new StiHatchBrush(HatchStyle.ForwardDiagonal, Color.Black, Color.Transparent);
                     cell.Brush = hatchBrush;
                     cell.Font = new Font(fontName, fontHeader + 0.25f, System.Drawing.FontStyle.Bold);

@@ -666,7 +666,7 @@ namespace QuavaTor.Businnes.Service
                                                 || calEntry.ActualStatus.StringId == "PARTIALAPPROVAL" || calEntry.ActualStatus.StringId == "PLAN")
                                             {
                                                 entryColor = System.Drawing.Color.Gray;
-                                                entryColor = System.Drawing.Color.FromArgb((int)80, entryColor);
+                                                entryColor = System.Drawing.Color.FromArgb(80, entryColor);
                                                 entryForeground = System.Drawing.Color.White;
                                             }
                                             else

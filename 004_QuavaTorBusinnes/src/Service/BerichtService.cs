@@ -128,7 +128,7 @@ namespace QuavaTor.Businnes.Service
                 ws1.Cell(3, 1).SetValue(startDatum.ToString("MMMM, yyyy"));
 
             }
-            ws1.Cell(4, 1).Value = (string)i18N.Value("I18N.LblBerichtErstellerDP") + " " + ((User)MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter()).FullName;
+            ws1.Cell(4, 1).Value = (string)i18N.Value("I18N.LblBerichtErstellerDP") + " " + MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter().FullName;
             ws1.Cell(5, 1).Value = (string)i18N.Value("I18N.Druckdatum") + ": " + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString();
             ws1.PageSetup.Footer.Center.AddText(String.Format("{0}", SuiteI18N.Res("Programtitle")));
 
@@ -588,8 +588,8 @@ namespace QuavaTor.Businnes.Service
                         ws1.Cell(zeileCount, 3).Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
 
                         ws1.Cell(zeileCount, 1).Value = ma.FullName2;
-                        ws1.Cell(zeileCount, 2).Value = ((User)ma).PersonnelNumber;
-                        ws1.Cell(zeileCount, 3).Value = ((User)ma).OrgUnit.Name;
+                        ws1.Cell(zeileCount, 2).Value = ma.PersonnelNumber;
+                        ws1.Cell(zeileCount, 3).Value = ma.OrgUnit.Name;
 
                         if (isIndustriestunden)
                         {
@@ -734,8 +734,8 @@ namespace QuavaTor.Businnes.Service
 
                         ws1.Cell(zeileCount, 1).Value = ma.FullName2;
 
-                        ws1.Cell(zeileCount, 2).Value = ((User)ma).PersonnelNumber;
-                        ws1.Cell(zeileCount, 3).Value = ((User)ma).OrgUnit.Name;
+                        ws1.Cell(zeileCount, 2).Value = ma.PersonnelNumber;
+                        ws1.Cell(zeileCount, 3).Value = ma.OrgUnit.Name;
 
 
                         if (isIndustriestunden)
@@ -1021,8 +1021,8 @@ namespace QuavaTor.Businnes.Service
                         ws1.Cell(zeileCount, 3).Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
 
                         ws1.Cell(zeileCount, 1).Value = ma.FullName2;
-                        ws1.Cell(zeileCount, 2).Value = ((User)ma).PersonnelNumber;
-                        ws1.Cell(zeileCount, 3).Value = ((User)ma).OrgUnit.Name;
+                        ws1.Cell(zeileCount, 2).Value = ma.PersonnelNumber;
+                        ws1.Cell(zeileCount, 3).Value = ma.OrgUnit.Name;
 
                         if (isIndustriestunden)
                         {

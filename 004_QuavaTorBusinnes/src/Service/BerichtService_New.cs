@@ -122,7 +122,7 @@ namespace QuavaTor.Businnes.Service
             range2.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
             range2.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Left);
 
-            worksheet.Cell(3, 1).Value = (string)i18N.Value("I18N.LblBerichtErstellerDP") + " " + ((User)MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter()).FullName;
+            worksheet.Cell(3, 1).Value = (string)i18N.Value("I18N.LblBerichtErstellerDP") + " " + MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter().FullName;
             worksheet.Cell(4, 1).Value = (string)i18N.Value("I18N.Druckdatum") + ": " + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString();
 
             worksheet.PageSetup.Footer.Center.AddText(string.Format("{0} [{1:dd.MM.yyyy HH:mm}]", Evrolor.Suite.Core.Services.SuiteI18N.Res("Programtitle"), DateTime.Now));
@@ -611,7 +611,7 @@ namespace QuavaTor.Businnes.Service
                 if (printSubstitutes && !plain)
                 {
                     row++;
-                    worksheet.Cell(row, 2).Value = (string)SuiteI18N.Res("DialogMitarbeiterTab1BoxStellvertretungen");
+                    worksheet.Cell(row, 2).Value = SuiteI18N.Res("DialogMitarbeiterTab1BoxStellvertretungen");
                     worksheet.Cell(row, 2).Style.Font.FontSize = memberFontSize + 0.25f;
                     worksheet.Cell(row, 2).Style.Font.FontName = fontName;
                     worksheet.Cell(row, 2).Style.Font.Bold = true;

@@ -640,7 +640,7 @@ namespace QuavaTor.Businnes.Service
                             serialEntry.EveryWorkDay = true;
                             // Workdays are the weekdays of the org unit. The series counts or
                             // walks calendar days and keeps only those weekdays.
-                            WorkDayList workdays = (WorkDayList)Facade.Instance.GetOrgUnitWorkDays();
+                            WorkDayList workdays = Facade.Instance.GetOrgUnitWorkDays();
                             serials.Clear();
                             repetitions = 0;
                             switch (serialEntry.EndDateTypCalculate)
@@ -835,7 +835,7 @@ namespace QuavaTor.Businnes.Service
                                     // month.
                                     if (serialEntry.MonthDay < 4)
                                     {
-                                        auxDate = auxDate.AddDays((int)(7 * serialEntry.MonthDay));
+                                        auxDate = auxDate.AddDays(7 * serialEntry.MonthDay);
                                     }
                                     else
                                     {
@@ -865,7 +865,7 @@ namespace QuavaTor.Businnes.Service
                                         }
                                         if (serialEntry.MonthDay < 4)
                                         {
-                                            auxDate = auxDate.AddDays((int)(7 * serialEntry.MonthDay));
+                                            auxDate = auxDate.AddDays(7 * serialEntry.MonthDay);
                                         }
                                         else
                                         {
@@ -937,7 +937,7 @@ namespace QuavaTor.Businnes.Service
                                     auxDate = new DateTime(auxDate.Year, auxDate.Month, 1);
                                     if(serialEntry.MonthDay < 4)
                                     {
-                                        auxDate = auxDate.AddDays((int)(7 * serialEntry.MonthDay));
+                                        auxDate = auxDate.AddDays(7 * serialEntry.MonthDay);
                                     }
                                     else
                                     {
@@ -961,7 +961,7 @@ namespace QuavaTor.Businnes.Service
                                         }
                                         if (serialEntry.MonthDay < 4)
                                         {
-                                            auxDate = auxDate.AddDays((int)(7 * serialEntry.MonthDay));
+                                            auxDate = auxDate.AddDays(7 * serialEntry.MonthDay);
                                         }
                                         else
                                         {

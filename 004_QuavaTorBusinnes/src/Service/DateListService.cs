@@ -71,8 +71,8 @@ namespace QuavaTor.Businnes.Service
         /// </summary>
         public static int SetRegionDateList(DatelistVM dlVM)
         {
-            ((Datelist)dlVM).Parent = dlVM.ParentVM;
-            return DateListDB.SetRegionDateList((Datelist)dlVM);
+            dlVM.Parent = dlVM.ParentVM;
+            return DateListDB.SetRegionDateList(dlVM);
         }
 
         public static ulong SetRegionHoliday(CalendarDateVM cal, int regionID)

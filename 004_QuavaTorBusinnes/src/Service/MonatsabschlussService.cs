@@ -101,7 +101,7 @@ namespace QuavaTor.Businnes.Service
             mitarbeiter.month = month;
 
 
-            Mitarbeiter ma = MitarbeiterService.GetMitarbeiter((ulong)mitarbeiter.ID, false, false, false);
+            Mitarbeiter ma = MitarbeiterService.GetMitarbeiter(mitarbeiter.ID, false, false, false);
             DateTime? letzenMonat = SingletonBusinessFacade.Instance.GetLetztenAbgeschlossenenMonat(ma);
 
             
@@ -111,7 +111,7 @@ namespace QuavaTor.Businnes.Service
 
 
 
-            MitarbeiterEinstellungen meinst = Facade.Instance.GetMitarbeiterEinstellungen((ulong)mitarbeiter.ID);
+            MitarbeiterEinstellungen meinst = Facade.Instance.GetMitarbeiterEinstellungen(mitarbeiter.ID);
 
 
             // With no closed month yet, tracking start or entry date counts as the start,
@@ -166,7 +166,7 @@ namespace QuavaTor.Businnes.Service
 
 
             int pendingCount = 0;
-            var result = GetEntrysForUser((ulong)mitarbeiter.ID, month, Evrolor.Common.DateTimeUtil.GetLastDayOfMonth(month),dayStart, ref pendingCount);
+            var result = GetEntrysForUser(mitarbeiter.ID, month, Evrolor.Common.DateTimeUtil.GetLastDayOfMonth(month),dayStart, ref pendingCount);
             mitarbeiter.PendingCount = pendingCount;
             mitarbeiter.ErrorCount = result.Where(e => e.IstHatError == true).ToList().Count;
            
@@ -189,7 +189,7 @@ namespace QuavaTor.Businnes.Service
             mitarbeiter.UeWerte = uewerte;
             var ges = GlobalCache.Instance.GlobaleEinstellungen;
             MonatAbschliessbarInfo info = new MonatAbschliessbarInfo();
-            mitarbeiter.IsMonatFreigebbar = SingletonBusinessFacade.Instance.IsMonatFreigebbar((ulong)mitarbeiter.ID, month, ges);
+            mitarbeiter.IsMonatFreigebbar = SingletonBusinessFacade.Instance.IsMonatFreigebbar(mitarbeiter.ID, month, ges);
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace QuavaTor.Businnes.Service
         public static bool KannSchliessen(MitarbeiterAbschluss mitarbeiter, DateTime month)
         {
 
-            Mitarbeiter ma = MitarbeiterService.GetMitarbeiter((ulong)mitarbeiter.ID, false, false, false);
+            Mitarbeiter ma = MitarbeiterService.GetMitarbeiter(mitarbeiter.ID, false, false, false);
             DateTimeOffset? letzenMonat = SingletonBusinessFacade.Instance.GetLetztenAbgeschlossenenMonat(ma);
 
             DateTimeOffset? dayStart = null;
@@ -209,7 +209,7 @@ namespace QuavaTor.Businnes.Service
             {
                 //wenn kein letzte abgeschlosse monat vohanden ist
                 // Datums feld für Berechnug benutzzt 
-                var dateTimeOffset = Facade.Instance.GetMitarbeiterEinstellungen((ulong)mitarbeiter.ID).ZeiterfassungAktivSeit;
+                var dateTimeOffset = Facade.Instance.GetMitarbeiterEinstellungen(mitarbeiter.ID).ZeiterfassungAktivSeit;
                 if (dateTimeOffset != null)
                 {
                     letzenMonat = dateTimeOffset;
@@ -244,12 +244,12 @@ namespace QuavaTor.Businnes.Service
             }
 
             int pendingCount = 0;
-            var result = GetEntrysForUser((ulong)mitarbeiter.ID, month, Evrolor.Common.DateTimeUtil.GetLastDayOfMonth(month), dayStart, ref pendingCount);
+            var result = GetEntrysForUser(mitarbeiter.ID, month, Evrolor.Common.DateTimeUtil.GetLastDayOfMonth(month), dayStart, ref pendingCount);
 
             int error = result.Where(e => e.IstHatError == true).ToList().Count;
 
 
-            var verfallenDAten = SingletonBusinessFacade.Instance.GetVerfallenDaten((ulong)mitarbeiter.ID, month);
+            var verfallenDAten = SingletonBusinessFacade.Instance.GetVerfallenDaten(mitarbeiter.ID, month);
 
             // Any non-null expired-data result blocks the closing, whatever it contains.
             if(verfallenDAten!=null)
@@ -425,7 +425,7 @@ namespace QuavaTor.Businnes.Service
                     EntryItem item = new EntryItem();
                     item.Time = day.Date;
                     item.EmployeeName = user.FullName;
-                    item.UserID = (ulong)user.ID;
+                    item.UserID = user.ID;
                     item.IstHatError = timeStampIsError;
 
                     AddCurrentListEntries(ref result, item);
@@ -543,7 +543,7 @@ namespace QuavaTor.Businnes.Service
                     // deleted.
                     item.IstHatError = isDisableError;
                     item.EmployeeName = user.FullName;
-                    item.UserID = (ulong)user.ID;
+                    item.UserID = user.ID;
                     item.IsStart = timestamp.IsStart;
                     item.IsMehrMaxArtbeitZeit = timestamp.IsMehrMaxArtbeitZeit;
                     item.IsMehrArbeitFehler = isMehrArbeitFehler;
@@ -650,7 +650,7 @@ namespace QuavaTor.Businnes.Service
 
             DateTimeOffset? startDayOfMonate = null;
 
-            Mitarbeiter ma = MitarbeiterService.GetMitarbeiter((ulong)mitarbeiterAbschluss.ID, false, false, false);
+            Mitarbeiter ma = MitarbeiterService.GetMitarbeiter(mitarbeiterAbschluss.ID, false, false, false);
             DateTime? letzenMonat = SingletonBusinessFacade.Instance.GetLetztenAbgeschlossenenMonat(ma);
             if(letzenMonat.HasValue)
             {
@@ -658,7 +658,7 @@ namespace QuavaTor.Businnes.Service
             }
 
 
-            var result = GetEntrysForUser((ulong)mitarbeiterAbschluss.ID, Evrolor.Common.DateTimeUtil.GetFirstDayOfMonth(mitarbeiterAbschluss.month), Evrolor.Common.DateTimeUtil.GetLastDayOfMonth(mitarbeiterAbschluss.month), startDayOfMonate, ref pendingCount);
+            var result = GetEntrysForUser(mitarbeiterAbschluss.ID, Evrolor.Common.DateTimeUtil.GetFirstDayOfMonth(mitarbeiterAbschluss.month), Evrolor.Common.DateTimeUtil.GetLastDayOfMonth(mitarbeiterAbschluss.month), startDayOfMonate, ref pendingCount);
             int error = result.Where(e => e.IstHatError == true).ToList().Count;
 
             if (pendingCount > 0 || error > 0)
@@ -666,7 +666,7 @@ namespace QuavaTor.Businnes.Service
                 return false;
             }
 
-            Mitarbeiter mitarbeiter = MitarbeiterService.GetMitarbeiter((ulong)mitarbeiterAbschluss.ID, false, false, false);
+            Mitarbeiter mitarbeiter = MitarbeiterService.GetMitarbeiter(mitarbeiterAbschluss.ID, false, false, false);
 
             double? kontoAktuelNew = null;
             if (mitarbeiterAbschluss.StandardkontoAktuellNew != null)

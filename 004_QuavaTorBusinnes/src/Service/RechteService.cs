@@ -48,7 +48,7 @@ namespace QuavaTor.Businnes.Service
         /// </summary>
         public static bool Hat_ZE_Recht(string recht)
         {
-            return ((AbstractBusinessFacade)SingletonBusinessFacade.Instance).Hat_ZE_Recht(recht); 
+            return SingletonBusinessFacade.Instance.Hat_ZE_Recht(recht); 
         }
 
     }//class

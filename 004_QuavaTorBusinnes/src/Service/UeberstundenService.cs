@@ -170,7 +170,7 @@ namespace QuavaTor.Businnes.Service
 
         public static DateTimeOffset GetErsteNichtAbgeschlossenenMonat(ulong mitarbeiterId)
         {
-            return (DateTimeOffset)Evrolor.Zeiterfassung.Logic.Service.UeberstundenService.GetErsteNichtAbgeschlossenenMonat(mitarbeiterId);
+            return Evrolor.Zeiterfassung.Logic.Service.UeberstundenService.GetErsteNichtAbgeschlossenenMonat(mitarbeiterId);
         }
 
         public static List<UberstundenEintragArt> GetUeberstundenEntnahmeArten()
@@ -240,7 +240,7 @@ namespace QuavaTor.Businnes.Service
                 {
                     // UserId 0 or below is skipped before the cast to ulong, so a negative id
                     // never wraps around.
-                    if (u.UserId > 0 && SingletonBusinessFacade.Instance.LoggedUserMayEditUserZahlungs((ulong)u.UserId))
+                    if (u.UserId > 0 && SingletonBusinessFacade.Instance.LoggedUserMayEditUserZahlungs(u.UserId))
                     {
                         lst.Add(u);
                     }
