@@ -202,7 +202,7 @@ namespace QuavaTor.Businnes.Service
 
             StiDataBand db = new StiDataBand();
             // The data band is sized for twelve month rows of 0.7 each.
-            db.Height = 0.7 * 12;
+            db.Height = zellenHoeheJahres * 12;
             db.Name = "DataBand";
             mainPage.Components.Add(db);
 

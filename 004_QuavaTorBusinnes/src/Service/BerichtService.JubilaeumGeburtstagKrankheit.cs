@@ -234,7 +234,7 @@ namespace QuavaTor.Businnes.Service
 					{
 						// The year 1900 fills the unused date columns so that each row has a value
 						// of the declared type.
-						rowD["Eintrittsdatum"] = new DateTime(1900, 1, 1);
+						rowD["Eintrittsdatum"] = EvroLor.Common.Core.GlobalConstants.DEFAULT_USER_ENTRY_DATE;
 					}
 
 					rowD["Jubilaeum"] = tempInt;
@@ -250,7 +250,7 @@ namespace QuavaTor.Businnes.Service
 					rowD["Datum"] = item.RetirementDate;
 					rowD["DatumString"] = item.ZEVersion;
 					rowD["Mitarbeiter"] = item.FullName;
-					rowD["Eintrittsdatum"] = new DateTime(1900, 1, 1);
+					rowD["Eintrittsdatum"] = EvroLor.Common.Core.GlobalConstants.DEFAULT_USER_ENTRY_DATE;
 					rowD["Jubilaeum"] = 0;
 					int tempInt = 0;
 					if (item.AbsUser.Birthday.Year > 1900)
