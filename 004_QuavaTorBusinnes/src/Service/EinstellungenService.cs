@@ -497,9 +497,9 @@ namespace QuavaTor.Businnes.Service
                     // recursive calls below pass fuerVerwaltung=false, so the parent is merged
                     // with its own parents first. Inheritance therefore walks the whole chain up
                     // to the global level.
-                    var vUsw = AbteilungService.GetUebergeordnetesKontext(kontextId, kontextTyp);
-                    ulong uebergeordnetesKontextId = vUsw.Id;
-                    KontextTyp uebergeordnetesKontextTyp = vUsw.Typ;
+                    var uebergeordnetesKontext = AbteilungService.GetUebergeordnetesKontext(kontextId, kontextTyp);
+                    ulong uebergeordnetesKontextId = uebergeordnetesKontext.Id;
+                    KontextTyp uebergeordnetesKontextTyp = uebergeordnetesKontext.Typ;
                     if (uebergeordnetesKontextTyp.IsMitarbeiter())
                     {
                         // The recursive call does not pass isTemp. The parent's switches always
