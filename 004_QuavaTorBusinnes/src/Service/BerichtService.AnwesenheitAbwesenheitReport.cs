@@ -193,7 +193,7 @@ namespace QuavaTor.Businnes.Service {
             erstellerValue.Name = "ErstellerValue";
             erstellerValue.Left = 17.6;
             erstellerValue.Height = 0.34;
-            erstellerValue.Text.Value = ((Evrolor.Zeiterfassung.Data.User)MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter()).FullName;
+            erstellerValue.Text.Value = MitarbeiterService.ErmittleAktuellEingeloggtenMitarbeiter().FullName;
             erstellerValue.TextBrush = new StiSolidBrush(Color.FromArgb(70, 130, 180));
             erstellerValue.Font = new Font("Arial", 8.25F);
             erstellerValue.Width = 5.2;
@@ -381,10 +381,10 @@ namespace QuavaTor.Businnes.Service {
             }
 
             // The built report is handed back under the key "report"; callers read it from there.
-            StringHashMap htr = new StringHashMap();
-            htr.Add("report", empBericht1.Report);
+            StringHashMap ergebnis = new StringHashMap();
+            ergebnis.Add("report", empBericht1.Report);
 
-            return htr;
+            return ergebnis;
 
         }
         /// <summary>
