@@ -169,8 +169,8 @@ namespace GalriNex
                 else
                 {
                     SetDeviseIsOnline(finger, true);
-                    string errorMessage = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Delete all records, successfull ";
-                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, errorMessage);
+                    string message = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Delete all records, successfull ";
+                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, message);
                 }
             }
             catch (Exception ex)
@@ -228,8 +228,8 @@ namespace GalriNex
                 else
                 {
                     SetDeviseIsOnline(finger, true);
-                    string errorMessage = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Finger reboot, successfull ";
-                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, errorMessage);
+                    string message = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Finger reboot, successfull ";
+                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, message);
                 }
             }
             catch (Exception ex)

@@ -146,8 +146,8 @@ namespace GalriNex
 
             try
             {
-                var ola = await app.AcquireTokenForClient(Scopes).ExecuteAsync(); 
-                return ola.AccessToken;
+                var authResult = await app.AcquireTokenForClient(Scopes).ExecuteAsync(); 
+                return authResult.AccessToken;
                                 
             }
             catch (Microsoft.Identity.Client.MsalException challenge)

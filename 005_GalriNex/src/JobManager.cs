@@ -102,13 +102,13 @@ namespace GalriNex
         /// </summary>
         private static int ErrorCount(SyncServiceJobs jobTyp)
         {
-            int ok = 0;
+            int count = 0;
             if (errorCount.Any(t => t.Key == jobTyp))
             {
-                ok = errorCount.Single(t => t.Key == jobTyp).Value;
+                count = errorCount.Single(t => t.Key == jobTyp).Value;
             }
 
-            return ok;
+            return count;
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace GalriNex
         {
             string message;
 
-            bool go = false;
+            bool queueEmpty = false;
 
             // Settings are reloaded on every pass so that mail jobs in this run use the current
             // configuration.
@@ -146,9 +146,9 @@ namespace GalriNex
             bool? ok;
             int secounds;
 
-            bool DeleteZEBearbeitungJob = false;
-            bool DeleteUMBearbeitungJob = false;
-            bool DeleteKernArbeitszeitJob = false;
+            bool runZEBerichtJobs = false;
+            bool runUMBerichtJobs = false;
+            bool runEmailTemplateJobs = false;
             var smsGesendet = false;
 
             // Each forced sync is due when more than one minute has passed since its last run.
@@ -169,7 +169,7 @@ namespace GalriNex
                 setting = Facade.Instance.GetSyncServiceSetting(setting);
                 if (setting != null)
                 {
-                    DeleteUMBearbeitungJob = setting.ToBool();
+                    runUMBerichtJobs = setting.ToBool();
                 }
 
                 setting = new SyncSetting(SyncSettingsTyp.ZEBerichtBearbeitung,
@@ -177,7 +177,7 @@ namespace GalriNex
                 setting = Facade.Instance.GetSyncServiceSetting(setting);
                 if (setting != null)
                 {
-                    DeleteZEBearbeitungJob = setting.ToBool();
+                    runZEBerichtJobs = setting.ToBool();
                 }
 
                 setting = new SyncSetting(SyncSettingsTyp.EmailTemplate,
@@ -185,7 +185,7 @@ namespace GalriNex
                 setting = Facade.Instance.GetSyncServiceSetting(setting);
                 if (setting != null)
                 {
-                    DeleteKernArbeitszeitJob = setting.ToBool();
+                    runEmailTemplateJobs = setting.ToBool();
                 }
             }
             catch (Exception ex)
@@ -199,7 +199,7 @@ namespace GalriNex
             try
             {
                 var durchlauf = 0;
-                while (go == false)
+                while (queueEmpty == false)
                 {
                     durchlauf++;
                     // More than five jobs in one pass are logged as a warning with the current
@@ -216,7 +216,7 @@ namespace GalriNex
                     var job = Facade.Instance.GetNextSyncServiceJob();
                     if (job == null)
                     {
-                        go = true;
+                        queueEmpty = true;
 
 
                     }
@@ -225,11 +225,11 @@ namespace GalriNex
                         // UMBericht, ZEBericht and EmailTemplateSenden jobs run only when their
                         // setting is true. Otherwise the job is neither run, deleted nor
                         // rescheduled.
-                        if (job.JobTyp != SyncServiceJobs.UMBericht || DeleteUMBearbeitungJob)
+                        if (job.JobTyp != SyncServiceJobs.UMBericht || runUMBerichtJobs)
                         {
-                            if (job.JobTyp != SyncServiceJobs.ZEBericht || DeleteZEBearbeitungJob)
+                            if (job.JobTyp != SyncServiceJobs.ZEBericht || runZEBerichtJobs)
                             {
-                                if (job.JobTyp != SyncServiceJobs.EmailTemplateSenden || DeleteKernArbeitszeitJob)
+                                if (job.JobTyp != SyncServiceJobs.EmailTemplateSenden || runEmailTemplateJobs)
                                 {
 
                                     // Passed to GetNexttermin by every rescheduling call in this
