@@ -307,12 +307,12 @@ namespace GalriNex
         berichtsParameter.Add("Status", status);
       }
       List<EvrolorAnAbwesenheitPresentationElement> AnAbwesenheiten = new List<EvrolorAnAbwesenheitPresentationElement>();
-      var list1 = GetAnAbwesenheitenList();
+      var alleAnAbwesenheiten = GetAnAbwesenheitenList();
       foreach (string nameId in newJob.HasObjectsList.GetAnAbwesenheitList())
       {
         // A column name from the job settings that no longer exists in the list throws here and
         // aborts the whole report.
-        EvrolorAnAbwesenheitPresentationElement aanAbwesenheitPresentationElement = list1.Single(e => e.Name == nameId);
+        EvrolorAnAbwesenheitPresentationElement aanAbwesenheitPresentationElement = alleAnAbwesenheiten.Single(e => e.Name == nameId);
         AnAbwesenheiten.Add(aanAbwesenheitPresentationElement);
       }
 
@@ -902,8 +902,8 @@ namespace GalriNex
         AppLogManager.AddLog(LogErrorTyp.BasicInformation, LogAppModul.SERVICE, 0, (int)SyncServiceUserAktionen.ZEBerichtUnMit, service.HostName + ": " + job.Name + " ZEBericht von " + berichtOwner.FullName + " wird gestartet", "", job.JobIdForLog, skipCheck);
 
         string subject = "";
-        bool ignoreUserWithNoData = false;
-        StringHashMap berichtsParameter = GetBerichtsparameter(job, list, berichtOwner, ignoreUserWithNoData, ref subject);
+        bool nurOhneUeUser = false;
+        StringHashMap berichtsParameter = GetBerichtsparameter(job, list, berichtOwner, nurOhneUeUser, ref subject);
         var i18n = GetI18N4Bericht(job);
 
         DateTime Date;
@@ -1069,13 +1069,13 @@ namespace GalriNex
             lcId = (int)berichtsParameter.Value("LCID");
           }
 
-          foreach (var berichtOwners in Mitarbeiter)
+          foreach (var berichtMitarbeiter in Mitarbeiter)
           {
 
             // A fresh map is used per person, so only these six keys reach the generator. The
             // other job settings do not apply here.
             StringHashMap reportParameter = new StringHashMap();
-            reportParameter.Add("OneMitarbeiter", berichtOwners);
+            reportParameter.Add("OneMitarbeiter", berichtMitarbeiter);
             reportParameter.Add("BerichtMonat", Date);
             reportParameter.Add("BerichtTyp", (BerichtTyp)job.ContextTyp);
             reportParameter.Add("isSyncService", true);
@@ -1093,8 +1093,8 @@ namespace GalriNex
 
               LargeData content = new LargeData();
               content.BerichtTyp = job.ContextTyp;
-              content.name = GetJobFileName(job, Date, berichtOwners?.AbsUser);
-              content.subject = berichtOwners?.FullName ?? "";
+              content.name = GetJobFileName(job, Date, berichtMitarbeiter?.AbsUser);
+              content.subject = berichtMitarbeiter?.FullName ?? "";
               MemoryStream MemoryStream = new MemoryStream();
               switch (job.FileTyp)
               {
