@@ -262,10 +262,10 @@ namespace GalriNex
 
                     AppointmentFirstStep(ref CalendarItem, calendarEntry, lang);
 
-                    String passan = "";
+                    String pendingMarker = "";
                     if (calendarEntry.IsPending)
                     {
-                        passan = "(" + SuiteI18N.Res("Txt_Result_ActionRequest", lang) + ")";
+                        pendingMarker = "(" + SuiteI18N.Res("Txt_Result_ActionRequest", lang) + ")";
                     }
 
                     // With foreign visibility on, the public subject shows only "absent" or
@@ -275,23 +275,23 @@ namespace GalriNex
                     {
                         if (calendarEntry.Type.IgnoreVisibleALTA)
                         {
-                            CalendarItem.Subject = calendarEntry.Type.AbsName + passan + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
+                            CalendarItem.Subject = calendarEntry.Type.AbsName + pendingMarker + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
                             CalendarItem.Sensitivity = Sensitivity.Normal;
                             CalendarItem.Categories.Add(calendarEntry.Type.AbsName);
                         }
                         else
                         {
-                            string abs;
+                            string statusText;
                             if (calendarEntry.Type.IsAbsence)
                             {
-                                abs = SuiteI18N.Res("TxtAbsent", lang);
+                                statusText = SuiteI18N.Res("TxtAbsent", lang);
                             }
                             else
                             {
-                                abs = SuiteI18N.Res("TxtPresent", lang);
+                                statusText = SuiteI18N.Res("TxtPresent", lang);
                             }
 
-                            CalendarItem.Subject = abs + passan + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
+                            CalendarItem.Subject = statusText + pendingMarker + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
                             CalendarItem.Sensitivity = Sensitivity.Private;
                         }
 
@@ -301,12 +301,12 @@ namespace GalriNex
                     {
                         if (onlySickness && calendarEntry.Type.IsSickness)
                         {
-                            CalendarItem.Subject = SuiteI18N.Res("TxtAbsent", lang) + passan + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
+                            CalendarItem.Subject = SuiteI18N.Res("TxtAbsent", lang) + pendingMarker + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
                             CalendarItem.Sensitivity = Sensitivity.Private;
                         }
                         else
                         {
-                            CalendarItem.Subject = calendarEntry.Type.AbsName + passan + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
+                            CalendarItem.Subject = calendarEntry.Type.AbsName + pendingMarker + " - " + calendarEntry.User.FirstName + " " + calendarEntry.User.SurName;
                             CalendarItem.Sensitivity = Sensitivity.Normal;
                             CalendarItem.Categories.Add(calendarEntry.Type.AbsName);
                         }
@@ -702,13 +702,13 @@ namespace GalriNex
                     foreach (Appointment item in appointments1)
                     {
                         id = 0;
-                        foreach (ExtendedProperty item1 in item.ExtendedProperties)
+                        foreach (ExtendedProperty property in item.ExtendedProperties)
                         {
-                            if (item1.PropertyDefinition == UM4_EntryID)
+                            if (property.PropertyDefinition == UM4_EntryID)
                             {
                                 // The ID is stored as a signed long and read back as unsigned for
                                 // comparison.
-                                id = (ulong)(long)item1.Value;
+                                id = (ulong)(long)property.Value;
                                 break;
                             }
                         }
@@ -716,8 +716,8 @@ namespace GalriNex
                         {
                             if (id == calendarEntry.ID)
                             {
-                                Appointment b = Appointment.Bind(exchangeService, item.Id, new PropertySet());
-                                b.Delete(DeleteMode.HardDelete, SendCancellationsMode.SendToNone);
+                                Appointment appointment = Appointment.Bind(exchangeService, item.Id, new PropertySet());
+                                appointment.Delete(DeleteMode.HardDelete, SendCancellationsMode.SendToNone);
                                 message = "EWS Info. Appointment delete from folder: " + calendarEntry.User.UserFullName + " (" + calendarEntry.User.Email + "), " + ewsNo + ", successfull ";
                                 AppLogManager.AddLog(LogErrorTyp.Information, LogAppModul.SyncService, service.syncServiceId, (int)SyncServiceErrorID._103_EWSGeneralInformation, service.HostName + ": " + message, "", job.JobIdForLog, skipCheck);
                                 break;
@@ -791,11 +791,11 @@ namespace GalriNex
                     foreach (Appointment item in appointments1)
                     {
                         id = 0;
-                        foreach (ExtendedProperty item1 in item.ExtendedProperties)
+                        foreach (ExtendedProperty property in item.ExtendedProperties)
                         {
-                            if (item1.PropertyDefinition == UM4_EntryID)
+                            if (property.PropertyDefinition == UM4_EntryID)
                             {
-                                id = (ulong)(long)item1.Value;
+                                id = (ulong)(long)property.Value;
                                 break;
                             }
                         }
@@ -803,8 +803,8 @@ namespace GalriNex
                         {
                             if (id == calendarEntry.ID)
                             {
-                                Appointment b = Appointment.Bind(exchangeService, item.Id, new PropertySet());
-                                b.Delete(DeleteMode.HardDelete, SendCancellationsMode.SendToNone);
+                                Appointment appointment = Appointment.Bind(exchangeService, item.Id, new PropertySet());
+                                appointment.Delete(DeleteMode.HardDelete, SendCancellationsMode.SendToNone);
                                 message = "EWS Info. Appointment delete from folder(deputy): " + calendarEntry.Deputy.UserFullName + " (" + calendarEntry.Deputy.Email + "), " + ewsNo + ", successfull ";
                                 AppLogManager.AddLog(LogErrorTyp.Information, LogAppModul.SyncService, service.syncServiceId, (int)SyncServiceErrorID._103_EWSGeneralInformation, service.HostName + ": " + message, "", job.JobIdForLog, skipCheck);
                                 break;
@@ -875,11 +875,11 @@ namespace GalriNex
                     foreach (Appointment item in appointments1)
                     {
                         id = 0;
-                        foreach (ExtendedProperty item1 in item.ExtendedProperties)
+                        foreach (ExtendedProperty property in item.ExtendedProperties)
                         {
-                            if (item1.PropertyDefinition == UM4_EntryID)
+                            if (property.PropertyDefinition == UM4_EntryID)
                             {
-                                id = (ulong)(long)item1.Value;
+                                id = (ulong)(long)property.Value;
                                 break;
                             }
                         }
@@ -1017,11 +1017,11 @@ namespace GalriNex
                     foreach (Appointment item in appointments1)
                     {
                         id = 0;
-                        foreach (ExtendedProperty item1 in item.ExtendedProperties)
+                        foreach (ExtendedProperty property in item.ExtendedProperties)
                         {
-                            if (item1.PropertyDefinition == UM4_EntryID)
+                            if (property.PropertyDefinition == UM4_EntryID)
                             {
-                                id = (ulong)(long)item1.Value;
+                                id = (ulong)(long)property.Value;
                                 break;
                             }
                         }
@@ -1099,11 +1099,11 @@ namespace GalriNex
                     foreach (Appointment item in appointments1)
                     {
                         id = 0;
-                        foreach (ExtendedProperty item1 in item.ExtendedProperties)
+                        foreach (ExtendedProperty property in item.ExtendedProperties)
                         {
-                            if (item1.PropertyDefinition == UM4_EntryID)
+                            if (property.PropertyDefinition == UM4_EntryID)
                             {
-                                id = (ulong)(long)item1.Value;
+                                id = (ulong)(long)property.Value;
                                 break;
                             }
                         }
@@ -1111,8 +1111,8 @@ namespace GalriNex
                         {
                             if (id == calendarEntry.ID)
                             {
-                                Appointment b = Appointment.Bind(exchangeService, item.Id, new PropertySet());
-                                b.Delete(DeleteMode.HardDelete, SendCancellationsMode.SendToNone);
+                                Appointment appointment = Appointment.Bind(exchangeService, item.Id, new PropertySet());
+                                appointment.Delete(DeleteMode.HardDelete, SendCancellationsMode.SendToNone);
                                 message = "EWS Info. Appointment delete from AbteilungsLeiter folder " + leiter.UserFullName + " (" + leiter.Email + ") for employee " + calendarEntry.User.UserFullName + " (" + calendarEntry.User.Email + "), " + ewsNo + ", successfull ";
                                 AppLogManager.AddLog(LogErrorTyp.Information, LogAppModul.SyncService, service.syncServiceId, (int)SyncServiceErrorID._103_EWSGeneralInformation, service.HostName + ": " + message, "", job.JobIdForLog, skipCheck);
                                 break;
@@ -1302,9 +1302,9 @@ namespace GalriNex
             // The search starts at the later of 1 January and six months ago. Example: on 10 March
             // the start is 10 September of the previous year, and on 10 October it is 1 January.
             DateTime fromDate;//Dodajemo da pretrazuje unazad 6 meseci ili do 1. 1 u zavisisti koji req veci
-            DateTime nowDate = DateTime.Now;
-            nowDate = new DateTime(nowDate.Year,1,1);
-            if(nowDate.AddMonths(6) > DateTime.Now.Date)
+            DateTime yearStart = DateTime.Now;
+            yearStart = new DateTime(yearStart.Year,1,1);
+            if(yearStart.AddMonths(6) > DateTime.Now.Date)
             {
                 fromDate = DateTime.Now.Date.AddMonths(-6);
             }
@@ -1738,11 +1738,11 @@ namespace GalriNex
         /// </summary>
         private static bool? IfQueryResult(string ifBlock, OOFEntry oofEntry, SyncServiceJob job)
         {
-            string keyStream = GetKeyInString(ifBlock, 0);
+            string keyString = GetKeyInString(ifBlock, 0);
             // The key must be longer than "<>" plus one character to count.
-            if (keyStream.Length > 2)
+            if (keyString.Length > 2)
             {
-                string value = GetValueOfString(keyStream, oofEntry, job);
+                string value = GetValueOfString(keyString, oofEntry, job);
                 if (value == "err")
                 {
                     return null;
@@ -1761,10 +1761,10 @@ namespace GalriNex
                 }
                 else if (ifBlock.Contains("= '") || ifBlock.Contains("='"))
                 {
-                    string str = ifBlock.Substring(ifBlock.IndexOf("'") + 1);
-                    str = str.Substring(0, str.IndexOf("'"));
-                    str = str.Trim();
-                    if (value.Trim().ToUpper() == str.ToUpper())
+                    string comparedValue = ifBlock.Substring(ifBlock.IndexOf("'") + 1);
+                    comparedValue = comparedValue.Substring(0, comparedValue.IndexOf("'"));
+                    comparedValue = comparedValue.Trim();
+                    if (value.Trim().ToUpper() == comparedValue.ToUpper())
                     {
                         return true;
                     }

@@ -765,9 +765,9 @@ namespace GalriNex
 							// the domain value, and redirects are accepted only to https.
 							if (string.IsNullOrWhiteSpace(exServer))
 							{
-								ewsService_1.exchangeService.AutodiscoverUrl(domain, delegate (string net)
+								ewsService_1.exchangeService.AutodiscoverUrl(domain, delegate (string redirectionUrl)
 								{
-									return RedirectionUrlValidationCallback(net);
+									return RedirectionUrlValidationCallback(redirectionUrl);
 								});
 							}
 							else
@@ -839,9 +839,9 @@ namespace GalriNex
 							}
 							if (string.IsNullOrWhiteSpace(exServer))
 							{
-								ewsService_2.exchangeService.AutodiscoverUrl(domain, delegate (string net)
+								ewsService_2.exchangeService.AutodiscoverUrl(domain, delegate (string redirectionUrl)
 								{
-									return RedirectionUrlValidationCallback(net);
+									return RedirectionUrlValidationCallback(redirectionUrl);
 								});
 							}
 							else
@@ -974,18 +974,18 @@ namespace GalriNex
 								retValue = ewsService_1.SetOutOfOffice(service, oof, OOOFrom, OOOEndDate, job, "EWS No1", false);
 							if (syncSettings_EWS.ToBool(SyncSettingsEnum.exchangeService_2_Activation))
 							{
-								bool? retValue_1 = ewsService_2.SetOutOfOffice(service, oof, OOOFrom, OOOEndDate, job, "EWS No2", false);
+								bool? retValue_2 = ewsService_2.SetOutOfOffice(service, oof, OOOFrom, OOOEndDate, job, "EWS No2", false);
 								// The result of service 2 is combined with service 1. A false from
 								// either service gives false, and a null (not attempted) from
 								// service 2 leaves the result of service 1 as it is.
-								if (retValue_1 == true)
+								if (retValue_2 == true)
 								{
 									if (retValue != false)
 										retValue = true;
 								}
 								else
 								{
-									if (retValue_1 != null)
+									if (retValue_2 != null)
 										retValue = false;
 								}
 							}
@@ -1048,12 +1048,12 @@ namespace GalriNex
 				DateTime startDateTimeLocal = DateTime.Now.Date;
 				DateTime sendDateTime, toDateTime, fromDateTime;
 
-				List<AbsenceUser> caList = Facade.Instance.GetUserList(1);
+				List<AbsenceUser> userList = Facade.Instance.GetUserList(1);
 				trace += "a,";
 				fromDateTime = startDateTimeLocal.Date;
 				toDateTime = startDateTimeLocal.Date;
 				trace += "b,";
-				CalendarEntryList dbList = Facade.Instance.GetCalendarEntriesOfUsers(caList, fromDateTime, toDateTime, false, true, true, false);
+				CalendarEntryList dbList = Facade.Instance.GetCalendarEntriesOfUsers(userList, fromDateTime, toDateTime, false, true, true, false);
 				trace += "c,";
 				List<CalendarEntry> entryList = dbList.FindAll(delegate (CalendarEntry e) { return (EntryHasOutOfOffice(e)); });
 				trace += "d,";
@@ -1159,7 +1159,7 @@ namespace GalriNex
 				}
 
 				loopCount = 1;
-				foreach (AbsenceUser user in caList)
+				foreach (AbsenceUser user in userList)
 				{
 					trace = loopCount + "." + user.UserFullName + ",";
 					if (!userHasOOF.Exists(delegate (User m) { return (m.ID == user.ID); }))

@@ -476,11 +476,11 @@ namespace GalriNex
             {
                 // Normal entries take their times from the configured day-part settings rather
                 // than the raw entry times.
-                AppointmentModel s = SetAppointmentZeiten(calendarEntry, syncSettings_EWS);
+                AppointmentModel appointment = SetAppointmentZeiten(calendarEntry, syncSettings_EWS);
 
-                newEvent.Start = new DateTimeTimeZone() { DateTime = s.Start, TimeZone = timezone };
-                newEvent.End = new DateTimeTimeZone() { DateTime = s.End, TimeZone = timezone };
-                newEvent.IsAllDay = s.IsAllDayEvent;
+                newEvent.Start = new DateTimeTimeZone() { DateTime = appointment.Start, TimeZone = timezone };
+                newEvent.End = new DateTimeTimeZone() { DateTime = appointment.End, TimeZone = timezone };
+                newEvent.IsAllDay = appointment.IsAllDayEvent;
 
                 if (!string.IsNullOrWhiteSpace(calendarEntry.Comment))
                     newBodyContent.Content = calendarEntry.Comment.Replace(Environment.NewLine, "<br>") + "<br><br>";
@@ -1004,22 +1004,22 @@ namespace GalriNex
             // Mail message content
             MessageModel Message = new MessageModel();
             Message.Subject = mail.Subject;
-            RecipientModel EmailAddress = new RecipientModel();
-            EmailAddress.EmailAddress = new EmailAddressModel(mail.To[0].Address, mail.To[0].DisplayName);
-            Message.ToRecipients.Add(EmailAddress);
+            RecipientModel recipient = new RecipientModel();
+            recipient.EmailAddress = new EmailAddressModel(mail.To[0].Address, mail.To[0].DisplayName);
+            Message.ToRecipients.Add(recipient);
             Message.Body.ContentType = "HTML";
             // The first alternate view is taken as the HTML body instead of mail.Body.
             if (mail.AlternateViews.Count > 0)
             {
                 AlternateView av = mail.AlternateViews[0];
-                Stream s = av.ContentStream;
+                Stream stream = av.ContentStream;
                 // Rewinds the stream, because it may already have been read once. Only the bytes
                 // actually read are decoded, in the view's declared charset.
-                s.Position = 0;
-                byte[] b = new byte[s.Length];
+                stream.Position = 0;
+                byte[] buffer = new byte[stream.Length];
                 var enc = Encoding.GetEncoding(av.ContentType.CharSet);
-                int i = s.Read(b, 0, b.Length);
-                Message.Body.Content = enc.GetString(b, 0, i);
+                int read = stream.Read(buffer, 0, buffer.Length);
+                Message.Body.Content = enc.GetString(buffer, 0, read);
             }
             else
             {
@@ -1190,10 +1190,10 @@ namespace GalriNex
                         if (groupMembers.NextPageRequest == null)
                             break;
 
-                        var isInGoup = groupMembers.NextPageRequest.GetAsync().GetAwaiter().GetResult();
-                        groupMembers = isInGoup;
+                        var nextPage = groupMembers.NextPageRequest.GetAsync().GetAwaiter().GetResult();
+                        groupMembers = nextPage;
 
-                        if (isInGoup.Count <= 0)
+                        if (nextPage.Count <= 0)
                             break;
                     }
 
