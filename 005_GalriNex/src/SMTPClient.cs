@@ -1654,36 +1654,36 @@ namespace GalriNex
             }
             catch (Exception ex)
             {
-                string msg2 = string.Format("{0}: SMTP No{1}, Absender:", service.HostName, smtpServer);
+                string errorMessage = string.Format("{0}: SMTP No{1}, Absender:", service.HostName, smtpServer);
                 if (mail.From != null)
                 {
-                    msg2 += mail.From.Address;
+                    errorMessage += mail.From.Address;
                 }
                 else
                 {
-                    msg2 += "leer";
+                    errorMessage += "leer";
                 }
-                msg2 += "  Empfänger:";
+                errorMessage += "  Empfänger:";
                 if (mail != null && mail.To != null && mail.To.ToList() != null)
                 {
                     foreach (MailAddress eMailAdr in mail.To.ToList())
                     {
-                        msg2 = msg2 + eMailAdr.Address + "; ";
+                        errorMessage = errorMessage + eMailAdr.Address + "; ";
                     }
                 }
                 else
                 {
-                    msg2 += "leer";
+                    errorMessage += "leer";
                 }
                 if (jobId > 0)
                 {
-                    msg2 = msg2 + string.Format(", SyncServiceJob:{0}, JobId:{1}, Windows message: ", syncServiceJob, jobId) + ex.Message;
+                    errorMessage = errorMessage + string.Format(", SyncServiceJob:{0}, JobId:{1}, Windows message: ", syncServiceJob, jobId) + ex.Message;
                 }
                 else
                 {
-                    msg2 = msg2 + string.Format(", SyncServiceJob:{0}, Windows message: ", syncServiceJob) + ex.Message;
+                    errorMessage = errorMessage + string.Format(", SyncServiceJob:{0}, Windows message: ", syncServiceJob) + ex.Message;
                 }
-                AddLog(LogErrorTyp.Fatal, LogAppModul.SyncService, serviceId, (int)syncServiceJob, msg2, ex.StackTrace, jobId, false);
+                AddLog(LogErrorTyp.Fatal, LogAppModul.SyncService, serviceId, (int)syncServiceJob, errorMessage, ex.StackTrace, jobId, false);
                 result = false;
             }
 
@@ -1794,17 +1794,17 @@ namespace GalriNex
                             return new bool?(false);
                         }
                     }
-                    catch (Exception exAnnvr)
+                    catch (Exception ex)
                     {
                         if (mitarbeiter == null)
                         {
-                            msg = service.HostName + ":Email template error. User is null, Windows Message: " + exAnnvr.Message;
+                            msg = service.HostName + ":Email template error. User is null, Windows Message: " + ex.Message;
                         }
                         else
                         {
-                            msg = service.HostName + ":Email template '" + job.EmailTemplateName + "' für " + mitarbeiter.FullName + "(" + mitarbeiter.Email + ") wurde nicht verschickt, Windows Message: " + exAnnvr.Message;
+                            msg = service.HostName + ":Email template '" + job.EmailTemplateName + "' für " + mitarbeiter.FullName + "(" + mitarbeiter.Email + ") wurde nicht verschickt, Windows Message: " + ex.Message;
                         }
-                        EvroLor.Utils.Data.BL.AppLogManager.AddLog(LogErrorTyp.Fatal, LogAppModul.SyncService, (ulong)service.syncServiceId, (int)SyncServiceJobs.AbsenceEntryMail, msg, exAnnvr.StackTrace, job.JobIdForLog, skipCheck);
+                        EvroLor.Utils.Data.BL.AppLogManager.AddLog(LogErrorTyp.Fatal, LogAppModul.SyncService, (ulong)service.syncServiceId, (int)SyncServiceJobs.AbsenceEntryMail, msg, ex.StackTrace, job.JobIdForLog, skipCheck);
                     }
                 }
 
@@ -2325,10 +2325,10 @@ namespace GalriNex
             string msgBody;
             if (berichts.Count == 1)
             {
-                string s = job.Name + " Berichte von " + berichts[0].subject;
+                string defaultSubject = job.Name + " Berichte von " + berichts[0].subject;
 
                 SyncSettingsList emailTemplate = Facade.Instance.GetSyncServiceSettings(SyncSettingsTyp.EmailTemplate);
-                msgSubject = GetEmailSubject(service, job, berichtOwner, emailTemplate, s, null, null, skipCheck);
+                msgSubject = GetEmailSubject(service, job, berichtOwner, emailTemplate, defaultSubject, null, null, skipCheck);
 
                 string defaultBody = "Bericht: " + job.Name;
                 msgBody = GetEmailBody(service, job, berichtOwner, emailTemplate, defaultBody, null, null, skipCheck);
