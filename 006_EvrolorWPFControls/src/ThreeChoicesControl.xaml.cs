@@ -33,32 +33,32 @@ namespace Evrolor.WPF.Controls
         /// </summary>
         private static void ValueChangedCallBack(DependencyObject property, DependencyPropertyChangedEventArgs args)
         {
-            var value = property as ThreeChoicesControl;
-            value.Value = (bool?)args.NewValue;
+            var control = property as ThreeChoicesControl;
+            control.Value = (bool?)args.NewValue;
 
-            if (value.ValueChanged != null)
-                value.ValueChanged(value, null);
+            if (control.ValueChanged != null)
+                control.ValueChanged(control, null);
         }
 
         private static void TrueTextChangedCallBack(DependencyObject property,
           DependencyPropertyChangedEventArgs args)
         {
-            var value = property as ThreeChoicesControl;
-            value.TrueText = (string)args.NewValue;
+            var control = property as ThreeChoicesControl;
+            control.TrueText = (string)args.NewValue;
         }
 
         private static void NullTextChangedCallBack(DependencyObject property,
           DependencyPropertyChangedEventArgs args)
         {
-            var value = property as ThreeChoicesControl;
-            value.NullText = (string)args.NewValue;
+            var control = property as ThreeChoicesControl;
+            control.NullText = (string)args.NewValue;
         }
 
         private static void FalseTextChangedCallBack(DependencyObject property,
           DependencyPropertyChangedEventArgs args)
         {
-            var value = property as ThreeChoicesControl;
-            value.FalseText = (string)args.NewValue;
+            var control = property as ThreeChoicesControl;
+            control.FalseText = (string)args.NewValue;
         }
 
         private readonly Color selectedColor;

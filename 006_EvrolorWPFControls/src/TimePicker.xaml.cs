@@ -30,12 +30,12 @@ namespace Evrolor.WPF.Controls
         private static void ValueChangedCallBack(DependencyObject property,
           DependencyPropertyChangedEventArgs args)
         {
-            var clndr = property as TimePicker;
-            clndr.Display((double?)args.NewValue);
-            clndr.oldValue = (double?)args.NewValue;
-            clndr.oldString = clndr.txtTime.Text;
-            if (clndr.ValueChanged != null)
-                clndr.ValueChanged(clndr, null);
+            var control = property as TimePicker;
+            control.Display((double?)args.NewValue);
+            control.oldValue = (double?)args.NewValue;
+            control.oldString = control.txtTime.Text;
+            if (control.ValueChanged != null)
+                control.ValueChanged(control, null);
         }
 
         /// <summary>
