@@ -118,10 +118,8 @@ namespace GalriNex
       }
 
       List<UserAttribute> list = new UserAttributeList();
-      var list1 = Facade.Instance.GetAttributeListUM(true);
-      list.AddRange(list1);
-      var list2 = Facade.Instance.GetAttributeListUM(false);
-      list.AddRange(list2);
+      list.AddRange(Facade.Instance.GetAttributeListUM(true));
+      list.AddRange(Facade.Instance.GetAttributeListUM(false));
 
       foreach (UserAttribute item in list)
       {
@@ -224,8 +222,7 @@ namespace GalriNex
         case ToSentTyp.AllUsers:
           {
             bool nurOhneUeUser = false;
-            var r = GetMitarbeiterList(newJob, nurOhneUeUser);
-            result.AddRange(r);
+            result.AddRange(GetMitarbeiterList(newJob, nurOhneUeUser));
           }
           break;
         case ToSentTyp.MitarbeiterAus:

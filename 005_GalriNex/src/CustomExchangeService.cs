@@ -1302,8 +1302,7 @@ namespace GalriNex
             // The search starts at the later of 1 January and six months ago. Example: on 10 March
             // the start is 10 September of the previous year, and on 10 October it is 1 January.
             DateTime fromDate;//Dodajemo da pretrazuje unazad 6 meseci ili do 1. 1 u zavisisti koji req veci
-            DateTime yearStart = DateTime.Now;
-            yearStart = new DateTime(yearStart.Year,1,1);
+            DateTime yearStart = new DateTime(DateTime.Now.Year,1,1);
             if(yearStart.AddMonths(6) > DateTime.Now.Date)
             {
                 fromDate = DateTime.Now.Date.AddMonths(-6);

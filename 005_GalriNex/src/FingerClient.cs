@@ -369,7 +369,7 @@ namespace GalriNex
                     {
                         if (writeOk == true)
                         {
-                            var user = Facade.Instance.GetUser((ulong)buch.UserId);
+                            var user = Facade.Instance.GetUser(buch.UserId);
                             infoMessage = $"{infoMessage}; User:{user.UserFullName}({buch.UserId}), BuchungTyp:{buch.buchungTyp.ToString()}, TimeStamp:{buch.TimeStamp.DateTime.ToString("G")}, successfull ";
                             AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, (ulong)service.syncServiceId, (int)SyncLogSource.FingerReader
                                , $"{service.HostName}: {infoMessage}");

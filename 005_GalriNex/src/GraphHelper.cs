@@ -242,8 +242,7 @@ namespace GalriNex
             JObject contentAsJObject = JObject.Parse(response.Content.ReadAsStringAsync().Result);
             string valuesAsString = contentAsJObject["value"].ToString();
 
-            var res = JsonConvert.DeserializeObject<List<EventModel>>(valuesAsString);
-            return res;
+            return JsonConvert.DeserializeObject<List<EventModel>>(valuesAsString);
         }
 
 
@@ -289,8 +288,7 @@ namespace GalriNex
             JObject contentAsJObject = JObject.Parse(response.Content.ReadAsStringAsync().Result);
             string valuesAsString = contentAsJObject["value"].ToString();
 
-            var res = JsonConvert.DeserializeObject<List<EventModel>>(valuesAsString);
-            return res;
+            return JsonConvert.DeserializeObject<List<EventModel>>(valuesAsString);
         }
 
 

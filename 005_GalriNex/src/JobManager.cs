@@ -66,7 +66,7 @@ namespace GalriNex
                 }
                 else
                 {
-                    count = 1; ;
+                    count = 1;
                 }
                 errorCount.Add(new KeyValuePair<SyncServiceJobs, int>(jobTyp, count));
                 return;
@@ -75,7 +75,6 @@ namespace GalriNex
             {
                 if (errorCount.Any(t => t.Key == jobTyp))
                 {
-                    var count = errorCount.Single(t => t.Key == jobTyp).Value + 1;
                     errorCount.Remove(errorCount.Single(t => t.Key == jobTyp));
                 }
             }

@@ -220,7 +220,7 @@ namespace Evrolor.WPF.Controls
             Display(Value);
             oldValue = Value;
             oldString = txtTime.Text;
-            txtTime.BorderThickness = new Thickness((double)MyBorderThickness);
+            txtTime.BorderThickness = new Thickness(MyBorderThickness);
         }
 
         private void SetOldString()
