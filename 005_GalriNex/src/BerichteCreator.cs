@@ -10,6 +10,7 @@ using Evrolor.Zeiterfassung.Data;
 using EvroLor.UserManagement;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Common.Core;
+using EvroLor.Common.Core;
 using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 using Evrolor.Common;
 using System.Collections.ObjectModel;
@@ -1055,7 +1056,7 @@ namespace GalriNex
 
           bool isIndustriestunden = false;
           // Used when the job settings carry no LCID.
-          int lcId = 1031;
+          int lcId = GlobalConstants.DEFAULT_LANGUAGE_LCDI;
           if (berichtsParameter.ContainsKey("IsIndustriestunden"))
           {
             isIndustriestunden = (bool)berichtsParameter.Value("IsIndustriestunden");
