@@ -1048,7 +1048,7 @@ namespace GalriNex
 				DateTime startDateTimeLocal = DateTime.Now.Date;
 				DateTime sendDateTime, toDateTime, fromDateTime;
 
-				List<AbsenceUser> userList = Facade.Instance.GetUserList(1);
+				List<AbsenceUser> userList = Facade.Instance.GetUserList((int)ShowUsersFilter.AllUsersWOInactiveUsers);
 				trace += "a,";
 				fromDateTime = startDateTimeLocal.Date;
 				toDateTime = startDateTimeLocal.Date;
