@@ -10,6 +10,7 @@ using Evrolor.Zeiterfassung.Data;
 using EvroLor.UserManagement;
 using Evrolor.Suite.Core.Services;
 using Evrolor.Common.Core;
+using EvroLor.Common.Core;
 using OrganisationalUnit = EvroLor.UserManagement.OrganisationalUnit;
 using Evrolor.Common;
 using System.Collections.ObjectModel;
@@ -118,10 +119,8 @@ namespace GalriNex
       }
 
       List<UserAttribute> list = new UserAttributeList();
-      var list1 = Facade.Instance.GetAttributeListUM(true);
-      list.AddRange(list1);
-      var list2 = Facade.Instance.GetAttributeListUM(false);
-      list.AddRange(list2);
+      list.AddRange(Facade.Instance.GetAttributeListUM(true));
+      list.AddRange(Facade.Instance.GetAttributeListUM(false));
 
       foreach (UserAttribute item in list)
       {
@@ -224,8 +223,7 @@ namespace GalriNex
         case ToSentTyp.AllUsers:
           {
             bool nurOhneUeUser = false;
-            var r = GetMitarbeiterList(newJob, nurOhneUeUser);
-            result.AddRange(r);
+            result.AddRange(GetMitarbeiterList(newJob, nurOhneUeUser));
           }
           break;
         case ToSentTyp.MitarbeiterAus:
@@ -307,12 +305,12 @@ namespace GalriNex
         berichtsParameter.Add("Status", status);
       }
       List<EvrolorAnAbwesenheitPresentationElement> AnAbwesenheiten = new List<EvrolorAnAbwesenheitPresentationElement>();
-      var list1 = GetAnAbwesenheitenList();
+      var alleAnAbwesenheiten = GetAnAbwesenheitenList();
       foreach (string nameId in newJob.HasObjectsList.GetAnAbwesenheitList())
       {
         // A column name from the job settings that no longer exists in the list throws here and
         // aborts the whole report.
-        EvrolorAnAbwesenheitPresentationElement aanAbwesenheitPresentationElement = list1.Single(e => e.Name == nameId);
+        EvrolorAnAbwesenheitPresentationElement aanAbwesenheitPresentationElement = alleAnAbwesenheiten.Single(e => e.Name == nameId);
         AnAbwesenheiten.Add(aanAbwesenheitPresentationElement);
       }
 
@@ -902,8 +900,8 @@ namespace GalriNex
         AppLogManager.AddLog(LogErrorTyp.BasicInformation, LogAppModul.SERVICE, 0, (int)SyncServiceUserAktionen.ZEBerichtUnMit, service.HostName + ": " + job.Name + " ZEBericht von " + berichtOwner.FullName + " wird gestartet", "", job.JobIdForLog, skipCheck);
 
         string subject = "";
-        bool ignoreUserWithNoData = false;
-        StringHashMap berichtsParameter = GetBerichtsparameter(job, list, berichtOwner, ignoreUserWithNoData, ref subject);
+        bool nurOhneUeUser = false;
+        StringHashMap berichtsParameter = GetBerichtsparameter(job, list, berichtOwner, nurOhneUeUser, ref subject);
         var i18n = GetI18N4Bericht(job);
 
         DateTime Date;
@@ -1058,7 +1056,7 @@ namespace GalriNex
 
           bool isIndustriestunden = false;
           // Used when the job settings carry no LCID.
-          int lcId = 1031;
+          int lcId = GlobalConstants.DEFAULT_LANGUAGE_LCDI;
           if (berichtsParameter.ContainsKey("IsIndustriestunden"))
           {
             isIndustriestunden = (bool)berichtsParameter.Value("IsIndustriestunden");
@@ -1069,13 +1067,13 @@ namespace GalriNex
             lcId = (int)berichtsParameter.Value("LCID");
           }
 
-          foreach (var berichtOwners in Mitarbeiter)
+          foreach (var berichtMitarbeiter in Mitarbeiter)
           {
 
             // A fresh map is used per person, so only these six keys reach the generator. The
             // other job settings do not apply here.
             StringHashMap reportParameter = new StringHashMap();
-            reportParameter.Add("OneMitarbeiter", berichtOwners);
+            reportParameter.Add("OneMitarbeiter", berichtMitarbeiter);
             reportParameter.Add("BerichtMonat", Date);
             reportParameter.Add("BerichtTyp", (BerichtTyp)job.ContextTyp);
             reportParameter.Add("isSyncService", true);
@@ -1093,8 +1091,8 @@ namespace GalriNex
 
               LargeData content = new LargeData();
               content.BerichtTyp = job.ContextTyp;
-              content.name = GetJobFileName(job, Date, berichtOwners?.AbsUser);
-              content.subject = berichtOwners?.FullName ?? "";
+              content.name = GetJobFileName(job, Date, berichtMitarbeiter?.AbsUser);
+              content.subject = berichtMitarbeiter?.FullName ?? "";
               MemoryStream MemoryStream = new MemoryStream();
               switch (job.FileTyp)
               {

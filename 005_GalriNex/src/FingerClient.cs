@@ -169,8 +169,8 @@ namespace GalriNex
                 else
                 {
                     SetDeviseIsOnline(finger, true);
-                    string errorMessage = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Delete all records, successfull ";
-                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, errorMessage);
+                    string message = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Delete all records, successfull ";
+                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, message);
                 }
             }
             catch (Exception ex)
@@ -228,8 +228,8 @@ namespace GalriNex
                 else
                 {
                     SetDeviseIsOnline(finger, true);
-                    string errorMessage = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Finger reboot, successfull ";
-                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, errorMessage);
+                    string message = $"Finger reader '{finger.Name}', MachineId:{finger.MachineId}, Finger reboot, successfull ";
+                    AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, 0, (int)SyncLogSource.FingerReader, message);
                 }
             }
             catch (Exception ex)
@@ -369,7 +369,7 @@ namespace GalriNex
                     {
                         if (writeOk == true)
                         {
-                            var user = Facade.Instance.GetUser((ulong)buch.UserId);
+                            var user = Facade.Instance.GetUser(buch.UserId);
                             infoMessage = $"{infoMessage}; User:{user.UserFullName}({buch.UserId}), BuchungTyp:{buch.buchungTyp.ToString()}, TimeStamp:{buch.TimeStamp.DateTime.ToString("G")}, successfull ";
                             AppLogManager.AddLog(LogErrorTyp.Info, LogAppModul.Synconizer, (ulong)service.syncServiceId, (int)SyncLogSource.FingerReader
                                , $"{service.HostName}: {infoMessage}");
