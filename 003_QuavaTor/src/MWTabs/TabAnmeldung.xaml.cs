@@ -131,7 +131,7 @@ namespace QuavaTor.MWTabs {
                         this.ExecuteLogin(li1);
                     } else {
                         var akkreditiv = new DirektLoginAkkreditiv {
-                            ID = (ulong)((User)comboUser.SelectedItem).ID,
+                            ID = ((User)comboUser.SelectedItem).ID,
                             Passwort = pwdPasswordUser.Password
                         };
                         var li2 = Facade.Instance.LoginDirect(akkreditiv);
@@ -246,14 +246,14 @@ namespace QuavaTor.MWTabs {
 
             try {
                 AppLogManager.UserName = li.LoggedUser.FullName;
-                AppLogManager.LoggedId = (ulong)li.LoggedUser.ID;
+                AppLogManager.LoggedId = li.LoggedUser.ID;
                 if (li.LoggedUser.ID != 0) {
                     using (new Evrolor.Common.WPF.WaitCursor()) {
-                        Facade.Instance.SetUserSettings((ulong)li.LoggedUser.ID, "QuavaTor_Version",
+                        Facade.Instance.SetUserSettings(li.LoggedUser.ID, "QuavaTor_Version",
                           System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
-                        Facade.Instance.SetUserSettings((ulong)li.LoggedUser.ID, "QuavaTor_LastLogIn", System.DateTime.Now.ToString("s"));
+                        Facade.Instance.SetUserSettings(li.LoggedUser.ID, "QuavaTor_LastLogIn", System.DateTime.Now.ToString("s"));
 
-                        var orgUnit = EvroLor.Common.ObjektKonverter.OrganisationalUnit2ZEOrgUnit(((EvroLor.UserManagement.User)Facade.Instance.GetUser((ulong)li.LoggedUser.ID, false, false, false, false, false))
+                        var orgUnit = EvroLor.Common.ObjektKonverter.OrganisationalUnit2ZEOrgUnit(((EvroLor.UserManagement.User)Facade.Instance.GetUser(li.LoggedUser.ID, false, false, false, false, false))
                           .OrgUnit);
                         //Fake-OrgUnit durch korrekten OrgUnit ersetzen
                         li.LoggedUser.OrgUnit = orgUnit;

@@ -451,13 +451,13 @@ namespace QuavaTor.MWTabs
             else
                 QuavaTor.Businnes.Facade.Instance.SetUserSettings(userId, UserSettingsEnum.UserMaxWorkingTimeActive.ToString(), "0");
 
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Monday, timeMaxArbeitsZeitMO.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Tuesday, timeMaxArbeitsZeitDI.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Wednesday, timeMaxArbeitsZeitMI.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Thursday, timeMaxArbeitsZeitDO.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Friday, timeMaxArbeitsZeitFR.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Saturday, timeMaxArbeitsZeitSA.Value);
-            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit((ulong)userId, WorkWeekDay.Sunday, timeMaxArbeitsZeitSO.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit(userId, WorkWeekDay.Monday, timeMaxArbeitsZeitMO.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit(userId, WorkWeekDay.Tuesday, timeMaxArbeitsZeitDI.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit(userId, WorkWeekDay.Wednesday, timeMaxArbeitsZeitMI.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit(userId, WorkWeekDay.Thursday, timeMaxArbeitsZeitDO.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit(userId, WorkWeekDay.Friday, timeMaxArbeitsZeitFR.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit(userId, WorkWeekDay.Saturday, timeMaxArbeitsZeitSA.Value);
+            QuavaTor.Businnes.Facade.Instance.SaveMaxArbeitsZeit(userId, WorkWeekDay.Sunday, timeMaxArbeitsZeitSO.Value);
 
             isChangedMaxArbeitsZeit = false;
         }

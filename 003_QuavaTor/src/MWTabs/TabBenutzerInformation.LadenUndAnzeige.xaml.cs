@@ -696,7 +696,7 @@ namespace QuavaTor.MWTabs
 
           double tagesaebeitszeit;
 
-          tagesaebeitszeit = (double)numericUpDownTagearbeitszeit.ValueDefault();
+          tagesaebeitszeit = numericUpDownTagearbeitszeit.ValueDefault();
 
           double arbeitszeitWoch = 0;
           if (janain_Montag.Value)

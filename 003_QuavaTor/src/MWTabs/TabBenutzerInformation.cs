@@ -63,31 +63,31 @@ namespace QuavaTor.MWTabs
                 {
                     case "janain_Montag":
                         ArbeitszeitSlider_Montag.IsEnabled = gruen;
-                        AddDaysOfWeek(DayOfWeek.Monday, (bool)aktuell.Value);
+                        AddDaysOfWeek(DayOfWeek.Monday, aktuell.Value);
                         break;
                     case "janain_Dienstag":
                         ArbeitszeitSlider_Dienstag.IsEnabled = gruen;
-                        AddDaysOfWeek(DayOfWeek.Tuesday, (bool)aktuell.Value);
+                        AddDaysOfWeek(DayOfWeek.Tuesday, aktuell.Value);
                         break;
                     case "janain_Mittwoch":
                         ArbeitszeitSlider_Mittwoch.IsEnabled = gruen;
-                        AddDaysOfWeek(DayOfWeek.Wednesday, (bool)aktuell.Value);
+                        AddDaysOfWeek(DayOfWeek.Wednesday, aktuell.Value);
                         break;
                     case "janain_Donnerstag":
                         ArbeitszeitSlider_Donnerstag.IsEnabled = gruen;
-                        AddDaysOfWeek(DayOfWeek.Thursday, (bool)aktuell.Value);
+                        AddDaysOfWeek(DayOfWeek.Thursday, aktuell.Value);
                         break;
                     case "janain_Freitag":
                         ArbeitszeitSlider_Freitag.IsEnabled = gruen;
-                        AddDaysOfWeek(DayOfWeek.Friday, (bool)aktuell.Value);
+                        AddDaysOfWeek(DayOfWeek.Friday, aktuell.Value);
                         break;
                     case "janain_Samstag":
                         ArbeitszeitSlider_Samstag.IsEnabled = gruen;
-                        AddDaysOfWeek(DayOfWeek.Saturday, (bool)aktuell.Value);
+                        AddDaysOfWeek(DayOfWeek.Saturday, aktuell.Value);
                         break;
                     case "janain_Sonntag":
                         ArbeitszeitSlider_Sonntag.IsEnabled = gruen;
-                        AddDaysOfWeek(DayOfWeek.Sunday, (bool)aktuell.Value);
+                        AddDaysOfWeek(DayOfWeek.Sunday, aktuell.Value);
                         break;
                 }
 

@@ -432,7 +432,7 @@ namespace QuavaTor.MWTabs
                 // Get ZusatzUrlaub
                 if (double.TryParse(QuavaTor.Businnes.Facade.Instance.GetUserSettings(userId, UserSettingsEnum.VactionLeaveZusatz), out double result2))
                 {
-                    this.numZusatzurlaub.Value = (double)result2;
+                    this.numZusatzurlaub.Value = result2;
                 }
                 else
                 {

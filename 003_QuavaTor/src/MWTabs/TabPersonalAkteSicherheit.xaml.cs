@@ -356,7 +356,7 @@ namespace QuavaTor.MWTabs
 
                 SicherGruppe g = (SicherGruppe)lstvSicherGruppen.SelectedItem;
                 // The localized question takes the group name as its {0} placeholder.
-                if (MessageBox.Show(String.Format((string)SuiteI18N.Res("DocSicherGruppeGeloschteFrage"), g.Name), SuiteI18N.Res("Programtitle"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                if (MessageBox.Show(String.Format(SuiteI18N.Res("DocSicherGruppeGeloschteFrage"), g.Name), SuiteI18N.Res("Programtitle"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     Facade.Instance.DeleteGruppe(g.SicherGruppeId);
                     Refresh(false);

@@ -1467,7 +1467,7 @@ namespace QuavaTor.MWTabs.Tools
                     fillTreeViewOfAbteilung(this);
                     // Set only when the tree is built. GetTreeViewSettingList reads
                     // LoggedUserId.Value.
-                    LoggedUserId = (ulong)mainWindow.li.LoggedUser.ID;
+                    LoggedUserId = mainWindow.li.LoggedUser.ID;
 
                     if (abtAuswahlHierarchischVisible == EnumAbtAuswahlHierarchischVisible.On)
                     {
