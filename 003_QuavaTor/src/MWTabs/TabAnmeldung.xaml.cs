@@ -109,7 +109,6 @@ namespace QuavaTor.MWTabs {
 
         public void btnUserLogin_Click(object sender, RoutedEventArgs e) {
             Console.WriteLine("btnUserLogin_Click - START");
-            var tests = DateTime.Now;
 
             StopUhrStatic.Start();
 

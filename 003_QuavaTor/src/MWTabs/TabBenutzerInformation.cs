@@ -48,8 +48,7 @@ namespace QuavaTor.MWTabs
                 }
 
                 isChangedWorkDays = true;
-                YesNoControl aktuell = new YesNoControl();
-                aktuell = (YesNoControl)sender;
+                YesNoControl aktuell = (YesNoControl)sender;
                 // A null IsChecked makes this cast throw. The catch below then logs it, and
                 // nothing after this line runs.
                 bool chkArbeit = (bool)chkArbeitszeit.IsChecked;
