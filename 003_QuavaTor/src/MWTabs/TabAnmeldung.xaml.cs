@@ -124,19 +124,19 @@ namespace QuavaTor.MWTabs {
                             Name = comboUser.Text,
                             Passwort = pwdPasswordUser.Password
                         };
-                        var li1 = Facade.Instance.LoginManual(akkreditiv);
+                        var loginInfo = Facade.Instance.LoginManual(akkreditiv);
                         this.mainWindow.txtStatusMessage.Text = SuiteI18N.Res("LblLoginTextDuringLoad");
                     
-                        this.ExecuteLogin(li1);
+                        this.ExecuteLogin(loginInfo);
                     } else {
                         var akkreditiv = new DirektLoginAkkreditiv {
                             ID = ((User)comboUser.SelectedItem).ID,
                             Passwort = pwdPasswordUser.Password
                         };
-                        var li2 = Facade.Instance.LoginDirect(akkreditiv);
+                        var loginInfo = Facade.Instance.LoginDirect(akkreditiv);
                         this.mainWindow.txtStatusMessage.Text = SuiteI18N.Res("LblLoginTextDuringLoad");
                         
-                        this.ExecuteLogin(li2);
+                        this.ExecuteLogin(loginInfo);
                     }
                 }
             } catch (UnknownUserException ex) {
