@@ -265,9 +265,9 @@ namespace QuavaTor.MWTabs
         {
             try
             {
-                // The settings type here is taken from refreshStatusTime by casting, not from a
+                // The settings type here is taken from fingerSettingsTyp by casting, not from a
                 // fixed SyncSettingsTyp member.
-                SaveSyncServiceSetting(sender, (SyncSettingsTyp)refreshStatusTime);
+                SaveSyncServiceSetting(sender, (SyncSettingsTyp)fingerSettingsTyp);
             }
             catch (Exception exception)
             {

@@ -443,7 +443,7 @@ namespace QuavaTor.MWTabs
                 switch (task.SyncSettingTyp)
                 {
                     case EvroLor.Utils.SyncService.SyncSettingsTyp.SMTP:
-                        if (task.SyncSettingName == (SyncSettingsEnum)refreshZE)
+                        if (task.SyncSettingName == (SyncSettingsEnum)smtp1ActiveSetting)
                         {
                             task.Description = "SMTP (" + SuiteI18N.Res("SyncServiceTabSMTPServerNo1") + ")";
                         }

@@ -57,12 +57,12 @@ namespace QuavaTor.MWTabs
         /// The setting of the first SMTP server's task in the status list (the second is
         /// ServerActive).
         /// </summary>
-        private readonly int refreshZE = (int)SyncSettingsEnum.PasswordMailServiceSmtpActive;
+        private readonly int smtp1ActiveSetting = (int)SyncSettingsEnum.PasswordMailServiceSmtpActive;
 
         /// <summary>
         /// The settings group the finger-reader settings of the ZE tab are kept in.
         /// </summary>
-        private readonly int refreshStatusTime = (int)SyncSettingsTyp.FingerTypes;
+        private readonly int fingerSettingsTyp = (int)SyncSettingsTyp.FingerTypes;
 
         private readonly DispatcherTimer syncServicesRefreshTimer = new DispatcherTimer();
         private readonly DispatcherTimer syncZETabRefreshTimer = new DispatcherTimer();

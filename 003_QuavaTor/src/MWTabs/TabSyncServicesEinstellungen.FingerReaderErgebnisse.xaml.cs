@@ -692,7 +692,7 @@ namespace QuavaTor.MWTabs
                     boxFingerDataTool.ToolTip = SuiteI18N.Res("SyncServiceTabFingerErforderlichDeaktivieren");
 
                     // true.ToString() stores the value as "True".
-                    SyncSetting newSetting = new SyncSetting((SyncSettingsTyp)refreshStatusTime, 0, SyncSettingsEnum.FingerErfassungLoopCount.ToString(), true.ToString());
+                    SyncSetting newSetting = new SyncSetting((SyncSettingsTyp)fingerSettingsTyp, 0, SyncSettingsEnum.FingerErfassungLoopCount.ToString(), true.ToString());
                     Facade.Instance.SaveSyncServiceSetting(newSetting);
                 }
 
