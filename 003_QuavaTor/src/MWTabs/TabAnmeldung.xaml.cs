@@ -109,7 +109,6 @@ namespace QuavaTor.MWTabs {
 
         public void btnUserLogin_Click(object sender, RoutedEventArgs e) {
             Console.WriteLine("btnUserLogin_Click - START");
-            var tests = DateTime.Now;
 
             StopUhrStatic.Start();
 
@@ -125,19 +124,19 @@ namespace QuavaTor.MWTabs {
                             Name = comboUser.Text,
                             Passwort = pwdPasswordUser.Password
                         };
-                        var li1 = Facade.Instance.LoginManual(akkreditiv);
+                        var loginInfo = Facade.Instance.LoginManual(akkreditiv);
                         this.mainWindow.txtStatusMessage.Text = SuiteI18N.Res("LblLoginTextDuringLoad");
                     
-                        this.ExecuteLogin(li1);
+                        this.ExecuteLogin(loginInfo);
                     } else {
                         var akkreditiv = new DirektLoginAkkreditiv {
-                            ID = (ulong)((User)comboUser.SelectedItem).ID,
+                            ID = ((User)comboUser.SelectedItem).ID,
                             Passwort = pwdPasswordUser.Password
                         };
-                        var li2 = Facade.Instance.LoginDirect(akkreditiv);
+                        var loginInfo = Facade.Instance.LoginDirect(akkreditiv);
                         this.mainWindow.txtStatusMessage.Text = SuiteI18N.Res("LblLoginTextDuringLoad");
                         
-                        this.ExecuteLogin(li2);
+                        this.ExecuteLogin(loginInfo);
                     }
                 }
             } catch (UnknownUserException ex) {
@@ -246,14 +245,14 @@ namespace QuavaTor.MWTabs {
 
             try {
                 AppLogManager.UserName = li.LoggedUser.FullName;
-                AppLogManager.LoggedId = (ulong)li.LoggedUser.ID;
+                AppLogManager.LoggedId = li.LoggedUser.ID;
                 if (li.LoggedUser.ID != 0) {
                     using (new Evrolor.Common.WPF.WaitCursor()) {
-                        Facade.Instance.SetUserSettings((ulong)li.LoggedUser.ID, "QuavaTor_Version",
+                        Facade.Instance.SetUserSettings(li.LoggedUser.ID, "QuavaTor_Version",
                           System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
-                        Facade.Instance.SetUserSettings((ulong)li.LoggedUser.ID, "QuavaTor_LastLogIn", System.DateTime.Now.ToString("s"));
+                        Facade.Instance.SetUserSettings(li.LoggedUser.ID, "QuavaTor_LastLogIn", System.DateTime.Now.ToString("s"));
 
-                        var orgUnit = EvroLor.Common.ObjektKonverter.OrganisationalUnit2ZEOrgUnit(((EvroLor.UserManagement.User)Facade.Instance.GetUser((ulong)li.LoggedUser.ID, false, false, false, false, false))
+                        var orgUnit = EvroLor.Common.ObjektKonverter.OrganisationalUnit2ZEOrgUnit(((EvroLor.UserManagement.User)Facade.Instance.GetUser(li.LoggedUser.ID, false, false, false, false, false))
                           .OrgUnit);
                         //Fake-OrgUnit durch korrekten OrgUnit ersetzen
                         li.LoggedUser.OrgUnit = orgUnit;
