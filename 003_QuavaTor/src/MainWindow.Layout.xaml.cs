@@ -688,8 +688,8 @@ namespace QuavaTor
         }
         #endregion  --> Ende Layout <--
 
-        // Another version's copies of the handlers that MainWindow.2/.3/.4/.g.cs hold (built from there), with their helpers.
-#if DUPLICATE_OF_MainWindow_2_3_4_g
+        // Another version's copies of the handlers that MainWindow.Laden/.RibbonUndMenue/.RibbonZEUndProtokoll.xaml.cs and MainWindow.g.cs hold (built from there), with their helpers.
+#if DUPLICATE_OF_MainWindow_Laden_RibbonUndMenue_RibbonZEUndProtokoll_g
         private void RibbonBtnShowUMTab_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = true;
