@@ -218,7 +218,7 @@ namespace QuavaTor
             data.data = streamMemory.ToArray();
 
 
-            data.OwnerId = ((User)Facade.Instance.GetLoggedUser()).ID;
+            data.OwnerId = Facade.Instance.GetLoggedUser().ID;
             data.ContextTyp = BericteContextTyp.UmB;
             data.FileTyp = fileTyp;
 
@@ -243,7 +243,7 @@ namespace QuavaTor
 
             data.data = File.ReadAllBytes(excelTmpPath);
 
-            data.OwnerId = ((User)Facade.Instance.GetLoggedUser()).ID;
+            data.OwnerId = Facade.Instance.GetLoggedUser().ID;
             data.ContextTyp = BericteContextTyp.UmB;
             data.FileTyp = job.FileTyp;
             data.dataId = Facade.Instance.LargeDataHinzufiagen(data);

@@ -64,7 +64,7 @@ namespace QuavaTor
                     // dialog are dropped.
                     Mitarbeiter.Clear();
                     foreach(ulong id in userSelectDialog.ListOfUsersId){
-                        Mitarbeiter mitarbeiter = ((AbstractFacade)Facade.Instance).GetMitarbeiter(id, false, false, false);
+                        Mitarbeiter mitarbeiter = Facade.Instance.GetMitarbeiter(id, false, false, false);
                         Mitarbeiter.Add(mitarbeiter);
                     }
                 }
@@ -81,7 +81,7 @@ namespace QuavaTor
 
                     foreach (ulong id in userSelectDialog.ListOfUsersId)
                     {
-                        Mitarbeiter mitarbeiter = ((AbstractFacade)Facade.Instance).GetMitarbeiter(id, false, false, false);
+                        Mitarbeiter mitarbeiter = Facade.Instance.GetMitarbeiter(id, false, false, false);
                         // Settings are fetched per employee with one extra call each, because the
                         // filter below needs them.
                         mitarbeiter.Einstellungen = Facade.Instance.GetMitarbeiterEinstellungen(mitarbeiter.ID);
@@ -108,7 +108,7 @@ namespace QuavaTor
 
                     foreach (ulong id in userSelectDialog.ListOfUsersId)
                     {
-                        Mitarbeiter mitarbeiter = ((AbstractFacade)Facade.Instance).GetMitarbeiter(id, false, false, false);
+                        Mitarbeiter mitarbeiter = Facade.Instance.GetMitarbeiter(id, false, false, false);
                         Mitarbeiter.Add(mitarbeiter);
                     }
                     // Reset so that FillcboKalendarYear does not return early. Without it the year
@@ -144,7 +144,7 @@ namespace QuavaTor
 
                     foreach (ulong id in userSelectDialog.ListOfUsersId)
                     {
-                        Mitarbeiter mitarbeiter = ((AbstractFacade)Facade.Instance).GetMitarbeiter(id, false, false, false);
+                        Mitarbeiter mitarbeiter = Facade.Instance.GetMitarbeiter(id, false, false, false);
                         Mitarbeiter.Add(mitarbeiter);
                     }
                 }
@@ -168,7 +168,7 @@ namespace QuavaTor
 
                     foreach (ulong id in userSelectDialog.ListOfUsersId)
                     {
-                        Mitarbeiter mitarbeiter = ((AbstractFacade)Facade.Instance).GetMitarbeiter(id, false, false, false);
+                        Mitarbeiter mitarbeiter = Facade.Instance.GetMitarbeiter(id, false, false, false);
                         Mitarbeiter.Add(mitarbeiter);
                     }
                 }
@@ -195,7 +195,7 @@ namespace QuavaTor
                     Mitarbeiter.Clear();
                     foreach (ulong id in userSelectDialog.ListOfUsersId)
                     {
-                        Mitarbeiter mitarbeiter = ((AbstractFacade)Facade.Instance).GetMitarbeiter(id, false, false, false);
+                        Mitarbeiter mitarbeiter = Facade.Instance.GetMitarbeiter(id, false, false, false);
                         Mitarbeiter.Add(mitarbeiter);
                     }
                 } 
@@ -228,7 +228,7 @@ namespace QuavaTor
 				Abteilungen.Clear();
 				// In department mode the dialog returns unit IDs in ListOfUsersId.
 				foreach (ulong unityId in userSelectDialog.ListOfUsersId) {
-					OrganisationalUnit unit = ((AbstractFacade)Facade.Instance).GetUnitsWithCache((int)unityId);
+					OrganisationalUnit unit = Facade.Instance.GetUnitsWithCache((int)unityId);
 					Abteilungen.Add(unit);
 				}
                 abt = userSelectDialog.abteilungenTreeControl.AbtAuswahlHierarchish;
@@ -251,7 +251,7 @@ namespace QuavaTor
             cboKalendarYear.Items.Clear();
             if(userId != null)
             {
-                List<int> listYears = ((AbstractFacade)Facade.Instance).GetUsersYearsList(userId.Value);
+                List<int> listYears = Facade.Instance.GetUsersYearsList(userId.Value);
                 foreach (int year in listYears)
                 {
                     cboKalendarYear.Items.Add(year);
@@ -359,25 +359,25 @@ namespace QuavaTor
         private void InitialeSortierungMitarbeiter() {
             sortBy = "SurName";
             bool SortBySurName = false;
-            if (Boolean.TryParse(((AbstractFacade)Facade.Instance).GetUserSettings(Evrolor.Common.UserSettingsEnum.SortBySurName), out SortBySurName)) {
+            if (Boolean.TryParse(Facade.Instance.GetUserSettings(Evrolor.Common.UserSettingsEnum.SortBySurName), out SortBySurName)) {
                 if (SortBySurName) {
                     sortBy = "SurName";
                 }
             }
             bool SortByFirstName = false;
-            if (Boolean.TryParse(((AbstractFacade)Facade.Instance).GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByFirstName), out SortByFirstName)) {
+            if (Boolean.TryParse(Facade.Instance.GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByFirstName), out SortByFirstName)) {
                 if (SortByFirstName) {
                     sortBy = "FirstName";
                 }
             }
             bool SortByPersonnelNumber = false;
-            if (Boolean.TryParse(((AbstractFacade)Facade.Instance).GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByPersonnelNumber), out SortByPersonnelNumber)) {
+            if (Boolean.TryParse(Facade.Instance.GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByPersonnelNumber), out SortByPersonnelNumber)) {
                 if (SortByPersonnelNumber) {
                     sortBy = "PersonnelNumber";
                 }
             }
             bool SortByOrgUnitName = false;
-            if (Boolean.TryParse(((AbstractFacade)Facade.Instance).GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByOrgUnitName), out SortByOrgUnitName)) {
+            if (Boolean.TryParse(Facade.Instance.GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByOrgUnitName), out SortByOrgUnitName)) {
                 if (SortByOrgUnitName) {
                     sortBy = "OrgUnitName";
                 }
@@ -395,7 +395,7 @@ namespace QuavaTor
         {
             Evrolor.Common.UserSortBy sortBy = Evrolor.Common.UserSortBy.TIMETRACKING_ID;
             bool SortBySurName = false;
-            if (Boolean.TryParse(((AbstractFacade)Facade.Instance).GetUserSettings(Evrolor.Common.UserSettingsEnum.SortBySurName), out SortBySurName))
+            if (Boolean.TryParse(Facade.Instance.GetUserSettings(Evrolor.Common.UserSettingsEnum.SortBySurName), out SortBySurName))
             {
                 if (SortBySurName)
                 {
@@ -403,7 +403,7 @@ namespace QuavaTor
                 }
             }
             bool SortByPersonnelNumber = false;
-            if (Boolean.TryParse(((AbstractFacade)Facade.Instance).GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByPersonnelNumber), out SortByPersonnelNumber))
+            if (Boolean.TryParse(Facade.Instance.GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByPersonnelNumber), out SortByPersonnelNumber))
             {
                 if (SortByPersonnelNumber)
                 {
@@ -411,7 +411,7 @@ namespace QuavaTor
                 }
             }
             bool SortByOrgUnitName = false;
-            if (Boolean.TryParse(((AbstractFacade)Facade.Instance).GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByOrgUnitName), out SortByOrgUnitName))
+            if (Boolean.TryParse(Facade.Instance.GetUserSettings(Evrolor.Common.UserSettingsEnum.SortByOrgUnitName), out SortByOrgUnitName))
             {
                 if (SortByOrgUnitName)
                 {

@@ -40,7 +40,7 @@ namespace QuavaTor
                 return;
             }
 
-            Facade facade = (Facade)Facade.Instance;
+            Facade facade = Facade.Instance;
             SyncSettingsList settings = facade.GetSyncServiceSettings(SyncSettingsTyp.BerichtZeitausgabe, syncServiceJob.SyncJobId);
 
             if ((spVon.Visibility == Visibility.Visible && spBis.Visibility == Visibility.Visible))
@@ -64,7 +64,7 @@ namespace QuavaTor
                     var mitarbeiterIdList = syncServiceJob.HasObjectsList.GetMitarbeiterIdList();
                     foreach (ulong id in mitarbeiterIdList)
                     {
-                        Mitarbeiter ma = (Mitarbeiter)facade.GetMitarbeiter(id);
+                        Mitarbeiter ma = facade.GetMitarbeiter(id);
                         Mitarbeiter.Add(ma);
                     }
 
@@ -466,7 +466,7 @@ namespace QuavaTor
         private void SetAbteilungen(SyncServiceJob newJob)
         {
             Abteilungen.Clear();
-            Facade fc = (Facade)Facade.Instance;
+            Facade fc = Facade.Instance;
 
             var unitions = newJob.HasObjectsList.GetUnitsIdList();
             foreach (int id in unitions)
@@ -493,7 +493,7 @@ namespace QuavaTor
                 case BerichtTyp.KalendarBericht:
                 {
                     Mitarbeiter.Clear();
-                    Facade fc = (Facade)Facade.Instance;
+                    Facade fc = Facade.Instance;
                     Mitarbeiter ma = fc.GetMitarbeiter(userId);
                     Mitarbeiter.Add(ma);
                     MitarbeiterFiltering();
@@ -521,8 +521,8 @@ namespace QuavaTor
         {
             spMitarbeiterauswahl.Visibility = Visibility.Visible;
             LoadPropertyFilter(ref stackPropertyFilter, ref PropertyFilterList);
-            Facade facade = (Facade)Facade.Instance;
-            EvroLor.UserManagement.User loggedUser = (EvroLor.UserManagement.User)facade.GetLoggedUser();
+            Facade facade = Facade.Instance;
+            EvroLor.UserManagement.User loggedUser = facade.GetLoggedUser();
             // A logged user with ID 0 cannot use the gridSelbSelect area.
             if (loggedUser.ID == 0)
             {
@@ -549,7 +549,7 @@ namespace QuavaTor
         /// </summary>
         private void LoadPropertyFilter(ref StackPanel stack, ref List<Property> filterList)
         {
-            Facade fc = (Facade)Facade.Instance;
+            Facade fc = Facade.Instance;
             PropertyFilterList = fc.GetPropertys(PropertyAppType.Mitarbeiter);
 
             // Cleared first so that showing the panel again does not stack duplicate controls.
@@ -661,7 +661,7 @@ namespace QuavaTor
         {
             panelVonBisWochendatum.Visibility = Visibility.Visible;
 
-            Facade fc = (Facade)Facade.Instance;
+            Facade fc = Facade.Instance;
             // The skill list is reloaded from the facade every time this panel is shown, and
             // replaces the list's ItemsSource.
             skillsListVM = fc.GetListOfSkillVM();

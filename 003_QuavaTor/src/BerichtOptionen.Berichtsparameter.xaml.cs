@@ -312,8 +312,8 @@ namespace QuavaTor
                 berichtsparameter.Add("SelectYear", (int)cboYear.SelectedItem);
                 berichtsparameter.Add("SelectMonth", cboMonth.SelectedIndex + 1);
                 berichtsparameter.Add("MonatAnzahl", numMonatAnzahl.Value);
-                berichtsparameter.Add("ArbeitsTageColor", (System.Windows.Media.Color)cpWorkDays.CurrentColor.Color);
-                berichtsparameter.Add("FreieTageColor", (System.Windows.Media.Color)cpFreeDays.CurrentColor.Color);
+                berichtsparameter.Add("ArbeitsTageColor", cpWorkDays.CurrentColor.Color);
+                berichtsparameter.Add("FreieTageColor", cpFreeDays.CurrentColor.Color);
             }
 
             if (spMonatAuswahl.Visibility == Visibility.Visible)
@@ -586,8 +586,8 @@ namespace QuavaTor
                 berichtsparameter.Add("chkPrintLeaveTable", chkPrintLeaveTable.IsChecked);
                 // These are the same color keys as the year and month panel, fed here from the
                 // year calendar pickers.
-                berichtsparameter.Add("ArbeitsTageColor", (System.Windows.Media.Color)cpJahreWorkDays.CurrentColor.Color);
-                berichtsparameter.Add("FreieTageColor", (System.Windows.Media.Color)cpJahreFreeDays.CurrentColor.Color);
+                berichtsparameter.Add("ArbeitsTageColor", cpJahreWorkDays.CurrentColor.Color);
+                berichtsparameter.Add("FreieTageColor", cpJahreFreeDays.CurrentColor.Color);
                 // The numeric field must hold a value when this panel is visible. Value.Value
                 // throws on null.
                 berichtsparameter.Add("PrioritaatVon", (int)numericPrioritaat.Value.Value);

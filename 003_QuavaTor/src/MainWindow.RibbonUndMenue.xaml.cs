@@ -788,7 +788,7 @@ namespace QuavaTor
                 // AntragNeuRibbon_CanExecute only enables this when LoggedUser.ID > 0, so the cast
                 // to ulong never sees a negative value. The request starts and ends at the current
                 // time and covers only the logged user.
-                var tmpCalendarEntry = new WndCalendarEntry(new List<ulong> { (ulong)li.LoggedUser.ID }, System.DateTime.Now, System.DateTime.Now);
+                var tmpCalendarEntry = new WndCalendarEntry(new List<ulong> { li.LoggedUser.ID }, System.DateTime.Now, System.DateTime.Now);
                 tmpCalendarEntry.Owner = Window.GetWindow(this);
                 tmpCalendarEntry.ShowDialog();
                 // The grid is reloaded only when the dialog saved something. Closing it unchanged

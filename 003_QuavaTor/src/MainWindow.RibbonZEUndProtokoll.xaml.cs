@@ -139,7 +139,7 @@ namespace QuavaTor
             {
                 // The logged user's ID is passed as the start argument, for example ID 42 gives
                 // "START=42".
-                string arg = string.Format("START={0}", ((User)Facade.Instance.GetLoggedUser()).ID);
+                string arg = string.Format("START={0}", Facade.Instance.GetLoggedUser().ID);
                 FileUtil.DefaultLaunch(infoBoardPath, arg);
             }
         }
@@ -437,7 +437,7 @@ namespace QuavaTor
                             SyncTyp = SyncTypEnum.Einstellungen,
                             SubTyp = 1,
                             UserId = 0
-                        }, ((User)Facade.Instance.GetLoggedUser()).ID);
+                        }, Facade.Instance.GetLoggedUser().ID);
                     }
                     else if (Facade.Instance.GetGlobalParameter(EnumUtil.Description(UM4GlobaleEinstellung.KundenlogoDateisystem), true) == "1") // von Dateisystem
                     {
@@ -503,7 +503,7 @@ namespace QuavaTor
                     CH_LIST.Add(ExterneChangedVariant.PeriodChanged);
                     GridReloadDispatcher.ReloadFlexGridControl(masterTabUM, ReloadTyp.ExterneEventRefresh, CH_LIST);
 
-                    Facade.Instance.SetUserSettings(((User)Facade.Instance.GetLoggedUser()).ID, UserSettingsEnum.NumberOfDisplayedMonths.ToString(), numberOfMonthsForDisplay.ToString());
+                    Facade.Instance.SetUserSettings(Facade.Instance.GetLoggedUser().ID, UserSettingsEnum.NumberOfDisplayedMonths.ToString(), numberOfMonthsForDisplay.ToString());
                 }
             }
             catch (Exception ex)

@@ -61,7 +61,7 @@ namespace QuavaTor
             int num = 0;
             this.clientSprachen.Clear();
             ComboBoxItem comboBoxItem1 = new ComboBoxItem();
-            comboBoxItem1.Content = (object) SuiteI18N.Res("TxtUseSystemLanguage");
+            comboBoxItem1.Content = SuiteI18N.Res("TxtUseSystemLanguage");
             this.clientSprachen.Add(comboBoxItem1);
             bool flag = false;
             int lcid = CultureInfo.CurrentUICulture.LCID;
@@ -89,11 +89,11 @@ namespace QuavaTor
               XmlNode xmlNode = documentElement.SelectSingleNode("@Name");
               if (xmlNode != null)
                 str1 = " " + xmlNode.Value;
-              comboBoxItem2.Content = (object) (displayName + str1);
+              comboBoxItem2.Content = displayName + str1;
               LanguageTag languageTag3 = new LanguageTag();
               languageTag3.LCID = int32;
               languageTag3.sPath = path;
-              comboBoxItem2.Tag = (object) languageTag3;
+              comboBoxItem2.Tag = languageTag3;
               this.clientSprachen.Add(comboBoxItem2);
               // If several files share an LCID, the last one enumerated wins, here and for the
               // default language below.
@@ -126,9 +126,9 @@ namespace QuavaTor
             // exists, it points to the default-language file. If neither exists, its tag holds
             // nothing read from any file.
             if (flag)
-              this.clientSprachen[0].Tag = (object) languageTag1;
+              this.clientSprachen[0].Tag = languageTag1;
             else
-              this.clientSprachen[0].Tag = (object) languageTag2;
+              this.clientSprachen[0].Tag = languageTag2;
             this.selektierteSprache = num + 1;
         }
 
@@ -140,7 +140,7 @@ namespace QuavaTor
         internal void SelectLanguage(LanguageTag tag)
         {
           string sPath = tag.sPath;
-          XmlDataProvider resource = (XmlDataProvider) this.FindResource((object) "ResourceLanguage");
+          XmlDataProvider resource = (XmlDataProvider) this.FindResource("ResourceLanguage");
           resource.Source = new Uri(sPath, UriKind.Absolute);
           XmlDocument xmlDocument = new XmlDocument();
           xmlDocument.Load(sPath);
@@ -165,9 +165,9 @@ namespace QuavaTor
           if (!Directory.Exists(directoryName))
             Directory.CreateDirectory(directoryName);
           XmlDocument xmlDocument = new XmlDocument();
-          XmlDeclaration declaration = xmlDocument.CreateXmlDeclaration("1.0", "utf-8", (string) null);
-          xmlDocument.AppendChild((XmlNode) declaration);
-          xmlDocument.AppendChild((XmlNode) xmlDocument.CreateElement("Database"));
+          XmlDeclaration declaration = xmlDocument.CreateXmlDeclaration("1.0", "utf-8", null);
+          xmlDocument.AppendChild(declaration);
+          xmlDocument.AppendChild(xmlDocument.CreateElement("Database"));
           // The file is written once with an empty Database root before the encrypted value is
           // added. If encryption fails, the file exists without a ConnectionString element, and
           // the error only goes to the console. The previous content is always replaced.
@@ -178,7 +178,7 @@ namespace QuavaTor
           {
             XmlElement element = xmlDocument.CreateElement("ConnectionString");
             element.InnerText = cryptor.Encrypt(newConnection);
-            documentElement.AppendChild((XmlNode) element);
+            documentElement.AppendChild(element);
           }
           catch (Exception ex)
           {
@@ -210,9 +210,9 @@ namespace QuavaTor
         {
           string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", "UserSettings.xml");
           XmlDocument xmlDocument = new XmlDocument();
-          XmlDeclaration declaration = xmlDocument.CreateXmlDeclaration("1.0", "utf-8", (string) null);
-          xmlDocument.AppendChild((XmlNode) declaration);
-          xmlDocument.AppendChild((XmlNode) xmlDocument.CreateElement("Settings"));
+          XmlDeclaration declaration = xmlDocument.CreateXmlDeclaration("1.0", "utf-8", null);
+          xmlDocument.AppendChild(declaration);
+          xmlDocument.AppendChild(xmlDocument.CreateElement("Settings"));
           if (!File.Exists(path))
           {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -227,7 +227,7 @@ namespace QuavaTor
           {
             XmlElement element = xmlDocument.CreateElement("Language");
             element.InnerText = this.LCID.ToString();
-            documentElement.AppendChild((XmlNode) element);
+            documentElement.AppendChild(element);
           }
           catch (Exception ex)
           {
@@ -243,19 +243,19 @@ namespace QuavaTor
               element.InnerText = "1";
             else
               element.InnerText = "0";
-            documentElement.AppendChild((XmlNode) element);
+            documentElement.AppendChild(element);
             XmlElement xmlElement1 = xmlDocument.CreateElement("LoginAsWindowsUser");
             if (UserSettings.LoginAsWindowsUser)
               xmlElement1.InnerText = "1";
             else
               xmlElement1.InnerText = "0";
-            documentElement.AppendChild((XmlNode) xmlElement1);
+            documentElement.AppendChild(xmlElement1);
             XmlElement xmlElement2 = xmlDocument.CreateElement("LoginWithUserID");
             if (UserSettings.LoginWithUserID)
               xmlElement2.InnerText = "1";
             else
               xmlElement2.InnerText = "0";
-            documentElement.AppendChild((XmlNode) xmlElement2);
+            documentElement.AppendChild(xmlElement2);
             // When logging in by ID, this holds the ID of the selected user, or the stored ID if
             // nothing is selected. Otherwise it holds the typed text. It stays empty for Windows
             // login.
@@ -273,29 +273,29 @@ namespace QuavaTor
               else
                 xmlElement3.InnerText = this.tabAnmeldung.comboUser.Text;
             }
-            documentElement.AppendChild((XmlNode) xmlElement3);
+            documentElement.AppendChild(xmlElement3);
             XmlElement xmlElement4 = xmlDocument.CreateElement("LoginPassword");
             // The password is stored encrypted. For Windows login none is stored.
             if (!UserSettings.LoginAsWindowsUser)
               xmlElement4.InnerText = cryptor.Encrypt(UserSettings.LoginPassword);
             else
               xmlElement4.InnerText = "";
-            documentElement.AppendChild((XmlNode) xmlElement4);
+            documentElement.AppendChild(xmlElement4);
             XmlElement xmlElement5 = xmlDocument.CreateElement("UILanguage");
             xmlElement5.InnerText = UserSettings.UILanguage.ToStringOrDefault();
-            documentElement.AppendChild((XmlNode) xmlElement5);
+            documentElement.AppendChild(xmlElement5);
             XmlElement xmlElement6 = xmlDocument.CreateElement("bearbeitenSprache");
             xmlElement6.InnerText = UserSettings.bearbeitenSprache.ToStringOrDefault();
-            documentElement.AppendChild((XmlNode) xmlElement6);
+            documentElement.AppendChild(xmlElement6);
             XmlElement xmlElement7 = xmlDocument.CreateElement("onloneEditLanguagWnd");
             xmlElement7.InnerText = UserSettings.onloneEditLanguagWnd.ToStringOrDefault();
-            documentElement.AppendChild((XmlNode) xmlElement7);
+            documentElement.AppendChild(xmlElement7);
             XmlElement xmlElement8 = xmlDocument.CreateElement("optionSwitchValue");
             xmlElement8.InnerText = UserSettings.optionSwitchValue.ToStringOrDefault();
-            documentElement.AppendChild((XmlNode) xmlElement8);
+            documentElement.AppendChild(xmlElement8);
             XmlElement xmlElement9 = xmlDocument.CreateElement("ClientSettingsProvider");
             xmlElement9.InnerText = UserSettings.ClientSettingsProvider.ToStringOrDefault();
-            documentElement.AppendChild((XmlNode) xmlElement9);
+            documentElement.AppendChild(xmlElement9);
           }
           catch (Exception ex)
           {
@@ -343,7 +343,7 @@ namespace QuavaTor
         {
             if ((object) this.PropertyChanged == null)
                 return;
-            this.PropertyChanged((object) this, new PropertyChangedEventArgs(property));
+            this.PropertyChanged(this, new PropertyChangedEventArgs(property));
         }
 
         public void CheckLoggedUserUIRights()
@@ -503,7 +503,7 @@ namespace QuavaTor
                 }
                 Facade.Instance.MitarbeiterEinstellungenSpeichern(einstellungen, ma);
             }
-            AppLogManager.Info("... Einstellung für die Aktivierung für " + (object) loginUsers.Count<User>() + " Mitarbeiter wurde initialisiert");
+            AppLogManager.Info("... Einstellung für die Aktivierung für " + loginUsers.Count<User>() + " Mitarbeiter wurde initialisiert");
         }
 
         /// <summary>
@@ -522,7 +522,7 @@ namespace QuavaTor
         {
             // Completion reports 0 when cancelled and 100 otherwise, also when the search failed
             // or found nothing.
-            this.bgGetPublicFolders = (BackgroundWorker)null;
+            this.bgGetPublicFolders = null;
             if (this.isBgGetPublicFoldersCancel)
             {
                 this.RaiseEventPublicFoldersStatusChanged(0);
@@ -572,7 +572,7 @@ namespace QuavaTor
                         this.ExchangePublicFolders.Clear();
                         break;
                     }
-                    exchangeFolderList2.AddRange((IEnumerable<Microsoft.Exchange.WebServices.Data.Folder>)MainWindow.GetPublicSubFolders(this._exService, folder));
+                    exchangeFolderList2.AddRange(MainWindow.GetPublicSubFolders(this._exService, folder));
                     // The percentage is taken before num1 is incremented, so it counts folders
                     // already finished. With 4 top folders the reports are 0, 25, 50 and 75. The
                     // 100 comes from the completion handler.
@@ -615,7 +615,7 @@ namespace QuavaTor
                 if (service != null)
                 {
                     FindFoldersResults folders = service.FindFolders(folder.Id, new FolderView(int.MaxValue));
-                    folderList.AddRange(folders.SelectMany<Microsoft.Exchange.WebServices.Data.Folder, Microsoft.Exchange.WebServices.Data.Folder>((Func<Microsoft.Exchange.WebServices.Data.Folder, IEnumerable<Microsoft.Exchange.WebServices.Data.Folder>>)(x => (IEnumerable<Microsoft.Exchange.WebServices.Data.Folder>)MainWindow.GetPublicSubFolders(service, x))));
+                    folderList.AddRange(folders.SelectMany<Microsoft.Exchange.WebServices.Data.Folder, Microsoft.Exchange.WebServices.Data.Folder>(x => MainWindow.GetPublicSubFolders(service, x)));
                 }
             }
             catch
@@ -633,8 +633,8 @@ namespace QuavaTor
             if (publicFoldersStatusChanged == null)
                 return;
             int num = percentage;
-            RoutedEventArgs e = (RoutedEventArgs)null;
-            publicFoldersStatusChanged((object)num, e);
+            RoutedEventArgs e = null;
+            publicFoldersStatusChanged(num, e);
         }
         private void ToggleMenu(StackPanel stackToToggle)
         {
@@ -748,8 +748,8 @@ namespace QuavaTor
           this.IsLanguageEditMode = UserSettings.bearbeitenSprache == 1 ? Visibility.Visible : Visibility.Collapsed;
           // The message text takes two format arguments, both line breaks. Answering Yes opens the
           // database configuration directly with null arguments.
-          if (System.Windows.MessageBox.Show(string.Format(SuiteI18N.Res("MsgKeineDbVerbindungNeukonfigurieren"), (object) Environment.NewLine, (object) Environment.NewLine), SuiteI18N.Res("MsgInfo"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
-            tabAnmeldung.DBKonfigurieren_Executed((object) null, (ExecutedRoutedEventArgs) null);
+          if (System.Windows.MessageBox.Show(string.Format(SuiteI18N.Res("MsgKeineDbVerbindungNeukonfigurieren"), Environment.NewLine, Environment.NewLine), SuiteI18N.Res("MsgInfo"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+            tabAnmeldung.DBKonfigurieren_Executed(null, null);
           AppLogManager.Info("Window_Loaded 5");
         }
 
@@ -759,7 +759,7 @@ namespace QuavaTor
           // Only visible enum properties count. With none, both filter areas are hidden. With one,
           // the compact single panel is used. With more, the expander is used, each with its own
           // sizes.
-          int num = PropertyFilterList.FindAll((Predicate<Property>)(f => f.DataType == PropertyDataType.List && f.IsVisible)).Count;
+          int num = PropertyFilterList.FindAll(f => f.DataType == PropertyDataType.List && f.IsVisible).Count;
           if (num == 0)
           {
             this.expandePropertyView.Visibility = System.Windows.Visibility.Hidden;

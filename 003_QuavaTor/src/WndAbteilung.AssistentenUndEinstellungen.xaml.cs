@@ -47,11 +47,11 @@ namespace QuavaTor
                 List<ulong> ausgebuderList = new List<ulong>();
                 foreach (UserLevelAssignmentVM uservm in associationsAssistants)
                 {
-                    teilnehmnerList.Add(((EvroLor.UserManagement.User)uservm.User).ID);
+                    teilnehmnerList.Add(uservm.User.ID);
                 }
                 foreach (UserLevelAssignmentVM uservm in associationsLeaders)
                 {
-                    ausgebuderList.Add(((EvroLor.UserManagement.User)uservm.User).ID);
+                    ausgebuderList.Add(uservm.User.ID);
                 }
 
                 WndSelectUnitUsers wndSelectUnitUsers = new WndSelectUnitUsers(EnumSelectUnitUserTyp.USERS_SELECT, EnumAbtAuswahlHierarchischVisible.On, EnumButtonsVisible.Off, teilnehmnerList, ausgebuderList, EvroLor.Common.EnumAbtAuswahlHierarchisch.Hierarchisch);
@@ -73,7 +73,7 @@ namespace QuavaTor
                         foreach (UserLevelAssignmentVM uservm in associationsAssistants)
                         {
                             // Matching is by user ID, not by view-model reference.
-                            bool foundOne = wndSelectUnitUsers.ListOfUsersId.Exists(s => s == ((EvroLor.UserManagement.User)uservm.User).ID);
+                            bool foundOne = wndSelectUnitUsers.ListOfUsersId.Exists(s => s == uservm.User.ID);
                             if (!foundOne)
                             {
                                 _assistantsToDelete.Add(uservm);
@@ -96,7 +96,7 @@ namespace QuavaTor
                         alreadyIn = false;
                         foreach (UserLevelAssignmentVM uservm in associationsAssistants)
                         {
-                            if (((EvroLor.UserManagement.User)uservm.User).ID == id)
+                            if (uservm.User.ID == id)
                             {
                                 alreadyIn = true;
                             }
@@ -111,7 +111,7 @@ namespace QuavaTor
                             user.Email = mitarbeiter.Email;
                             ((EvroLor.UserManagement.User)user).OrgUnit.Name = mitarbeiter.OrgUnit.Name;
                             ((EvroLor.UserManagement.User)user).OrgUnit.ID = mitarbeiter.OrgUnit.ID;
-                            ((EvroLor.UserManagement.User)user).Priority = 0;
+                            user.Priority = 0;
                             UserLevelAssignmentVM userVM = new UserLevelAssignmentVM(user, abteilung);
                             // Flagged as changed so the new assignment can be told apart from
                             // loaded ones.
@@ -125,7 +125,7 @@ namespace QuavaTor
                     {
                         foreach (UserLevelAssignmentVM uservm in _assistantsToDelete)
                         {
-                            if (id == ((EvroLor.UserManagement.User)uservm.User).ID)
+                            if (id == uservm.User.ID)
                             {
                                 _assistantsToDelete.Remove(uservm);
                                 // Required: Remove changes _assistantsToDelete while it is being
@@ -166,7 +166,7 @@ namespace QuavaTor
                 // Looks the entry up by the selected user's ID and moves it to the delete list.
                 foreach (UserLevelAssignmentVM uservm in associationsAssistants)
                 {
-                    if (((EvroLor.UserManagement.User)uservm.User).ID == ((EvroLor.UserManagement.User)selectedAssistants.User).ID)
+                    if (uservm.User.ID == selectedAssistants.User.ID)
                     {
                         _assistantsToDelete.Add(uservm);
                         associationsAssistants.Remove(uservm);

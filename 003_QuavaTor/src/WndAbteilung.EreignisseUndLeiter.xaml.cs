@@ -444,10 +444,10 @@ namespace QuavaTor
                 {
                     // Rights that come through inheritance stay. Only directly granted rights are
                     // cleared and flagged so saving writes them.
-                    if ((row as AuthorisationVM).Allowed && !(row as AuthorisationVM).ThroughInheritance)
+                    if (row.Allowed && !row.ThroughInheritance)
                     {
-                        (row as AuthorisationVM).Allowed = false;
-                        (row as AuthorisationVM).IsChanged = true;
+                        row.Allowed = false;
+                        row.IsChanged = true;
                     }
                 }
             }

@@ -362,7 +362,7 @@ namespace QuavaTor
         if (Item == null)
           return outlookFolderPath;
 
-        RDOFolder OutlookFolder = Item as RDOFolder;
+        RDOFolder OutlookFolder = Item;
         outlookFolderPath = OutlookFolder.Name;
         // Parent names are prefixed while walking upwards. The walk stops at a folder with default
         // item type 0 (adding the store name) or at IPM_SUBTREE. Example: calendar "Team" under

@@ -124,11 +124,11 @@ namespace QuavaTor
             {
                 // ce.User must be a User, or the cast throws. The title resources take {0} type
                 // name, {1} user full name, {2} start date and, for several days, {3} end date.
-                Title = String.Format(SuiteI18N.Res("DialogActionMessagesActionMessageDisplayEntryTitleSingleDay"), ce.Type.AbsName, ((User)ce.User).UserFullName, ce.EntryStart.ToLongDateString());
+                Title = String.Format(SuiteI18N.Res("DialogActionMessagesActionMessageDisplayEntryTitleSingleDay"), ce.Type.AbsName, ce.User.UserFullName, ce.EntryStart.ToLongDateString());
             }
             else
             {
-                Title = String.Format(SuiteI18N.Res("DialogActionMessagesActionMessageDisplayEntryTitleMultiDay"), ce.Type.AbsName, ((User)ce.User).UserFullName, ce.EntryStart.ToLongDateString(), ce.EntryEnd.ToLongDateString());
+                Title = String.Format(SuiteI18N.Res("DialogActionMessagesActionMessageDisplayEntryTitleMultiDay"), ce.Type.AbsName, ce.User.UserFullName, ce.EntryStart.ToLongDateString(), ce.EntryEnd.ToLongDateString());
             }
             
         }
@@ -161,7 +161,7 @@ namespace QuavaTor
         {
             if (lstActionsList.SelectedItems.Count > 0)
             {
-                TxtInfoContent.Text = ((ActionMessageEX)((Evrolor.Common.ActionMessageObject)lstActionsList.SelectedItem)).LongText;
+                TxtInfoContent.Text = ((Evrolor.Common.ActionMessageObject)lstActionsList.SelectedItem).LongText;
                 TxtInfoContent.ToolTip = TxtInfoContent.Text;
                 GrdInfo.Visibility = Visibility.Visible;
             }

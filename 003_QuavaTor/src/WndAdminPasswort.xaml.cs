@@ -34,7 +34,7 @@ namespace QuavaTor
         {
             try
             {
-                bool hasRight = Facade.Instance.GetLoggedUser() != null && (((User)Facade.Instance.GetLoggedUser()).ID == 0 || Facade.Instance.HatRecht(UM4Right.ACT_AdminPass));
+                bool hasRight = Facade.Instance.GetLoggedUser() != null && (Facade.Instance.GetLoggedUser().ID == 0 || Facade.Instance.HatRecht(UM4Right.ACT_AdminPass));
                 // The null checks cover CanExecute being queried before every named box is
                 // assigned.
                 bool isDataReady = (pwdPassword != null

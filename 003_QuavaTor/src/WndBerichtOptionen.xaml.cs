@@ -694,7 +694,7 @@ namespace QuavaTor
                             {
                                 foreach (var user in Facade.Instance.GetUserListOnlyInOrgUnitWithAlias(item))
                                 {
-                                    if (listOfUsers.Exists(m => ((EvroLor.UserManagement.User)m).ID == ((EvroLor.UserManagement.User)user).ID) == false)
+                                    if (listOfUsers.Exists(m => m.ID == user.ID) == false)
                                     {
                                         listOfUsers.Add(user);
                                     }

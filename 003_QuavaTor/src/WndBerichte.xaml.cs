@@ -307,7 +307,7 @@ namespace QuavaTor
                 if ((bool)e.NewValue == true) 
                 {
                     lstvMyReports.ItemsSource = null;
-                    myBericteList = Facade.Instance.GetLargeDataMetaDaten(((User)Facade.Instance.GetLoggedUser()).ID, BericteContextTyp.UmB);
+                    myBericteList = Facade.Instance.GetLargeDataMetaDaten(Facade.Instance.GetLoggedUser().ID, BericteContextTyp.UmB);
                     lstvMyReports.ItemsSource = myBericteList;
                     mainWindow.isBerichListeChanged = false;
                 } 
@@ -331,7 +331,7 @@ namespace QuavaTor
             if (this.TabMyCreatedReports.IsSelected && mainWindow.isBerichListeChanged)
             {
                 lstvMyReports.ItemsSource = null;
-                myBericteList = Facade.Instance.GetLargeDataMetaDaten(((User)Facade.Instance.GetLoggedUser()).ID, BericteContextTyp.UmB);
+                myBericteList = Facade.Instance.GetLargeDataMetaDaten(Facade.Instance.GetLoggedUser().ID, BericteContextTyp.UmB);
                 lstvMyReports.ItemsSource = myBericteList;
                 mainWindow.isBerichListeChanged = false;
             }

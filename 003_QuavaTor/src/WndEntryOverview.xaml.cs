@@ -97,7 +97,7 @@ namespace QuavaTor
             this.mainWindow = Application.Current.MainWindow as MainWindow;
             // The left header's ContextId is passed as the user ID. If the result is not a
             // Mitarbeiter, the 'as' cast gives null and the next line throws.
-            mitarbeiter = (QuavaTor.Businnes.Facade.Instance.GetMitarbeiter((ulong)left.ContextId, false, false, false) as Evrolor.Zeiterfassung.Data.Mitarbeiter);
+            mitarbeiter = QuavaTor.Businnes.Facade.Instance.GetMitarbeiter((ulong)left.ContextId, false, false, false);
             userEinstellungen = QuavaTor.Businnes.Facade.Instance.ErmittleMitarbeiterEinstellungen(mitarbeiter.ID);
             // The year is taken from the main window's entry start date.
             this.year = mainWindow.EntryStartDate.Year;
@@ -110,7 +110,7 @@ namespace QuavaTor
             this.mainWindow = Application.Current.MainWindow as MainWindow;
             // The same lookup as the other constructor; here the caller supplies both the user ID
             // and the year.
-            mitarbeiter = (QuavaTor.Businnes.Facade.Instance.GetMitarbeiter(userId, false, false, false) as Evrolor.Zeiterfassung.Data.Mitarbeiter);
+            mitarbeiter = QuavaTor.Businnes.Facade.Instance.GetMitarbeiter(userId, false, false, false);
             userEinstellungen = QuavaTor.Businnes.Facade.Instance.ErmittleMitarbeiterEinstellungen(mitarbeiter.ID);
             this.year = year;
         }

@@ -1596,7 +1596,7 @@ namespace QuavaTor
             // HolidayDate for the preview year. Rows missing from the list's own DatesVM are
             // marked IsFromParent.
             this.calDatesVM.Clear();
-            this.calDatesVM.AddRange((IEnumerable<CalendarDateVM>)this.selectedCountriesRegions.GetAllDatesVM());
+            this.calDatesVM.AddRange(this.selectedCountriesRegions.GetAllDatesVM());
             foreach (var dtVM in this.calDatesVM)
             {
                 dtVM.HolidayDate = (dtVM.GetHolidayValue((int)(this.numPreviewYear.Value.Value)));
@@ -1877,7 +1877,7 @@ namespace QuavaTor
                     // The SelectedItems collection travels under the private "myFormat" format.
                     // The drop handler reads the rows from lstvHolidays itself, not from this
                     // payload.
-                    draggedData = (object)lstvHolidays.SelectedItems;
+                    draggedData = lstvHolidays.SelectedItems;
                     DataObject dataObject = new DataObject("myFormat", draggedData);
                     // DoDragDrop blocks until the drop completes or is cancelled.
                     Console.WriteLine(DragDrop.DoDragDrop(this.lstvHolidays, dataObject, DragDropEffects.Copy | DragDropEffects.Move));

@@ -102,7 +102,7 @@ namespace QuavaTor
         {
             InitializeComponent();
             mainWindow = Application.Current.MainWindow as MainWindow;
-            LoggeUserId = (ulong)mainWindow.li.LoggedUser.ID;
+            LoggeUserId = mainWindow.li.LoggedUser.ID;
 
             // Standardmäßig ausgeblendet, wird erst beim Überfahren der Farbauswahl angezeigt.
             btnPanelsColorReset.Visibility = Visibility.Hidden;
@@ -811,7 +811,7 @@ namespace QuavaTor
                         AppLogManager.Error(e);
                     }
                 }
-                mainWindow.bearbeitenSprache = (bool)chkBearbeitenSprache.Value;
+                mainWindow.bearbeitenSprache = chkBearbeitenSprache.Value;
             }
 
             if (IsThemeChanged)

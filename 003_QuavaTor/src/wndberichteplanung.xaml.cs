@@ -29,7 +29,7 @@ namespace QuavaTor
 
         private MainWindow mainWindow;
 
-        public ulong LoggedId => ((User)Facade.Instance.GetLoggedUser()).ID;
+        public ulong LoggedId => Facade.Instance.GetLoggedUser().ID;
 
         bool isAlleBerichte;
         /// <summary>
@@ -524,7 +524,7 @@ namespace QuavaTor
                 {
                     SyncServiceJob ssj = new SyncServiceJob()
                     {
-                        UserId = ((User)Facade.Instance.GetLoggedUser()).ID,
+                        UserId = Facade.Instance.GetLoggedUser().ID,
                         Name = ssjIn.Name,
                         JobTyp = ssjIn.JobTyp,
                         IntervalDaten = new IntervalObject(),
