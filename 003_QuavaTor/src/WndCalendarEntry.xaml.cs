@@ -1914,7 +1914,7 @@ namespace QuavaTor
             var acAttCheck = Facade.Instance.IsQualifikationLizenzAktiviert();
             var multimode = users.Count > 1;
 
-            // #2552:  skill attendance needs to be checked extra for all users range is valid for
+            // skill attendance needs to be checked extra for all users range is valid for
             if (acAttCheck && calendarEntryTemplate.Type.IsAbsence)
             {
                 var usersTimespans = this.CreateDateRangeUserAssociations(users, calendarEntryTemplate, serial); // distinct day list and distinct relations day -> user timespans
@@ -1996,7 +1996,7 @@ namespace QuavaTor
 
                     Response eval = entryService.EvaluateWarningLevel(warningLevel, multimode, false, newEntry, result, true, false);
 
-                    // #2777: add entries that collide at warning level with their adjusted variants to the nonserial list, too
+                    // add entries that collide at warning level with their adjusted variants to the nonserial list, too
                     if (eval == Response.OK && (warningLevel == EntryCreationWarningLevel.FORBIDDEN || warningLevel == EntryCreationWarningLevel.FORBIDDEN))
                     {
                         continue;
@@ -3361,7 +3361,7 @@ namespace QuavaTor
                     }
                 }
 
-                //#2856 - weitere Anliegen zu Meldungen bei mehr als einem Benutzer
+                // weitere Anliegen zu Meldungen bei mehr als einem Benutzer
                 List<ActionMessageEX> actionLstX;
                 using (var w = new WaitCursor())
                 {

@@ -207,7 +207,6 @@ namespace QuavaTor
 
             Facade.Instance.SetGlobalParameter(UM4GlobaleEinstellung.LogoBreit.Description(), (this.numPictureLength.Value).ToString());
 
-            // #78122
             SyncObject so = new SyncObject();
             // Welches Objekt?
             so.SyncTyp = SyncTypEnum.UserSyncTyp;
