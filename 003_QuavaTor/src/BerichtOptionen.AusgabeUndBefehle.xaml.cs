@@ -66,7 +66,7 @@ namespace QuavaTor
 
 
 
-        #region sdqdfqdsqozeruqrzfuqiqzuuzertziqdfqdfq
+        #region Report output
 
 
 

@@ -455,9 +455,9 @@ namespace QuavaTor
         private void UpdateSelektierteAnAbwesenheiten() {
             // Cleared first so that repeated updates do not add duplicates.
             AnAbwesenheitenSelektiert.Clear();
-            foreach (EvrolorAnAbwesenheitPresentationElement aa in AnAbwesenheiten) {
-                if (aa.IsSelected) {
-                    AnAbwesenheitenSelektiert.Add(aa);
+            foreach (EvrolorAnAbwesenheitPresentationElement anAbwesenheit in AnAbwesenheiten) {
+                if (anAbwesenheit.IsSelected) {
+                    AnAbwesenheitenSelektiert.Add(anAbwesenheit);
                 }
             }
             AnAbwesenheiten_Status();

@@ -468,8 +468,8 @@ namespace QuavaTor
             Abteilungen.Clear();
             Facade fc = Facade.Instance;
 
-            var unitions = newJob.HasObjectsList.GetUnitsIdList();
-            foreach (int id in unitions)
+            var unitIds = newJob.HasObjectsList.GetUnitsIdList();
+            foreach (int id in unitIds)
             {
                 OrganisationalUnit unit = fc.GetUnitsWithCache(id);
                 Abteilungen.Add(unit);

@@ -590,7 +590,7 @@ namespace QuavaTor
             SortedSet<int> entriesYears = Facade.Instance.GetCalendarEntriesYearsList();
             if (entriesYears.Count > 0)
             {
-                // Füllen der dropdlknk initial (Jahre am 1.Jan enthalten)
+                // Füllen der Dropdown-Liste initial (Jahre am 1.Jan enthalten)
                 foreach (var item in entriesYears)
                 {
                     // Years up to 1900 are left out of the combo and out of the picker range.
