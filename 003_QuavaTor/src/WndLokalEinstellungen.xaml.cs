@@ -370,7 +370,7 @@ namespace QuavaTor
             else
             {
                 // Fixed fallback colour used when no parsable value is stored.
-                workdaysColor = (Color)ColorConverter.ConvertFromString("#C6D9F0");
+                workdaysColor = (Color)ColorConverter.ConvertFromString(UIConst.STANDARD_FLEXGRID_COLOR_WORKDAYSG);
             }
             colorWorkdays.CurrentColor = new SolidColorBrush(workdaysColor);
 
@@ -385,7 +385,7 @@ namespace QuavaTor
             }
             else
             {
-                freedaysColor = (Color)ColorConverter.ConvertFromString("#8DB3E2");
+                freedaysColor = (Color)ColorConverter.ConvertFromString(UIConst.STANDARD_FLEXGRID_COLOR_FREEDAYS);
             }
             colorFreeDays.CurrentColor = new SolidColorBrush(freedaysColor);
 
@@ -399,7 +399,7 @@ namespace QuavaTor
             }
             else
             {
-                lineColor = (Color)ColorConverter.ConvertFromString("#548DD4");
+                lineColor = (Color)ColorConverter.ConvertFromString(UIConst.STANDARD_FLEXGRID_COLOR_LINECOLOR);
             }
             colorLineColor.CurrentColor = new SolidColorBrush(lineColor);
 
@@ -412,7 +412,7 @@ namespace QuavaTor
             }
             else
             {
-                lineSelecedColor = (Color)ColorConverter.ConvertFromString("#FF0000");
+                lineSelecedColor = (Color)ColorConverter.ConvertFromString(UIConst.STANDARD_FLEXGRID_COLOR_SELECTION);
             }
             colorSelectionLine.CurrentColor = new SolidColorBrush(lineSelecedColor);
 
