@@ -89,7 +89,7 @@ namespace QuavaTor
                             // The database row is written first, then the cache, then the visual
                             // tree, then the grid reload. Each later step reads the state the
                             // earlier one produced.
-                            Facade.Instance.SetUserOrganisationalUnit(tmpMitarbeiter.ID, toolsControlListUnit.selectedUnitVM.UnitID, UnitUserType.Flexible, 0, 0, true);
+                            Facade.Instance.SetUserOrganisationalUnit(tmpMitarbeiter.ID, toolsControlListUnit.selectedUnitVM.UnitID, UnitUserType.Flexible, (int)UnitLevelType.None, 0, true);
 
                             //Abteilungsbenutzer in globalen Cache hinzufügen, für Ressourcendarstellung
                             GlobalCache.Instance.AddMitarbeiter(tmpMitarbeiter.ID, toolsControlListUnit.selectedUnitVM.UnitID, true);

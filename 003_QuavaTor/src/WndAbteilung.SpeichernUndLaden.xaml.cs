@@ -188,7 +188,7 @@ namespace QuavaTor
                     {
                         var unitType = delUser.User.UserType;
 
-                        delUser.User.OrgUnitLevel = 2;
+                        delUser.User.OrgUnitLevel = (int)UnitLevelType.Leader;
                         // this.abteilung.ID already holds the ID just returned by the store, so
                         // for a new unit the comparison is against the new ID. Level 2 is the
                         // level leaders are written with below (assistants 1, plain membership 0).
@@ -205,7 +205,7 @@ namespace QuavaTor
                         // level 0 with priority 0, so only the leader link disappears.
                         if (unitType == UnitUserType.LogonAssignment) // der aufgerufene User bstand aus LeaderAssoc und LogonAssoc -> jetzt fehlt "durch das BothAssignment löschen" der Logon Assoc soll aber auf jeden Fall noch bestehen -> somit wurde gerade der Leader gelöscht.
                         {
-                            Facade.Instance.SetUserOrganisationalUnit(delUser.User.ID, this.abteilung.ID, unitType, 0, 0, true);
+                            Facade.Instance.SetUserOrganisationalUnit(delUser.User.ID, this.abteilung.ID, unitType, (int)UnitLevelType.None, 0, true);
                         }
                         changedUsers.Add(delUser.User.ID);
                     }
@@ -223,7 +223,7 @@ namespace QuavaTor
                                 if (i.User.OrgUnit.ID != this.abteilung.ID) i.User.UserType = UnitUserType.AssistantAssignment;// User nur als Leiter zugewiesen !
                                 else if (i.User.UserType == UnitUserType.AssistantAssignment) i.User.UserType = UnitUserType.LogonAssignment;
 
-                                Facade.Instance.SetUserOrganisationalUnit(i.User.ID, this.abteilung.ID, i.User.UserType, 2, i.Priority, true);
+                                Facade.Instance.SetUserOrganisationalUnit(i.User.ID, this.abteilung.ID, i.User.UserType, (int)UnitLevelType.Leader, i.Priority, true);
                                 changedUsers.Add(i.User.ID);
                                 i.IsChanged = false;
                             }
@@ -233,7 +233,7 @@ namespace QuavaTor
                         {
                             // Entries no longer assigned to this unit but still marked changed are
                             // rewritten at level 0 with DoesntMatter, keeping their priority.
-                            Facade.Instance.SetUserOrganisationalUnit(i.User.ID, this.abteilung.ID, UnitUserType.DoesntMatter, 0, i.Priority, true);
+                            Facade.Instance.SetUserOrganisationalUnit(i.User.ID, this.abteilung.ID, UnitUserType.DoesntMatter, (int)UnitLevelType.None, i.Priority, true);
                             changedUsers.Add(i.User.ID);
                             i.IsChanged = false;
                         }
@@ -270,7 +270,7 @@ namespace QuavaTor
                         Facade.Instance.DeleteUserFromOrganisationalUnit(delUser.User.ID, this.abteilung.ID, 1, UnitUserType.AssistantAssignment);
                         if (unitType == UnitUserType.LogonAssignment) // der aufgerufene User bstand aus AssiAssoc und LogonAssoc -> jetzt fehlt "durch das BothAssignment löschen" der Logon Assoc soll aber auf jeden Fall noch bestehen -> somit wurde gerade der Assi gelöscht.
                         {
-                            Facade.Instance.SetUserOrganisationalUnit(delUser.User.ID, this.abteilung.ID, unitType, 0, 0, true);
+                            Facade.Instance.SetUserOrganisationalUnit(delUser.User.ID, this.abteilung.ID, unitType, (int)UnitLevelType.None, 0, true);
                         }
                         changedUsers.Add(delUser.User.ID);
                     }
@@ -291,7 +291,7 @@ namespace QuavaTor
 
                         if (unitType == UnitUserType.LogonAssignment) // der aufgerufene User bstand aus AssiAssoc und LogonAssoc -> jetzt fehlt "durch das BothAssignment löschen" der Logon Assoc soll aber auf jeden Fall noch bestehen -> somit wurde gerade der Assi gelöscht.
                         {
-                            Facade.Instance.SetUserOrganisationalUnit(delUser.User.ID, this.abteilung.ID, unitType, 0, 0, true);
+                            Facade.Instance.SetUserOrganisationalUnit(delUser.User.ID, this.abteilung.ID, unitType, (int)UnitLevelType.None, 0, true);
                         }
                         changedUsers.Add(delUser.User.ID);
                     }
