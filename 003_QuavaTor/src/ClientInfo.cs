@@ -18,8 +18,7 @@ namespace QuavaTor
             get
             {
                 AssemblyName assemblyName = typeof(ClientInfo).Assembly.GetName();
-                string applicationInfoDescription = $"{assemblyName.Name} v{assemblyName.Version.ToString()}";
-                return applicationInfoDescription;
+                return $"{assemblyName.Name} v{assemblyName.Version.ToString()}";
             }
         }
     }

@@ -142,8 +142,7 @@ namespace QuavaTor
 		}
 		private bool ListUsers()
 		{
-			var exitFocused = false;
-			return exitFocused;
+			return false;
 		}
 		List<UserDomainVM> getlistUserDomains()
 		{
