@@ -129,7 +129,7 @@ namespace QuavaTor
     public partial class WndSupportEinstellungen : Window, INotifyPropertyChanged
     {
         #region Global Definitions
-#if DUPLICATE_OF_WndSupportEinstellungen_9_copies
+#if DUPLICATE_OF_WndSupportEinstellungen_LayoutUndButtons_copies
         private QuavaTor.Businnes.MandantenProvider provider;
         private QuavaTor.Businnes.Models.Mandant clMandant;
         private DbHandler dbHandler;
@@ -500,7 +500,7 @@ namespace QuavaTor
         #endregion
 
         #region Button ZEFehlerCacheDelete
-#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_FeiertageUndResturlaub2019_xaml
         private void btnZEFehlerCacheDelete_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -568,7 +568,7 @@ namespace QuavaTor
 #endif
         #endregion
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void WawiPriceChange_Click(object sender, RoutedEventArgs e)
         {
             mouseOverlay.Visibility = Visibility.Visible;
@@ -607,7 +607,7 @@ namespace QuavaTor
         /// <param name="sender"></param>
         /// <param name="e"></param>
         /// <remarks></remarks>
-#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenWerteUndReparaturen_xaml
         private void btnExportPruefung_Click(object sender, RoutedEventArgs e)
         {
             StatistikProvider statistikprovider = new StatistikProvider();
@@ -676,7 +676,7 @@ namespace QuavaTor
         #endregion
 
         #region Button Verfallsdatum
-#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenWerteUndReparaturen_xaml
         private void btnVerfallsdatumReset_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -698,7 +698,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_FeiertageUndResturlaub2019_xaml
         private void btnDeleteDuplicateDolidays_Click(object sender, RoutedEventArgs e)
         {
             DateListService dateListService = new DateListService();
@@ -757,7 +757,7 @@ namespace QuavaTor
 #endif
         #endregion
         #region Button FindTo
-#if DUPLICATE_OF_WndSupportEinstellungen_5_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_DomainImportUndAnnualChange_xaml
         private void btnFindTo_Click(object sender, RoutedEventArgs e)
         {
             myItemsControlTo.ItemsSource = null;
@@ -789,7 +789,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-#if DUPLICATE_OF_WndSupportEinstellungen_5_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_DomainImportUndAnnualChange_xaml
         private void btnImportADUsers_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -951,7 +951,7 @@ namespace QuavaTor
             JahresUrlaubExport(OldYear(numAnnualReductionJahr.Value.GetValueOrDefault()));
         }
 #endif
-#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenWerteUndReparaturen_xaml
         private void btnImportJahresUrlaub_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -973,7 +973,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_FeiertageUndResturlaub2019_xaml
         private void btnExportResturlaub2019VonAlte_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -993,7 +993,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-#if DUPLICATE_OF_WndSupportEinstellungen_4_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_FeiertageUndResturlaub2019_xaml
         private void btnImportResturlaub2019InNEue_Click(object sender, RoutedEventArgs e)
         {
             // An empty field passes year 0.
@@ -1008,7 +1008,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-#if DUPLICATE_OF_WndSupportEinstellungen_2_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_RestUrlaub_xaml
         private void btnExportRestUrlaubToExcel_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1030,7 +1030,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenWerteUndReparaturen_xaml
         private void btnExportUeberstundenWerte_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1048,7 +1048,7 @@ namespace QuavaTor
         #endregion
 
         #region btnNeuesJahrErstellen_Click
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnSNeuesJahrErstellen_Click(object sender, RoutedEventArgs e)
         {
             FehlerListen fehlerlist = new FehlerListen();
@@ -1080,7 +1080,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnMigrationVonCheckToDinamischeProperty_Click(object sender, RoutedEventArgs e)
         {
             DinamischeProperty dy = new DinamischeProperty();
@@ -1089,7 +1089,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnUberstundenMaximal_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1111,7 +1111,7 @@ namespace QuavaTor
 
         #endregion 
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnOrganisationalUnit_has_User_Click(object sender, RoutedEventArgs e)
         {
             PersonalService personalService = new PersonalService();
@@ -1136,7 +1136,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnManualLogsDelete_Click(object sender, RoutedEventArgs e)
         {
             // A missing or negative day count aborts and sets _dayForlogsdelete back to 1. Zero is
@@ -1162,7 +1162,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnManualFullLogsDelete_Click(object sender, RoutedEventArgs e)
         {
             Task task = Task.Factory.StartNew(() => this.manualFullLogsDelete());
@@ -1175,7 +1175,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnShowLogStats_Click(object sender, RoutedEventArgs e)
         {
             manualLogsDeleteTitle.Visibility = Visibility.Visible;
@@ -1198,7 +1198,7 @@ namespace QuavaTor
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnDBVersionSave_Click(object sender, RoutedEventArgs e)
         {
             // Empty text does nothing. Any other text is stored exactly as entered after the user
@@ -1218,7 +1218,7 @@ namespace QuavaTor
         #endregion
 
         #region HistorischCheck and HistorischRepair button
-#if DUPLICATE_OF_WndSupportEinstellungen_3_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenWerteUndReparaturen_xaml
         private void btnHistorischCheck_Click (object sender, RoutedEventArgs e)
         {
             try
@@ -1286,7 +1286,7 @@ namespace QuavaTor
 #endif
         #endregion
         #region Bereich umbennant
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnLoadImportTool_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1306,7 +1306,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnADimport_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1326,7 +1326,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnSamstagSet_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1347,7 +1347,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnAnnualReduction_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -1383,7 +1383,7 @@ namespace QuavaTor
 #endif
         #endregion
 
-#if DUPLICATE_OF_WndSupportEinstellungen_8_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_AuszahlungMinusWerte_xaml
         private void btnUMUberstundenMigationBericht_Click (object sender, RoutedEventArgs e)
         {
             // The report runs on a thread-pool thread. The continuation hides the overlay on the
@@ -1394,7 +1394,7 @@ namespace QuavaTor
         }
 #endif
 
-#if DUPLICATE_OF_WndSupportEinstellungen_7_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_UeberstundenMigrationUndWerkzeuge_xaml
         private void btnMehrArbeitsZeitGenehmigen_Click(object sender, RoutedEventArgs e)
         {
             ZEBusinnes.ExportManager exp = new ZEBusinnes.ExportManager();

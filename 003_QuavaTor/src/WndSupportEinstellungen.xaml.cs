@@ -36,7 +36,7 @@ namespace QuavaTor
 
         private List<string> listOfADAttributes = new List<string>();
         private List<string> listOfSuiteAttributes = new List<string>();
-#if DUPLICATE_OF_WndSupportEinstellungen_8_xaml
+#if DUPLICATE_OF_WndSupportEinstellungen_AuszahlungMinusWerte_xaml
         private string fileFullName = "";
 #endif
 
