@@ -49,7 +49,7 @@ namespace QuavaTor.DataFlexGrid
       this.InitializeComponent();
       // The control requires the application's main window to be a MainWindow. Its dates, rights
       // and logged user are read throughout.
-      this.mainWindow = (object) Application.Current.MainWindow as MainWindow;
+      this.mainWindow = Application.Current.MainWindow as MainWindow;
       this.IsLanguageEditMode = this.mainWindow.IsLanguageEditMode;
     }
 
@@ -90,7 +90,7 @@ namespace QuavaTor.DataFlexGrid
       set
       {
         // The visibility is applied to every ButtonLanguageEdit among the logical children.
-        foreach (UIElement child in GUIServices.GetLogicalChildCollection<ButtonLanguageEdit>((object) this))
+        foreach (UIElement child in GUIServices.GetLogicalChildCollection<ButtonLanguageEdit>(this))
           child.Visibility = value;
       }
     }
@@ -206,7 +206,7 @@ namespace QuavaTor.DataFlexGrid
       this.RefreshInformationNachWorker();
       // Clearing the reference lets a waiting waitWorker continue and lets the next start create a
       // fresh worker.
-      this.workerMitarbeiterInfoPanel = (BackgroundWorker) null;
+      this.workerMitarbeiterInfoPanel = null;
       this.spiningControl.StopSpinning();
     }
 
@@ -278,18 +278,18 @@ namespace QuavaTor.DataFlexGrid
       this.ListMitarbeiterInformations.Items.Clear();
       object[] converterValues = new object[3]
       {
-        (object) this.currentUser.Gender,
-        (object) this.currentUser.IsActive,
-        (object) false
+        this.currentUser.Gender,
+        this.currentUser.IsActive,
+        false
       };
-      BitmapImage bitmapImage = (BitmapImage) new SexImageSelector().Convert(converterValues, (Type) null, (object) null, (CultureInfo) null);
+      BitmapImage bitmapImage = (BitmapImage) new SexImageSelector().Convert(converterValues, null, null, null);
       string headerText = this.currentUser.UserFullName;
       if (this.userVacationStats != null)
         headerText = headerText + " (" + this.startDate.ToString("yyyy") + ")";
       // currentYear records the year shown. MitarbeiterInfoPanel_Refresh compares against it to
       // skip reloads, and the dialogs opened by double-click use it.
       this.currentYear = this.startDate.Year;
-      this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(headerText, "", MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) bitmapImage, (Brush) null));
+      this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(headerText, "", MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, bitmapImage, null));
       MitarbeiterInformationenen.VisibilityEnum editVisibility;
       if (this.mayEditYearDataValues)
         editVisibility = MitarbeiterInformationenen.VisibilityEnum.Visible;
@@ -301,9 +301,9 @@ namespace QuavaTor.DataFlexGrid
       else
         infoVisibility = MitarbeiterInformationenen.VisibilityEnum.Hidden;
       if (!string.IsNullOrWhiteSpace(this.currentUser.Email))
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(this.currentUser.Email, "", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.EmailStart, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "eMailIcon", (Brush) Brushes.Blue));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(this.currentUser.Email, "", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.EmailStart, MitarbeiterInformationenen.VisibilityEnum.Visible, "eMailIcon", Brushes.Blue));
       // currentUser.OrgUnit is dereferenced without a check.
-      this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(this.currentUser.OrgUnit.Name, "", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "FolderOpen", (Brush) Brushes.Blue));
+      this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(this.currentUser.OrgUnit.Name, "", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "FolderOpen", Brushes.Blue));
       string holidayListText;
       Datelist defaultHolidayDateList = this.currentUser.DefaultHolidayDateList;
       if (!string.IsNullOrEmpty(defaultHolidayDateList.DateListName))
@@ -317,7 +317,7 @@ namespace QuavaTor.DataFlexGrid
         holidayListText = SuiteI18N.Res("DialogEntryPropertiesLabelNoRegionAssigned");
       // The row appears only when the region name is non-blank.
       if (!string.IsNullOrWhiteSpace(this.currentUser.DefaultHolidayDateList.DateListName))
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(holidayListText, "", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "Earth", (Brush) Brushes.Blue));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(holidayListText, "", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "Earth", Brushes.Blue));
       // Users with ID 0 or less get only the header, email, department and region rows.
       if ((long) this.currentUser.ID <= 0L)
         return;
@@ -330,36 +330,36 @@ namespace QuavaTor.DataFlexGrid
       else
       {
         bool showDetailedText = Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.UrlaubsInformationenDetailliertAnzeigen.Description(), true) != "0";
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenTitle"), "", MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) null, (Brush) null));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblLeavePrevYear"), this.TestToNull(this.userVacationStats.CarriedLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, (object) "IconPlus", (Brush) Brushes.Green));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblPaidPrevYear"), this.TestToNull(this.userVacationStats.LeavePaidBeforeExpiry), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, (object) "IconMinus", (Brush) Brushes.Red));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblAnnualLeave"), this.TestToNull(this.userVacationStats.AnnualLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, (object) "IconPlus", (Brush) Brushes.Green));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblSpecialLeave"), this.TestToNull(this.userVacationStats.SpecialLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Sonderurlaub, editVisibility, (object) "IconPlus", (Brush) Brushes.Green));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblModificationValue"), this.TestToNull(this.userVacationStats.LeaveModifiersTotal), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "IconPlus", (Brush) Brushes.Green));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblEntitlement"), this.TestToNull(this.userVacationStats.LeaveEntitlement), MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) null, (Brush) null));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblApproved"), this.TestToNull(this.userVacationStats.GenemigtText(showDetailedText)), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "IconMinus", (Brush) Brushes.Red));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblRequested"), this.TestToNull(this.userVacationStats.BeantragtText(showDetailedText)), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "IconMinus", (Brush) Brushes.Red));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenTitle"), "", MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, null, null));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblLeavePrevYear"), this.TestToNull(this.userVacationStats.CarriedLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, "IconPlus", Brushes.Green));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblPaidPrevYear"), this.TestToNull(this.userVacationStats.LeavePaidBeforeExpiry), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, "IconMinus", Brushes.Red));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblAnnualLeave"), this.TestToNull(this.userVacationStats.AnnualLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, "IconPlus", Brushes.Green));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblSpecialLeave"), this.TestToNull(this.userVacationStats.SpecialLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Sonderurlaub, editVisibility, "IconPlus", Brushes.Green));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblModificationValue"), this.TestToNull(this.userVacationStats.LeaveModifiersTotal), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "IconPlus", Brushes.Green));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblEntitlement"), this.TestToNull(this.userVacationStats.LeaveEntitlement), MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, null, null));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblApproved"), this.TestToNull(this.userVacationStats.GenemigtText(showDetailedText)), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "IconMinus", Brushes.Red));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblRequested"), this.TestToNull(this.userVacationStats.BeantragtText(showDetailedText)), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "IconMinus", Brushes.Red));
         expiryDate = this.userVacationStats.ExpiryDate;
         string expiryText = "--";
         // Year 2200 is the "no expiry" marker (see noExpiryDate). With that marker, or with no
         // date, the label stays "--".
         if (this.userVacationStats.ExpiryDate.HasValue && this.userVacationStats.ExpiryDate.Value.Year != 2200)
           expiryText = this.userVacationStats.VerfaelltText(SuiteI18N.Res("DialogMitarbeiterInformationenLblExpiredAm"), SuiteI18N.Res("DialogMitarbeiterInformationenLblExpiredIst"), SuiteI18N.Res("DialogMitarbeiterInformationenLblExpired"), 0);
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(expiryText, this.TestToNull(this.userVacationStats.ExpiredLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "IconMinus", (Brush) Brushes.Red));
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblPaydLeave"), this.TestToNull(this.userVacationStats.LeavePaidAfterExpiry), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, (object) "IconMinus", (Brush) Brushes.Red));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(expiryText, this.TestToNull(this.userVacationStats.ExpiredLeave), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "IconMinus", Brushes.Red));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblPaydLeave"), this.TestToNull(this.userVacationStats.LeavePaidAfterExpiry), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, "IconMinus", Brushes.Red));
         // The flag is set only while LeaveRemaining is read and is reset afterwards, so later
         // reads of the same stats object see it off.
         this.userVacationStats.CalculateRequestedEx = true;
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblAvaliable"), this.TestToNull(this.userVacationStats.LeaveRemaining), MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) null, (Brush) null));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblAvaliable"), this.TestToNull(this.userVacationStats.LeaveRemaining), MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, null, null));
         this.userVacationStats.CalculateRequestedEx = false;
       }
       if (this.userVacationStats == null)
         return;
       // The same 2200 marker decides between showing the expiry date and "-".
       if (expiryDate.HasValue && expiryDate.Value.Year != 2200)
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblResturlaubVJ"), expiryDate.Value.ToShortDateString(), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, (object) "ClockStop", (Brush) Brushes.Blue));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblResturlaubVJ"), expiryDate.Value.ToShortDateString(), MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, "ClockStop", Brushes.Blue));
       else
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblResturlaubVJ"), "-", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, (object) "ClockStop", (Brush) Brushes.Blue));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblResturlaubVJ"), "-", MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, editVisibility, "ClockStop", Brushes.Blue));
       if (Facade.Instance.IsOverTime(this.currentUser.ID))
       {
         // This return also skips the vacation-note row below for users without time bookings.
@@ -369,10 +369,10 @@ namespace QuavaTor.DataFlexGrid
         // The previous year's carried hours are added to this year's overtime entries and rounded
         // to two places. Example: 12.5 + 3.255 = 15.755 → "15.76"; 8 + 0 → "8".
         string overtimeText = Math.Round(Facade.Instance.GetOverTimeLeaveOfPrevYearInHours(this.currentUser.ID, this.startDate.Year) + overtimeEntries.TotalOvertimeInHours, 2, MidpointRounding.AwayFromZero).ToString("0.##") + " " + SuiteI18N.Res("DialogMitarbeiterInformationenLblHours");
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("TxtOvertime"), overtimeText, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, infoVisibility, (object) "Clock", (Brush) Brushes.Blue));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("TxtOvertime"), overtimeText, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, infoVisibility, "Clock", Brushes.Blue));
       }
       string vacationNote = this.userVacationStats.VacationNote;
-      this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblUrlaubsnotizen"), vacationNote, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Urlaubsnotizen, editVisibility, (object) "StatusInfo", (Brush) Brushes.Blue));
+      this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenLblUrlaubsnotizen"), vacationNote, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Urlaubsnotizen, editVisibility, "StatusInfo", Brushes.Blue));
     }
 
     private void RefreshInformationNachWorker()
@@ -384,12 +384,12 @@ namespace QuavaTor.DataFlexGrid
       if (this.zeAccountData != null)
       {
         string balanceText = this.zeAccountData.AccumulatedWorkTimeBalance.ToSignedHourMinuteString() + " " + SuiteI18N.Res("DialogMitarbeiterInformationenLblHours");
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenZeiterfassungskonto"), balanceText, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "Clock", (Brush) Brushes.Blue));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenZeiterfassungskonto"), balanceText, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "Clock", Brushes.Blue));
       }
       else
       {
         string balanceText = "0:00 " + SuiteI18N.Res("DialogMitarbeiterInformationenLblHours");
-        this.ListMitarbeiterInformations.Items.Add((object) this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenZeiterfassungskonto"), balanceText, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, (object) "Clock", (Brush) Brushes.Blue));
+        this.ListMitarbeiterInformations.Items.Add(this.GetPropertyRow(SuiteI18N.Res("DialogMitarbeiterInformationenZeiterfassungskonto"), balanceText, MitarbeiterInformationenen.ListBoxRowTyp.NORMAL, MitarbeiterInformationenen.ActionEnum.Null, MitarbeiterInformationenen.VisibilityEnum.Visible, "Clock", Brushes.Blue));
       }
     }
 
@@ -487,12 +487,12 @@ namespace QuavaTor.DataFlexGrid
           path.UseLayoutRounding = false;
           // A string image is a resource key. FindResource throws if no resource with that key is
           // found.
-          path.Data = (Geometry) path.FindResource((object) key);
+          path.Data = (Geometry) path.FindResource(key);
           if (fillColor != null)
             path.Fill = fillColor;
           else
-            path.Fill = (Brush) Brushes.Blue;
-          stackPanel.Children.Add((UIElement) path);
+            path.Fill = Brushes.Blue;
+          stackPanel.Children.Add(path);
         }
         else if (img.GetType() == typeof (BitmapImage))
         {
@@ -502,21 +502,21 @@ namespace QuavaTor.DataFlexGrid
           image.Height = 16.0;
           image.HorizontalAlignment = HorizontalAlignment.Left;
           image.Margin = new Thickness(1.0, 0.0, 2.0, 0.0);
-          image.Source = (ImageSource) bitmapImage;
-          stackPanel.Children.Add((UIElement) image);
+          image.Source = bitmapImage;
+          stackPanel.Children.Add(image);
         }
         else
         {
           Path path = new Path();
           path.Width = 19.0;
-          stackPanel.Children.Add((UIElement) path);
+          stackPanel.Children.Add(path);
         }
       }
       else
       {
         Path emptyPath = new Path();
         emptyPath.Width = 19.0;
-        stackPanel.Children.Add((UIElement) emptyPath);
+        stackPanel.Children.Add(emptyPath);
       }
       TextBlock nameTextBlock = new TextBlock();
       nameTextBlock.Text = rowName;
@@ -538,9 +538,9 @@ namespace QuavaTor.DataFlexGrid
       // vacation-note links.
       if (action != MitarbeiterInformationenen.ActionEnum.Null && maySee == MitarbeiterInformationenen.VisibilityEnum.Visible)
       {
-        nameTextBlock.Foreground = (Brush) Brushes.Blue;
+        nameTextBlock.Foreground = Brushes.Blue;
         nameTextBlock.TextDecorations = TextDecorations.Underline;
-        listBoxItem.Tag = (object) action;
+        listBoxItem.Tag = action;
       }
       if (rowTyp != MitarbeiterInformationenen.ListBoxRowTyp.NORMAL && rowTyp == MitarbeiterInformationenen.ListBoxRowTyp.HIGHLIT)
       {
@@ -549,9 +549,9 @@ namespace QuavaTor.DataFlexGrid
         nameTextBlock.Margin = new Thickness(0.0, 2.0, 0.0, 2.0);
         valueTextBlock.Margin = new Thickness(0.0, 2.0, 0.0, 2.0);
       }
-      stackPanel.Children.Add((UIElement) nameTextBlock);
-      stackPanel.Children.Add((UIElement) valueTextBlock);
-      listBoxItem.Content = (object) stackPanel;
+      stackPanel.Children.Add(nameTextBlock);
+      stackPanel.Children.Add(valueTextBlock);
+      listBoxItem.Content = stackPanel;
       return listBoxItem;
     }
 
@@ -560,7 +560,7 @@ namespace QuavaTor.DataFlexGrid
       try
       {
         // On load the panel defaults to the logged-in user until another user is selected.
-        this.currentUser = (AbsenceUser) this.mainWindow.loggedUser;
+        this.currentUser = this.mainWindow.loggedUser;
         this.SetRangeForCalc();
       }
       catch (Exception ex)
@@ -587,7 +587,7 @@ namespace QuavaTor.DataFlexGrid
             Mitarbeiter mitarbeiter = Facade.Instance.GetMitarbeiter(this.currentUser.ID, false, false, false);
             new WndMitarbeiter(mitarbeiter.ID, mitarbeiter.IsAlias)
             {
-              Owner = ((Window) this.mainWindow)
+              Owner = this.mainWindow
             }.ShowDialog();
             break;
           case MitarbeiterInformationenen.ActionEnum.EmailStart:
@@ -598,7 +598,7 @@ namespace QuavaTor.DataFlexGrid
             // currentYear.
             if (this.currentUser == null || (long) this.currentUser.ID == 0L)
               return;
-            WndSpecialVacation wndSpecialVacation = new WndSpecialVacation(MitarbeiterInformationenen.ActionEnum.Sonderurlaub, this.currentUser.ID, this.currentYear, this.userVacationStats){Owner = Window.GetWindow((DependencyObject) this)};
+            WndSpecialVacation wndSpecialVacation = new WndSpecialVacation(MitarbeiterInformationenen.ActionEnum.Sonderurlaub, this.currentUser.ID, this.currentYear, this.userVacationStats){Owner = Window.GetWindow(this)};
             wndSpecialVacation.ShowDialog();
             // The panel is reloaded only when the dialog saved. It is forced because the year has
             // not changed.
@@ -608,7 +608,7 @@ namespace QuavaTor.DataFlexGrid
             break;
           case MitarbeiterInformationenen.ActionEnum.Urlaubsnotizen:
             // The notes window is opened for SelectedUserId and currentYear.
-            new WndMitarbeiterInformationen(this.SelectedUserId.Value, this.currentYear){Owner = Window.GetWindow((DependencyObject) this)}.ShowDialog();
+            new WndMitarbeiterInformationen(this.SelectedUserId.Value, this.currentYear){Owner = Window.GetWindow(this)}.ShowDialog();
             break;
         }
       }
@@ -624,7 +624,7 @@ namespace QuavaTor.DataFlexGrid
     {
       // Selection is cleared at once so rows never stay highlighted. Double-click is handled on
       // the item containers and does not need selection.
-      this.ListMitarbeiterInformations.SelectedItem = (object) null;
+      this.ListMitarbeiterInformations.SelectedItem = null;
     }
 
     /// <summary>
