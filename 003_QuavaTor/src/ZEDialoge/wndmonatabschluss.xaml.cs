@@ -882,8 +882,7 @@ namespace QuavaTor.ZEDialoge
 
         private bool AbschlussAndRefresh(MitarbeiterAbschluss mitarbeiter)
         {
-            var result = MonatsabschlussSpeichern(mitarbeiter);
-            return result;
+            return MonatsabschlussSpeichern(mitarbeiter);
         }
 
         private bool MonatsabschlussSpeichern(MitarbeiterAbschluss mitarbeiter)
@@ -893,8 +892,7 @@ namespace QuavaTor.ZEDialoge
             {
                 if (!mitarbeiter.KanAbschlissen)
                     return false;
-                var successful = Facade.Instance.MonatsabschlussSpeichern(mitarbeiter);
-                return successful;
+                return Facade.Instance.MonatsabschlussSpeichern(mitarbeiter);
             }
             catch (Exception ex)
             {
@@ -905,8 +903,7 @@ namespace QuavaTor.ZEDialoge
 
         private bool FreigebenAndRefresh(MitarbeiterAbschluss mitarbeiter)
         {
-            var result = MonatsfreigabeSpeichern(mitarbeiter);
-            return result;
+            return MonatsfreigabeSpeichern(mitarbeiter);
         }
 
         private bool MonatsfreigabeSpeichern(MitarbeiterAbschluss mitarbeiter)
