@@ -38,7 +38,7 @@ namespace QuavaTor
 			{
 				return null;
 			}
-			string text = null;
+			string adValue = null;
 			DirectoryEntry directoryEntry = new DirectoryEntry("LDAP://RootDSE");
 			// Binds to the domain's default naming context from RootDSE, so the search covers the
 			// whole domain rather than a single container.
@@ -47,50 +47,50 @@ namespace QuavaTor
 			directorySearcher.Filter = "(&(objectClass=user)(objectCategory=person))";
 
 			SearchResultCollection searchResultCollection  = directorySearcher.FindAll();
-			List<ADImportItem> list = new List<ADImportItem>();
-			int num = 0;
-			string text2 = (string)cboADProperty.SelectedItem;
-			string text3 = (string)((ComboBoxItem)cboDBProperty.SelectedItem).Content;
-			List<Mitarbeiter> list2 = Facade.Instance.GetAllMitarbeiters();
+			List<ADImportItem> importItems = new List<ADImportItem>();
+			int matchedCount = 0;
+			string adPropertyName = (string)cboADProperty.SelectedItem;
+			string dbPropertyName = (string)((ComboBoxItem)cboDBProperty.SelectedItem).Content;
+			List<Mitarbeiter> mitarbeiterList = Facade.Instance.GetAllMitarbeiters();
 			// Records with ID 0 are never matched, updated or reported.
-			list2 = list2.FindAll((Mitarbeiter m) => m.ID != 0);
+			mitarbeiterList = mitarbeiterList.FindAll((Mitarbeiter m) => m.ID != 0);
 			if (ausgeblendete)
 			{
 				// When the flag is set, only employees with AppVisible are kept.
-				list2 = list2.FindAll((Mitarbeiter m) => ((User)m.AbsUser).AppVisible);
+				mitarbeiterList = mitarbeiterList.FindAll((Mitarbeiter m) => ((User)m.AbsUser).AppVisible);
 			}
 			// The sort order sets the order of the "nicht gefunden" rows appended after the
 			// matched ones.
-			list2.Sort(new Mitarbeiter());
+			mitarbeiterList.Sort(new Mitarbeiter());
 			// Stored SIDs are loaded one call per employee before matching, because the match
 			// below compares against NTSID.
-			foreach (Mitarbeiter item in list2)
+			foreach (Mitarbeiter item in mitarbeiterList)
 			{
 				((User)item.AbsUser).NTSID = Facade.Instance.GetUserNTSID(item.ID);
 			}
-			foreach (SearchResult item2 in searchResultCollection)
+			foreach (SearchResult searchResult in searchResultCollection)
 			{
-				text = null;
-				ResultPropertyValueCollection resultPropertyValueCollection = item2.Properties["objectSid"];
+				adValue = null;
+				ResultPropertyValueCollection resultPropertyValueCollection = searchResult.Properties["objectSid"];
 				Mitarbeiter mitarbeiter = null;
 				if (resultPropertyValueCollection.Count <= 0)
 				{
 					continue;
 				}
-				object obj = resultPropertyValueCollection[0];
-				if (obj == null)
+				object sidValue = resultPropertyValueCollection[0];
+				if (sidValue == null)
 				{
 					continue;
 				}
 				// objectSid is binary, so it is converted to the S-1-5-… string form that NTSID
 				// holds.
-				SecurityIdentifier securityIdentifier = new SecurityIdentifier((byte[])obj, 0);
+				SecurityIdentifier securityIdentifier = new SecurityIdentifier((byte[])sidValue, 0);
 				string sid = securityIdentifier.ToString();
-				if (list2.Any((Mitarbeiter m) => ((User)m.AbsUser).NTSID == sid))
+				if (mitarbeiterList.Any((Mitarbeiter m) => ((User)m.AbsUser).NTSID == sid))
 				{
 					// If several employees share a SID, only the first in sort order is used.
-					mitarbeiter = list2.Find((Mitarbeiter m) => ((User)m.AbsUser).NTSID == sid);
-					text = GetProperty(item2, text2);
+					mitarbeiter = mitarbeiterList.Find((Mitarbeiter m) => ((User)m.AbsUser).NTSID == sid);
+					adValue = GetProperty(searchResult, adPropertyName);
 				}
 				if (mitarbeiter == null)
 				{
@@ -103,7 +103,7 @@ namespace QuavaTor
 				// These labels must equal the DB combo items' text exactly. Any other text is
 				// treated as a custom attribute whose ID is the item's Tag, which must be a boxed
 				// int.
-				switch (text3)
+				switch (dbPropertyName)
 				{
 				case "Firstname":
 					aDImportItem.AltValue = ((DataUser)mitarbeiter).FirstName;
@@ -146,13 +146,13 @@ namespace QuavaTor
 					break;
 				default:
 				{
-					List<UserAttributeVM> list3 = Facade.Instance.GetUserAttributes(mitarbeiter.ID, true, false, true);
-					list3.AddRange(Facade.Instance.GetUserAttributes(mitarbeiter.ID, false, false, true));
+					List<UserAttributeVM> userAttributes = Facade.Instance.GetUserAttributes(mitarbeiter.ID, true, false, true);
+					userAttributes.AddRange(Facade.Instance.GetUserAttributes(mitarbeiter.ID, false, false, true));
 					int atributId = (int)((ComboBoxItem)cboDBProperty.SelectedItem).Tag;
-					if (list3.Any((UserAttributeVM a) => ((UserAttribute)a).ID == atributId))
+					if (userAttributes.Any((UserAttributeVM a) => ((UserAttribute)a).ID == atributId))
 					{
-						aDImportItem.AltValue = ((UserAttribute)list3.Find((UserAttributeVM a) => ((UserAttribute)a).ID == atributId)).Value;
-						aDImportItem.AltValueString = ((UserAttribute)list3.Find((UserAttributeVM a) => ((UserAttribute)a).ID == atributId)).Value;
+						aDImportItem.AltValue = ((UserAttribute)userAttributes.Find((UserAttributeVM a) => ((UserAttribute)a).ID == atributId)).Value;
+						aDImportItem.AltValueString = ((UserAttribute)userAttributes.Find((UserAttributeVM a) => ((UserAttribute)a).ID == atributId)).Value;
 						aDImportItem.AtributId = atributId;
 					}
 					break;
@@ -163,27 +163,27 @@ namespace QuavaTor
 				// sbtnUpdateIfExists is on, and then leaves NeuValue null. An equal value is
 				// recorded unchanged.
 				aDImportItem.IsChanged = false;
-				if (text != null)
+				if (adValue != null)
 				{
 					if (aDImportItem.AltValue != null)
 					{
 						// Birthday has no AltValueString, so it is compared by date only. An
 						// unparsable directory value is reported as empty and unchanged.
-						if (text3 == "Birthday")
+						if (dbPropertyName == "Birthday")
 						{
-							if (DateTime.TryParse(text, out var result))
+							if (DateTime.TryParse(adValue, out var adBirthday))
 							{
-								if (result.Date != ((DateTime)aDImportItem.AltValue).Date)
+								if (adBirthday.Date != ((DateTime)aDImportItem.AltValue).Date)
 								{
 									if (sbtnUpdateIfExists.Value)
 									{
-										aDImportItem.NeuValue = text;
+										aDImportItem.NeuValue = adValue;
 										aDImportItem.IsChanged = true;
 									}
 								}
 								else
 								{
-									aDImportItem.NeuValue = text;
+									aDImportItem.NeuValue = adValue;
 									aDImportItem.IsChanged = false;
 								}
 							}
@@ -192,23 +192,23 @@ namespace QuavaTor
 								aDImportItem.NeuValue = "";
 							}
 						}
-						else if (text.Trim().ToUpper() != aDImportItem.AltValueString.Trim().ToUpper())
+						else if (adValue.Trim().ToUpper() != aDImportItem.AltValueString.Trim().ToUpper())
 						{
 							if (sbtnUpdateIfExists.Value)
 							{
-								aDImportItem.NeuValue = text;
+								aDImportItem.NeuValue = adValue;
 								aDImportItem.IsChanged = true;
 							}
 						}
 						else
 						{
-							aDImportItem.NeuValue = text;
+							aDImportItem.NeuValue = adValue;
 							aDImportItem.IsChanged = false;
 						}
 					}
 					else
 					{
-						aDImportItem.NeuValue = text;
+						aDImportItem.NeuValue = adValue;
 						aDImportItem.IsChanged = true;
 					}
 				}
@@ -216,16 +216,16 @@ namespace QuavaTor
 				{
 					aDImportItem.NeuValue = "";
 				}
-				list.Add(aDImportItem);
-				num++;
+				importItems.Add(aDImportItem);
+				matchedCount++;
 			}
 			// Employees with no matching directory account get a "nicht gefunden" row and are
 			// never written.
-			foreach (Mitarbeiter mit in list2)
+			foreach (Mitarbeiter mit in mitarbeiterList)
 			{
-				if (!list.Any((ADImportItem m) => m.UserId == mit.ID))
+				if (!importItems.Any((ADImportItem m) => m.UserId == mit.ID))
 				{
-					ADImportItem item3 = new ADImportItem
+					ADImportItem notFoundItem = new ADImportItem
 					{
 						UserId = mit.ID,
 						UserFullName = ((DataUser)mit).FullName,
@@ -233,118 +233,118 @@ namespace QuavaTor
 						IsChanged = false,
 						NeuValue = null
 					};
-					list.Add(item3);
+					importItems.Add(notFoundItem);
 				}
 			}
 			// Only rows flagged as changed are written back.
 			using (new WaitCursor())
 			{
-				foreach (ADImportItem item4 in list)
+				foreach (ADImportItem importItem in importItems)
 				{
-					if (!item4.IsChanged)
+					if (!importItem.IsChanged)
 					{
 						continue;
 					}
-					switch (text3)
+					switch (dbPropertyName)
 					{
 					case "Firstname":
-						Facade.Instance.UpdateUserProperty(item4.UserId, DataTyp.String, UserPropertyEnum.PropFirstName, item4.NeuValue);
+						Facade.Instance.UpdateUserProperty(importItem.UserId, DataTyp.String, UserPropertyEnum.PropFirstName, importItem.NeuValue);
 						break;
 					case "Surname":
-						Facade.Instance.UpdateUserProperty(item4.UserId, DataTyp.String, UserPropertyEnum.PropSurName, item4.NeuValue);
+						Facade.Instance.UpdateUserProperty(importItem.UserId, DataTyp.String, UserPropertyEnum.PropSurName, importItem.NeuValue);
 						break;
 					case "Organisational unit":
 					{
-						Mitarbeiter mitarbeiter2 = Facade.Instance.GetMitarbeiter(item4.UserId, false, false, false);
+						Mitarbeiter mitarbeiter2 = Facade.Instance.GetMitarbeiter(importItem.UserId, false, false, false);
 						// A user with a nonzero OrgUnitLevel is moved from Manager to Absence in
 						// the current unit, at the same level and priority, before the new unit is
 						// assigned as Manager at level 0.
-						int? organisationIDWithName = Facade.Instance.GetOrganisationIDWithName(item4.NeuValue);
+						int? organisationIDWithName = Facade.Instance.GetOrganisationIDWithName(importItem.NeuValue);
 						if (((User)mitarbeiter2.AbsUser).OrgUnitLevel != 0 && organisationIDWithName.HasValue)
 						{
-							Facade.Instance.DeleteUserFromOrganisationalUnit(item4.UserId, ((User)mitarbeiter2.AbsUser).OrgUnit.ID, ((User)mitarbeiter2.AbsUser).OrgUnitLevel, UnitUserType.Manager);
-							Facade.Instance.SetUserOrganisationalUnit(item4.UserId, ((User)mitarbeiter2.AbsUser).OrgUnit.ID, UnitUserType.Absence, ((User)mitarbeiter2.AbsUser).OrgUnitLevel, ((User)mitarbeiter2.AbsUser).Priority, true);
+							Facade.Instance.DeleteUserFromOrganisationalUnit(importItem.UserId, ((User)mitarbeiter2.AbsUser).OrgUnit.ID, ((User)mitarbeiter2.AbsUser).OrgUnitLevel, UnitUserType.Manager);
+							Facade.Instance.SetUserOrganisationalUnit(importItem.UserId, ((User)mitarbeiter2.AbsUser).OrgUnit.ID, UnitUserType.Absence, ((User)mitarbeiter2.AbsUser).OrgUnitLevel, ((User)mitarbeiter2.AbsUser).Priority, true);
 						}
 						if (organisationIDWithName.HasValue)
 						{
-							Facade.Instance.SetUserOrganisationalUnit(item4.UserId, organisationIDWithName.Value, UnitUserType.Manager, 0, 0, true);
+							Facade.Instance.SetUserOrganisationalUnit(importItem.UserId, organisationIDWithName.Value, UnitUserType.Manager, 0, 0, true);
 						}
 						else
 						{
 							// An unknown unit name is marked in the report and the row is reset to
 							// unchanged, so the report shows that nothing was written.
-							item4.NeuValue += " (Fehler)";
-							item4.IsChanged = false;
+							importItem.NeuValue += " (Fehler)";
+							importItem.IsChanged = false;
 						}
 						break;
 					}
 					case "Holidays(Region)":
 					{
-						int? dateListIDWithName = Facade.Instance.GetDateListIDWithName(item4.NeuValue);
+						int? dateListIDWithName = Facade.Instance.GetDateListIDWithName(importItem.NeuValue);
 						if (dateListIDWithName.HasValue)
 						{
 							Datelist datelist = new Datelist();
 							datelist.DateListID = dateListIDWithName.Value;
-							Facade.Instance.SetUserHolidayList(item4.UserId, datelist);
+							Facade.Instance.SetUserHolidayList(importItem.UserId, datelist);
 						}
 						else
 						{
-							item4.NeuValue += " (Fehler)";
-							item4.IsChanged = false;
+							importItem.NeuValue += " (Fehler)";
+							importItem.IsChanged = false;
 						}
 						break;
 					}
 					case "Birthday":
-						if (DateTime.TryParse(item4.NeuValue, out var result2))
+						if (DateTime.TryParse(importItem.NeuValue, out var newBirthday))
 						{
-							Facade.Instance.UpdateUserOneDateTimeProperty(item4.UserId, "birthday", result2);
+							Facade.Instance.UpdateUserOneDateTimeProperty(importItem.UserId, "birthday", newBirthday);
 						}
 						else
 						{
-							item4.NeuValue += " (Fehler)";
-							item4.IsChanged = false;
+							importItem.NeuValue += " (Fehler)";
+							importItem.IsChanged = false;
 						}
 						break;
 					case "Login name":
-						Facade.Instance.UpdateUserProperty(item4.UserId, DataTyp.String, UserPropertyEnum.PropLoginName, item4.NeuValue);
+						Facade.Instance.UpdateUserProperty(importItem.UserId, DataTyp.String, UserPropertyEnum.PropLoginName, importItem.NeuValue);
 						break;
 					default:
 					{
 						UserAttribute userAttribute = new UserAttribute();
-						userAttribute.ID = item4.AtributId;
-						userAttribute.Value = item4.NeuValue;
-						Facade.Instance.SetUserAttribute(item4.UserId, userAttribute);
+						userAttribute.ID = importItem.AtributId;
+						userAttribute.Value = importItem.NeuValue;
+						Facade.Instance.SetUserAttribute(importItem.UserId, userAttribute);
 						break;
 					}
 					}
-					Facade.Instance.GetMitarbeiter(item4.UserId, true, false, false);
+					Facade.Instance.GetMitarbeiter(importItem.UserId, true, false, false);
 				}
-				List<ExterneChangedVariant> list4 = new List<ExterneChangedVariant>();
-				list4.Add(ExterneChangedVariant.All);
+				List<ExterneChangedVariant> externeChanges = new List<ExterneChangedVariant>();
+				externeChanges.Add(ExterneChangedVariant.All);
 				// The grid is refreshed once, after all writes.
-				GridReloadDispatcher.ReloadFlexGridControl(mainWindow.masterTabUM, ReloadTyp.ExterneEventRefresh, list4, null);
+				GridReloadDispatcher.ReloadFlexGridControl(mainWindow.masterTabUM, ReloadTyp.ExterneEventRefresh, externeChanges, null);
 			}
-			// Layout: rows 1–4 hold the title lines, row 5 is a spacer, and row 6 (num2) holds the
-			// headers. Data starts at row 7. With num3=3 and num5=1 there are value columns 2–4.
-			// For example, 10 rows fill rows 7–16.
-			int num2 = 6;
-			int num3 = 3;
-			int num4 = list.Count;
-			int num5 = 1;
+			// Layout: rows 1–4 hold the title lines, row 5 is a spacer, and row 6 (headerRow) holds
+			// the headers. Data starts at row 7. With columnsPerGroup=3 and groupCount=1 there are
+			// value columns 2–4. For example, 10 rows fill rows 7–16.
+			int headerRow = 6;
+			int columnsPerGroup = 3;
+			int rowCount = importItems.Count;
+			int groupCount = 1;
 			if (filename == null)
 			{
 				// The ".xlsx" extension is appended so the file is saved and opened as a
 				// spreadsheet.
 				filename = Path.GetTempFileName() + ".xlsx";
 			}
-			string text4 = "Bericht";
+			string sheetName = "Bericht";
 			ClosedXML.Excel.XLWorkbook xLWorkbook = new ClosedXML.Excel.XLWorkbook();
-			ClosedXML.Excel.IXLWorksheet iXLWorksheet = xLWorkbook.Worksheets.Add(text4);
+			ClosedXML.Excel.IXLWorksheet iXLWorksheet = xLWorkbook.Worksheets.Add(sheetName);
 			iXLWorksheet.Column(1).Width = 30.0;
-			iXLWorksheet.Columns(2, num3 * num5 + 1).Width = 30.0;
-			iXLWorksheet.Rows(1, num2 - 2).Height = 20.0;
-			iXLWorksheet.Row(num2 - 1).Height = 8.0;
-			iXLWorksheet.Rows(num2, num4 + num2 - 1).Height = 18.0;
+			iXLWorksheet.Columns(2, columnsPerGroup * groupCount + 1).Width = 30.0;
+			iXLWorksheet.Rows(1, headerRow - 2).Height = 20.0;
+			iXLWorksheet.Row(headerRow - 1).Height = 8.0;
+			iXLWorksheet.Rows(headerRow, rowCount + headerRow - 1).Height = 18.0;
 			iXLWorksheet.PageSetup.PageOrientation = ClosedXML.Excel.XLPageOrientation.Landscape;
 			iXLWorksheet.PageSetup.PaperSize = ClosedXML.Excel.XLPaperSize.A4Paper;
 			iXLWorksheet.PageSetup.Margins.Top = 0.6;
@@ -355,67 +355,67 @@ namespace QuavaTor
 			iXLWorksheet.PageSetup.Margins.Header = 0.0;
 			iXLWorksheet.PageSetup.CenterHorizontally = false;
 			iXLWorksheet.PageSetup.CenterVertically = false;
-			for (int i = 1; i < num2 - 1; i++)
+			for (int i = 1; i < headerRow - 1; i++)
 			{
-				ClosedXML.Excel.IXLRange iXLRange2 = iXLWorksheet.Range(iXLWorksheet.Cell(i, 1).Address, iXLWorksheet.Cell(i, 1).Address);
-				iXLRange2.Style.Font.FontSize = 11.0;
-				iXLRange2.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
-				iXLRange2.Style.Alignment.SetHorizontal(ClosedXML.Excel.XLAlignmentHorizontalValues.Left);
-				iXLRange2.Style.Font.Bold = false;
+				ClosedXML.Excel.IXLRange titleRange = iXLWorksheet.Range(iXLWorksheet.Cell(i, 1).Address, iXLWorksheet.Cell(i, 1).Address);
+				titleRange.Style.Font.FontSize = 11.0;
+				titleRange.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
+				titleRange.Style.Alignment.SetHorizontal(ClosedXML.Excel.XLAlignmentHorizontalValues.Left);
+				titleRange.Style.Font.Bold = false;
 			}
 			// The border colour comes from the WPF resource DataGridCellBorderBrush, which must
 			// exist and be a Color or this throws.
 			ClosedXML.Excel.XLColor color = ClosedXML.Excel.XLColor.FromHtml(((Color)FindResource("DataGridCellBorderBrush")).ToString());
-			// The range ends at row num4+num2, the last data row (6+10=16 for 10 rows).
-			ClosedXML.Excel.IXLRange iXLRange = iXLWorksheet.Range(iXLWorksheet.Cell(num2, 1).Address, iXLWorksheet.Cell(num4 + num2, num5 * num3 + 1).Address);
-			iXLRange.Style.Font.FontSize = 10.0;
-			iXLRange.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
-			iXLRange.Style.Border.LeftBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
-			iXLRange.Style.Border.LeftBorderColor = color;
-			iXLRange.Style.Border.RightBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
-			iXLRange.Style.Border.RightBorderColor = color;
-			iXLRange.Style.Border.InsideBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
-			iXLRange.Style.Border.InsideBorderColor = color;
-			iXLRange.Style.Border.TopBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
-			iXLRange.Style.Border.TopBorderColor = color;
-			iXLRange.Style.Border.BottomBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
-			iXLRange.Style.Border.BottomBorderColor = color;
-			ClosedXML.Excel.IXLRange iXLRange3 = iXLWorksheet.Range(iXLWorksheet.Cell(num2, 2).Address, iXLWorksheet.Cell(num2, num5 * num3 + 2).Address);
-			iXLRange3.Style.Font.FontSize = 10.0;
-			iXLRange3.Style.Alignment.SetHorizontal(ClosedXML.Excel.XLAlignmentHorizontalValues.Center);
-			iXLRange3.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
-			ClosedXML.Excel.IXLRange iXLRange4 = iXLWorksheet.Range(iXLWorksheet.Cell(num2, 1).Address, iXLWorksheet.Cell(num4 + num2, 1).Address);
-			iXLRange4.Style.Font.FontSize = 10.0;
-			iXLRange4.Style.Alignment.SetHorizontal(ClosedXML.Excel.XLAlignmentHorizontalValues.Left);
-			iXLRange4.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
+			// The range ends at row rowCount+headerRow, the last data row (6+10=16 for 10 rows).
+			ClosedXML.Excel.IXLRange tableRange = iXLWorksheet.Range(iXLWorksheet.Cell(headerRow, 1).Address, iXLWorksheet.Cell(rowCount + headerRow, groupCount * columnsPerGroup + 1).Address);
+			tableRange.Style.Font.FontSize = 10.0;
+			tableRange.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
+			tableRange.Style.Border.LeftBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
+			tableRange.Style.Border.LeftBorderColor = color;
+			tableRange.Style.Border.RightBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
+			tableRange.Style.Border.RightBorderColor = color;
+			tableRange.Style.Border.InsideBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
+			tableRange.Style.Border.InsideBorderColor = color;
+			tableRange.Style.Border.TopBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
+			tableRange.Style.Border.TopBorderColor = color;
+			tableRange.Style.Border.BottomBorder = ClosedXML.Excel.XLBorderStyleValues.Thin;
+			tableRange.Style.Border.BottomBorderColor = color;
+			ClosedXML.Excel.IXLRange headerRange = iXLWorksheet.Range(iXLWorksheet.Cell(headerRow, 2).Address, iXLWorksheet.Cell(headerRow, groupCount * columnsPerGroup + 2).Address);
+			headerRange.Style.Font.FontSize = 10.0;
+			headerRange.Style.Alignment.SetHorizontal(ClosedXML.Excel.XLAlignmentHorizontalValues.Center);
+			headerRange.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
+			ClosedXML.Excel.IXLRange nameColumnRange = iXLWorksheet.Range(iXLWorksheet.Cell(headerRow, 1).Address, iXLWorksheet.Cell(rowCount + headerRow, 1).Address);
+			nameColumnRange.Style.Font.FontSize = 10.0;
+			nameColumnRange.Style.Alignment.SetHorizontal(ClosedXML.Excel.XLAlignmentHorizontalValues.Left);
+			nameColumnRange.Style.Alignment.SetVertical(ClosedXML.Excel.XLAlignmentVerticalValues.Center);
 			iXLWorksheet.Cell(1, 1).Value = Facade.Instance.GetOrganisationName(0);
 			iXLWorksheet.Cell(2, 1).Value = $"Druckdatum, {DateTime.Now:dd.MM.yyyy HH:mm}";
 			iXLWorksheet.Cell(3, 1).Value = "Bericht";
-			iXLWorksheet.Cell(4, 1).Value = "Import: " + text2 + "(Active Directory) zu " + text3 + "(Suite)";
-			iXLWorksheet.Cell(num2, 1).Value = "Mitarbeiter";
-			iXLWorksheet.Cell(num2, 2).Value = "Alter Wert";
-			iXLWorksheet.Cell(num2, 3).Value = "Neuer Wert";
-			iXLWorksheet.Cell(num2, 4).Value = "Ist geändert";
-			int num6 = num2 + 1;
+			iXLWorksheet.Cell(4, 1).Value = "Import: " + adPropertyName + "(Active Directory) zu " + dbPropertyName + "(Suite)";
+			iXLWorksheet.Cell(headerRow, 1).Value = "Mitarbeiter";
+			iXLWorksheet.Cell(headerRow, 2).Value = "Alter Wert";
+			iXLWorksheet.Cell(headerRow, 3).Value = "Neuer Wert";
+			iXLWorksheet.Cell(headerRow, 4).Value = "Ist geändert";
+			int nameRow = headerRow + 1;
 
-			// Both passes start at num2+1 and walk the same list, so each row's name and values
-			// stay aligned.
-			foreach (ADImportItem item5 in list)
+			// Both passes start at headerRow+1 and walk the same list, so each row's name and
+			// values stay aligned.
+			foreach (ADImportItem reportItem in importItems)
 			{
-				iXLWorksheet.Cell(num6, 1).Value = item5.UserFullName + " (" + item5.UserId + ")";
-				num6++;
+				iXLWorksheet.Cell(nameRow, 1).Value = reportItem.UserFullName + " (" + reportItem.UserId + ")";
+				nameRow++;
 			}
-			int num7 = num2 + 1;
-			foreach (ADImportItem item6 in list)
+			int valueRow = headerRow + 1;
+			foreach (ADImportItem reportItem in importItems)
 			{
-				iXLWorksheet.Cell(num7, 2).Value = item6.AltValue;
-				iXLWorksheet.Cell(num7, 3).Value = item6.NeuValue;
-				if (item6.IsChanged)
+				iXLWorksheet.Cell(valueRow, 2).Value = reportItem.AltValue;
+				iXLWorksheet.Cell(valueRow, 3).Value = reportItem.NeuValue;
+				if (reportItem.IsChanged)
 				{
 					// Column 4 holds 1 for changed rows and stays blank otherwise.
-					iXLWorksheet.Cell(num7, 4).Value = 1;
+					iXLWorksheet.Cell(valueRow, 4).Value = 1;
 				}
-				num7++;
+				valueRow++;
 			}
 			xLWorkbook.SaveAs(filename);
 			return filename;
