@@ -43,35 +43,35 @@ namespace QuavaTor
 				MessageBox.Show("ZE ist nicht aktiv", SuiteI18N.Res("UMTitleSuite"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
 				return "";
 			}
-			List<Mitarbeiter> list = Facade.Instance.GetAllMitarbeiters();
-			List<Mitarbeiter> list2 = new List<Mitarbeiter>();
+			List<Mitarbeiter> mitarbeiterList = Facade.Instance.GetAllMitarbeiters();
+			List<Mitarbeiter> zeMitarbeiterList = new List<Mitarbeiter>();
 			// Employee ID 0 is always left out.
-			list = list.FindAll((Mitarbeiter m) => m.ID != 0);
+			mitarbeiterList = mitarbeiterList.FindAll((Mitarbeiter m) => m.ID != 0);
 			if (ausgeblendete)
 			{
 				// When the flag is set, only employees with AppVisible stay in the list.
-				list = list.FindAll((Mitarbeiter m) => m.AbsUser.AppVisible);
+				mitarbeiterList = mitarbeiterList.FindAll((Mitarbeiter m) => m.AbsUser.AppVisible);
 			}
-			int num = 0;
-			foreach (Mitarbeiter item in list)
+			int zeCount = 0;
+			foreach (Mitarbeiter mitarbeiter in mitarbeiterList)
 			{
-				MitarbeiterEinstellungen mitarbeiterEinstellungen = Facade.Instance.ErmittleMitarbeiterEinstellungenHierarchisch(item.ID);
+				MitarbeiterEinstellungen mitarbeiterEinstellungen = Facade.Instance.ErmittleMitarbeiterEinstellungenHierarchisch(mitarbeiter.ID);
 				// Both the flag and the date are required, because the date's Value is read later
 				// without a check.
 				if (mitarbeiterEinstellungen.ZeiterfassungAktiv && mitarbeiterEinstellungen.ZeiterfassungAktivSeit.HasValue)
 				{
-					list2.Add(item);
-					num++;
+					zeMitarbeiterList.Add(mitarbeiter);
+					zeCount++;
 				}
 			}
 			// A Mitarbeiter instance serves as the comparer for sorting.
 			IComparer<Mitarbeiter> compare = new Mitarbeiter();
-			list2.Sort(compare);
+			zeMitarbeiterList.Sort(compare);
 			// Rows 1–4 hold the title block and row 5 is an 8pt spacer. Row 6 is the column header
 			// and data starts at row 7 in columns A–C.
-			int num2 = 6;
-			int num3 = 2;
-			int num4 = num;
+			int headerRow = 6;
+			int valueColumns = 2;
+			int rowCount = zeCount;
 			if (filename == null)
 			{
 				filename = Path.GetTempFileName() + ".xlsx";
@@ -80,10 +80,10 @@ namespace QuavaTor
 			XLWorkbook xLWorkbook = new XLWorkbook();
 			IXLWorksheet iXLWorksheet = xLWorkbook.Worksheets.Add(name);
 			iXLWorksheet.Column(1).Width = 30.0;
-			iXLWorksheet.Columns(2, num3 + 1).Width = 20.0;
-			iXLWorksheet.Rows(1, num2 - 2).Height = 20.0;
-			iXLWorksheet.Row(num2 - 1).Height = 8.0;
-			iXLWorksheet.Rows(num2, num4 + num2 - 1).Height = 18.0;
+			iXLWorksheet.Columns(2, valueColumns + 1).Width = 20.0;
+			iXLWorksheet.Rows(1, headerRow - 2).Height = 20.0;
+			iXLWorksheet.Row(headerRow - 1).Height = 8.0;
+			iXLWorksheet.Rows(headerRow, rowCount + headerRow - 1).Height = 18.0;
 			iXLWorksheet.PageSetup.PageOrientation = XLPageOrientation.Landscape;
 			iXLWorksheet.PageSetup.PaperSize = XLPaperSize.A4Paper;
 			iXLWorksheet.PageSetup.Margins.Top = 0.6;
@@ -94,42 +94,42 @@ namespace QuavaTor
 			iXLWorksheet.PageSetup.Margins.Header = 0.0;
 			iXLWorksheet.PageSetup.CenterHorizontally = false;
 			iXLWorksheet.PageSetup.CenterVertically = false;
-			for (int i = 1; i < num2 - 1; i++)
+			for (int i = 1; i < headerRow - 1; i++)
 			{
-				IXLRange iXLRange = iXLWorksheet.Range(iXLWorksheet.Cell(i, 1).Address, iXLWorksheet.Cell(i, 1).Address);
-				iXLRange.Style.Font.FontSize = 11.0;
-				iXLRange.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
-				iXLRange.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.General);
-				iXLRange.Style.Font.Bold = false;
+				IXLRange titleRange = iXLWorksheet.Range(iXLWorksheet.Cell(i, 1).Address, iXLWorksheet.Cell(i, 1).Address);
+				titleRange.Style.Font.FontSize = 11.0;
+				titleRange.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
+				titleRange.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.General);
+				titleRange.Style.Font.Bold = false;
 			}
 			// FindResource throws if the key is missing, and the cast requires the resource to be
 			// a Color.
 			XLColor color = XLColor.FromHtml(((Color)FindResource("DataGridCellBorderBrush")).ToString());
-			// The bordered block runs from the header row through row num4 + 6. With 3 employees
-			// that is rows 6–9 in columns A–C.
-			IXLRange iXLRange2 = iXLWorksheet.Range(iXLWorksheet.Cell(num2, 1).Address, iXLWorksheet.Cell(num4 + num2, num3 + 1).Address);
-			iXLRange2.Style.Font.FontSize = 10.0;
-			iXLRange2.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
-			iXLRange2.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Right);
-			iXLRange2.Style.Border.LeftBorder = XLBorderStyleValues.Dotted;
-			iXLRange2.Style.Border.LeftBorderColor = color;
-			iXLRange2.Style.Border.RightBorder = XLBorderStyleValues.Dotted;
-			iXLRange2.Style.Border.RightBorderColor = color;
-			iXLRange2.Style.Border.InsideBorder = XLBorderStyleValues.Dotted;
-			iXLRange2.Style.Border.InsideBorderColor = color;
-			iXLRange2.Style.Border.TopBorder = XLBorderStyleValues.Dotted;
-			iXLRange2.Style.Border.TopBorderColor = color;
-			iXLRange2.Style.Border.BottomBorder = XLBorderStyleValues.Dotted;
-			iXLRange2.Style.Border.BottomBorderColor = color;
-			iXLWorksheet.Range(iXLWorksheet.Cell(num2, num3 + 1).Address, iXLWorksheet.Cell(num4 + num2, num3 + 1).Address).SetDataType(XLDataType.Text);
-			IXLRange iXLRange3 = iXLWorksheet.Range(iXLWorksheet.Cell(num2, 2).Address, iXLWorksheet.Cell(num2, num3 + 2).Address);
-			iXLRange3.Style.Font.FontSize = 10.0;
-			iXLRange3.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Center);
-			iXLRange3.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
-			IXLRange iXLRange4 = iXLWorksheet.Range(iXLWorksheet.Cell(num2, 1).Address, iXLWorksheet.Cell(num4 + num2, 1).Address);
-			iXLRange4.Style.Font.FontSize = 10.0;
-			iXLRange4.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.General);
-			iXLRange4.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
+			// The bordered block runs from the header row through row rowCount + 6. With 3
+			// employees that is rows 6–9 in columns A–C.
+			IXLRange tableRange = iXLWorksheet.Range(iXLWorksheet.Cell(headerRow, 1).Address, iXLWorksheet.Cell(rowCount + headerRow, valueColumns + 1).Address);
+			tableRange.Style.Font.FontSize = 10.0;
+			tableRange.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
+			tableRange.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Right);
+			tableRange.Style.Border.LeftBorder = XLBorderStyleValues.Dotted;
+			tableRange.Style.Border.LeftBorderColor = color;
+			tableRange.Style.Border.RightBorder = XLBorderStyleValues.Dotted;
+			tableRange.Style.Border.RightBorderColor = color;
+			tableRange.Style.Border.InsideBorder = XLBorderStyleValues.Dotted;
+			tableRange.Style.Border.InsideBorderColor = color;
+			tableRange.Style.Border.TopBorder = XLBorderStyleValues.Dotted;
+			tableRange.Style.Border.TopBorderColor = color;
+			tableRange.Style.Border.BottomBorder = XLBorderStyleValues.Dotted;
+			tableRange.Style.Border.BottomBorderColor = color;
+			iXLWorksheet.Range(iXLWorksheet.Cell(headerRow, valueColumns + 1).Address, iXLWorksheet.Cell(rowCount + headerRow, valueColumns + 1).Address).SetDataType(XLDataType.Text);
+			IXLRange headerRange = iXLWorksheet.Range(iXLWorksheet.Cell(headerRow, 2).Address, iXLWorksheet.Cell(headerRow, valueColumns + 2).Address);
+			headerRange.Style.Font.FontSize = 10.0;
+			headerRange.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Center);
+			headerRange.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
+			IXLRange nameColumnRange = iXLWorksheet.Range(iXLWorksheet.Cell(headerRow, 1).Address, iXLWorksheet.Cell(rowCount + headerRow, 1).Address);
+			nameColumnRange.Style.Font.FontSize = 10.0;
+			nameColumnRange.Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.General);
+			nameColumnRange.Style.Alignment.SetVertical(XLAlignmentVerticalValues.Center);
 			// Organisation 0 supplies the sheet title.
 			iXLWorksheet.Cell(1, 1).Value = Facade.Instance.GetOrganisationName(0);
 			iXLWorksheet.Cell(2, 1).Value = string.Format("Druckdatum, {0:dd.MM.yyyy HH:mm}", DateTime.Now);
@@ -142,51 +142,51 @@ namespace QuavaTor
 			{
 				iXLWorksheet.Cell(4, 1).Value = "Überstunden Migration";
 			}
-			iXLWorksheet.Cell(num2, 1).Value = "Mitarbeiter";
-			iXLWorksheet.Cell(num2, 2).Value = "Zum Ende des Monats";
+			iXLWorksheet.Cell(headerRow, 1).Value = "Mitarbeiter";
+			iXLWorksheet.Cell(headerRow, 2).Value = "Zum Ende des Monats";
 			if (nurBericht)
 			{
-				iXLWorksheet.Cell(num2, 3).Value = "Wert";
+				iXLWorksheet.Cell(headerRow, 3).Value = "Wert";
 			}
 			else
 			{
-				iXLWorksheet.Cell(num2, 3).Value = "Übertragener Wert";
+				iXLWorksheet.Cell(headerRow, 3).Value = "Übertragener Wert";
 			}
-			int num5 = num2 + 1;
+			int reportRow = headerRow + 1;
 			using (new WaitCursor())
 			{
 				// Starts as null and is passed by ref to every call, so whatever one call leaves
 				// in it is handed to the next employee's call.
 				Dictionary<ulong, int> countUserHasJob = null;
-				foreach (Mitarbeiter item2 in list2)
+				foreach (Mitarbeiter zeMitarbeiter in zeMitarbeiterList)
 				{
-					MitarbeiterEinstellungen mitarbeiterEinstellungen = Facade.Instance.ErmittleMitarbeiterEinstellungenHierarchisch(item2.ID);
+					MitarbeiterEinstellungen mitarbeiterEinstellungen = Facade.Instance.ErmittleMitarbeiterEinstellungenHierarchisch(zeMitarbeiter.ID);
 					// This is the start date at midnight, moved back one month and not snapped to
 					// the 1st. A start of 15 March gives 15 February, so the report and the stored
 					// balance refer to the month before tracking began.
 					DateTime dateTime = DateTimeUtil.GetStartOfDay(mitarbeiterEinstellungen.ZeiterfassungAktivSeit.Value.Date).AddMonths(-1);
-					iXLWorksheet.Cell(num5, 1).Value = item2.FullName + " (" + item2.ID + ")";
+					iXLWorksheet.Cell(reportRow, 1).Value = zeMitarbeiter.FullName + " (" + zeMitarbeiter.ID + ")";
 					// Checks run in a fixed order: a closed start month comes first, then an
 					// existing balance for the month before, and only then is a suggestion fetched
 					// and possibly written.
-					if (Facade.Instance.IsMonatAbgeschlossen(item2.ID, dateTime.AddMonths(1)))
+					if (Facade.Instance.IsMonatAbgeschlossen(zeMitarbeiter.ID, dateTime.AddMonths(1)))
 					{
-						iXLWorksheet.Cell(num5, 2).Value = "Abgeschlossen Monat existiert";
+						iXLWorksheet.Cell(reportRow, 2).Value = "Abgeschlossen Monat existiert";
 					}
-					else if (Facade.Instance.HatUeberstundenkontoStandDesMitarbeitersZumMonat((long)item2.ID, dateTime))
+					else if (Facade.Instance.HatUeberstundenkontoStandDesMitarbeitersZumMonat((long)zeMitarbeiter.ID, dateTime))
 					{
-						iXLWorksheet.Cell(num5, 2).Value = "Es gibt bereits einen Wert";
-						iXLWorksheet.Cell(num5, 3).Value = "";
+						iXLWorksheet.Cell(reportRow, 2).Value = "Es gibt bereits einen Wert";
+						iXLWorksheet.Cell(reportRow, 3).Value = "";
 					}
 					else
 					{
-						decimal vorschlagUMFuerUeberstundenkontoWithCache = Facade.Instance.GetVorschlagUMFuerUeberstundenkontoWithCache(item2.ID, false, ref countUserHasJob);
+						decimal vorschlagUMFuerUeberstundenkontoWithCache = Facade.Instance.GetVorschlagUMFuerUeberstundenkontoWithCache(zeMitarbeiter.ID, false, ref countUserHasJob);
 						// A zero suggestion writes nothing to the account and shows only the
 						// month, with an empty value.
 						if (vorschlagUMFuerUeberstundenkontoWithCache == decimal.Zero)
 						{
-							iXLWorksheet.Cell(num5, 2).Value = dateTime.ToString("MMMM yyyy");
-							iXLWorksheet.Cell(num5, 3).Value = "";
+							iXLWorksheet.Cell(reportRow, 2).Value = dateTime.ToString("MMMM yyyy");
+							iXLWorksheet.Cell(reportRow, 3).Value = "";
 						}
 						else
 						{
@@ -198,13 +198,13 @@ namespace QuavaTor
 								// With the "#.00" format, 2.5 hours prints as "2.50" and 0.5 as
 								// ".50", with no leading zero.
 								string description = "*Automatische Migration* " + timeSpan.TotalHours.ToString("#.00") + " *" + DateTime.Now.ToShortDateString() + "*";
-								Facade.Instance.SetKontostandUeberstunden(item2.ID, dateTime, timeSpan.TotalHours, description);
+								Facade.Instance.SetKontostandUeberstunden(zeMitarbeiter.ID, dateTime, timeSpan.TotalHours, description);
 							}
-							iXLWorksheet.Cell(num5, 2).Value = dateTime.ToString("MMMM yyyy");
-							iXLWorksheet.Cell(num5, 3).Value = timeSpan.TotalHours;
+							iXLWorksheet.Cell(reportRow, 2).Value = dateTime.ToString("MMMM yyyy");
+							iXLWorksheet.Cell(reportRow, 3).Value = timeSpan.TotalHours;
 						}
 					}
-					num5++;
+					reportRow++;
 				}
 			}
 			// SaveAs replaces any file that already exists at that path.
@@ -244,9 +244,9 @@ namespace QuavaTor
 			{
 				// File names are stamped to the second, so two runs within the same second use the
 				// same path.
-				string text = "JahresurlaubAndern_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
-				string text2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", text);
-				string directoryName = Path.GetDirectoryName(text2);
+				string fileName = "JahresurlaubAndern_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
+				string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", fileName);
+				string directoryName = Path.GetDirectoryName(filePath);
 				if (!Directory.Exists(directoryName))
 				{
 					Directory.CreateDirectory(directoryName);
@@ -255,7 +255,7 @@ namespace QuavaTor
 				Close();
 				using (new WaitCursor())
 				{
-					text2 = AnnualChangeAndBericht(text2, sbtnAnnualReductionAusgeblendete.Value);
+					filePath = AnnualChangeAndBericht(filePath, sbtnAnnualReductionAusgeblendete.Value);
 				}
 			}
 			catch (Exception ex)
@@ -268,9 +268,9 @@ namespace QuavaTor
 		{
 			try
 			{
-				string text = "SamstagAufArbeitstag_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
-				string text2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", text);
-				string directoryName = Path.GetDirectoryName(text2);
+				string fileName = "SamstagAufArbeitstag_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
+				string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", fileName);
+				string directoryName = Path.GetDirectoryName(filePath);
 				if (!Directory.Exists(directoryName))
 				{
 					Directory.CreateDirectory(directoryName);
@@ -279,7 +279,7 @@ namespace QuavaTor
 				// exception the window stays open.
 				using (new WaitCursor())
 				{
-					text2 = FreitagToSamstagndBericht(text2, sbtnSetSamstagAusgeblendete.Value);
+					filePath = FreitagToSamstagndBericht(filePath, sbtnSetSamstagAusgeblendete.Value);
 				}
 				Close();
 			}
@@ -293,9 +293,9 @@ namespace QuavaTor
 		{
 			try
 			{
-				string text = "ActiveDirectoryImport_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
-				string text2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", text);
-				string directoryName = Path.GetDirectoryName(text2);
+				string fileName = "ActiveDirectoryImport_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
+				string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", fileName);
+				string directoryName = Path.GetDirectoryName(filePath);
 				if (!Directory.Exists(directoryName))
 				{
 					Directory.CreateDirectory(directoryName);
@@ -303,7 +303,7 @@ namespace QuavaTor
 				Close();
 				using (new WaitCursor())
 				{
-					text2 = ActiveDirectoryImportAndBericht(text2, sbtnADImportAusgeblendete.Value);
+					filePath = ActiveDirectoryImportAndBericht(filePath, sbtnADImportAusgeblendete.Value);
 				}
 			}
 			catch (Exception ex)
@@ -427,9 +427,9 @@ namespace QuavaTor
 		{
 			try
 			{
-				string text = "UberstundenkontoMaximal_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
-				string text2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", text);
-				string directoryName = Path.GetDirectoryName(text2);
+				string fileName = "UberstundenkontoMaximal_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
+				string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", fileName);
+				string directoryName = Path.GetDirectoryName(filePath);
 				if (!Directory.Exists(directoryName))
 				{
 					Directory.CreateDirectory(directoryName);
@@ -437,7 +437,7 @@ namespace QuavaTor
 				Close();
 				using (new WaitCursor())
 				{
-					text2 = UberstundenkontoMaximal_InExcelFormat(text2);
+					filePath = UberstundenkontoMaximal_InExcelFormat(filePath);
 				}
 			}
 			catch (Exception ex)
@@ -450,9 +450,9 @@ namespace QuavaTor
 		{
 			try
 			{
-				string text = "FehlerIn_OrganisationalUnit_has_User_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
-				string text2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", text);
-				string directoryName = Path.GetDirectoryName(text2);
+				string fileName = "FehlerIn_OrganisationalUnit_has_User_" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss") + ".xlsx";
+				string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EvroLor Solutions", "QuavaTor", fileName);
+				string directoryName = Path.GetDirectoryName(filePath);
 				if (!Directory.Exists(directoryName))
 				{
 					Directory.CreateDirectory(directoryName);
@@ -460,7 +460,7 @@ namespace QuavaTor
 				Close();
 				using (new WaitCursor())
 				{
-					text2 = FehlerInOrganisationalUnit_has_User_InExcelFormat(text2);
+					filePath = FehlerInOrganisationalUnit_has_User_InExcelFormat(filePath);
 				}
 			}
 			catch (Exception ex)
@@ -596,26 +596,26 @@ namespace QuavaTor
 						{
 							// Sorting by user means the first-open-month lookup runs once per
 							// user.
-							List<CalendarEntry> list = (from a in Facade.Instance.GetCalendarEntrysOfTyp(calendarEntryType.ID)
+							List<CalendarEntry> absenceEntries = (from a in Facade.Instance.GetCalendarEntrysOfTyp(calendarEntryType.ID)
 							orderby a.UserID, a.EntryStart
 							select a).ToList();
 							// Entries with UserID 0 never trigger the lookup and are compared
 							// against the current time.
-							ulong num = 0uL;
+							ulong userId = 0uL;
 							DateTime dateTime = DateTime.Now;
-							foreach (CalendarEntry item in list)
+							foreach (CalendarEntry absenceEntry in absenceEntries)
 							{
-								if (num != item.UserID)
+								if (userId != absenceEntry.UserID)
 								{
-									num = item.UserID;
-									dateTime = DateTimeUtil.GetFirstDayOfMonth(Facade.Instance.FindeErstenNichtAbgeschlossenenMonatStandardkonto(num).DateTime);
+									userId = absenceEntry.UserID;
+									dateTime = DateTimeUtil.GetFirstDayOfMonth(Facade.Instance.FindeErstenNichtAbgeschlossenenMonatStandardkonto(userId).DateTime);
 								}
-								CalendarEntry calendarEntryByID = Facade.Instance.GetCalendarEntryByID(item.ID);
+								CalendarEntry calendarEntryByID = Facade.Instance.GetCalendarEntryByID(absenceEntry.ID);
 								// Entries before the user's first month that is not closed, and
 								// deleted entries, are left unchanged.
 								if (!(calendarEntryByID.EntryStart < dateTime) && !calendarEntryByID.IsDeleted)
 								{
-									double totalMinutes = Facade.Instance.GetSollArbeitsZeit(num, calendarEntryByID.EntryStart, ohneGleichZeit: false, calendarEntryByID.ID).TotalMinutes;
+									double totalMinutes = Facade.Instance.GetSollArbeitsZeit(userId, calendarEntryByID.EntryStart, ohneGleichZeit: false, calendarEntryByID.ID).TotalMinutes;
 									if (calendarEntryByID.EntryDayTime.ID != "ALL_DAY")
 									{
 										// Entries that are not all-day get half the target time,
