@@ -478,8 +478,8 @@ namespace QuavaTor.Schichten
             {
                 col = new DataGridTemplateColumn();
                 col.Header = i.ToString();
-                col.Width = new DataGridLength(20);
-                col.MinWidth = 20;
+                col.Width = new DataGridLength(ZELLENBREITE);
+                col.MinWidth = ZELLENBREITE;
                 SpaltenSchichten.Add(col);
             }
         }
@@ -664,7 +664,7 @@ namespace QuavaTor.Schichten
                 // Cells draw no border of their own. The inner Border built below draws the grid
                 // lines instead.
                 cellx.BorderThickness = new Thickness(0, 0, 0, 0);
-                cellx.Height = 18;
+                cellx.Height = ZELLENHOEHE;
               
                 UebersichtZeile x = null;
                 try

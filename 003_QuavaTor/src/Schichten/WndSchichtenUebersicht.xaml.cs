@@ -791,7 +791,7 @@ namespace QuavaTor.Schichten
                 // Scrolls so that the day before the target stays visible. Example: a target 10
                 // days after Von gives 10 * 16 - 16 = 144 pixels.
                 var scrollX = (Convert.ToInt32((zieldatum - LadezeitraumVon).TotalDays)
-                     * ZELLENBREITE) - 16;
+                     * ZELLENBREITE) - ZELLENBREITE;
                 scrRechts.ScrollToHorizontalOffset(scrollX);
                 scrRechts.Visibility = Visibility.Hidden;
                 scrRechts.Visibility = Visibility.Visible;
@@ -1250,8 +1250,8 @@ namespace QuavaTor.Schichten
             {
                 dataGridColumn = new DataGridTemplateColumn();
                 dataGridColumn.Header = tag.Day;
-                dataGridColumn.Width = new DataGridLength(16);
-                dataGridColumn.MinWidth = 16;
+                dataGridColumn.Width = new DataGridLength(ZELLENBREITE);
+                dataGridColumn.MinWidth = ZELLENBREITE;
 
                 SpaltenSchichten.Add(dataGridColumn);
             }
