@@ -432,20 +432,22 @@ namespace QuavaTor
             // Employee selection
             stackPropertyFilter = new StackPanel { Orientation = Orientation.Horizontal };
 
-            lstvMitarbeiter = new ListView { Height = 200, SelectionMode = SelectionMode.Extended };
+            lstvMitarbeiter = new ListView { Height = 200, SelectionMode = SelectionMode.Extended, ItemsSource = MitarbeiterNachFilter };
             var mitarbeiterView = new GridView();
-            mitarbeiterView.Columns.Add(HeaderColumn("Name"));
-            mitarbeiterView.Columns.Add(HeaderColumn("Vorname"));
-            mitarbeiterView.Columns.Add(HeaderColumn("Personalnummer"));
-            mitarbeiterView.Columns.Add(HeaderColumn("Abteilung"));
+            mitarbeiterView.Columns.Add(HeaderColumn("Name", "SurName"));
+            mitarbeiterView.Columns.Add(HeaderColumn("Vorname", "FirstName"));
+            mitarbeiterView.Columns.Add(HeaderColumn("Personalnummer", "PersonnelNumber"));
+            mitarbeiterView.Columns.Add(HeaderColumn("Abteilung", "OrgUnitName"));
             lstvMitarbeiter.View = mitarbeiterView;
             lstvMitarbeiter.ContextMenu = new ContextMenu();
             lstvMitarbeiter.ContextMenu.Items.Add(new MenuItem { Command = cmdMitarbeiterEntfernen });
 
-            lstvAbteilungen = new ListView { Height = 150, SelectionMode = SelectionMode.Extended };
+            lstvAbteilungen = new ListView { Height = 150, SelectionMode = SelectionMode.Extended, ItemsSource = Abteilungen };
             var abteilungenView = new GridView();
-            abteilungenView.Columns.Add(HeaderColumn("Abteilung"));
-            abteilungenView.Columns.Add(HeaderColumn("Beschreibung"));
+            // The header click sorts the employee list, so these headers have none; a unit has no
+            // description, so that column stays without a member.
+            abteilungenView.Columns.Add(new GridViewColumn { Header = "Abteilung", DisplayMemberBinding = new System.Windows.Data.Binding("Name") });
+            abteilungenView.Columns.Add(new GridViewColumn { Header = "Beschreibung" });
             lstvAbteilungen.View = abteilungenView;
 
             btnMitarbeiterAuswaehlen = new Button { Content = cmdMitarbeiterAuswaehlen.Text, Command = cmdMitarbeiterAuswaehlen, Margin = new Thickness(0, 0, 4, 0) };
@@ -595,14 +597,15 @@ namespace QuavaTor
         }
 
         /// <summary>
-        /// Every header, in both the employee list and the department list, reports its click to
-        /// MitarbeiterListHeader_Click.
+        /// Every header of the employee list reports its click to MitarbeiterListHeader_Click. The
+        /// column shows the member of its employee, and the header's Tag holds that member as the
+        /// sort key.
         /// </summary>
-        private GridViewColumn HeaderColumn(string header)
+        private GridViewColumn HeaderColumn(string header, string member)
         {
-            var columnHeader = new GridViewColumnHeader { Content = header };
+            var columnHeader = new GridViewColumnHeader { Content = header, Tag = member };
             columnHeader.Click += MitarbeiterListHeader_Click;
-            return new GridViewColumn { Header = columnHeader };
+            return new GridViewColumn { Header = columnHeader, DisplayMemberBinding = new System.Windows.Data.Binding(member) };
         }
 
         private RadioButton FileTypeRadio(string text)

@@ -255,6 +255,13 @@ namespace QuavaTor
                             Facade.Instance.SetUserAttribute(user.ID, attribute);
                     }
 
+                    // The custom field values, edited in the property objects of their tab.
+                    if (tabBenutzerDatenfelder.propertyList != null)
+                    {
+                        foreach (EvroLor.Utils.Property.Property property in tabBenutzerDatenfelder.propertyList)
+                            Facade.Instance.SavePropertyValue(user.ID, property, System.Globalization.CultureInfo.CurrentUICulture.Name);
+                    }
+
                     if (DataChangedZE)
                     {
                         if (mitarbeiter == null)

@@ -61,14 +61,18 @@ namespace QuavaTor.MWTabs
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // No guard here: every Loaded re-fetches propertyList and rebuilds the property rows,
-            // while DatenLoaded keeps the attribute lists after the first time. propertyList has
-            // to be set before UserPropertyLoad iterates it.
-            propertyList = QuavaTor.Businnes.Facade.Instance.GetPropertysWithValue(mitarbeiterWindow.SpeichernMitarbeiter.AbsUser.ID, PropertyAppType.Mitarbeiter);
+            // Only the first Loaded fetches propertyList and builds the property rows; a later one
+            // (the tab shown again) keeps the rows and the edits held in their bound objects, as
+            // DatenLoaded keeps the attribute lists after the first time. propertyList has to be
+            // set before UserPropertyLoad iterates it.
+            bool firstLoad = propertyList == null;
+            if (firstLoad)
+                propertyList = QuavaTor.Businnes.Facade.Instance.GetPropertysWithValue(mitarbeiterWindow.SpeichernMitarbeiter.AbsUser.ID, PropertyAppType.Mitarbeiter);
 
             DatenLoaded();
 
-            UserPropertyLoad();
+            if (firstLoad)
+                UserPropertyLoad();
         }
 
         public void UserPropertyLoad()

@@ -47,6 +47,16 @@ namespace EvroLor.Utils.Property
         /// </summary>
         public int ListValueId { get; set; }
 
+        /// <summary>
+        /// The chosen list value as an item of ListPredefinedValue, as the list control of the
+        /// custom fields tab binds it; null while none is chosen.
+        /// </summary>
+        public PropertyPredefinedValue SelectedPredefinedValue
+        {
+            get { return ListPredefinedValue.Find(v => v.PropertyValueId == ListValueId); }
+            set { ListValueId = value != null ? value.PropertyValueId : 0; }
+        }
+
         public bool ValueIsChanged { get; set; }
 
         /// <summary>
