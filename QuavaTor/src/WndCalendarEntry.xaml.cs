@@ -2575,6 +2575,7 @@ namespace QuavaTor
                 {
                     Users.RemoveRange(1, Users.Count - 1);
                     this.UpdateUserList();
+                    UpdateActionLists();
                 }
                 this.userCountCelection = Tools.EnumSelectUnitUserTyp.ONE_USER_SELECT;
 

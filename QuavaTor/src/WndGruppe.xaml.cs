@@ -132,9 +132,7 @@ namespace QuavaTor
 
             if (gruppe.Typ != GruppenTyp.Zeitarbeitgruppe) return;
 
-            // isNewGruppe is set only in the constructor. A group created in this dialog therefore
-            // skips the recalculation on every save of this dialog, including later Übernehmen
-            // saves.
+            // isNewGruppe is cleared once SaveGruppe has written the group, before its members.
             if (isNewGruppe) return;
 
             foreach (var m in grupMitarbeiter)
@@ -155,6 +153,7 @@ namespace QuavaTor
             // The group is written first so that a new group gets its Id here. The member
             // assignments below need that Id.
             gruppe.Id = Facade.Instance.GruppeErstellenAendern(gruppe);
+            isNewGruppe = false;
             gruppe.Anzahl = ermitteltGruppeMitarbeiter.Count;
 
             bool gruppeInUseChanged = false;

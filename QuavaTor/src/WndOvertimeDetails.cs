@@ -197,10 +197,11 @@ namespace QuavaTor
                         }
                         
                     }
-                    // Every entry that passes the status check lands here, including those already
-                    // in the earned or taken lists and those not visible in the app. Entries of
-                    // any other class appear only in this list.
-                    this.listManOvertime.Add(entry);
+                    // The entries not visible in the app are the ones booked by hand.
+                    else
+                    {
+                        this.listManOvertime.Add(entry);
+                    }
                 }
             }
         }

@@ -614,7 +614,8 @@ namespace QuavaTor
 
         /// <summary>
         /// Only a confirmed dialog changes the connection, and the name shown is the Initial
-        /// Catalog parsed from the connection string. Errors are logged, not shown.
+        /// Catalog parsed from the connection string. Errors are logged, not shown, and leave no
+        /// connection, so the table list stays disabled.
         /// </summary>
         private void btnWawiDB_Click(object sender, RoutedEventArgs e)
         {
@@ -637,6 +638,9 @@ namespace QuavaTor
             catch (Exception ex)
             {
                 AppLogManager.Error(ex);
+                wawiConn = "";
+                txtSelectedWawiDB.Text = "-";
+                SetNewDB();
             }
         }
         #endregion

@@ -2,6 +2,7 @@ using EvroLor.Utils.Calculation;
 using EvroLor.Utils.Data.BL;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace QuavaTor.Businnes.Service
 {
@@ -85,7 +86,7 @@ namespace QuavaTor.Businnes.Service
                         case (int)CalculationTyp.Zuschlag:
                             // Only Zuschlag works trigger an update here. All other types are
                             // skipped but are still removed by the delete below.
-                            WorkDaysShadowService.UpdateWorkDaysShadowTable(work.workId);
+                            WorkDaysShadowService.UpdateWorkDaysShadowTable(work.userid);
                             break;
 
                         default:
@@ -98,9 +99,9 @@ namespace QuavaTor.Businnes.Service
                 }
             }
 
-            // This deletes all works, including ones that failed above or were merged away as
-            // duplicates.
-            CalculationManager.AllDelete();
+            // This deletes the works read above, including ones that failed or were merged away as
+            // duplicates; works written since then stay for the next run.
+            CalculationManager.AllDelete(works.Max(w => w.workId));
         }
     }
 }

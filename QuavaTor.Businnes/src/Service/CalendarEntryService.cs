@@ -155,8 +155,8 @@ namespace QuavaTor.Businnes.Service
         }
 
         /// <summary>
-        /// Marks each month from startDate up to endDate as loaded, then loads the whole range once
-        /// if any month was new. A month is marked before its entries are filtered, so entries
+        /// Marks each month from startDate up to endDate as loaded, then loads those whole months
+        /// once if any month was new. A month is marked before its entries are filtered, so entries
         /// skipped here are not fetched again for that month until
         /// RemoveFromgGlobalCalendarEntryLightCache clears its key.
         /// </summary>
@@ -164,6 +164,8 @@ namespace QuavaTor.Businnes.Service
         {
             string target;
             bool neverLoaded = false;
+            startDate = new DateTime(startDate.Year, startDate.Month, 1);
+            endDate = new DateTime(endDate.Year, endDate.Month, 1).AddMonths(1);
             for (DateTime x = startDate; x < endDate; x = x.AddMonths(1))
             {
                 // The month key has no zero padding, so March is stored as "<year>_3".
@@ -357,9 +359,9 @@ namespace QuavaTor.Businnes.Service
         {
             string target;
             bool neverLoaded = false;
-            // Steps month by month from EntryStart. An entry from the 20th of one month to the 5th
-            // of the next checks both month keys.
-            for (DateTime x = entry.EntryStart; x <= entry.EntryEnd; x = x.AddMonths(1))
+            // Steps month by month from the first of EntryStart's month. An entry from the 20th of
+            // one month to the 5th of the next checks both month keys.
+            for (DateTime x = new DateTime(entry.EntryStart.Year, entry.EntryStart.Month, 1); x <= entry.EntryEnd; x = x.AddMonths(1))
             {
                 target = x.Year.ToString() + "_" + x.Month.ToString();
                 if (GlobalCache.Instance.EntryCacheInfo.Contains(target))
@@ -493,12 +495,11 @@ namespace QuavaTor.Businnes.Service
                 calendarEntry.EntryDays = EvroLor.CommonDatabase.SingletoneUM.Instance.am.EntryDaysCalculate(calendarEntry);
 
                 decimal vacationCounter = 0;
-                // Existing non-deleted entries of the same type in the year are summed. If the
-                // entry being edited is already among them, its days are counted again through
-                // EntryDays below.
+                // Existing non-deleted entries of the same type in the year are summed, less the
+                // entry being edited, whose days are counted through EntryDays below.
                 foreach (CalendarEntry entry in vacationStatistics.UserEntries)
                 {
-                    if (entry.Type.ID == calendarEntry.Type.ID && !entry.IsDeleted)
+                    if (entry.Type.ID == calendarEntry.Type.ID && !entry.IsDeleted && entry.ID != calendarEntry.ID)
                     {
                         vacationCounter += entry.TotalLengthInWorkDays;
                     }
@@ -1109,7 +1110,10 @@ namespace QuavaTor.Businnes.Service
                 if(needCacheUpdate)
                 {
                     CalendarEntryLight entry = CalendarEntryDB.GetCalendarEntrieLightById(entryId);
-                    GlobalCache.Instance.globalCalendarEntryLightCache.Add(entry);
+                    if (entry != null)
+                    {
+                        GlobalCache.Instance.globalCalendarEntryLightCache.Add(entry);
+                    }
                 }
                 else
                 {

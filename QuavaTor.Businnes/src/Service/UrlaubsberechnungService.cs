@@ -149,14 +149,15 @@ namespace QuavaTor.Businnes.Service
                 anzahlVolleMonate = 12;
             }
 
-            // Under six full months the entitlement is pro rata; for example, 4 months and 30 days
-            // give 4 * 30 / 12 = 10.
-            if (anzahlVolleMonate < 6)
+            // Under six full months, or when asked for, the entitlement is pro rata; for example,
+            // 4 months and 30 days give 4 * 30 / 12 = 10.
+            if (anzahlVolleMonate < 6 || ProRataTemporis)
             {
                 result = ((decimal)anzahlVolleMonate * jahresurlaub) / 12;
             }
-            // From six full months on, the full annual leave is granted with no pro rata share.
-            if (anzahlVolleMonate >= 6)
+            // From six full months on, the full annual leave is granted with no pro rata share,
+            // unless pro rata is asked for.
+            if (anzahlVolleMonate >= 6 && !ProRataTemporis)
             {
                 result = jahresurlaub;
             }

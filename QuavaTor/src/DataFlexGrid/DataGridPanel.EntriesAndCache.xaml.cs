@@ -37,10 +37,10 @@ namespace QuavaTor.DataFlexGrid
           // end, so it re-reads the list.
           mainWindow.masterTabUM.lstAllEntries.ItemsSource = null;
 
-          // Union of the old and new entry days, clamped to the visible period. For example, old
-          // days 3–5, new days 4–8 and view days 1–6 give days 3–6.
-          DateTime entryStart = new DateTime(Math.Max(new DateTime(Math.Min(oldEntry.EntryStart.Ticks, newEntry.EntryStart.Ticks)).Ticks, this.EntryStartDate.Ticks));
-          DateTime entryEnd = new DateTime(Math.Min(new DateTime(Math.Max(oldEntry.EntryEnd.Ticks, newEntry.EntryEnd.Ticks)).Ticks, this.EntryEndDate.Ticks));
+          // Union of the old and new entry days, clamped to the cached period. For example, old
+          // days 3–5, new days 4–8 and cached days 1–6 give days 3–6.
+          DateTime entryStart = new DateTime(Math.Max(new DateTime(Math.Min(oldEntry.EntryStart.Ticks, newEntry.EntryStart.Ticks)).Ticks, (this.CacheStartDate ?? this.EntryStartDate).Ticks));
+          DateTime entryEnd = new DateTime(Math.Min(new DateTime(Math.Max(oldEntry.EntryEnd.Ticks, newEntry.EntryEnd.Ticks)).Ticks, (this.CacheEndDate ?? this.EntryEndDate).Ticks));
 
           // leftHeader_ALL includes rows that are not currently shown, and an employee may appear
           // in several rows.

@@ -1135,19 +1135,18 @@ namespace QuavaTor.DataFlexGrid
             if (!bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.UM_CalcApplicatedAvailability), out calcAvailability2))
             {
                 var showAvailability2 = QuavaTor.Businnes.Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.GenehmigteTageTageVerfuegbarkeitBerechnen.Description(), true) == "1";
-                this.showAvailability = showAvailability2;
+                calcAvailability2 = showAvailability2;
             }
-            // TryParse leaves calcAvailability2 false on failure, so an unset setting turns this
-            // rule off.
+            // An unset setting takes the global parameter.
             this.calcApplicatedAvailability = calcAvailability2;
 
             bool calcAvailability3;
             if (!bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.UM_CalcHalfDaysAvailability), out calcAvailability3))
             {
                 var showAvailability3 = QuavaTor.Businnes.Facade.Instance.GetGlobalParameter(UM4GlobaleEinstellung.GenehmigteTageTageVerfuegbarkeitBerechnen.Description(), true) == "1";
-                this.showAvailability = showAvailability3;
+                calcAvailability3 = showAvailability3;
             }
-            // Same rule: an unparsable setting leaves calcAvailability3 false.
+            // Same rule: an unparsable setting takes the global parameter.
             this.calcHalfDaysAvailability = calcAvailability3;
             bool showFullOrgUnitPath;
             if (bool.TryParse(Facade.Instance.GetUserSettings(UserSettingsEnum.ShowFullOrgUnitPath), out showFullOrgUnitPath))

@@ -170,5 +170,15 @@ namespace QuavaTor.Tests.Absences
                 Assert.Equal(26m, Account(staff.EmployeeId, 2037, AbsenceManagementUtil.EndOfYear(2037)).AnnualLeave);
             });
         }
+
+        [Fact]
+        public void AnEntryInTheYearGivesProRataLeaveWhenAsked()
+        {
+            // Entry on 1 March 2031: nine full months to the year's end, six or more give the
+            // whole leave unless pro rata is asked for (9 * 30 / 12 = 22.5, rounded up).
+            DateTime entry = new DateTime(2031, 3, 1);
+            Assert.Equal(30m, Facade.Instance.ErmittleUrlaubsanspruchNachAenderung(2031, new WorkDayList(), 30m, entry, DateTime.MinValue, entry, DateTime.MinValue));
+            Assert.Equal(23m, Facade.Instance.ErmittleUrlaubsanspruchNachAenderung(2031, new WorkDayList(), 30m, entry, DateTime.MinValue, entry, DateTime.MinValue, true));
+        }
     }
 }

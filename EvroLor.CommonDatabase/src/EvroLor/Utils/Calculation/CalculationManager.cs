@@ -13,7 +13,7 @@ namespace EvroLor.Utils.Calculation
     public static class CalculationManager
     {
         private const string SQL_SELECT_WORKS = "SELECT workId, userId, typ, start FROM CacheUpdate WHERE status = @STATUS ORDER BY workId";
-        private const string SQL_DELETE_ALL_WORKS = "DELETE FROM CacheUpdate";
+        private const string SQL_DELETE_ALL_WORKS = "DELETE FROM CacheUpdate WHERE workId <= @WORK_ID";
 
         /// <summary>
         /// Every work with the status, oldest first.
@@ -50,9 +50,9 @@ namespace EvroLor.Utils.Calculation
         }
 
         /// <summary>
-        /// Empties the table, whatever the status of the works.
+        /// Empties the table up to the work lastWorkId, whatever the status of the works.
         /// </summary>
-        public static void AllDelete()
+        public static void AllDelete(ulong lastWorkId)
         {
             SqlCommand cmdDel = new SqlCommand();
             cmdDel.CommandTimeout = GlobalFieldsDB.SQL_COMMAND_TIME_OUT;
@@ -61,6 +61,7 @@ namespace EvroLor.Utils.Calculation
             {
                 cmdDel.Connection = connection;
                 cmdDel.CommandText = SQL_DELETE_ALL_WORKS;
+                cmdDel.Parameters.Add("@WORK_ID", SqlDbType.BigInt).Value = (long)lastWorkId;
                 connection.Open();
                 cmdDel.ExecuteNonQuery();
             }
