@@ -197,9 +197,9 @@ namespace QuavaTor
                         }
                         
                     }
-                    // The entries not visible in the app are the ones booked by hand.
                     else
                     {
+                        // The entries not visible in the app are the ones booked by hand.
                         this.listManOvertime.Add(entry);
                     }
                 }
